@@ -59,7 +59,7 @@ public class SignalBoard {
         adState = AdState.INTERSTITIAL_OPENED;
     }
     
-    public void OnInterstitialDone(Publishing.LocationResult result) {
+    public void OnInterstitialDone(TabTale.Publishing.LocationResult result) {
         // Only an open interstitial moves to closed, so a stray done event cannot overwrite a
         // video state.
         if (adState == AdState.INTERSTITIAL_OPENED) {

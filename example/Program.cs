@@ -1,0 +1,19 @@
+using UnityEngine;
+
+namespace Example
+{
+    /// <summary>
+    /// The start: registers the scenes and prefabs, loads the first scene, runs frames and prints
+    /// what the screen shows.
+    /// </summary>
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            Scenes.RegisterAll();
+            Application.LoadLevel(Scenes.First);
+            Engine.RunFor(2f);
+            Screen.Print();
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace TabTale
+{
+    public class AchievementsConfigModel : ConfigModel<AchievementsConfigData>
+    {
+    }
+}

@@ -1,0 +1,21 @@
+// Plain stand-in for the platform's game service: it records what it is told.
+using System.Collections.Generic;
+
+namespace TabTale
+{
+    public class SocialService : ISocialService
+    {
+        public bool initialized;
+        public List<KeyValuePair<string, int>> reported = new List<KeyValuePair<string, int>>();
+
+        public void Init()
+        {
+            initialized = true;
+        }
+
+        public void ReportProgress(string achievementId, int percent)
+        {
+            reported.Add(new KeyValuePair<string, int>(achievementId, percent));
+        }
+    }
+}

@@ -1,0 +1,94 @@
+using System.Collections.Generic;
+using TabTale;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ServicesTests : GameTest
+    {
+        [Fact]
+        public void AchievementProgressIsSavedAndCompletionReportedOnce()
+        {
+            Launch();
+            AchievementManager achievements = Get<AchievementManager>();
+            SocialService social = (SocialService)Get<ISocialService>();
+
+            achievements.IncreaseProgress("Lookin_Good", 2);
+            Assert.Empty(social.reported);
+            Assert.Contains("\"progress\":2", PlayerPrefs.GetString("achievementState"));
+
+            achievements.IncreaseProgress("Lookin_Good", 1);
+            Assert.Equal(new[] { new KeyValuePair<string, int>("achievement_lookin_good", 100) }, social.reported);
+            Assert.True(Get<AchievementStateModel>().GetAchievementStatus("Lookin_Good"));
+
+            achievements.IncreaseProgress("Lookin_Good", 1);
+            Assert.Single(social.reported);
+        }
+
+        [Fact]
+        public void RewardedVideoMutesEveryLayerUntilItCloses()
+        {
+            Launch();
+            SoundManager sound = Get<SoundManager>();
+            SignalBoard board = Get<SignalBoard>();
+            sound.MuteSoundLayer(SoundLayer.Music);
+
+            Get<RequestRewardedAdsSignal>().Dispatch(new GameElementData());
+            Assert.Equal(SignalBoard.AdState.VIDEO_REQUESTED, board.adState);
+            Get<RewardedAdWillShowSignal>().Dispatch();
+            Assert.True(sound.IsLayerMuted(SoundLayer.Main));
+            Assert.True(sound.IsLayerMuted(SoundLayer.Music));
+            Assert.Equal(SignalBoard.AdState.VIDEO_OPENED, board.adState);
+
+            Get<RewardedAdClosedSignal>().Dispatch(true);
+            Assert.False(sound.IsLayerMuted(SoundLayer.Main));
+            Assert.True(sound.IsLayerMuted(SoundLayer.Music));
+            Assert.Equal(SignalBoard.AdState.VIDEO_CLOSED, board.adState);
+        }
+
+        [Fact]
+        public void InterstitialDoneClosesOnlyAnOpenInterstitial()
+        {
+            Launch();
+            SignalBoard board = Get<SignalBoard>();
+            Get<RewardedAdWillShowSignal>().Dispatch();
+            Get<InterstitialDoneSignal>().Dispatch(new TabTale.Publishing.LocationResult());
+            Assert.Equal(SignalBoard.AdState.VIDEO_OPENED, board.adState);
+
+            Get<RequestInterstitialSignal>().Dispatch();
+            Get<InterstitialDoneSignal>().Dispatch(new TabTale.Publishing.LocationResult());
+            Assert.Equal(SignalBoard.AdState.INTERSTITIAL_CLOSED, board.adState);
+        }
+
+        [Fact]
+        public void StartMatchStartsTheMatchInTheLevel()
+        {
+            Launch();
+            UIStartMatch start = new GameObject("StartMatch").AddComponent<UIStartMatch>();
+            MatchStateData started = null;
+            Get<MatchStartedSignal>().AddListener(data => started = data);
+
+            start.StartMatch("Level3");
+            Assert.Equal("Level3", Get<MatchStateModel>().GetLevel());
+            Assert.Equal(MatchStatus.Playing, started.status);
+            Assert.Contains("Level3", PlayerPrefs.GetString("matchState"));
+        }
+
+        [Fact]
+        public void ChangeSceneLoadsARegisteredSceneByNameAndByIndex()
+        {
+            Engine.RegisterScene("Other", () => new GameObject("OtherThing"));
+            Engine.RegisterScene("Another", () => new GameObject("AnotherThing"));
+            Launch();
+            UIChangeScene change = new GameObject("Change").AddComponent<UIChangeScene>();
+
+            change.LoadLevel("Other");
+            Assert.Equal("Other", Application.loadedLevelName);
+            Assert.NotNull(GameObject.Find("OtherThing"));
+
+            new GameObject("Change").AddComponent<UIChangeScene>().LoadLevel(2);
+            Assert.Equal("Another", Application.loadedLevelName);
+        }
+    }
+}
