@@ -10,8 +10,11 @@ namespace Example
     {
         public static void Main(string[] args)
         {
+            Debug.quiet = true;
             Scenes.RegisterAll();
             Application.LoadLevel(Scenes.First);
+            Engine.RunFor(0.5f);
+            Screen.Print();
             Engine.RunFor(2f);
             Screen.Print();
         }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using strange.extensions.context.impl;
+using TabTale;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -25,11 +27,33 @@ namespace Example
         {
             Console.WriteLine("--- screen (" + Application.loadedLevelName + ") ---");
             Console.Write(Describe());
+            if (Context.firstContext != null)
+            {
+                SoundManager sound = ((MVCSContext)Context.firstContext).injectionBinder.GetInstance<SoundManager>();
+                foreach (KeyValuePair<CustomSoundMapping.Map, SoundLayer> loop in sound.playingLoops)
+                {
+                    Console.WriteLine("playing " + loop.Key + " on " + loop.Value + (sound.IsLayerMuted(loop.Value) ? " (muted)" : ""));
+                }
+            }
+        }
+
+        /// <summary>
+        /// A scroll view shows only the part of its content inside its window.
+        /// </summary>
+        private static bool Clipped(Transform t)
+        {
+            ScrollRect scroll = t.parent == null || t.parent.parent == null ? null : t.parent.parent.GetComponent<ScrollRect>();
+            if (scroll == null || scroll.content != t.parent)
+            {
+                return false;
+            }
+            RectTransform window = (RectTransform)scroll.transform;
+            return Mathf.Abs(t.position.y - window.position.y) > window.sizeDelta.y / 2f;
         }
 
         private static void Describe(Transform t, int depth, StringBuilder sb)
         {
-            if (!t.gameObject.activeSelf)
+            if (!t.gameObject.activeSelf || Clipped(t))
             {
                 return;
             }
@@ -38,6 +62,11 @@ namespace Example
             if (text != null)
             {
                 parts.Add("\"" + text.text + "\"");
+            }
+            RectTransform rect = t as RectTransform;
+            if (rect != null && t.GetComponent<Image>() != null && t.parent != null && t.parent.name == "LoadingBar")
+            {
+                parts.Add("width " + rect.sizeDelta.x);
             }
             Image image = t.GetComponent<Image>();
             if (image != null && image.sprite != null)

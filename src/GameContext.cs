@@ -1,5 +1,10 @@
+using System;
 using strange.extensions.context.impl;
+using strange.extensions.signal.impl;
 using TabTale;
+using TabTale.Analytics;
+using TabTale.Plugins.Ads;
+using TabTale.Publishing;
 using UnityEngine;
 
 /// <summary>
@@ -11,42 +16,66 @@ public class GameContext : MVCSContext
     {
     }
 
+    /// <summary>
+    /// Every signal, config model and state model of the game is one instance for the context.
+    /// </summary>
+    private static bool IsContextSingleton(Type type)
+    {
+        for (Type t = type.BaseType; t != null; t = t.BaseType)
+        {
+            if (t == typeof(BaseSignal) || (t.IsGenericType && (t.GetGenericTypeDefinition() == typeof(ConfigModel<>) || t.GetGenericTypeDefinition() == typeof(StateModel<>))))
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
     protected override void mapBindings()
     {
-        // Signals
-        injectionBinder.Bind<RequestInterstitialSignal>().ToSingleton();
-        injectionBinder.Bind<InterstitialDoneSignal>().ToSingleton();
-        injectionBinder.Bind<RequestAppShelfSignal>().ToSingleton();
-        injectionBinder.Bind<RequestRewardedAdsSignal>().ToSingleton();
-        injectionBinder.Bind<RewardedAdWillShowSignal>().ToSingleton();
-        injectionBinder.Bind<RewardedAdClosedSignal>().ToSingleton();
-        injectionBinder.Bind<ModelSyncCompletedSignal>().ToSingleton();
-        injectionBinder.Bind<MatchStartedSignal>().ToSingleton();
-        injectionBinder.Bind<MatchEndedSignal>().ToSingleton();
-        injectionBinder.Bind<FirstWinInLevelSignal>().ToSingleton();
-        injectionBinder.Bind<FeedingEnded>().ToSingleton();
-        injectionBinder.Bind<RemoveAchievementTrackerSignal>().ToSingleton();
+        foreach (Type type in typeof(GameContext).Assembly.GetTypes())
+        {
+            if (!type.IsAbstract && !type.IsGenericTypeDefinition && IsContextSingleton(type))
+            {
+                injectionBinder.Bind(type).ToSingleton();
+            }
+        }
 
-        // Configs and saved state
-        injectionBinder.Bind<MapConfigModel>().ToSingleton();
-        injectionBinder.Bind<AchievementsConfigModel>().ToSingleton();
-        injectionBinder.Bind<AchievementStateModel>().ToSingleton();
-        injectionBinder.Bind<MatchStateModel>().ToSingleton();
-
-        // Services
-        injectionBinder.Bind<ISocialService>().To<SocialService>().ToSingleton();
+        // The game's services
         injectionBinder.Bind<SoundManager>().ToSingleton();
         injectionBinder.Bind<AchievementManager>().ToSingleton();
         injectionBinder.Bind<SignalBoard>().ToSingleton();
+        injectionBinder.Bind<ItemServices>().ToSingleton();
+        injectionBinder.Bind<EnergySystemService>().ToSingleton();
+        injectionBinder.Bind<EventSystemService>().ToSingleton();
+        injectionBinder.Bind<InterstitialChecker>().ToSingleton();
+        injectionBinder.Bind<OutfitService>().ToSingleton();
+        injectionBinder.Bind<DeltaDNAEventsService>().ToSingleton();
+        injectionBinder.Bind<IModalityManager>().To<ModalityManager>().ToSingleton();
+        injectionBinder.Bind<IBackButtonService>().To<BackButtonService>().ToSingleton();
+        injectionBinder.Bind<IInterventionManager>().To<InterventionManager>().ToSingleton();
+
+        // Stand-ins for outside services
+        injectionBinder.Bind<ISocialService>().To<SocialService>().ToSingleton();
+        injectionBinder.Bind<IAnalyticsService>().To<AnalyticsService>().ToSingleton();
+        injectionBinder.Bind<IAudience>().To<Audience>().ToSingleton();
+        injectionBinder.Bind<ILocationManager>().To<LocationManager>().ToSingleton();
+        injectionBinder.Bind<IRewardedAds>().To<RewardedAds>().ToSingleton();
+        injectionBinder.Bind<ServerTime>().ToSingleton();
+
+        // Commands
+        commandBinder.Bind<MatchStartedSignal>().To<MatchStartedCommand>();
+        commandBinder.Bind<MatchEndedSignal>().To<MatchEndedCommand>();
     }
 
     /// <summary>
-    /// Loads the configs and the saved state, and creates what listens from the start.
+    /// Loads the configs and the saved state, creates what listens from the start, and shows the
+    /// start screen.
     /// </summary>
     public override void Launch()
     {
-        injectionBinder.GetInstance<MapConfigModel>().GetMapConfigById();
         injectionBinder.GetInstance<AchievementManager>();
         injectionBinder.GetInstance<SignalBoard>();
+        Application.LoadLevel("TapToPlay");
     }
 }

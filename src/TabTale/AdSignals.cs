@@ -13,4 +13,6 @@ namespace TabTale
     public class RewardedAdWillShowSignal : Signal { }
 
     public class RewardedAdClosedSignal : Signal<bool> { }
+
+    public class LocationLoadedSignal : Signal { }
 }

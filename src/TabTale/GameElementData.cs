@@ -3,16 +3,28 @@ namespace TabTale
     public enum GameElementType
     {
         Currency,
-        Item
+        Item,
+        State
     }
 
     /// <summary>
-    /// An amount of one currency or item.
+    /// An amount of one currency, item or state value.
     /// </summary>
     public class GameElementData
     {
         public GameElementType type;
         public string key;
         public int value;
+
+        public GameElementData()
+        {
+        }
+
+        public GameElementData(GameElementType type, string key, int value)
+        {
+            this.type = type;
+            this.key = key;
+            this.value = value;
+        }
     }
 }

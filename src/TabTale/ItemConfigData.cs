@@ -1,11 +1,17 @@
+using System.Collections.Generic;
+
 namespace TabTale
 {
     /// <summary>
-    /// An item of the game: what it is and what it costs.
+    /// An item of the game: what it is, what it costs, its properties and assets.
     /// </summary>
     public class ItemConfigData : IConfigData
     {
         public string id;
+        public int index;
+        public List<GameElementData> costs = new List<GameElementData>();
+        public List<GenericPropertyData> properties = new List<GenericPropertyData>();
+        public List<AssetData> assets = new List<AssetData>();
 
         public string GetTableName()
         {
@@ -19,7 +25,7 @@ namespace TabTale
 
         public IConfigData Clone()
         {
-            return new ItemConfigData() { id = id };
+            return new ItemConfigData() { id = id, index = index, costs = new List<GameElementData>(costs), properties = new List<GenericPropertyData>(properties), assets = new List<AssetData>(assets) };
         }
 
         public bool IsBlob()
@@ -29,7 +35,7 @@ namespace TabTale
 
         public string ToLogString()
         {
-            return "ItemConfigData: id:" + id;
+            return "ItemConfigData: " + LitJson.JsonMapper.ToJson(this);
         }
     }
 }

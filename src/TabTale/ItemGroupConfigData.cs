@@ -1,11 +1,14 @@
+using System.Collections.Generic;
+
 namespace TabTale
 {
     /// <summary>
-    /// A group of items, such as a shop's tab.
+    /// A group of items, such as a shop's tab or the corridor's doors.
     /// </summary>
     public class ItemGroupConfigData : IConfigData
     {
         public string id;
+        public List<string> items = new List<string>();
 
         public string GetTableName()
         {
@@ -19,7 +22,7 @@ namespace TabTale
 
         public IConfigData Clone()
         {
-            return new ItemGroupConfigData() { id = id };
+            return new ItemGroupConfigData() { id = id, items = new List<string>(items) };
         }
 
         public bool IsBlob()
@@ -29,7 +32,7 @@ namespace TabTale
 
         public string ToLogString()
         {
-            return "ItemGroupConfigData: id:" + id;
+            return "ItemGroupConfigData: " + LitJson.JsonMapper.ToJson(this);
         }
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace TabTale
 {
     public enum MatchStatus
@@ -10,12 +12,15 @@ namespace TabTale
     }
 
     /// <summary>
-    /// The match in play: its level and how it stands.
+    /// The match in play: its level, how it stands, its score and progress, and what it earned.
     /// </summary>
     public class MatchStateData : IStateData
     {
         public string levelConfigId = string.Empty;
         public MatchStatus status = MatchStatus.Ready;
+        public int score;
+        public List<GameElementData> progress = new List<GameElementData>();
+        public List<GameElementData> currencyEarned = new List<GameElementData>();
 
         public string GetStateName()
         {
@@ -24,12 +29,12 @@ namespace TabTale
 
         public string ToLogString()
         {
-            return "MatchStateData: level:" + levelConfigId + " status:" + status;
+            return "MatchStateData: level:" + levelConfigId + " status:" + status + " score:" + score;
         }
 
         public IStateData Clone()
         {
-            return new MatchStateData() { levelConfigId = levelConfigId, status = status };
+            return new MatchStateData() { levelConfigId = levelConfigId, status = status, score = score, progress = new List<GameElementData>(progress), currencyEarned = new List<GameElementData>(currencyEarned) };
         }
     }
 }

@@ -45,6 +45,16 @@ namespace TabTale
             }
         }
 
+        public void StopSound(CustomSoundMapping.Map sound, SoundLayer layer)
+        {
+            playingLoops.RemoveAll(loop => loop.Key == sound && loop.Value == layer);
+        }
+
+        public void StopSoundLayer(SoundLayer layer)
+        {
+            playingLoops.RemoveAll(loop => loop.Value == layer);
+        }
+
         public bool IsLayerMuted(SoundLayer layer)
         {
             bool muted;

@@ -59,6 +59,7 @@ namespace UnityEngine
         private static readonly List<Object> pendingDestroy = new List<Object>();
         private static readonly List<KeyValuePair<Object, float>> timedDestroy = new List<KeyValuePair<Object, float>>();
         private static readonly List<SceneLoad> asyncLoads = new List<SceneLoad>();
+        private static int pendingLoad = -1;
         private static readonly List<KeyValuePair<string, Action>> scenes = new List<KeyValuePair<string, Action>>();
         private static readonly Dictionary<string, KeyValuePair<string, Action<GameObject>>> prefabs = new Dictionary<string, KeyValuePair<string, Action<GameObject>>>(StringComparer.OrdinalIgnoreCase);
         private static readonly Dictionary<string, GameObject> templates = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
@@ -108,6 +109,7 @@ namespace UnityEngine
             pendingDestroy.Clear();
             timedDestroy.Clear();
             asyncLoads.Clear();
+            pendingLoad = -1;
             scenes.Clear();
             prefabs.Clear();
             templates.Clear();
@@ -140,6 +142,7 @@ namespace UnityEngine
             CallAll("LateUpdate");
             endOfFrameCount++;
             RunCoroutines(Phase.EndOfFrame);
+            RunPendingLoad();
             RunDestroys();
             Input.EndFrame();
         }
@@ -226,11 +229,30 @@ namespace UnityEngine
             LoadScene(SceneIndex(name), name, additive);
         }
 
+        // As in Unity, a single load completes at the end of the frame; a newer single load
+        // requested before then takes its place.
         internal static void LoadScene(int index, string name, bool additive)
         {
             if (CheckScene(index, name))
             {
-                LoadSceneNow(index, additive);
+                if (additive)
+                {
+                    LoadSceneNow(index, true);
+                }
+                else
+                {
+                    pendingLoad = index;
+                }
+            }
+        }
+
+        private static void RunPendingLoad()
+        {
+            int index = pendingLoad;
+            pendingLoad = -1;
+            if (index >= 0)
+            {
+                LoadSceneNow(index, false);
             }
         }
 
@@ -239,6 +261,10 @@ namespace UnityEngine
             if (!CheckScene(index, name))
             {
                 return null;
+            }
+            if (!additive)
+            {
+                pendingLoad = -1;
             }
             AsyncOperation op = new AsyncOperation();
             asyncLoads.Add(new SceneLoad { op = op, index = index, additive = additive });

@@ -95,6 +95,11 @@ namespace UnityEngine
             Translate(new Vector3(x, y, z));
         }
 
+        public void Rotate(float xAngle, float yAngle, float zAngle)
+        {
+            localEulerAngles += new Vector3(xAngle, yAngle, zAngle);
+        }
+
         public void SetParent(Transform p)
         {
             SetParent(p, true);

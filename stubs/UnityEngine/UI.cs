@@ -287,8 +287,25 @@ namespace UnityEngine.UI
     {
     }
 
-    public class VerticalLayoutGroup : Behaviour
+    // Stacks the active children from the top down, each by its height, as the layout pass would.
+    public class VerticalLayoutGroup : MonoBehaviour
     {
+        public RectOffset padding = new RectOffset();
+        public float spacing;
+
+        private void LateUpdate()
+        {
+            float y = -padding.top;
+            foreach (Transform child in transform)
+            {
+                if (child.gameObject.activeSelf)
+                {
+                    RectTransform rect = child as RectTransform;
+                    child.localPosition = new Vector3(child.localPosition.x, y, child.localPosition.z);
+                    y -= (rect != null ? rect.sizeDelta.y : 0f) + spacing;
+                }
+            }
+        }
     }
 
     public class GridLayoutGroup : Behaviour

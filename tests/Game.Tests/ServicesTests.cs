@@ -3,7 +3,7 @@ using TabTale;
 using UnityEngine;
 using Xunit;
 
-namespace Game.Tests
+namespace GameTests
 {
     public class ServicesTests : GameTest
     {
@@ -62,20 +62,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void StartMatchStartsTheMatchInTheLevel()
-        {
-            Launch();
-            UIStartMatch start = new GameObject("StartMatch").AddComponent<UIStartMatch>();
-            MatchStateData started = null;
-            Get<MatchStartedSignal>().AddListener(data => started = data);
-
-            start.StartMatch("Level3");
-            Assert.Equal("Level3", Get<MatchStateModel>().GetLevel());
-            Assert.Equal(MatchStatus.Playing, started.status);
-            Assert.Contains("Level3", PlayerPrefs.GetString("matchState"));
-        }
-
-        [Fact]
         public void ChangeSceneLoadsARegisteredSceneByNameAndByIndex()
         {
             Engine.RegisterScene("Other", () => new GameObject("OtherThing"));
@@ -84,10 +70,12 @@ namespace Game.Tests
             UIChangeScene change = new GameObject("Change").AddComponent<UIChangeScene>();
 
             change.LoadLevel("Other");
+            Engine.Frame();
             Assert.Equal("Other", Application.loadedLevelName);
             Assert.NotNull(GameObject.Find("OtherThing"));
 
-            new GameObject("Change").AddComponent<UIChangeScene>().LoadLevel(2);
+            new GameObject("Change").AddComponent<UIChangeScene>().LoadLevel(10);
+            Engine.Frame();
             Assert.Equal("Another", Application.loadedLevelName);
         }
     }

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The hero's meal bar.
+/// </summary>
+public class FeedBar : MonoBehaviour
+{
+}

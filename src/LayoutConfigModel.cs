@@ -1,0 +1,8 @@
+using TabTale;
+
+/// <summary>
+/// The classroom layouts.
+/// </summary>
+public class LayoutConfigModel : ConfigModel<LayoutConfigData>
+{
+}

@@ -1,0 +1,8 @@
+using TabTale;
+
+/// <summary>
+/// The levels.
+/// </summary>
+public class LevelConfigModel : ConfigModel<LevelConfigData>
+{
+}

@@ -1,0 +1,5 @@
+using strange.extensions.signal.impl;
+
+public class StartScenesSequenceLoading : Signal { }
+
+public class LastAdditiveSceneLoaded : Signal { }

@@ -1,0 +1,15 @@
+/// <summary>
+/// What a costume changes: a power-up's duration, the level's time or the hunger time.
+/// </summary>
+public class OutfitEffect
+{
+    public enum Effect
+    {
+        GAME_TIME,
+        HUNGER_TIME
+    }
+
+    public Effect type;
+    public PowerupConfigData.Type power;
+    public float value;
+}

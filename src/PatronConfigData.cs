@@ -1,0 +1,42 @@
+using TabTale;
+
+/// <summary>
+/// A student: its look, and whether its meals count double.
+/// </summary>
+public class PatronConfigData : IConfigData
+{
+    public enum Mood
+    {
+        NORMAL,
+        ANGRY
+    }
+
+    public string id;
+    public string visual;
+    public bool doublePoints;
+
+    public string GetTableName()
+    {
+        return "patron_config";
+    }
+
+    public string GetId()
+    {
+        return id;
+    }
+
+    public IConfigData Clone()
+    {
+        return new PatronConfigData() { id = id, visual = visual, doublePoints = doublePoints };
+    }
+
+    public bool IsBlob()
+    {
+        return false;
+    }
+
+    public string ToLogString()
+    {
+        return "PatronConfigData: " + LitJson.JsonMapper.ToJson(this);
+    }
+}

@@ -1,0 +1,8 @@
+using TabTale;
+
+/// <summary>
+/// The students.
+/// </summary>
+public class PatronConfigModel : ConfigModel<PatronConfigData>
+{
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// A power-up in play.
+/// </summary>
+public class Powerup : MonoBehaviour
+{
+    public PowerupConfigData.Type powerType;
+}

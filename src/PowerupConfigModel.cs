@@ -1,0 +1,8 @@
+using TabTale;
+
+/// <summary>
+/// The power-ups.
+/// </summary>
+public class PowerupConfigModel : ConfigModel<PowerupConfigData>
+{
+}

@@ -1,0 +1,11 @@
+namespace TabTale
+{
+    /// <summary>
+    /// The player's score in one event.
+    /// </summary>
+    public class EventStateData
+    {
+        public string id;
+        public int score;
+    }
+}

@@ -1,0 +1,11 @@
+namespace TabTale
+{
+    /// <summary>
+    /// A named property of an item or a group.
+    /// </summary>
+    public class GenericPropertyData
+    {
+        public string id;
+        public string value;
+    }
+}

@@ -1,0 +1,64 @@
+namespace TabTale
+{
+    /// <summary>
+    /// The player's progress on the map and in the corridor: intro video, revives, lives, levels.
+    /// </summary>
+    public class MapStateModel : StateModel<MapStateData>
+    {
+        [Inject]
+        public LevelStateModel levelStateModel { get; set; }
+
+        [Inject]
+        public MapConfigModel mapConfigModel { get; set; }
+
+        [Inject]
+        public GeneralParameterConfigModel generalParameterConfigModel { get; set; }
+
+        /// <summary>
+        /// How far the player got: the number of the last map level won with a star, 0 for none.
+        /// </summary>
+        public int IndexOfLastLevelFinish()
+        {
+            var levelNames = mapConfigModel.GetMapConfigById().levelNames;
+            for (int i = levelNames.Count - 1; i >= 0; i--)
+            {
+                if (levelStateModel.GetLevelProgress(levelNames[i], Game.LevelProgress.LEVEL_STARS).value > 0)
+                {
+                    return i + 1;
+                }
+            }
+            return 0;
+        }
+
+        public bool IntroVideoIsDisplayed()
+        {
+            return _data.introVideoShowed;
+        }
+
+        public void SetIntroVideoIsShowed(bool showed)
+        {
+            _data.introVideoShowed = showed;
+            Save();
+        }
+
+        public bool IsFreeReviveUsedInLevel(string levelId)
+        {
+            return _data.freeRevivesUsedInLevels.Contains(levelId);
+        }
+
+        public void UseFreeReviveOnLevel(string levelId)
+        {
+            _data.freeRevivesUsedInLevels.Add(levelId);
+            Save();
+        }
+
+        /// <summary>
+        /// Lives are spent from the configured level number on.
+        /// </summary>
+        public bool isEnergySystemEnabled(int levelNumber)
+        {
+            int startLevel = generalParameterConfigModel.GetInt("EnergySystemStartLevel", 0);
+            return startLevel > 0 && levelNumber >= startLevel;
+        }
+    }
+}

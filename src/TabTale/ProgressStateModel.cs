@@ -1,0 +1,20 @@
+namespace TabTale
+{
+    /// <summary>
+    /// The player's overall progress by key, saved; null for a key never reached.
+    /// </summary>
+    public class ProgressStateModel : StateModel<ProgressStateData>
+    {
+        public GameElementData GetProgress(string key)
+        {
+            return _data.progress.Find(p => p.key == key);
+        }
+
+        public void SetProgress(string key, int value)
+        {
+            _data.progress.RemoveAll(p => p.key == key);
+            _data.progress.Add(new GameElementData(GameElementType.State, key, value));
+            Save();
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using TabTale;
+
+/// <summary>
+/// The classrooms' looks.
+/// </summary>
+public class VisualStyleConfigModel : ConfigModel<VisualStyleConfigData>
+{
+}

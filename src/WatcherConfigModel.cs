@@ -1,0 +1,8 @@
+using TabTale;
+
+/// <summary>
+/// The watchers.
+/// </summary>
+public class WatcherConfigModel : ConfigModel<WatcherConfigData>
+{
+}
