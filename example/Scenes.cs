@@ -21,8 +21,7 @@ namespace Example
             Engine.RegisterScene("CorridorUI", () => { });
             Engine.RegisterScene("Map", () => { });
             Engine.RegisterScene("MapUI", () => { });
-            Engine.RegisterScene("Game", () => { });
-            Engine.RegisterScene("GameUI", () => { });
+            LevelScene.Register();
         }
 
         public static T Add<T>(string name, Transform parent) where T : Component

@@ -33,6 +33,6 @@ public class LayoutConfigData : IConfigData
 
     public string ToLogString()
     {
-        return "LayoutConfigData: " + LitJson.JsonMapper.ToJson(this);
+        return "LayoutConfigData: id:" + id;
     }
 }

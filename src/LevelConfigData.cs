@@ -19,6 +19,7 @@ public class LevelConfigData : IConfigData
     public int oneStarScore;
     public int twoStarsScore;
     public int threeStarsScore;
+    public float time;
     public bool dynamicFuuuEnabled;
     public List<float> interventionPoints = new List<float>();
     public float hungerDecreasePerMeal;
@@ -38,7 +39,7 @@ public class LevelConfigData : IConfigData
 
     public IConfigData Clone()
     {
-        return new LevelConfigData() { id = id, gameMode = gameMode, tutorialType = tutorialType, tutorialSteps = new List<TutorialLevel.TutorialStep>(tutorialSteps), layout = layout, visualStyle = visualStyle, watcher = watcher, patrons = new List<PatronDescription>(patrons), safeZoneDescription = safeZoneDescription, principalMaxAppearances = principalMaxAppearances, oneStarScore = oneStarScore, twoStarsScore = twoStarsScore, threeStarsScore = threeStarsScore, dynamicFuuuEnabled = dynamicFuuuEnabled, interventionPoints = new List<float>(interventionPoints), hungerDecreasePerMeal = hungerDecreasePerMeal, maxPatronsBlinking = maxPatronsBlinking, patronDisappearanceStartTime = patronDisappearanceStartTime, patronTimeBetweenDisappearances = patronTimeBetweenDisappearances };
+        return new LevelConfigData() { id = id, gameMode = gameMode, tutorialType = tutorialType, tutorialSteps = new List<TutorialLevel.TutorialStep>(tutorialSteps), layout = layout, visualStyle = visualStyle, watcher = watcher, patrons = new List<PatronDescription>(patrons), safeZoneDescription = safeZoneDescription, principalMaxAppearances = principalMaxAppearances, oneStarScore = oneStarScore, twoStarsScore = twoStarsScore, threeStarsScore = threeStarsScore, time = time, dynamicFuuuEnabled = dynamicFuuuEnabled, interventionPoints = new List<float>(interventionPoints), hungerDecreasePerMeal = hungerDecreasePerMeal, maxPatronsBlinking = maxPatronsBlinking, patronDisappearanceStartTime = patronDisappearanceStartTime, patronTimeBetweenDisappearances = patronTimeBetweenDisappearances };
     }
 
     public bool IsBlob()
@@ -48,6 +49,6 @@ public class LevelConfigData : IConfigData
 
     public string ToLogString()
     {
-        return "LevelConfigData: " + LitJson.JsonMapper.ToJson(this);
+        return "LevelConfigData: id:" + id;
     }
 }

@@ -1,7 +1,8 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// A level in play, from its config: time, meals and stars.
+/// A level in play, from its config: its time, the meals for a feeble and a full win, and the
+/// meals each star needs.
 /// </summary>
 public class LevelData
 {
@@ -11,7 +12,7 @@ public class LevelData
     public int minScore;
     public int maxScore;
     public int maxStars;
-    public List<int> pointsUntilNextStar = new List<int>();
+    public List<int> pointsUntilNextStar;
     public int currentStarIndex;
     public int starsEarned;
     public int reviveCounter;
@@ -19,5 +20,11 @@ public class LevelData
     public LevelData(LevelConfigData config)
     {
         this.config = config;
+        levelTimeLeft = config.time;
+        currentTime = (int)config.time;
+        pointsUntilNextStar = new List<int> { config.oneStarScore, config.twoStarsScore, config.threeStarsScore };
+        maxStars = pointsUntilNextStar.Count;
+        minScore = config.oneStarScore;
+        maxScore = config.threeStarsScore;
     }
 }

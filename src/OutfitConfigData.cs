@@ -32,6 +32,6 @@ public class OutfitConfigData : IConfigData
 
     public string ToLogString()
     {
-        return "OutfitConfigData: " + LitJson.JsonMapper.ToJson(this);
+        return "OutfitConfigData: id:" + id;
     }
 }

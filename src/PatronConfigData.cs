@@ -37,6 +37,6 @@ public class PatronConfigData : IConfigData
 
     public string ToLogString()
     {
-        return "PatronConfigData: " + LitJson.JsonMapper.ToJson(this);
+        return "PatronConfigData: id:" + id;
     }
 }

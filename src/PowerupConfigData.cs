@@ -39,6 +39,6 @@ public class PowerupConfigData : IConfigData
 
     public string ToLogString()
     {
-        return "PowerupConfigData: " + LitJson.JsonMapper.ToJson(this);
+        return "PowerupConfigData: id:" + id;
     }
 }

@@ -38,6 +38,6 @@ public class VisualStyleConfigData : IConfigData
 
     public string ToLogString()
     {
-        return "VisualStyleConfigData: " + LitJson.JsonMapper.ToJson(this);
+        return "VisualStyleConfigData: id:" + id;
     }
 }

@@ -33,6 +33,6 @@ public class WatcherConfigData : IConfigData
 
     public string ToLogString()
     {
-        return "WatcherConfigData: " + LitJson.JsonMapper.ToJson(this);
+        return "WatcherConfigData: id:" + id;
     }
 }

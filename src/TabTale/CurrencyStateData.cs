@@ -21,7 +21,7 @@ namespace TabTale
 
         public string ToLogString()
         {
-            return "CurrencyStateData: " + LitJson.JsonMapper.ToJson(this);
+            return "CurrencyStateData";
         }
     }
 }

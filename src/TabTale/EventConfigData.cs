@@ -32,7 +32,7 @@ namespace TabTale
 
         public string ToLogString()
         {
-            return "EventConfigData: " + LitJson.JsonMapper.ToJson(this);
+            return "EventConfigData: id:" + id;
         }
     }
 }

@@ -21,7 +21,7 @@ namespace TabTale
 
         public string ToLogString()
         {
-            return "EventsStateData: " + LitJson.JsonMapper.ToJson(this);
+            return "EventsStateData";
         }
     }
 }

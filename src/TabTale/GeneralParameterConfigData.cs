@@ -30,7 +30,7 @@ namespace TabTale
 
         public string ToLogString()
         {
-            return "GeneralParameterConfigData: " + LitJson.JsonMapper.ToJson(this);
+            return "GeneralParameterConfigData: id:" + id;
         }
     }
 }

@@ -21,7 +21,7 @@ namespace TabTale
 
         public string ToLogString()
         {
-            return "InventoryStateData: " + LitJson.JsonMapper.ToJson(this);
+            return "InventoryStateData";
         }
     }
 }

@@ -35,7 +35,7 @@ namespace TabTale
 
         public string ToLogString()
         {
-            return "ItemConfigData: " + LitJson.JsonMapper.ToJson(this);
+            return "ItemConfigData: id:" + id;
         }
     }
 }

@@ -32,7 +32,7 @@ namespace TabTale
 
         public string ToLogString()
         {
-            return "ItemGroupConfigData: " + LitJson.JsonMapper.ToJson(this);
+            return "ItemGroupConfigData: id:" + id;
         }
     }
 }

@@ -21,7 +21,7 @@ namespace TabTale
 
         public string ToLogString()
         {
-            return "LevelsStateData: " + LitJson.JsonMapper.ToJson(this);
+            return "LevelsStateData";
         }
     }
 }

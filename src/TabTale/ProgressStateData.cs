@@ -21,7 +21,7 @@ namespace TabTale
 
         public string ToLogString()
         {
-            return "ProgressStateData: " + LitJson.JsonMapper.ToJson(this);
+            return "ProgressStateData";
         }
     }
 }
