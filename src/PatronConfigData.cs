@@ -14,6 +14,8 @@ public class PatronConfigData : IConfigData
     public string id;
     public string visual;
     public bool doublePoints;
+    public int mealsUntilAngry;
+    public int food;
 
     public string GetTableName()
     {
@@ -27,7 +29,7 @@ public class PatronConfigData : IConfigData
 
     public IConfigData Clone()
     {
-        return new PatronConfigData() { id = id, visual = visual, doublePoints = doublePoints };
+        return new PatronConfigData() { id = id, visual = visual, doublePoints = doublePoints, mealsUntilAngry = mealsUntilAngry, food = food };
     }
 
     public bool IsBlob()
