@@ -1118,6 +1118,8 @@ public class Game : GameView
 
 	void WinMassive()
 	{
+		if (state != State.PLAYING)
+			return;
 		DevDebug.Log ("Game.WinMassive: DISPATCH LevelWon");
 		soundManager.StopSoundLayer (SoundLayer.Music);
 		soundManager.PlaySound (CustomSoundMapping.Map.LevelWinBig, SoundLayer.Music, false);

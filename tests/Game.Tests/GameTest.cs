@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Example;
+using TabTale;
 using TabTale.Analytics;
 using strange.extensions.context.impl;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -60,6 +62,41 @@ namespace GameTests
             return GameObject.Find(path).GetComponent<T>();
         }
 
+        /// <summary>
+        /// Starts a match in the level and loads it as the pre-level popup does, and plays it:
+        /// past the briefing and the booster offer, whose popup ends are sent as their clips would.
+        /// </summary>
+        protected void PlayLevel(string levelId)
+        {
+            Launch();
+            Get<MatchStateModel>().StartMatchInLevel(levelId);
+            LevelLoader.LoadLevel();
+            RunUntil(() => Game.game != null && Game.game.state == Game.State.BRIEFING);
+            Wait(() => Game.game.state != Game.State.BRIEFING, 3f);
+            if (Game.game.state == Game.State.BRIEFING)
+            {
+                Get<BriefingFinished>().Dispatch();
+            }
+            Get<BoosterNotificationAnimOutFinished>().Dispatch();
+            Assert.Equal(Game.State.PLAYING, Game.game.state);
+        }
+
+        protected static List<Patron> Students()
+        {
+            return new List<Patron>(Object.FindObjectsOfType<Patron>());
+        }
+
+        /// <summary>
+        /// Holds on the student until the hero has taken the given meals from it, then releases.
+        /// </summary>
+        protected static void Cheat(Patron student, int meals)
+        {
+            int before = student.mealsTaken;
+            student.OnPointerDown(null);
+            Wait(() => student.mealsTaken >= before + meals || Game.game.state != Game.State.PLAYING, 30f);
+            student.OnPointerUp(null);
+        }
+
         protected List<LoggedEvent> Events()
         {
             return ((AnalyticsService)Get<IAnalyticsService>()).events;
@@ -73,13 +110,21 @@ namespace GameTests
         /// <summary>
         /// Runs frames until the condition holds, at most the given seconds.
         /// </summary>
-        protected static void RunUntil(Func<bool> condition, float seconds = 10f)
+        protected static void RunUntil(Func<bool> condition, float seconds = 10f, float deltaTime = 1f / 60f)
         {
-            for (int frame = 0; frame < seconds * 60 && !condition(); frame++)
-            {
-                Engine.Frame();
-            }
+            Wait(condition, seconds, deltaTime);
             Assert.True(condition());
+        }
+
+        /// <summary>
+        /// Runs frames until the condition holds or the seconds have passed.
+        /// </summary>
+        protected static void Wait(Func<bool> condition, float seconds, float deltaTime = 1f / 60f)
+        {
+            for (int frame = 0; frame < seconds / deltaTime && !condition(); frame++)
+            {
+                Engine.Frame(deltaTime);
+            }
         }
 
         public void Dispose()
