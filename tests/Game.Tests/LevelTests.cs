@@ -170,5 +170,24 @@ namespace GameTests
             Assert.Equal(new[] { Game.LevelEndCause.FAIL_ALL_PATRONS_LEFT }, failed);
             Assert.True(Students().TrueForAll(p => p.left));
         }
+
+        [Fact]
+        public void TheCostumeInUseAddsItsTimeOrHungerAndDressesTheHero()
+        {
+            Launch();
+            InventoryStateModel inventory = Get<InventoryStateModel>();
+            inventory.IncreaseQuantity("CostumeStudious", 1);
+            inventory.SetItemInUse("CostumeStudious");
+            Restart();
+            Play("2");
+            Assert.InRange(Level.levelTimeLeft, 74f, 75f);
+            Assert.Equal("CostumeStudious", Level.chosenOutfit);
+            Assert.False(Level.hero.defaultHero.activeSelf);
+            Assert.Same(Level.hero.visual.Find("Outfit").GetChild(0).GetComponent<Animator>(), Level.hero.heroAnimator);
+
+            Restart();
+            Play("6");
+            Assert.InRange(Level.levelTimeLeft, 39f, 40f);
+        }
     }
 }
