@@ -52,6 +52,7 @@ public class GameContext : MVCSContext
         injectionBinder.Bind<OutfitService>().ToSingleton();
         injectionBinder.Bind<DeltaDNAEventsService>().ToSingleton();
         injectionBinder.Bind<IModalityManager>().To<ModalityManager>().ToSingleton();
+        injectionBinder.Bind<ObjectPool>().ToSingleton();
         injectionBinder.Bind<IBackButtonService>().To<BackButtonService>().ToSingleton();
         injectionBinder.Bind<IInterventionManager>().To<InterventionManager>().ToSingleton();
 

@@ -1,9 +1,18 @@
+using UnityEngine;
+
 namespace TabTale
 {
     /// <summary>
-    /// The popup's own handle, by which it closes.
+    /// A shown popup's own handle: closing it hands it back to the modality manager.
     /// </summary>
-    public class AppModalView : GameView
+    public class AppModalView : MonoBehaviour
     {
+        public IModalHandle handle;
+        public ModalityManager manager;
+
+        public void Close()
+        {
+            manager.Remove(this);
+        }
     }
 }

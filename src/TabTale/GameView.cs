@@ -3,7 +3,8 @@ using strange.extensions.mediation.impl;
 namespace TabTale
 {
     /// <summary>
-    /// Base of the game's views: a View that the context injects when it wakes.
+    /// Base of the game's views: a View that the context injects when it wakes; its listeners are
+    /// added when it starts and removed when it is destroyed.
     /// </summary>
     public class GameView : View
     {
@@ -15,6 +16,7 @@ namespace TabTale
         protected override void Start()
         {
             base.Start();
+            AddListeners();
         }
 
         protected virtual void OnEnable()
@@ -28,6 +30,15 @@ namespace TabTale
         protected override void OnDestroy()
         {
             base.OnDestroy();
+            RemoveListeners();
+        }
+
+        protected virtual void AddListeners()
+        {
+        }
+
+        protected virtual void RemoveListeners()
+        {
         }
     }
 }

@@ -5,6 +5,8 @@ namespace TabTale
     /// </summary>
     public interface IModalityManager
     {
-        void Add(IModalHandle handle, bool closeOthers, bool animate = false);
+        bool IsModalPresent { get; }
+
+        void Add(IModalHandle handle, bool overlay, bool animate = false);
     }
 }
