@@ -22,6 +22,7 @@ namespace Example
             Engine.RegisterScene("Map", () => { });
             Engine.RegisterScene("MapUI", () => { });
             LevelScene.Register();
+            MapPopups.Register();
         }
 
         public static T Add<T>(string name, Transform parent) where T : Component

@@ -55,6 +55,7 @@ public class GameContext : MVCSContext
         injectionBinder.Bind<ObjectPool>().ToSingleton();
         injectionBinder.Bind<IBackButtonService>().To<BackButtonService>().ToSingleton();
         injectionBinder.Bind<IInterventionManager>().To<InterventionManager>().ToSingleton();
+        injectionBinder.Bind<RateUsStateModel>().ToSingleton();
 
         // Stand-ins for outside services
         injectionBinder.Bind<ISocialService>().To<SocialService>().ToSingleton();
@@ -63,6 +64,8 @@ public class GameContext : MVCSContext
         injectionBinder.Bind<ILocationManager>().To<LocationManager>().ToSingleton();
         injectionBinder.Bind<IRewardedAds>().To<RewardedAds>().ToSingleton();
         injectionBinder.Bind<ServerTime>().ToSingleton();
+        injectionBinder.Bind<NetworkCheck>().ToSingleton();
+        injectionBinder.Bind<IRateUsService>().To<RateUsService>().ToSingleton();
 
         // Commands
         commandBinder.Bind<MatchStartedSignal>().To<MatchStartedCommand>();

@@ -46,13 +46,11 @@ public class ModalPopupRateUs : GameView {
         base.Start ();
 
         rateUsAnimationOutFinished.AddListener(OnRateUsAnimationFinished);
-
-		analytics.RateGameImpressionEvent ();
     }
 
     public void OnClickHandlerClose(){
 		
-		// The "never show" choice is stored the same way whichever button closes the dialog.
+		// Close and Later store the "never show" choice from the toggle; a player who rated is not asked again.
 		PlayerPrefs.SetInt ("NeverShow", NeverShowToggle.isOn?1:0);
 
 		rateUsService.DialogResultEvent (RateUsDialogResult.Close, NeverShowToggle.isOn);
@@ -82,7 +80,7 @@ public class ModalPopupRateUs : GameView {
 			return;
 		}
 
-		PlayerPrefs.SetInt ("NeverShow", NeverShowToggle.isOn?1:0);
+		PlayerPrefs.SetInt ("NeverShow", 1);
 
 		rateUsService.DialogResultEvent (RateUsDialogResult.Rate, NeverShowToggle.isOn);
 

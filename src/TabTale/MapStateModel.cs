@@ -53,6 +53,20 @@ namespace TabTale
         }
 
         /// <summary>
+        /// Whether the rate-us popup was shown at the given map level.
+        /// </summary>
+        public bool RateUsShowedAtLevel(int levelIndex)
+        {
+            return _data.rateusshowed.Contains(levelIndex);
+        }
+
+        public void AddLevelIndexWhereRateUsShowed(int levelIndex)
+        {
+            _data.rateusshowed.Add(levelIndex);
+            Save();
+        }
+
+        /// <summary>
         /// Lives are spent from the configured level number on.
         /// </summary>
         public bool isEnergySystemEnabled(int levelNumber)

@@ -1,0 +1,6 @@
+using strange.extensions.signal.impl;
+
+// Rate us: the map reports the level it shows; the popup's clips end
+public class ShowRateUsPanel : Signal<int> { }
+public class RateUsModalStarted : Signal { }
+public class RateUsAnimationOutFinished : Signal { }
