@@ -4,13 +4,15 @@ using UnityEngine.UI;
 namespace Example
 {
     /// <summary>
-    /// The rate-us popup of the map.
+    /// The popups of rate us, the messages and reading a message.
     /// </summary>
     public static class MapPopups
     {
         public static void Register()
         {
             Engine.RegisterPrefab("Prefabs/Popup/Map/RateUsPopUp", BuildRateUs);
+            Engine.RegisterPrefab("Prefabs/Popup/Map/MessagePopup", BuildMessages);
+            Engine.RegisterPrefab("Prefabs/Popup/Map/ReadMessagePopup", BuildReadMessage);
         }
 
         private static Button AddButton(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
@@ -28,6 +30,48 @@ namespace Example
             AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
             AddButton("LaterButton", root.transform, popup.OnLaterClicked);
             AddButton("RateButton", root.transform, popup.OnRateUsClicked);
+        }
+
+        /// <summary>
+        /// The inbox: a tab of messages and one of prizes over one scroll view; each tab's "Enabled"
+        /// art is the button that selects it. The list view fills the contents from its row templates.
+        /// </summary>
+        private static void BuildMessages(GameObject root)
+        {
+            ModalPopupMessage popup = root.AddComponent<ModalPopupMessage>();
+            popup.animator = root.AddComponent<Animator>();
+            popup.scrollRect = Scenes.AddUI<ScrollRect>("ScrollView", root.transform, 600f, 800f);
+            popup.contentMessage = Scenes.AddUI<RectTransform>("Messages", popup.scrollRect.transform);
+            popup.contentPrizes = Scenes.AddUI<RectTransform>("Prizes", popup.scrollRect.transform);
+            popup.tabMessagesEnabled = AddButton("MessagesTabEnabled", root.transform, popup.OnClickHandlerMessages).gameObject;
+            popup.tabMessagesDisabled = Scenes.AddUI<Image>("MessagesTabDisabled", root.transform).gameObject;
+            popup.tabPrizesEnabled = AddButton("PrizesTabEnabled", root.transform, popup.OnClickHandlerPrizes).gameObject;
+            popup.tabPrizesDisabled = Scenes.AddUI<Image>("PrizesTabDisabled", root.transform).gameObject;
+            popup.checkAll = Scenes.Child("CheckAll", root.transform);
+            popup.sendButton = Scenes.AddUI<Button>("SendButton", root.transform).gameObject;
+            AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
+
+            MessagesListView list = popup.scrollRect.gameObject.AddComponent<MessagesListView>();
+            list.scrollRect = popup.scrollRect;
+            list.contentMessage = popup.contentMessage;
+            list.contentPrizes = popup.contentPrizes;
+            list.sendButton = popup.sendButton;
+            list.messageTemplate = Scenes.AddUI<Button>("MessageRow", list.transform).gameObject;
+            Scenes.AddUI<Text>("Text", list.messageTemplate.transform);
+            Scenes.AddUI<Toggle>("Toggle", list.messageTemplate.transform);
+            list.messageTemplate.SetActive(false);
+            list.prizeTemplate = Scenes.AddUI<RectTransform>("PrizeRow", list.transform).gameObject;
+            Scenes.AddUI<Text>("Text", list.prizeTemplate.transform);
+            list.prizeTemplate.SetActive(false);
+            popup.messagesListView = list;
+        }
+
+        private static void BuildReadMessage(GameObject root)
+        {
+            root.AddComponent<Animator>();
+            ModalPopupReadMessage popup = root.AddComponent<ModalPopupReadMessage>();
+            Scenes.AddUI<Text>("Text", root.transform);
+            AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
         }
     }
 }

@@ -64,6 +64,7 @@ public class GameContext : MVCSContext
         injectionBinder.Bind<ILocationManager>().To<LocationManager>().ToSingleton();
         injectionBinder.Bind<IRewardedAds>().To<RewardedAds>().ToSingleton();
         injectionBinder.Bind<ServerTime>().ToSingleton();
+        injectionBinder.Bind<MessagesService>().ToSingleton();
         injectionBinder.Bind<NetworkCheck>().ToSingleton();
         injectionBinder.Bind<IRateUsService>().To<RateUsService>().ToSingleton();
 

@@ -4,3 +4,10 @@ using strange.extensions.signal.impl;
 public class ShowRateUsPanel : Signal<int> { }
 public class RateUsModalStarted : Signal { }
 public class RateUsAnimationOutFinished : Signal { }
+
+// Messages and reading one
+public class MessagesPopupModalStarted : Signal { }
+public class MessagesPopupAnimationInFinished : Signal { }
+public class MessagesPopupAnimationOutFinished : Signal { }
+public class ReadMessagePopupModalStarted : Signal { }
+public class ReadMessagePopupAnimationOutFinished : Signal { }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using TabTale;
 
 /// <summary>
 /// Inbox popup with a messages tab and a prizes tab sharing one ScrollRect; closing runs the out

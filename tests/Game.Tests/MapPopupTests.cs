@@ -111,5 +111,66 @@ namespace GameTests
             MapShowsLevel(20);
             Assert.Null(Object.FindObjectOfType<ModalPopupRateUs>());
         }
+
+        private static List<string> RowTexts(Transform content)
+        {
+            List<string> texts = new List<string>();
+            foreach (Transform row in content)
+            {
+                texts.Add(row.GetComponentInChildren<Text>(true).text);
+            }
+            return texts;
+        }
+
+        [Fact]
+        public void MessagesOpenOnTheirTabThePrizesTabSwitchesAndAMessageIsRead()
+        {
+            Launch();
+            MessagesService inbox = Get<MessagesService>();
+            inbox.messages.AddRange(new[] { "Welcome to school!", "A gift from Tammy" });
+            inbox.prizes.Add("50 coins");
+
+            // As the map's messages button does.
+            Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/MessagePopup", IModalMaskType.Masked), true, false);
+            Get<MessagesPopupModalStarted>().Dispatch();
+            Engine.Frame();
+            ModalPopupMessage popup = Object.FindObjectOfType<ModalPopupMessage>();
+            Assert.Contains("AnimationIn", popup.animator.triggers);
+            Assert.True(popup.contentMessage.gameObject.activeSelf);
+            Assert.False(popup.contentPrizes.gameObject.activeSelf);
+            Assert.Same(popup.contentMessage, popup.scrollRect.content);
+            Assert.Equal(inbox.messages, RowTexts(popup.contentMessage));
+            Assert.All(popup.contentMessage.GetComponentsInChildren<Toggle>(), toggle => Assert.True(toggle.isOn));
+            Assert.True(popup.sendButton.activeSelf);
+            Assert.True(popup.tabPrizesEnabled.activeSelf);
+            Assert.False(popup.tabMessagesEnabled.activeSelf);
+
+            popup.tabPrizesEnabled.GetComponent<Button>().onClick.Invoke();
+            Assert.False(popup.contentMessage.gameObject.activeSelf);
+            Assert.True(popup.contentPrizes.gameObject.activeSelf);
+            Assert.Same(popup.contentPrizes, popup.scrollRect.content);
+            Assert.Equal(inbox.prizes, RowTexts(popup.contentPrizes));
+            Assert.False(popup.sendButton.activeSelf);
+            Assert.True(popup.tabMessagesEnabled.activeSelf);
+            Assert.False(popup.tabPrizesEnabled.activeSelf);
+
+            popup.tabMessagesEnabled.GetComponent<Button>().onClick.Invoke();
+            popup.contentMessage.GetChild(1).GetComponent<Button>().onClick.Invoke();
+            ModalPopupReadMessage read = Object.FindObjectOfType<ModalPopupReadMessage>();
+            Assert.Equal("A gift from Tammy", read.GetComponentInChildren<Text>().text);
+            Assert.Contains("AnimationIn", read.GetComponent<Animator>().triggers);
+            Engine.Frame();
+            Tap(read, "CloseButton");
+            Assert.Equal("AnimationOut", read.GetComponent<Animator>().triggers.Last());
+            Get<ReadMessagePopupAnimationOutFinished>().Dispatch();
+            Engine.Frame();
+            Assert.Null(Object.FindObjectOfType<ModalPopupReadMessage>());
+            Assert.NotNull(Object.FindObjectOfType<ModalPopupMessage>());
+
+            Tap(popup, "CloseButton");
+            Get<MessagesPopupAnimationOutFinished>().Dispatch();
+            Engine.Frame();
+            Assert.False(Get<IModalityManager>().IsModalPresent);
+        }
     }
 }
