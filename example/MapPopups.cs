@@ -1,10 +1,12 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
 namespace Example
 {
     /// <summary>
-    /// The popups of rate us, the messages and reading a message.
+    /// The popups of rate us, the messages, reading a message and the story intro. Nothing in the
+    /// game names the story intro's prefab, so its path here is the host's own.
     /// </summary>
     public static class MapPopups
     {
@@ -13,6 +15,7 @@ namespace Example
             Engine.RegisterPrefab("Prefabs/Popup/Map/RateUsPopUp", BuildRateUs);
             Engine.RegisterPrefab("Prefabs/Popup/Map/MessagePopup", BuildMessages);
             Engine.RegisterPrefab("Prefabs/Popup/Map/ReadMessagePopup", BuildReadMessage);
+            Engine.RegisterPrefab("Prefabs/Popup/StoryIntro", BuildStoryIntro);
         }
 
         private static Button AddButton(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
@@ -72,6 +75,31 @@ namespace Example
             ModalPopupReadMessage popup = root.AddComponent<ModalPopupReadMessage>();
             Scenes.AddUI<Text>("Text", root.transform);
             AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
+        }
+
+        /// <summary>
+        /// The story intro: its frames' art, the two holders that show them in turn, and the black
+        /// screen that it fades out at the end.
+        /// </summary>
+        private static void BuildStoryIntro(GameObject root)
+        {
+            root.AddComponent<RectTransform>();
+            root.AddComponent<Image>();
+            ModalStoryIntro intro = root.AddComponent<ModalStoryIntro>();
+            intro.frames = new List<Sprite>();
+            for (int i = 1; i <= 3; i++)
+            {
+                intro.frames.Add(Resources.Load<Sprite>("StoryIntro/Frame" + i));
+            }
+            intro.frameHolder = new List<Image>();
+            intro.animateHolder = new List<Animator>();
+            for (int i = 1; i <= 2; i++)
+            {
+                Image holder = Scenes.AddUI<Image>("FrameHolder" + i, root.transform, 1080f, 1920f);
+                intro.frameHolder.Add(holder);
+                intro.animateHolder.Add(holder.gameObject.AddComponent<Animator>());
+            }
+            AddButton("SkipButton", root.transform, intro.OnSkipButtonClick);
         }
     }
 }

@@ -11,3 +11,8 @@ public class MessagesPopupAnimationInFinished : Signal { }
 public class MessagesPopupAnimationOutFinished : Signal { }
 public class ReadMessagePopupModalStarted : Signal { }
 public class ReadMessagePopupAnimationOutFinished : Signal { }
+
+// The story intro
+public class StoryIntroModalStarted : Signal { }
+public class StoryIntroAnimationInFinished : Signal { }
+public class StoryIntroAnimationOutFinished : Signal { }

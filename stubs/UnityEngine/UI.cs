@@ -25,10 +25,19 @@ namespace UnityEngine.UI
     {
         public Color color = Color.white;
         public bool raycastTarget = true;
+        // The canvas renderer's alpha as CrossFadeAlpha last asked it to fade, and over how long (nothing is drawn).
+        public float alpha = 1f;
+        public float alphaFadeDuration;
 
         public RectTransform rectTransform
         {
             get { return transform as RectTransform; }
+        }
+
+        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
+        {
+            this.alpha = alpha;
+            alphaFadeDuration = duration;
         }
     }
 

@@ -172,5 +172,65 @@ namespace GameTests
             Engine.Frame();
             Assert.False(Get<IModalityManager>().IsModalPresent);
         }
+
+        /// <summary>
+        /// Nothing in the game opens the story intro: its prefab is shown through the modality
+        /// manager, and its public start is called as a button wired to it would.
+        /// </summary>
+        private ModalStoryIntro OpenStoryIntro()
+        {
+            Launch();
+            Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/StoryIntro", IModalMaskType.Masked), true, false);
+            ModalStoryIntro intro = Object.FindObjectOfType<ModalStoryIntro>();
+            Engine.Frame();
+            intro.BLAblaOPET();
+            return intro;
+        }
+
+        [Fact]
+        public void StoryIntroPlaysItsFramesInTurnThenCloses()
+        {
+            ModalStoryIntro intro = OpenStoryIntro();
+            for (int frame = 0; frame < intro.frames.Count; frame++)
+            {
+                Image holder = intro.frameHolder[frame % 2];
+                Animator animator = intro.animateHolder[frame % 2];
+                Assert.Equal("Frame" + (frame + 1), holder.sprite.name);
+                Assert.Equal("AnimationIn", animator.triggers.Last());
+                Assert.Equal(1f, holder.alpha);
+
+                // The frame's in clip ends; it stays 2.25 s, fades for 0.5 s and its out clip starts.
+                Get<StoryIntroAnimationInFinished>().Dispatch();
+                Engine.RunFor(2f);
+                Assert.Equal("AnimationIn", animator.triggers.Last());
+                RunUntil(() => animator.triggers.Last() == "AnimationOut", 1f);
+                Assert.Equal(0f, holder.alpha);
+                if (frame < intro.frames.Count - 1)
+                {
+                    Get<StoryIntroAnimationOutFinished>().Dispatch();
+                }
+            }
+
+            Assert.Equal(0f, intro.GetComponent<Image>().alpha);
+            Assert.NotNull(Object.FindObjectOfType<ModalStoryIntro>());
+            Engine.RunFor(1.1f);
+            Assert.Null(Object.FindObjectOfType<ModalStoryIntro>());
+            Assert.False(Get<IModalityManager>().IsModalPresent);
+        }
+
+        [Fact]
+        public void SkippingEndsTheStoryAtOnce()
+        {
+            ModalStoryIntro intro = OpenStoryIntro();
+            Get<StoryIntroAnimationInFinished>().Dispatch();
+            Engine.RunFor(1f);
+
+            Tap(intro, "SkipButton");
+            Assert.Equal(0f, intro.GetComponent<Image>().alpha);
+            Engine.RunFor(3f);
+            Assert.Null(Object.FindObjectOfType<ModalStoryIntro>());
+            Assert.Equal(new[] { "AnimationIn" }, intro.animateHolder[0].triggers);
+            Assert.Empty(intro.animateHolder[1].triggers);
+        }
     }
 }
