@@ -56,6 +56,7 @@ public class GameContext : MVCSContext
         injectionBinder.Bind<IBackButtonService>().To<BackButtonService>().ToSingleton();
         injectionBinder.Bind<IInterventionManager>().To<InterventionManager>().ToSingleton();
         injectionBinder.Bind<RateUsStateModel>().ToSingleton();
+        injectionBinder.Bind<IGameDB>().To<GameDB>().ToSingleton();
 
         // Stand-ins for outside services
         injectionBinder.Bind<ISocialService>().To<SocialService>().ToSingleton();
@@ -64,6 +65,7 @@ public class GameContext : MVCSContext
         injectionBinder.Bind<ILocationManager>().To<LocationManager>().ToSingleton();
         injectionBinder.Bind<IRewardedAds>().To<RewardedAds>().ToSingleton();
         injectionBinder.Bind<ServerTime>().ToSingleton();
+        injectionBinder.Bind<ModelSyncService>().ToSingleton();
         injectionBinder.Bind<MessagesService>().ToSingleton();
         injectionBinder.Bind<NetworkCheck>().ToSingleton();
         injectionBinder.Bind<IRateUsService>().To<RateUsService>().ToSingleton();

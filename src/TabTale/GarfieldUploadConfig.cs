@@ -78,8 +78,7 @@ namespace TabTale
         public strange.extensions.injector.api.IInjectionBinder injectionBinder { get; set; }
 
         /// <summary>
-        /// Uploads every injected config model once this view starts. General parameters and items
-        /// are listed twice, so their configs are uploaded twice.
+        /// Uploads every injected config model once this view starts.
         /// </summary>
         private void Start()
         {
@@ -91,8 +90,6 @@ namespace TabTale
             UploadConfigModel (rankConfigModel);
             UploadConfigModel (achievementsConfigModel);
             UploadConfigModel (leaderboardConfigModel);
-            UploadConfigModel (generalParametersConfigModel);
-            UploadConfigModel (itemConfigModel);
             UploadConfigModel (levelConfigModel);
             UploadConfigModel (categoryConfigModel);
             UploadConfigModel (mapConfigModel);

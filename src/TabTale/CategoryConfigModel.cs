@@ -1,0 +1,9 @@
+namespace TabTale
+{
+    /// <summary>
+    /// The item categories.
+    /// </summary>
+    public class CategoryConfigModel : ConfigModel<CategoryConfigData>
+    {
+    }
+}

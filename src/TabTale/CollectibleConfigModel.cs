@@ -1,0 +1,9 @@
+namespace TabTale
+{
+    /// <summary>
+    /// The collectibles.
+    /// </summary>
+    public class CollectibleConfigModel : ConfigModel<CollectibleConfigData>
+    {
+    }
+}

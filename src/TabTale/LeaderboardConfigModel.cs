@@ -1,0 +1,9 @@
+namespace TabTale
+{
+    /// <summary>
+    /// The leaderboards.
+    /// </summary>
+    public class LeaderboardConfigModel : ConfigModel<LeaderboardConfigData>
+    {
+    }
+}

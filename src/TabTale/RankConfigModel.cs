@@ -1,0 +1,9 @@
+namespace TabTale
+{
+    /// <summary>
+    /// The player ranks.
+    /// </summary>
+    public class RankConfigModel : ConfigModel<RankConfigData>
+    {
+    }
+}

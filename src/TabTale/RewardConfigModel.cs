@@ -1,0 +1,9 @@
+namespace TabTale
+{
+    /// <summary>
+    /// The rewards.
+    /// </summary>
+    public class RewardConfigModel : ConfigModel<RewardConfigData>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace TabTale
+{
+    /// <summary>
+    /// What the items grant.
+    /// </summary>
+    public class RewardItemConfigModel : ConfigModel<RewardItemConfigData>
+    {
+    }
+}
