@@ -40,11 +40,11 @@ namespace Example
             Engine.RegisterPrefab("Prefabs/glow_red_patron_leaving", root => { });
             Engine.RegisterPrefab("Prefabs/hero_male", BuildHero);
             Engine.RegisterPrefab("Prefabs/hero_female", BuildHero);
-            Engine.RegisterPrefab("Prefabs/watcher_jon", BuildWatcher);
-            Engine.RegisterPrefab("Prefabs/principal", BuildWatcher);
             Engine.RegisterPrefab("Prefabs/outfit_studious", root => root.AddComponent<Animator>());
             Engine.RegisterPrefab("Prefabs/outfit_king", root => root.AddComponent<Animator>());
             Engine.RegisterPrefab("Prefabs/Odie", root => root.AddComponent<Odie>().animator = root.AddComponent<Animator>());
+            BeamAndPowerupPrefabs.Register();
+            LevelHudAndPopups.Register();
         }
 
         /// <summary>
@@ -62,6 +62,7 @@ namespace Example
             game.FXendlevelWinHeroFemale = Scenes.Child("FXendlevelWinHeroFemale", null).transform;
 
             Canvas canvas = new GameObject("Canvas").AddComponent<Canvas>();
+            LevelHudAndPopups.BuildHud(canvas.transform);
             BuildTutorial(canvas.transform);
             BuildFriend();
         }
@@ -85,12 +86,17 @@ namespace Example
             tutorial.secondBaloon = Scenes.Child("SecondBaloon", t).transform;
             tutorial.tutorialHand = Scenes.Add<Pulsar>("TutorialHand", t).transform;
             tutorial.tutorialArrow = Scenes.Add<Pulsar>("TutorialArrow", t).transform;
-            tutorial.timerRectTransform = Scenes.AddUI<RectTransform>("TimerHolder", t, 200f, 80f);
-            tutorial.hungerBarRectTransform = Scenes.AddUI<RectTransform>("HungerBarHolder", t, 300f, 60f);
-            tutorial.summonTomButtonRectTransform = Scenes.AddUI<RectTransform>("SummonTomHolder", t, 120f, 120f);
+            tutorial.timerRectTransform = (RectTransform)canvas.Find("Hud/TimerHolder");
+            tutorial.hungerBarRectTransform = (RectTransform)canvas.Find("Hud/HungerBarHolder");
+            tutorial.summonTomButtonRectTransform = (RectTransform)canvas.Find("Hud/SummonTomButton");
             tutorial.TutorialGameAnimator = t.gameObject.AddComponent<Animator>();
             tutorial.TutorialTomAnimator = tutorial.tomHead.AddComponent<Animator>();
             tutorial.overlayMask = Scenes.AddUI<Image>("OverlayMask", t, 1080f, 1920f);
+            tutorial.overlayMask.color = new Color(0f, 0f, 0f, 0f);
+            Button overlay = tutorial.overlayMask.gameObject.AddComponent<Button>();
+            overlay.interactable = false;
+            overlay.onClick.AddListener(tutorial.OnClickHandlerOverlay);
+            tutorial.overlayMask.gameObject.SetActive(false);
             foreach (string name in TutorialLocators)
             {
                 tutorial.tutorialPostionLocators.Add(Scenes.Child(name, t).transform);
@@ -164,14 +170,6 @@ namespace Example
             hero.defaultHero = Scenes.Child("Default", hero.visual);
             hero.heroAnimator = hero.defaultHero.AddComponent<Animator>();
             Scenes.Child("Outfit", hero.visual);
-        }
-
-        private static void BuildWatcher(GameObject root)
-        {
-            Watcher watcher = root.AddComponent<Watcher>();
-            watcher.animator = root.AddComponent<Animator>();
-            watcher.watcherBeam = Scenes.Add<WatcherBeam>("WatcherBeam", root.transform);
-            Scenes.Child("Watcher_warning", root.transform);
         }
     }
 }

@@ -64,9 +64,9 @@ public class DistractingFriend : TabTale.GameView {
 
 
 
-		// Shows the character that was not selected. If selectedCheater matches neither case,
-		// animator stays null and the triggers fail.
-		if(GameDefinitions.selectedCheater == GameDefinitions.Cheaters.TOM)
+		// Shows the character that was not selected; with none selected the hero is Tom, as in
+		// Game.
+		if(GameDefinitions.selectedCheater != GameDefinitions.Cheaters.TAMMY)
 		{
 			tomVisuals.gameObject.SetActive(false);
 			tammyVisuals.gameObject.SetActive(true);

@@ -26,6 +26,7 @@ public class LevelConfigData : IConfigData
     public int maxPatronsBlinking;
     public MinMaxRange patronDisappearanceStartTime = new MinMaxRange();
     public MinMaxRange patronTimeBetweenDisappearances = new MinMaxRange();
+    public List<string> powerups = new List<string>();
 
     public string GetTableName()
     {
@@ -39,7 +40,7 @@ public class LevelConfigData : IConfigData
 
     public IConfigData Clone()
     {
-        return new LevelConfigData() { id = id, gameMode = gameMode, tutorialType = tutorialType, tutorialSteps = new List<TutorialLevel.TutorialStep>(tutorialSteps), layout = layout, visualStyle = visualStyle, watcher = watcher, patrons = new List<PatronDescription>(patrons), safeZoneDescription = safeZoneDescription, principalMaxAppearances = principalMaxAppearances, oneStarScore = oneStarScore, twoStarsScore = twoStarsScore, threeStarsScore = threeStarsScore, time = time, dynamicFuuuEnabled = dynamicFuuuEnabled, interventionPoints = new List<float>(interventionPoints), hungerDecreasePerMeal = hungerDecreasePerMeal, maxPatronsBlinking = maxPatronsBlinking, patronDisappearanceStartTime = patronDisappearanceStartTime, patronTimeBetweenDisappearances = patronTimeBetweenDisappearances };
+        return new LevelConfigData() { id = id, gameMode = gameMode, tutorialType = tutorialType, tutorialSteps = new List<TutorialLevel.TutorialStep>(tutorialSteps), layout = layout, visualStyle = visualStyle, watcher = watcher, patrons = new List<PatronDescription>(patrons), safeZoneDescription = safeZoneDescription, principalMaxAppearances = principalMaxAppearances, oneStarScore = oneStarScore, twoStarsScore = twoStarsScore, threeStarsScore = threeStarsScore, time = time, dynamicFuuuEnabled = dynamicFuuuEnabled, interventionPoints = new List<float>(interventionPoints), hungerDecreasePerMeal = hungerDecreasePerMeal, maxPatronsBlinking = maxPatronsBlinking, patronDisappearanceStartTime = patronDisappearanceStartTime, patronTimeBetweenDisappearances = patronTimeBetweenDisappearances, powerups = new List<string>(powerups) };
     }
 
     public bool IsBlob()

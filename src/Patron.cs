@@ -47,6 +47,8 @@ public class Patron : GameView, IPointerDownHandler, IPointerUpHandler
     public bool blinking;
     public bool left;
     private float leavingIn;
+    private float blinkTime;
+    private bool eyesShut;
 
     public bool HasFood
     {
@@ -113,6 +115,8 @@ public class Patron : GameView, IPointerDownHandler, IPointerUpHandler
             if (Game.game.canNextPatronStartBlinking())
             {
                 blinking = true;
+                blinkTime = 0f;
+                eyesShut = false;
                 leavingIn = generalParameterConfigModel.GetFloat("LeavingAnnouncementDuration", 3f);
                 redGlowWhenLeaving.gameObject.SetActive(true);
                 patronStartedBlinking.Dispatch(this);
@@ -120,15 +124,30 @@ public class Patron : GameView, IPointerDownHandler, IPointerUpHandler
             return;
         }
         leavingIn -= Time.deltaTime;
+        blinkTime += Time.deltaTime;
+        // A blink every half second: the visual is squashed flat for its first tenth.
+        bool shut = Mathf.Repeat(blinkTime, 0.5f) < 0.1f;
+        if (shut != eyesShut)
+        {
+            eyesShut = shut;
+            SetVisualHeight(shut ? 0f : 1f);
+        }
         if (leavingIn <= 0f)
         {
             Leave();
         }
     }
 
+    private void SetVisualHeight(float height)
+    {
+        Vector3 scale = visual.localScale;
+        visual.localScale = new Vector3(scale.x, height, scale.z);
+    }
+
     private void StopBlinking()
     {
         blinking = false;
+        SetVisualHeight(1f);
         redGlowWhenLeaving.gameObject.SetActive(false);
         Game.game.decreaseBlinkingPatrons();
     }
@@ -136,6 +155,7 @@ public class Patron : GameView, IPointerDownHandler, IPointerUpHandler
     private void Leave()
     {
         blinking = false;
+        SetVisualHeight(1f);
         left = true;
         redGlowWhenLeaving.gameObject.SetActive(false);
         visual.gameObject.SetActive(false);

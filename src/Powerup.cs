@@ -6,4 +6,5 @@ using UnityEngine;
 public class Powerup : MonoBehaviour
 {
     public PowerupConfigData.Type powerType;
+    public PowerupConfigData config;
 }

@@ -418,6 +418,8 @@ public class TutorialLevel : GameView
             // The step is taken from the level's configured order, not from the caller, so an
             // event that arrives out of order starts whatever step is next in the list.
             currentStep = steps[currentStepIndex];
+            // A step chosen while the last one's overlay fades out takes the overlay over.
+            updater -= FadeOutOverlay;
             // Every step resets the balloon to the default locator first; cases that use their own
             // locator override it after this.
             SetHeadAndBaloonPosOnHolder("default_tut_locator");
@@ -463,8 +465,7 @@ public class TutorialLevel : GameView
                     tmpPos.z -= 100;
                     angredPatronVisualEffects.position = tmpPos;
 
-                    // patronPos here is whatever an earlier step or event stored; this step does
-                    // not set it.
+                    // patronPos is the angered student, stored by OnAlertWatcher.
                     currentStepCoroutine = this.StartTutorialStepWithUnscaledTime(0, 0, patronPos, tutorialArrow.gameObject, 0.08f, 1);
                     enableOverlayMask = true;
                     enableClickOnOverlay = true;
@@ -993,6 +994,8 @@ public class TutorialLevel : GameView
     {
         if (currentLevelType == TutorialLevelType.ANGER && !this.isFinishedStep(TutorialStep.ANGER_STEP_2))
         {
+            patronPos = patron.transform;
+            angredPatronVisualEffects = patron.visual;
             this.StartNextStep();
         }
     }
