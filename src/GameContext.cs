@@ -55,6 +55,9 @@ public class GameContext : MVCSContext
         injectionBinder.Bind<ObjectPool>().ToSingleton();
         injectionBinder.Bind<IBackButtonService>().To<BackButtonService>().ToSingleton();
         injectionBinder.Bind<IInterventionManager>().To<InterventionManager>().ToSingleton();
+        injectionBinder.Bind<RewardedAdsService>().ToSingleton();
+        injectionBinder.Bind<GeneralServices>().ToSingleton();
+        injectionBinder.Bind<MysteryBoxData>();
 
         // Stand-ins for outside services
         injectionBinder.Bind<ISocialService>().To<SocialService>().ToSingleton();
@@ -63,10 +66,15 @@ public class GameContext : MVCSContext
         injectionBinder.Bind<ILocationManager>().To<LocationManager>().ToSingleton();
         injectionBinder.Bind<IRewardedAds>().To<RewardedAds>().ToSingleton();
         injectionBinder.Bind<ServerTime>().ToSingleton();
+        injectionBinder.Bind<IStoreManager>().Bind<StoreManager>().To<StoreManager>().ToSingleton();
+        injectionBinder.Bind<NetworkCheck>().ToSingleton();
+        injectionBinder.Bind<ISocialNetworkService>().To<SocialNetworkService>().ToSingleton();
+        injectionBinder.Bind<RemoteImageService>().ToSingleton();
 
         // Commands
         commandBinder.Bind<MatchStartedSignal>().To<MatchStartedCommand>();
         commandBinder.Bind<MatchEndedSignal>().To<MatchEndedCommand>();
+        commandBinder.Bind<OpenMysteryBoxSignal>().To<ShowMysteryBoxModalCommand>();
     }
 
     /// <summary>
@@ -77,6 +85,8 @@ public class GameContext : MVCSContext
     {
         injectionBinder.GetInstance<AchievementManager>();
         injectionBinder.GetInstance<SignalBoard>();
+        injectionBinder.GetInstance<RewardedAdsService>();
+        injectionBinder.GetInstance<IBackButtonService>();
         Application.LoadLevel("TapToPlay");
     }
 }

@@ -5,4 +5,8 @@ using TabTale;
 /// </summary>
 public class LevelConfigModel : ConfigModel<LevelConfigData>
 {
+    public LevelConfigData GetLevelConfigById(string id)
+    {
+        return GetConfig(id);
+    }
 }

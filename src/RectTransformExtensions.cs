@@ -10,6 +10,11 @@ public static class RectTransformExtensions
         rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);
     }
 
+    public static void SetHeight(this RectTransform rectTransform, float height)
+    {
+        rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, height);
+    }
+
     public static float GetWidth(this RectTransform rectTransform)
     {
         return rectTransform.rect.width;

@@ -14,5 +14,7 @@ namespace TabTale
 
     public class RewardedAdClosedSignal : Signal<bool> { }
 
+    public class RewardedAdResultSignal : Signal<bool, GameElementData> { }
+
     public class LocationLoadedSignal : Signal { }
 }

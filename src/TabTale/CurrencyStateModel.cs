@@ -30,6 +30,11 @@ namespace TabTale
             return IncreaseCurrency((Currency)Enum.Parse(typeof(Currency), amount.key), amount.value);
         }
 
+        public bool DecreaseCurrency(Currency currency, int amount)
+        {
+            return DecreaseCurrency(new GameElementData(GameElementType.Currency, currency.ToString(), amount));
+        }
+
         public bool DecreaseCurrency(GameElementData cost)
         {
             GameElementData balance = GetCurrency((Currency)Enum.Parse(typeof(Currency), cost.key));

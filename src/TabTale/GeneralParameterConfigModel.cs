@@ -13,7 +13,7 @@ namespace TabTale
             return parameter == null ? defaultValue : parameter.value;
         }
 
-        public int GetInt(string key, int defaultValue)
+        public int GetInt(string key, int defaultValue = 0)
         {
             int value;
             return int.TryParse(GetString(key, null), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : defaultValue;

@@ -35,6 +35,17 @@ namespace TabTale
             return Save();
         }
 
+        public bool DecreaseQuantity(string itemConfigId, int amount)
+        {
+            ItemData item = GetItem(itemConfigId);
+            if (item == null || item.quantity < amount)
+            {
+                return false;
+            }
+            item.quantity -= amount;
+            return Save();
+        }
+
         public bool ItemInUse(string itemConfigId)
         {
             ItemData item = GetItem(itemConfigId);

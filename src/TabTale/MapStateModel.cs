@@ -41,6 +41,17 @@ namespace TabTale
             Save();
         }
 
+        public bool DoorIsUnlocked(string doorId)
+        {
+            return _data.unlockedDoorsInCorridor.Contains(doorId);
+        }
+
+        public void AddToUnlockedDoors(string doorId)
+        {
+            _data.unlockedDoorsInCorridor.Add(doorId);
+            Save();
+        }
+
         public bool IsFreeReviveUsedInLevel(string levelId)
         {
             return _data.freeRevivesUsedInLevels.Contains(levelId);

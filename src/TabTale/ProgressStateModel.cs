@@ -5,6 +5,17 @@ namespace TabTale
     /// </summary>
     public class ProgressStateModel : StateModel<ProgressStateData>
     {
+        [Inject]
+        public MapStateModel mapStateModel { get; set; }
+
+        /// <summary>
+        /// The index of the farthest map level the player may play: the number of levels finished.
+        /// </summary>
+        public int GetMaxLevel()
+        {
+            return mapStateModel.IndexOfLastLevelFinish();
+        }
+
         public GameElementData GetProgress(string key)
         {
             return _data.progress.Find(p => p.key == key);

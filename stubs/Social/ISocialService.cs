@@ -1,9 +1,10 @@
-// Stand-in for the platform's game service (achievements): its interface.
+// Stand-in for the platform's game service (achievements and leaderboards): its interface.
 namespace TabTale
 {
     public interface ISocialService
     {
         void Init();
         void ReportProgress(string achievementId, int percent);
+        void SetPlayerScore(string leaderboardId, long score);
     }
 }

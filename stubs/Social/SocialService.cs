@@ -7,6 +7,7 @@ namespace TabTale
     {
         public bool initialized;
         public List<KeyValuePair<string, int>> reported = new List<KeyValuePair<string, int>>();
+        public List<KeyValuePair<string, long>> scores = new List<KeyValuePair<string, long>>();
 
         public void Init()
         {
@@ -16,6 +17,11 @@ namespace TabTale
         public void ReportProgress(string achievementId, int percent)
         {
             reported.Add(new KeyValuePair<string, int>(achievementId, percent));
+        }
+
+        public void SetPlayerScore(string leaderboardId, long score)
+        {
+            scores.Add(new KeyValuePair<string, long>(leaderboardId, score));
         }
     }
 }

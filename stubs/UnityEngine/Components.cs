@@ -54,6 +54,7 @@ namespace UnityEngine
         // Recorded for tests: "Play", "Stop" and "Clear", in order. Nothing plays until Play; no particle outlives Stop.
         public List<string> calls = new List<string>();
         public bool isPlaying;
+        public float startLifetime = 5f;
 
         public bool isStopped => !isPlaying;
 

@@ -1,4 +1,4 @@
-// Part of the headless stand-in for the Unity engine: Debug, writing to the console and keeping the errors.
+// Part of the headless stand-in for the Unity engine: Debug and its logger, writing to the console and keeping the errors.
 using System;
 using System.Collections.Generic;
 
@@ -10,6 +10,7 @@ namespace UnityEngine
         public static readonly List<string> errors = new List<string>();
         public static bool quiet;
         public static bool isDebugBuild = false;
+        public static readonly ILogger unityLogger = new Logger();
 
         private static string Text(object message)
         {
@@ -121,6 +122,19 @@ namespace UnityEngine
 
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f)
         {
+        }
+    }
+
+    public interface ILogger
+    {
+        void Log(string tag, object message);
+    }
+
+    public class Logger : ILogger
+    {
+        public void Log(string tag, object message)
+        {
+            Debug.Log(tag + ": " + message);
         }
     }
 }

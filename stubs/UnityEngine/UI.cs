@@ -25,6 +25,13 @@ namespace UnityEngine.UI
     {
         public Color color = Color.white;
         public bool raycastTarget = true;
+        // Not Unity API: the alpha that the last CrossFadeAlpha fades to.
+        public float crossFadeAlpha = 1f;
+
+        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
+        {
+            crossFadeAlpha = alpha;
+        }
 
         public RectTransform rectTransform
         {

@@ -1,0 +1,13 @@
+namespace TabTale
+{
+    /// <summary>
+    /// The player's social state, saved.
+    /// </summary>
+    public class SocialStateModel : StateModel<SocialStateData>
+    {
+        public SocialStateData GetState()
+        {
+            return _data;
+        }
+    }
+}
