@@ -45,11 +45,12 @@ namespace Example
             Engine.RegisterPrefab("Prefabs/outfit_studious", root => root.AddComponent<Animator>());
             Engine.RegisterPrefab("Prefabs/outfit_king", root => root.AddComponent<Animator>());
             Engine.RegisterPrefab("Prefabs/Odie", root => root.AddComponent<Odie>().animator = root.AddComponent<Animator>());
+            LevelPopups.Register();
         }
 
         /// <summary>
         /// The level's scene: the game with its power-ups and navigation, the canvas, the tutorial,
-        /// the summoned friend and the marks of the level's end.
+        /// the booster's notification, the summoned friend and the marks of the level's end.
         /// </summary>
         private static void BuildGame()
         {
@@ -63,6 +64,7 @@ namespace Example
 
             Canvas canvas = new GameObject("Canvas").AddComponent<Canvas>();
             BuildTutorial(canvas.transform);
+            LevelPopups.BuildBoosterNotification(canvas.transform);
             BuildFriend();
         }
 

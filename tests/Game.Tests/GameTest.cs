@@ -40,6 +40,8 @@ namespace GameTests
             ModalUnderAgeScrollControl.SetUPElement = null;
             ModalUnderAgeScrollControl.SetCENTARElement = null;
             ModalUnderAgeScrollControl.SetDOWNElement = null;
+            LevelLoader.doorConfigData = null;
+            GameDefinitions.selectedCheater = GameDefinitions.Cheaters.NONE;
             Scenes.RegisterAll();
         }
 
@@ -64,7 +66,8 @@ namespace GameTests
 
         /// <summary>
         /// Starts a match in the level and loads it as the pre-level popup does, and plays it:
-        /// past the briefing and the booster offer, whose popup ends are sent as their clips would.
+        /// past the briefing and the booster offer (not offered to a new player), whose popup ends
+        /// are sent as their clips would.
         /// </summary>
         protected void PlayLevel(string levelId)
         {
@@ -77,7 +80,10 @@ namespace GameTests
             {
                 Get<BriefingFinished>().Dispatch();
             }
-            Get<BoosterNotificationAnimOutFinished>().Dispatch();
+            if (Game.game.state == Game.State.SHOWING_PRE_BOOSTER)
+            {
+                Get<BoosterNotificationAnimOutFinished>().Dispatch();
+            }
             Assert.Equal(Game.State.PLAYING, Game.game.state);
         }
 

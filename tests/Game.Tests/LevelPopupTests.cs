@@ -1,0 +1,244 @@
+using System.Collections.Generic;
+using TabTale;
+using TabTale.Plugins.Ads;
+using TabTale.Publishing;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace GameTests
+{
+    /// <summary>
+    /// The popups around a level: the pre-level popup, the booster offer, the pause panel and its
+    /// countdown, the quit popup, the end screen and the mystery boxes.
+    /// </summary>
+    public class LevelPopupTests : GameTest
+    {
+        private const float Fast = 0.1f;
+
+        /// <summary>
+        /// A seed whose first roll offers the booster (77 of 0..100).
+        /// </summary>
+        private const int OfferSeed = 2;
+
+        private static T Popup<T>() where T : Component
+        {
+            return Object.FindObjectOfType<T>();
+        }
+
+        private static string SpriteName(UnityEngine.UI.Image image)
+        {
+            return image.sprite == null ? null : image.sprite.name;
+        }
+
+        private void SaveStars(string levelId, int stars)
+        {
+            LevelStateData level = new LevelStateData() { id = levelId, status = MatchStatus.Won };
+            level.progress.Add(new GameElementData(GameElementType.State, Game.LevelProgress.LEVEL_STARS.ToString(), stars));
+            Get<LevelStateModel>().SetLevel(level);
+        }
+
+        private int Stars(string levelId)
+        {
+            return Get<LevelStateModel>().GetLevelProgress(levelId, Game.LevelProgress.LEVEL_STARS).value;
+        }
+
+        private int Coins
+        {
+            get { return Get<CurrencyStateModel>().GetCurrency(Currency.SOFT).value; }
+        }
+
+        /// <summary>
+        /// Opens the level's popups on their signals as the level's HUD does: the pause panel
+        /// pausing the level, the end screen with its cause, and the quit popup.
+        /// </summary>
+        private void JoinPopupsAsTheHud()
+        {
+            IModalityManager modalityManager = Get<IModalityManager>();
+            Get<PausePanelModalOpen>().AddListener(() =>
+            {
+                Get<LevelTogglePause>().Dispatch(true);
+                modalityManager.Add(new AppModalHandle("Prefabs/Popup/Level/PausePanel", IModalMaskType.Masked), true, true);
+                Get<PausePanelModalStarted>().Dispatch();
+            });
+            Get<ShowEndScreen>().AddListener(cause =>
+            {
+                modalityManager.Add(new AppModalHandle("Prefabs/Popup/Level/EndScreen", IModalMaskType.Masked), true, true);
+                Get<EndScreenModalStarted>().Dispatch(cause);
+            });
+            Get<QuitAppModalOpen>().AddListener(() =>
+            {
+                modalityManager.Add(new AppModalHandle("Prefabs/Popup/Map/QuitAppPopup", IModalMaskType.Masked), true);
+                Get<QuitAppModalStarted>().Dispatch();
+            });
+        }
+
+        private static void PressBack()
+        {
+            Input.SetKeyDown(KeyCode.Escape);
+            Engine.Frame();
+            Input.SetKeyUp(KeyCode.Escape);
+        }
+
+        private static ModalBoosterNotification Notice()
+        {
+            return GameObject.Find("Canvas").transform.Find("BoosterNotification").GetComponent<ModalBoosterNotification>();
+        }
+
+        private static Patron Student(string name)
+        {
+            return Students().Find(p => p.config.id == name);
+        }
+
+        private void WaitForLoaded(string scene)
+        {
+            RunUntil(() => Application.loadedLevelName == scene && !LevelLoader.Loader.loadingPanel.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void PreLevelShowsTheLevelItsGradeAndGoalAndStartPlaysIt()
+        {
+            Launch();
+            SaveStars("3", 2);
+            Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/PreLevelPopup", IModalMaskType.Masked), true, true);
+            Get<PreLevelPopupModalStarted>().Dispatch(2);
+            ModalPopupPreLevel popup = Popup<ModalPopupPreLevel>();
+
+            Assert.Equal("Level 3", popup.title.text);
+            Assert.Equal("A", popup.gradeText.text);
+            Assert.True(popup.redCircleGrade.activeSelf);
+            Assert.Equal(new[] { "starOn", "starOn", "starOff" }, new[] { SpriteName(popup.star1), SpriteName(popup.star2), SpriteName(popup.star3) });
+            Assert.False(popup.lights.gameObject.activeSelf);
+            Assert.Equal("Get at least a B!", popup.goalScore.text);
+            Assert.Equal("Don’t anger anyone", popup.objective1Text.text);
+            Assert.Equal("modeAngerManagment", SpriteName(popup.objective1Image));
+            Assert.True(popup.objective1Text.gameObject.activeSelf);
+            Assert.False(popup.bottomPart.gameObject.activeSelf);
+            Assert.Contains("AnimationIn", popup.animator.triggers);
+
+            Engine.Frame();
+            Get<PreLevelPopupAnimationInFinished>().Dispatch();
+            Assert.True(popup.startButton.interactable);
+            popup.startButton.onClick.Invoke();
+            Assert.Contains("AnimationOut", popup.animator.triggers);
+            Get<PreLevelPopupAnimationOutFinished>().Dispatch();
+            Assert.Equal("3", Get<MatchStateModel>().GetLevel());
+            Assert.Equal("3", LastEvent("uiInteraction").parameters["UILocation"]);
+            WaitForLoaded("Game");
+            Assert.Equal("3", Game.game.level.id);
+            Assert.Null(Popup<ModalPopupPreLevel>());
+        }
+
+        [Fact]
+        public void PreLevelOfTheTutorialAsksForAnAPlusAndCloseOnlyCloses()
+        {
+            Launch();
+            PlayerPrefs.SetInt("isSocialNetworkAllowed", 1);
+            Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/PreLevelPopup", IModalMaskType.Masked), true, true);
+            Get<PreLevelPopupModalStarted>().Dispatch(0);
+            ModalPopupPreLevel popup = Popup<ModalPopupPreLevel>();
+
+            Assert.Equal("Level 1", popup.title.text);
+            Assert.False(popup.redCircleGrade.activeSelf);
+            Assert.Equal("starOff", SpriteName(popup.star1));
+            Assert.Equal("Get an A+!", popup.goalScore.text);
+            Assert.Equal("A+", popup.goalScorePrefix.text);
+            Assert.False(popup.objective1Text.gameObject.activeSelf);
+            Assert.True(popup.bottomPart.gameObject.activeSelf);
+            Assert.True(popup.levelFriendsLeaderboardView.notLoggedIn.activeSelf);
+            Assert.False(popup.levelFriendsLeaderboardView.leaderboard.activeSelf);
+
+            Engine.Frame();
+            Get<PreLevelPopupAnimationInFinished>().Dispatch();
+            popup.closeButton.onClick.Invoke();
+            Get<PreLevelPopupAnimationOutFinished>().Dispatch();
+            Engine.Frames(3);
+            Assert.Null(Popup<ModalPopupPreLevel>());
+            Assert.True(string.IsNullOrEmpty(Get<MatchStateModel>().GetLevel()));
+            Assert.Equal("TapToPlay", Application.loadedLevelName);
+        }
+
+        /// <summary>
+        /// Loads the level as a player who has finished five levels, up to the booster offer.
+        /// </summary>
+        private ModalPopupPrelevelBooster OpenBoosterOffer(string levelId)
+        {
+            Launch();
+            for (int i = 1; i <= 5; i++)
+            {
+                SaveStars(i.ToString(), 1);
+            }
+            Get<ModalPrelevelBoosterStarted>().AddListener(() => Random.InitState(OfferSeed));
+            Get<MatchStateModel>().StartMatchInLevel(levelId);
+            LevelLoader.LoadLevel();
+            RunUntil(() => Game.game != null && Game.game.state == Game.State.BRIEFING);
+            Wait(() => Game.game.state != Game.State.BRIEFING, 3f);
+            if (Game.game.state == Game.State.BRIEFING)
+            {
+                Get<BriefingFinished>().Dispatch();
+            }
+            Assert.Equal(Game.State.SHOWING_PRE_BOOSTER, Game.game.state);
+            return Popup<ModalPopupPrelevelBooster>();
+        }
+
+        [Fact]
+        public void BoosterOfferCountsDownAndWatchingAnAdGrantsSummonTomWithTheNotice()
+        {
+            GameDefinitions.selectedCheater = GameDefinitions.Cheaters.TOM;
+            ModalPopupPrelevelBooster booster = OpenBoosterOffer("2");
+            Assert.Equal("6", booster.Counter.text);
+            Assert.Equal("tammy_icon", SpriteName(booster.IconHolder));
+            Assert.True(booster.WatchVideo.interactable);
+            Engine.RunFor(1.2f);
+            Assert.Equal("5", booster.Counter.text);
+            Assert.InRange(booster.Fill.fillAmount, 0.78f, 0.82f);
+
+            booster.WatchVideo.onClick.Invoke();
+            Engine.RunFor(2f);
+            Assert.Equal(1, Get<InventoryStateModel>().GetQuantity("SummonTom"));
+            Assert.Equal("FREE BOOSTER", LastEvent("rvWatched").parameters["rvOrigin"]);
+            Assert.Equal(1, LastEvent("boosterScreen").parameters["boosterReceivedRV"]);
+            Assert.Contains("AnimationOut", booster.GetComponent<Animator>().triggers);
+
+            Get<PrelevelBoosterAnimationOutFinished>().Dispatch();
+            ModalBoosterNotification notice = Notice();
+            Assert.True(notice.gameObject.activeSelf);
+            Assert.Equal("iconToffy", SpriteName(notice.iconImage));
+            Assert.Contains("AnimationOut", notice.GetComponent<Animator>().triggers);
+            Assert.Equal(Game.State.SHOWING_PRE_BOOSTER, Game.game.state);
+            notice.AnimaOutFinish();
+            Assert.Equal(Game.State.PLAYING, Game.game.state);
+            Assert.False(Get<IModalityManager>().IsModalPresent);
+        }
+
+        [Fact]
+        public void BoosterOfferTakesCoinsOrSendsTooFewToTheStoreAndItsEndStartsTheGame()
+        {
+            ModalPopupPrelevelBooster booster = OpenBoosterOffer("2");
+            Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, 100);
+            Get<CurrencyStateChanged>().Dispatch();
+            Assert.Equal("150", booster.coinButtonPriceAmount.text);
+            Assert.Equal("100", booster.coinBoxAmount.text);
+            booster.OnClickHandlerBuyForCoins();
+            Assert.Equal(new[] { "StackOfCoins" }, ((StoreManager)Get<IStoreManager>()).asked);
+            Assert.Equal(100, Coins);
+            Assert.Equal(0, Get<InventoryStateModel>().GetQuantity("SummonTom"));
+
+            Engine.RunFor(6.5f);
+            Assert.Contains("AnimationOut", booster.GetComponent<Animator>().triggers);
+            Get<PrelevelBoosterAnimationOutFinished>().Dispatch();
+            Assert.Equal(Game.State.PLAYING, Game.game.state);
+            Assert.False(Notice().gameObject.activeSelf);
+
+            Restart();
+            booster = OpenBoosterOffer("2");
+            Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, 100);
+            booster.OnClickHandlerBuyForCoins();
+            Assert.Equal(50, Coins);
+            Assert.Equal(1, Get<InventoryStateModel>().GetQuantity("SummonTom"));
+            Assert.Equal(1, LastEvent("boosterScreen").parameters["boosterReceivedCoin"]);
+            Get<PrelevelBoosterAnimationOutFinished>().Dispatch();
+            Assert.True(Notice().gameObject.activeSelf);
+        }
+    }
+}
