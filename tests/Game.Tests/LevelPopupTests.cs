@@ -73,8 +73,12 @@ namespace GameTests
             });
         }
 
+        /// <summary>
+        /// Presses the back key in a frame of its own.
+        /// </summary>
         private static void PressBack()
         {
+            Engine.Frame();
             Input.SetKeyDown(KeyCode.Escape);
             Engine.Frame();
             Input.SetKeyUp(KeyCode.Escape);
@@ -239,6 +243,101 @@ namespace GameTests
             Assert.Equal(1, LastEvent("boosterScreen").parameters["boosterReceivedCoin"]);
             Get<PrelevelBoosterAnimationOutFinished>().Dispatch();
             Assert.True(Notice().gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void BackKeyPausesTheLevelAndResumeCountsDownBeforePlayGoesOn()
+        {
+            GameDefinitions.selectedCheater = GameDefinitions.Cheaters.TOM;
+            PlayLevel("2");
+            JoinPopupsAsTheHud();
+            PressBack();
+            ModalPopupPausePanel panel = Popup<ModalPopupPausePanel>();
+            Assert.Equal(0f, Time.timeScale);
+            Assert.True(Game.game.isPaused);
+            Assert.Contains("AnimationIn", panel.GetComponent<Animator>().triggers);
+            Assert.True(panel.tomPauseImage.activeSelf);
+            Assert.False(panel.tammyPauseImage.activeSelf);
+            Assert.Equal("musicOn", SpriteName(panel.musicButtonIcon));
+            Engine.Frame();
+            Get<PausePanelAnimationInFinished>().Dispatch();
+            Assert.True(panel.transform.Find("ResumeButton").GetComponent<UnityEngine.UI.Button>().interactable);
+            float timeLeft = Game.game.levelTimeLeft;
+            Engine.RunFor(1f);
+            Assert.Equal(timeLeft, Game.game.levelTimeLeft);
+
+            PressBack();
+            Assert.Contains("AnimationOut", panel.GetComponent<Animator>().triggers);
+            Get<PausePanelAnimationOutFinished>().Dispatch();
+            ModalBigCountdown countdown = Popup<ModalBigCountdown>();
+            List<string> shown = new List<string>();
+            Wait(() =>
+            {
+                foreach (GameObject digit in new[] { countdown.countdownThree, countdown.countdownTwo, countdown.countdownOne })
+                {
+                    if (digit.activeSelf && (shown.Count == 0 || shown[shown.Count - 1] != digit.name))
+                    {
+                        shown.Add(digit.name);
+                    }
+                }
+                return Time.timeScale == 1f;
+            }, 4f);
+            Assert.Equal(new[] { "Three", "Two", "One" }, shown);
+            Assert.Equal(Game.State.PLAYING, Game.game.state);
+            Assert.False(Game.game.isPaused);
+            Engine.Frame();
+            Assert.False(Get<IModalityManager>().IsModalPresent);
+        }
+
+        [Fact]
+        public void PausePanelTogglesMusicAndSoundAndQuitTakesALifeAndLeavesToTheMap()
+        {
+            PlayLevel("2");
+            JoinPopupsAsTheHud();
+            Get<PausePanelModalOpen>().Dispatch();
+            ModalPopupPausePanel panel = Popup<ModalPopupPausePanel>();
+            Engine.Frame();
+            Get<PausePanelAnimationInFinished>().Dispatch();
+            SoundManager sound = Get<SoundManager>();
+            panel.OnClickHandlerToggleMusic();
+            Assert.True(sound.IsLayerMuted(SoundLayer.Music));
+            Assert.Equal("musicOff", SpriteName(panel.musicButtonIcon));
+            Assert.Equal("darkBlueButton", SpriteName(panel.musicButtonBg));
+            panel.OnClickHandlerToggleSound();
+            Assert.True(sound.IsLayerMuted(SoundLayer.Main));
+            Assert.Equal("soundOff", SpriteName(panel.soundButtonIcon));
+            panel.OnClickHandlerToggleMusic();
+            Assert.False(sound.IsLayerMuted(SoundLayer.Music));
+            Assert.Equal("musicOn", SpriteName(panel.musicButtonIcon));
+            Assert.Equal("normalBlueButton", SpriteName(panel.musicButtonBg));
+
+            int energy = Get<EnergySystemService>().Energy;
+            panel.OnClickHandlerQuit();
+            Assert.Equal(energy - 1, Get<EnergySystemService>().Energy);
+            Assert.Equal("QUIT", LastEvent("missionAbandoned").parameters["terminationReason"]);
+            Get<PausePanelAnimationOutFinished>().Dispatch();
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Contains("\"status\":" + (int)MatchStatus.Lost, PlayerPrefs.GetString("matchState"));
+            WaitForLoaded("Map");
+        }
+
+        [Fact]
+        public void BackKeyOnTheFirstLevelAsksToQuitTheAppAndNoClosesIt()
+        {
+            PlayLevel("1");
+            JoinPopupsAsTheHud();
+            PressBack();
+            ModalPopupQuitApp popup = Popup<ModalPopupQuitApp>();
+            Assert.Null(Popup<ModalPopupPausePanel>());
+            Assert.Contains("AnimationIn", popup.GetComponent<Animator>().triggers);
+            popup.OnClickHandlerNoButton();
+            Engine.RunFor(0.2f);
+            Assert.Null(Popup<ModalPopupQuitApp>());
+            Assert.False(Application.quitRequested);
+
+            PressBack();
+            Popup<ModalPopupQuitApp>().OnClickHandlerOkButton();
+            Assert.True(Application.quitRequested);
         }
     }
 }
