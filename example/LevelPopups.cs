@@ -192,6 +192,7 @@ namespace Example
             screen.fxStar2 = screen.winStar2.gameObject.AddComponent<ParticleSystem>();
             screen.winStar3 = Scenes.AddUI<Image>("Star3", win);
             screen.fxStar3 = screen.winStar3.gameObject.AddComponent<ParticleSystem>();
+            screen.winStar1.sprite = screen.winStar2.sprite = screen.winStar3.sprite = screen.starOff;
             screen.winLights = Scenes.AddUI<Image>("Lights", win);
             screen.winLights.gameObject.SetActive(false);
             screen.winScore = Scenes.AddUI<Text>("Score", win);

@@ -1604,7 +1604,7 @@ public class Game : GameView
 		// Star coins are cumulative per tier, so only the tiers above the best earlier result are
 		// paid, plus coins dropped in this level. For example, with 1 star stored and 3 earned
 		// now, this adds the two-star and three-star bonuses.
-		int softToAdd 		   = earnedSoft - earnedSoftOld + softCurrencyCollectedInLevel;
+		int softToAdd 		   = Mathf.Max(0, earnedSoft - earnedSoftOld) + softCurrencyCollectedInLevel;
 
 		matchStateModel.SetProgress (LevelProgress.LEVEL_STARS, levelData.currentStarIndex, true);
 		currencyStateModel.IncreaseCurrency (Currency.SOFT, softToAdd);

@@ -688,10 +688,11 @@ public class ModalPopupEndScreen : BaseModalView, IBackButtonListener
 				
 				// After a win the player goes either to the corridor or to the map.
 				if(LevelLoader.Loader.LoadCorridorAfterWinOnLevel()) {
+					goToMap.Dispatch(GoToMap.ReasonForLeavingLevel.WON);
 					LevelLoader.LoadCorridor();
 				}
 				else {
-					goToMap.Dispatch(GoToMap.ReasonForLeavingLevel.NEXT_LEVEL);
+					goToMap.Dispatch(GoToMap.ReasonForLeavingLevel.WON);
 				}
 				break;
 			case ActionAfterAnimOut.RESTART:

@@ -30,7 +30,7 @@ namespace TabTale
             listeners.Remove(listener);
         }
 
-        public void HandleBackButtonPress()
+        private void HandleBackButtonPress()
         {
             for (int i = listeners.Count - 1; i >= 0; i--)
             {

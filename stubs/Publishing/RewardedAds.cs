@@ -1,5 +1,4 @@
-// Plain stand-in for the ad SDK's rewarded ads: an ad is ready unless a test sets ready to false, and a shown ad
-// closes on the next frame, watched unless a test sets watched to false.
+// Plain stand-in for the ad SDK's rewarded ads: ready, and a shown ad closes watched on the next frame, unless a test says otherwise.
 using System;
 using TabTale.Publishing;
 using UnityEngine;

@@ -74,6 +74,14 @@ namespace GameTests
             Launch();
             Get<MatchStateModel>().StartMatchInLevel(levelId);
             LevelLoader.LoadLevel();
+            PlayLoadedLevel();
+        }
+
+        /// <summary>
+        /// Plays the level that is loading, past its briefing and the booster offer.
+        /// </summary>
+        protected void PlayLoadedLevel()
+        {
             RunUntil(() => Game.game != null && Game.game.state == Game.State.BRIEFING);
             Wait(() => Game.game.state != Game.State.BRIEFING, 3f);
             if (Game.game.state == Game.State.BRIEFING)

@@ -50,7 +50,7 @@ namespace GameTests
 
         /// <summary>
         /// Opens the level's popups on their signals as the level's HUD does: the pause panel
-        /// pausing the level, the end screen with its cause, and the quit popup.
+        /// pausing the level, the end screen with its cause, and the quit popup over no other.
         /// </summary>
         private void JoinPopupsAsTheHud()
         {
@@ -68,8 +68,11 @@ namespace GameTests
             });
             Get<QuitAppModalOpen>().AddListener(() =>
             {
-                modalityManager.Add(new AppModalHandle("Prefabs/Popup/Map/QuitAppPopup", IModalMaskType.Masked), true);
-                Get<QuitAppModalStarted>().Dispatch();
+                if (!modalityManager.IsModalPresent)
+                {
+                    modalityManager.Add(new AppModalHandle("Prefabs/Popup/Map/QuitAppPopup", IModalMaskType.Masked), true);
+                    Get<QuitAppModalStarted>().Dispatch();
+                }
             });
         }
 
@@ -338,6 +341,148 @@ namespace GameTests
             PressBack();
             Popup<ModalPopupQuitApp>().OnClickHandlerOkButton();
             Assert.True(Application.quitRequested);
+        }
+
+        /// <summary>
+        /// Plays the level as a player who entered the first door, with the level's popups joined.
+        /// </summary>
+        private void PlayFromTheFirstDoor(string levelId)
+        {
+            PlayLevel(levelId);
+            LevelLoader.doorConfigData = Get<ItemConfigModel>().GetItem("CorridorDoor_Biology");
+            JoinPopupsAsTheHud();
+            ((RewardedAds)Get<IRewardedAds>()).ready = false;
+            Game.game.hero.invisible = true;
+        }
+
+        private ModalPopupEndScreen WinWithAllStars()
+        {
+            Cheat(Student("Nerd"), 10);
+            RunUntil(() => Game.game.state == Game.State.SHOWING_ENDSCREEN, 6f);
+            Engine.Frame();
+            Get<EndScreenAnimationInFinished>().Dispatch();
+            return Popup<ModalPopupEndScreen>();
+        }
+
+        [Fact]
+        public void EndScreenOfAWinCountsUpItsCoinsAndNextSavesItAndGoesToTheMap()
+        {
+            PlayFromTheFirstDoor("2");
+            ModalPopupEndScreen screen = WinWithAllStars();
+            Assert.True(screen.winTopPart.activeSelf);
+            Assert.False(screen.loseTopPart.activeSelf);
+            Assert.Equal("A+", screen.winGrade.text);
+            Assert.Equal("win_three_stars", SpriteName(screen.mainWinImage));
+            Assert.True(screen.GetComponent<Animator>().bools["isWin"]);
+            Assert.Equal("starOff", SpriteName(screen.winStar3));
+            Assert.False(screen.earnedCoinsText.transform.parent.gameObject.activeSelf);
+
+            Engine.RunFor(1.6f);
+            Assert.Equal(new[] { "starOn", "starOn", "starOn" }, new[] { SpriteName(screen.winStar1), SpriteName(screen.winStar2), SpriteName(screen.winStar3) });
+            Assert.True(screen.winLights.gameObject.activeSelf);
+            Assert.True(screen.earnedCoinsText.transform.parent.gameObject.activeSelf);
+            Engine.RunFor(0.4f);
+            Assert.InRange(int.Parse(screen.earnedCoinsText.text.Substring(1)), 1, 59);
+            Engine.RunFor(1f);
+            Assert.Equal("+60", screen.earnedCoinsText.text);
+
+            screen.OnClickHandlerNextLevel();
+            Assert.Equal("NEXT_LEVEL", LastEvent("uiInteraction").parameters["UIName"]);
+            Get<EndScreenAnimationOutFinished>().Dispatch();
+            Assert.Equal(3, Stars("2"));
+            Assert.Equal(60, Coins);
+            Assert.Equal(100, Get<LevelStateModel>().GetLevel("2").score);
+            WaitForLoaded("Map");
+        }
+
+        [Fact]
+        public void EndScreenOfALossShowsItsCauseAndExitLeavesWhileRetryReplays()
+        {
+            PlayFromTheFirstDoor("3");
+            Cheat(Student("Cheerleader"), 3);
+            RunUntil(() => Game.game.state == Game.State.SHOWING_ENDSCREEN, 4f);
+            ModalPopupEndScreen screen = Popup<ModalPopupEndScreen>();
+            Assert.False(screen.winTopPart.activeSelf);
+            Assert.True(screen.loseTopPart.activeSelf);
+            Assert.False(screen.GetComponent<Animator>().bools["isWin"]);
+            Assert.Equal("Level Failed!", screen.loseTitle.GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Equal("lose_objective", SpriteName(screen.mainLoseImage));
+            Assert.Equal("yesCheckmark", SpriteName(screen.loseObjective1CheckmarkImage));
+            Assert.Equal("Don’t anger anyone", screen.loseObjective2Text.text);
+            Assert.Equal("noCheckmark", SpriteName(screen.loseObjective2CheckmarkImage));
+            Assert.True(screen.loseObjective2Text.transform.parent.gameObject.activeSelf);
+            Engine.Frame();
+            screen.OnClickHandlerExit();
+            Get<EndScreenAnimationOutFinished>().Dispatch();
+            Assert.Equal("level_score", ((SocialService)Get<ISocialService>()).scores[0].Key);
+            Assert.Equal(0, Stars("3"));
+            WaitForLoaded("Map");
+
+            Restart();
+            PlayFromTheFirstDoor("2");
+            Cheat(Student("Nerd"), 1);
+            RunUntil(() => Game.game.state == Game.State.SHOWING_ENDSCREEN, 70f, Fast);
+            screen = Popup<ModalPopupEndScreen>();
+            Assert.Equal("Time out!", screen.loseTitle.GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Equal("lose_time_out", SpriteName(screen.mainLoseImage));
+            Assert.False(screen.loseObjective2Text.transform.parent.gameObject.activeSelf);
+            Engine.Frame();
+            screen.OnClickHandlerRetry();
+            Get<EndScreenAnimationOutFinished>().Dispatch();
+            PlayLoadedLevel();
+            Assert.Equal("2", Game.game.level.id);
+            Assert.Equal(0, Game.game.mealsEaten);
+            Assert.Equal(1f, Time.timeScale);
+        }
+
+        [Fact]
+        public void ReplaysNeverLoseStarsOrCoinsAndNextAfterTheDoorsLastLevelGoesToTheCorridor()
+        {
+            PlayFromTheFirstDoor("20");
+            SaveStars("19", 1);
+            ModalPopupEndScreen screen = WinWithAllStars();
+            Engine.RunFor(3f);
+            screen.OnClickHandlerRestart();
+            Get<EndScreenAnimationOutFinished>().Dispatch();
+            Assert.Equal(3, Stars("20"));
+            Assert.Equal(60, Coins);
+
+            PlayLoadedLevel();
+            Game.game.hero.invisible = true;
+            Cheat(Student("Nerd"), 3);
+            RunUntil(() => Game.game.state == Game.State.SHOWING_ENDSCREEN, 70f, Fast);
+            screen = Popup<ModalPopupEndScreen>();
+            Assert.True(screen.winTopPart.activeSelf);
+            Assert.Equal("B", screen.winGrade.text);
+            Assert.Equal("win", SpriteName(screen.mainWinImage));
+            Engine.Frame();
+            Get<EndScreenAnimationInFinished>().Dispatch();
+            Engine.RunFor(3f);
+            Assert.Equal("+0", screen.earnedCoinsText.text);
+            screen.OnClickHandlerNextLevel();
+            Get<EndScreenAnimationOutFinished>().Dispatch();
+            Assert.Equal(3, Stars("20"));
+            Assert.Equal(60, Coins);
+            WaitForLoaded("Corridor");
+        }
+
+        [Fact]
+        public void MysteryBoxOwnedAtTheLevelsEndOpensItsRewardBeforeTheEndScreen()
+        {
+            PlayFromTheFirstDoor("2");
+            Get<InventoryStateModel>().IncreaseQuantity("MysteryBox", 1);
+            Cheat(Student("Nerd"), 10);
+            RunUntil(() => Popup<MysteryBoxRewardView>() != null, 6f);
+            Engine.Frame();
+            MysteryBoxRewardView reward = Popup<MysteryBoxRewardView>();
+            Assert.Null(Popup<ModalPopupEndScreen>());
+            Assert.Equal("+50 SOFT\n+1 SummonTom", reward.rewardText.text);
+            Assert.Equal(0, Get<InventoryStateModel>().GetQuantity("MysteryBox"));
+            Assert.Equal(50, Coins);
+            Assert.Equal(1, Get<InventoryStateModel>().GetQuantity("SummonTom"));
+
+            reward.OnClickHandlerClose();
+            Assert.True(Popup<ModalPopupEndScreen>().winTopPart.activeSelf);
         }
     }
 }
