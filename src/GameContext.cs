@@ -57,6 +57,9 @@ public class GameContext : MVCSContext
         injectionBinder.Bind<IInterventionManager>().To<InterventionManager>().ToSingleton();
         injectionBinder.Bind<RateUsStateModel>().ToSingleton();
         injectionBinder.Bind<IGameDB>().To<GameDB>().ToSingleton();
+        injectionBinder.Bind<RewardedAdsService>().ToSingleton();
+        injectionBinder.Bind<GeneralServices>().ToSingleton();
+        injectionBinder.Bind<MysteryBoxData>();
 
         // Stand-ins for outside services
         injectionBinder.Bind<ISocialService>().To<SocialService>().ToSingleton();
@@ -69,10 +72,14 @@ public class GameContext : MVCSContext
         injectionBinder.Bind<MessagesService>().ToSingleton();
         injectionBinder.Bind<NetworkCheck>().ToSingleton();
         injectionBinder.Bind<IRateUsService>().To<RateUsService>().ToSingleton();
+        injectionBinder.Bind<IStoreManager>().Bind<StoreManager>().To<StoreManager>().ToSingleton();
+        injectionBinder.Bind<ISocialNetworkService>().To<SocialNetworkService>().ToSingleton();
+        injectionBinder.Bind<RemoteImageService>().ToSingleton();
 
         // Commands
         commandBinder.Bind<MatchStartedSignal>().To<MatchStartedCommand>();
         commandBinder.Bind<MatchEndedSignal>().To<MatchEndedCommand>();
+        commandBinder.Bind<OpenMysteryBoxSignal>().To<ShowMysteryBoxModalCommand>();
     }
 
     /// <summary>
@@ -83,6 +90,8 @@ public class GameContext : MVCSContext
     {
         injectionBinder.GetInstance<AchievementManager>();
         injectionBinder.GetInstance<SignalBoard>();
+        injectionBinder.GetInstance<RewardedAdsService>();
+        injectionBinder.GetInstance<IBackButtonService>();
         Application.LoadLevel("TapToPlay");
     }
 }

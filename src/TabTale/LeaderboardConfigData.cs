@@ -1,11 +1,12 @@
 namespace TabTale
 {
     /// <summary>
-    /// A leaderboard.
+    /// A leaderboard: the game's name for it and its id on the platform's game service.
     /// </summary>
     public class LeaderboardConfigData : IConfigData
     {
         public string id;
+        public string leaderboardId;
 
         public string GetTableName()
         {
@@ -19,7 +20,7 @@ namespace TabTale
 
         public IConfigData Clone()
         {
-            return new LeaderboardConfigData() { id = id };
+            return new LeaderboardConfigData() { id = id, leaderboardId = leaderboardId };
         }
 
         public bool IsBlob()

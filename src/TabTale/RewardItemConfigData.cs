@@ -1,11 +1,14 @@
+using System.Collections.Generic;
+
 namespace TabTale
 {
     /// <summary>
-    /// What an item grants.
+    /// A reward: the currencies and items it grants.
     /// </summary>
     public class RewardItemConfigData : IConfigData
     {
         public string id;
+        public List<GameElementData> rewards = new List<GameElementData>();
 
         public string GetTableName()
         {
@@ -19,7 +22,7 @@ namespace TabTale
 
         public IConfigData Clone()
         {
-            return new RewardItemConfigData() { id = id };
+            return new RewardItemConfigData() { id = id, rewards = new List<GameElementData>(rewards) };
         }
 
         public bool IsBlob()

@@ -1,9 +1,13 @@
 namespace TabTale
 {
     /// <summary>
-    /// What the items grant.
+    /// The game's rewards.
     /// </summary>
     public class RewardItemConfigModel : ConfigModel<RewardItemConfigData>
     {
+        public RewardItemConfigData GetItemById(string id)
+        {
+            return GetConfig(id);
+        }
     }
 }

@@ -30,10 +30,8 @@ namespace GameTests
             }
             Get<MatchStateModel>().StartMatchInLevel(levelId);
             LevelLoader.LoadLevel();
-            RunUntil(() => GameObject.Find("Canvas") != null);
+            PlayLoadedLevel();
             hud = Object.FindObjectOfType<LevelHud>();
-            RunUntil(() => Game.game.state == Game.State.SHOWING_PRE_BOOSTER);
-            Get<BoosterNotificationAnimOutFinished>().Dispatch();
             Game.game.hero.invisible = true;
         }
 
