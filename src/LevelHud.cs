@@ -7,7 +7,8 @@ using UnityEngine.UI;
 /// <summary>
 /// The level's HUD: the timer, the score and its stars, the hunger bar, the angry students and the
 /// coins dropped, filled from the level's signals. It shows the objective during the briefing,
-/// has the pause and Summon Tom buttons, and opens the revive screen. It listens from Awake, as
+/// has the pause and Summon Tom buttons, and opens the revive screen, the pause panel, the end
+/// screen and the quit popup. It listens from Awake, as
 /// the game sends the level's time from its Start.
 /// </summary>
 public class LevelHud : GameView
@@ -43,6 +44,24 @@ public class LevelHud : GameView
     public PausePanelModalOpen pausePanelModalOpen { get; set; }
 
     [Inject]
+    public PausePanelModalStarted pausePanelModalStarted { get; set; }
+
+    [Inject]
+    public LevelTogglePause levelTogglePause { get; set; }
+
+    [Inject]
+    public ShowEndScreen showEndScreen { get; set; }
+
+    [Inject]
+    public EndScreenModalStarted endScreenModalStarted { get; set; }
+
+    [Inject]
+    public QuitAppModalOpen quitAppModalOpen { get; set; }
+
+    [Inject]
+    public QuitAppModalStarted quitAppModalStarted { get; set; }
+
+    [Inject]
     public IModalityManager modalityManager { get; set; }
 
     public Text timerText;
@@ -71,6 +90,9 @@ public class LevelHud : GameView
         angryPatronsNewCount.AddListener(OnAngryPatronsNewCount);
         levelDropSoftCurrency.AddListener(OnLevelDropSoftCurrency);
         reviveStart.AddListener(OnReviveStart);
+        pausePanelModalOpen.AddListener(OnPausePanelModalOpen);
+        showEndScreen.AddListener(OnShowEndScreen);
+        quitAppModalOpen.AddListener(OnQuitAppModalOpen);
     }
 
     protected override void OnDestroy()
@@ -84,6 +106,9 @@ public class LevelHud : GameView
         angryPatronsNewCount.RemoveListener(OnAngryPatronsNewCount);
         levelDropSoftCurrency.RemoveListener(OnLevelDropSoftCurrency);
         reviveStart.RemoveListener(OnReviveStart);
+        pausePanelModalOpen.RemoveListener(OnPausePanelModalOpen);
+        showEndScreen.RemoveListener(OnShowEndScreen);
+        quitAppModalOpen.RemoveListener(OnQuitAppModalOpen);
     }
 
     /// <summary>
@@ -150,6 +175,34 @@ public class LevelHud : GameView
         AppModalHandle handle = new AppModalHandle("Prefabs/Popup/Level/ReviveScreen", IModalMaskType.Masked);
         modalityManager.Add(handle, true, true);
         handle.AppModalView.GetComponent<ModalPopupRevive>().Show(reason, seconds);
+    }
+
+    /// <summary>
+    /// Pauses the level and opens the pause panel.
+    /// </summary>
+    private void OnPausePanelModalOpen()
+    {
+        levelTogglePause.Dispatch(true);
+        modalityManager.Add(new AppModalHandle("Prefabs/Popup/Level/PausePanel", IModalMaskType.Masked), true, true);
+        pausePanelModalStarted.Dispatch();
+    }
+
+    private void OnShowEndScreen(Game.LevelEndCause cause)
+    {
+        modalityManager.Add(new AppModalHandle("Prefabs/Popup/Level/EndScreen", IModalMaskType.Masked), true, true);
+        endScreenModalStarted.Dispatch(cause);
+    }
+
+    /// <summary>
+    /// As on the map, the quit popup opens only when no other popup is shown.
+    /// </summary>
+    private void OnQuitAppModalOpen()
+    {
+        if (!modalityManager.IsModalPresent)
+        {
+            modalityManager.Add(new AppModalHandle("Prefabs/Popup/Map/QuitAppPopup", IModalMaskType.Masked), true);
+            quitAppModalStarted.Dispatch();
+        }
     }
 
     public void OnClickHandlerPause()

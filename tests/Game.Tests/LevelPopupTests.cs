@@ -49,34 +49,6 @@ namespace GameTests
         }
 
         /// <summary>
-        /// Opens the level's popups on their signals as the level's HUD does: the pause panel
-        /// pausing the level, the end screen with its cause, and the quit popup over no other.
-        /// </summary>
-        private void JoinPopupsAsTheHud()
-        {
-            IModalityManager modalityManager = Get<IModalityManager>();
-            Get<PausePanelModalOpen>().AddListener(() =>
-            {
-                Get<LevelTogglePause>().Dispatch(true);
-                modalityManager.Add(new AppModalHandle("Prefabs/Popup/Level/PausePanel", IModalMaskType.Masked), true, true);
-                Get<PausePanelModalStarted>().Dispatch();
-            });
-            Get<ShowEndScreen>().AddListener(cause =>
-            {
-                modalityManager.Add(new AppModalHandle("Prefabs/Popup/Level/EndScreen", IModalMaskType.Masked), true, true);
-                Get<EndScreenModalStarted>().Dispatch(cause);
-            });
-            Get<QuitAppModalOpen>().AddListener(() =>
-            {
-                if (!modalityManager.IsModalPresent)
-                {
-                    modalityManager.Add(new AppModalHandle("Prefabs/Popup/Map/QuitAppPopup", IModalMaskType.Masked), true);
-                    Get<QuitAppModalStarted>().Dispatch();
-                }
-            });
-        }
-
-        /// <summary>
         /// Presses the back key in a frame of its own.
         /// </summary>
         private static void PressBack()
@@ -253,7 +225,6 @@ namespace GameTests
         {
             GameDefinitions.selectedCheater = GameDefinitions.Cheaters.TOM;
             PlayLevel("2");
-            JoinPopupsAsTheHud();
             PressBack();
             ModalPopupPausePanel panel = Popup<ModalPopupPausePanel>();
             Assert.Equal(0f, Time.timeScale);
@@ -296,7 +267,6 @@ namespace GameTests
         public void PausePanelTogglesMusicAndSoundAndQuitTakesALifeAndLeavesToTheMap()
         {
             PlayLevel("2");
-            JoinPopupsAsTheHud();
             Get<PausePanelModalOpen>().Dispatch();
             ModalPopupPausePanel panel = Popup<ModalPopupPausePanel>();
             Engine.Frame();
@@ -328,7 +298,6 @@ namespace GameTests
         public void BackKeyOnTheFirstLevelAsksToQuitTheAppAndNoClosesIt()
         {
             PlayLevel("1");
-            JoinPopupsAsTheHud();
             PressBack();
             ModalPopupQuitApp popup = Popup<ModalPopupQuitApp>();
             Assert.Null(Popup<ModalPopupPausePanel>());
@@ -350,7 +319,6 @@ namespace GameTests
         {
             PlayLevel(levelId);
             LevelLoader.doorConfigData = Get<ItemConfigModel>().GetItem("CorridorDoor_Biology");
-            JoinPopupsAsTheHud();
             ((RewardedAds)Get<IRewardedAds>()).ready = false;
             Game.game.hero.invisible = true;
         }
