@@ -47,6 +47,7 @@ public class GameContext : MVCSContext
         injectionBinder.Bind<SignalBoard>().ToSingleton();
         injectionBinder.Bind<ItemServices>().ToSingleton();
         injectionBinder.Bind<EnergySystemService>().ToSingleton();
+        injectionBinder.Bind<TickerService>().ToSingleton();
         injectionBinder.Bind<EventSystemService>().ToSingleton();
         injectionBinder.Bind<InterstitialChecker>().ToSingleton();
         injectionBinder.Bind<OutfitService>().ToSingleton();
@@ -92,6 +93,7 @@ public class GameContext : MVCSContext
         injectionBinder.GetInstance<SignalBoard>();
         injectionBinder.GetInstance<RewardedAdsService>();
         injectionBinder.GetInstance<IBackButtonService>();
+        injectionBinder.GetInstance<EnergySystemService>();
         Application.LoadLevel("TapToPlay");
     }
 }

@@ -19,6 +19,11 @@ namespace TabTale
             return balance;
         }
 
+        public bool SufficientCurrency(Currency currency, int amount)
+        {
+            return GetCurrency(currency).value >= amount;
+        }
+
         public bool IncreaseCurrency(Currency currency, int amount)
         {
             GetCurrency(currency).value += amount;

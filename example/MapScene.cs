@@ -1,0 +1,41 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Example
+{
+    /// <summary>
+    /// The popups about lives: out of lives and asking friends for lives.
+    /// </summary>
+    public static class MapScene
+    {
+        public static void Register()
+        {
+            Engine.RegisterPrefab("Prefabs/Popup/Level/OutOfLivesPopup", BuildOutOfLives);
+            Engine.RegisterPrefab("Prefabs/Popup/Map/AskForLivesPopup", BuildAskForLives);
+        }
+
+        private static Button AddButton(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
+        {
+            Button button = Scenes.AddUI<Button>(name, parent);
+            button.onClick.AddListener(onClick);
+            return button;
+        }
+
+        private static void BuildOutOfLives(GameObject root)
+        {
+            root.AddComponent<Animator>();
+            ModalPopupOutOfLives popup = root.AddComponent<ModalPopupOutOfLives>();
+            popup.timerCounter = Scenes.AddUI<Text>("TimerCounter", root.transform);
+            Button refill = AddButton("RefillButton", root.transform, popup.OnClickHandlerRefillEnergyForHardCurrency);
+            popup.refillHardCurrencyText = Scenes.AddUI<Text>("Cost", refill.transform);
+            popup.fbButton = AddButton("AskForLivesButton", root.transform, popup.OnClickHandlerAskForLives);
+            AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
+        }
+
+        private static void BuildAskForLives(GameObject root)
+        {
+            ModalPopupAskForLives popup = root.AddComponent<ModalPopupAskForLives>();
+            AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
+        }
+    }
+}
