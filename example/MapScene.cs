@@ -4,14 +4,21 @@ using UnityEngine.UI;
 namespace Example
 {
     /// <summary>
-    /// The popups about lives: out of lives and asking friends for lives.
+    /// The map's scene as far as its back key, and the popups about lives: out of lives and asking
+    /// friends for lives.
     /// </summary>
     public static class MapScene
     {
         public static void Register()
         {
+            Engine.RegisterScene("Map", BuildMap);
             Engine.RegisterPrefab("Prefabs/Popup/Level/OutOfLivesPopup", BuildOutOfLives);
             Engine.RegisterPrefab("Prefabs/Popup/Map/AskForLivesPopup", BuildAskForLives);
+        }
+
+        private static void BuildMap()
+        {
+            new GameObject("MapNativeBackHandler").AddComponent<MapNativeBackHandler>();
         }
 
         private static Button AddButton(string name, Transform parent, UnityEngine.Events.UnityAction onClick)

@@ -15,6 +15,22 @@ namespace GameTests
         }
 
         /// <summary>
+        /// Presses the back key in a frame of its own.
+        /// </summary>
+        private static void PressBack()
+        {
+            Engine.Frame();
+            Input.SetKeyDown(KeyCode.Escape);
+            Engine.Frame();
+            Input.SetKeyUp(KeyCode.Escape);
+        }
+
+        private void WaitForLoaded(string scene)
+        {
+            RunUntil(() => Application.loadedLevelName == scene && !LevelLoader.Loader.loadingPanel.gameObject.activeSelf);
+        }
+
+        /// <summary>
         /// As the map does when the player has no lives left.
         /// </summary>
         private ModalPopupOutOfLives OpenOutOfLives()
@@ -102,6 +118,33 @@ namespace GameTests
             TickerService ticker = Get<TickerService>();
             Assert.Equal(4, Get<EnergySystemService>().Energy);
             Assert.InRange(SecondsLeft(ticker.TimerCounter(ticker.EnergyTimerID)), 595, 600);
+        }
+
+        [Fact]
+        public void OnTheMapBackClosesTheTopPopupElseGoesToTheCorridorElsewhereItAsksToQuit()
+        {
+            Launch();
+            LevelLoader.LoadMap();
+            WaitForLoaded("Map");
+
+            ModalPopupOutOfLives popup = OpenOutOfLives();
+            PressBack();
+            Assert.Equal("AnimationOut", popup.GetComponent<Animator>().triggers.Last());
+            Get<OutOfLivesPopupAnimationOutFinished>().Dispatch();
+            Engine.Frame();
+            Assert.False(popup);
+            Assert.False(LevelLoader.Loader.loadingPanel.gameObject.activeSelf);
+
+            PressBack();
+            WaitForLoaded("Corridor");
+
+            // The corridor's scene holds the back handler too.
+            new GameObject("MapNativeBackHandler").AddComponent<MapNativeBackHandler>();
+            int quits = 0;
+            Get<QuitAppModalOpen>().AddListener(() => quits++);
+            PressBack();
+            Assert.Equal(1, quits);
+            Assert.Equal("Corridor", Application.loadedLevelName);
         }
     }
 }
