@@ -23,6 +23,7 @@ namespace Example
             Engine.RegisterScene("MapUI", () => { });
             LevelScene.Register();
             MapPopups.Register();
+            CharacterPopups.Register();
         }
 
         public static T Add<T>(string name, Transform parent) where T : Component

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using TabTale;
 
 /// <summary>
@@ -16,6 +17,8 @@ public class PatronConfigData : IConfigData
     public bool doublePoints;
     public int mealsUntilAngry;
     public int food;
+    public List<AssetData> assets = new List<AssetData>();
+    public List<GenericPropertyData> properties = new List<GenericPropertyData>();
 
     public string GetTableName()
     {
@@ -29,7 +32,7 @@ public class PatronConfigData : IConfigData
 
     public IConfigData Clone()
     {
-        return new PatronConfigData() { id = id, visual = visual, doublePoints = doublePoints, mealsUntilAngry = mealsUntilAngry, food = food };
+        return new PatronConfigData() { id = id, visual = visual, doublePoints = doublePoints, mealsUntilAngry = mealsUntilAngry, food = food, assets = new List<AssetData>(assets), properties = new List<GenericPropertyData>(properties) };
     }
 
     public bool IsBlob()

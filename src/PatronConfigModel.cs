@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using TabTale;
 
 /// <summary>
@@ -5,4 +7,8 @@ using TabTale;
 /// </summary>
 public class PatronConfigModel : ConfigModel<PatronConfigData>
 {
+    public List<PatronConfigData> GetAllPatronConfigs()
+    {
+        return _configs.ToList();
+    }
 }

@@ -10,6 +10,8 @@ public class WatcherConfigData : IConfigData
     public string visualName;
     public List<WeightedItem> normalBeams = new List<WeightedItem>();
     public List<WeightedItem> alertBeams = new List<WeightedItem>();
+    public List<AssetData> assets = new List<AssetData>();
+    public List<GenericPropertyData> properties = new List<GenericPropertyData>();
 
     public string GetTableName()
     {
@@ -23,7 +25,7 @@ public class WatcherConfigData : IConfigData
 
     public IConfigData Clone()
     {
-        return new WatcherConfigData() { id = id, visualName = visualName, normalBeams = new List<WeightedItem>(normalBeams), alertBeams = new List<WeightedItem>(alertBeams) };
+        return new WatcherConfigData() { id = id, visualName = visualName, normalBeams = new List<WeightedItem>(normalBeams), alertBeams = new List<WeightedItem>(alertBeams), assets = new List<AssetData>(assets), properties = new List<GenericPropertyData>(properties) };
     }
 
     public bool IsBlob()

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using TabTale;
 
 /// <summary>
@@ -5,4 +7,8 @@ using TabTale;
 /// </summary>
 public class WatcherConfigModel : ConfigModel<WatcherConfigData>
 {
+    public List<WatcherConfigData> GetAllWatcherConfigs()
+    {
+        return _configs.ToList();
+    }
 }

@@ -7,5 +7,6 @@ namespace TabTale
     {
         public string id;
         public string value;
+        public AssetType assetType;
     }
 }

@@ -13,6 +13,7 @@ namespace TabTale
         public string itemTypeKey;
         public ItemType itemType;
         public string iapConfigId;
+        public int quantity;
         public List<GameElementData> costs = new List<GameElementData>();
         public List<GenericPropertyData> properties = new List<GenericPropertyData>();
         public List<AssetData> assets = new List<AssetData>();
@@ -29,7 +30,7 @@ namespace TabTale
 
         public IConfigData Clone()
         {
-            return new ItemConfigData() { id = id, index = index, category = category, itemTypeKey = itemTypeKey, itemType = itemType, iapConfigId = iapConfigId, costs = new List<GameElementData>(costs), properties = new List<GenericPropertyData>(properties), assets = new List<AssetData>(assets) };
+            return new ItemConfigData() { id = id, index = index, category = category, itemTypeKey = itemTypeKey, itemType = itemType, iapConfigId = iapConfigId, quantity = quantity, costs = new List<GameElementData>(costs), properties = new List<GenericPropertyData>(properties), assets = new List<AssetData>(assets) };
         }
 
         public bool IsBlob()

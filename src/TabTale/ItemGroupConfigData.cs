@@ -8,7 +8,10 @@ namespace TabTale
     public class ItemGroupConfigData : IConfigData
     {
         public string id;
+        public string category;
         public List<string> items = new List<string>();
+        public List<GenericPropertyData> properties = new List<GenericPropertyData>();
+        public List<AssetData> assets = new List<AssetData>();
 
         public string GetTableName()
         {
@@ -22,7 +25,7 @@ namespace TabTale
 
         public IConfigData Clone()
         {
-            return new ItemGroupConfigData() { id = id, items = new List<string>(items) };
+            return new ItemGroupConfigData() { id = id, category = category, items = new List<string>(items), properties = new List<GenericPropertyData>(properties), assets = new List<AssetData>(assets) };
         }
 
         public bool IsBlob()

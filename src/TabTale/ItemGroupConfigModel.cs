@@ -5,5 +5,9 @@ namespace TabTale
     /// </summary>
     public class ItemGroupConfigModel : ConfigModel<ItemGroupConfigData>
     {
+        public ItemGroupConfigData GetGroup(string groupId)
+        {
+            return GetConfig(groupId);
+        }
     }
 }

@@ -11,6 +11,9 @@ namespace TabTale
         [Inject]
         public InventoryStateModel inventoryStateModel { get; set; }
 
+        [Inject]
+        public ItemConfigModel itemConfigModel { get; set; }
+
         public ImagesHolder mapImagesHolder = new ImagesHolder();
         public ImagesHolder levelImagesHolder = new ImagesHolder();
 
@@ -36,6 +39,56 @@ namespace TabTale
         {
             GenericPropertyData property = item.properties.Find(p => p.id == propertyId);
             return property == null ? string.Empty : property.value;
+        }
+
+        /// <summary>
+        /// Shows in the holder a copy of the source object, image and all.
+        /// </summary>
+        public void SetImageDuplicateOnItemHolder(GameObject holder, GameObject source)
+        {
+            Object.Instantiate(source, holder.transform);
+        }
+
+        /// <summary>
+        /// The value of the group's property, or empty when it has none.
+        /// </summary>
+        public string GetPropertyFromItemGroupDataById(ItemGroupConfigData group, string propertyId)
+        {
+            GenericPropertyData property = group.properties.Find(p => p.id == propertyId);
+            return property == null ? string.Empty : property.value;
+        }
+
+        /// <summary>
+        /// The path of the group's asset, or empty when it has none.
+        /// </summary>
+        public string GetAssetFromItemGroupDataById(ItemGroupConfigData group, string assetId)
+        {
+            AssetData asset = group.assets.Find(a => a.id == assetId);
+            return asset == null ? string.Empty : asset.value;
+        }
+
+        /// <summary>
+        /// A power-up's group: its items are levels, bought one after another.
+        /// </summary>
+        public bool isUpgradebale(ItemGroupConfigData group)
+        {
+            return group.category == "Powerup";
+        }
+
+        /// <summary>
+        /// The group's item at the player's level: the next to get, or the last once all are owned.
+        /// </summary>
+        public ItemConfigData GetItemForRefreshOrUnlock(ItemGroupConfigData group)
+        {
+            return itemConfigModel.GetItem(group.items[Mathf.Min(GetLevelOfItem(group), group.items.Count - 1)]);
+        }
+
+        /// <summary>
+        /// The three Summon Tom tokens that unlocking it gives.
+        /// </summary>
+        public void AddTomTokensForTutorial()
+        {
+            AddSummonTom(3);
         }
 
         /// <summary>

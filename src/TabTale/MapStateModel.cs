@@ -1,3 +1,5 @@
+using System.Linq;
+
 namespace TabTale
 {
     /// <summary>
@@ -50,6 +52,40 @@ namespace TabTale
         {
             _data.unlockedDoorsInCorridor.Add(doorId);
             Save();
+        }
+
+        /// <summary>
+        /// Marks a gift's group as unlocked.
+        /// </summary>
+        public void AddToUnlocked(string groupId)
+        {
+            _data.unlocked.Add(groupId);
+            Save();
+        }
+
+        /// <summary>
+        /// Records that the door's graduation caps were picked up.
+        /// </summary>
+        public void AddToPickedHardCurrenciesForDoors(string doorId)
+        {
+            _data.pickedHardCurrenciesForDoors.Add(doorId);
+            Save();
+        }
+
+        /// <summary>
+        /// Whether the map's pin has finished its walk to the level: the level is passed.
+        /// </summary>
+        public bool IsFinishedPinAnimation(int levelIndex)
+        {
+            return _data.levelsWithFinishedPinAnimation.Contains(levelIndex);
+        }
+
+        /// <summary>
+        /// The furthest level the pin has reached, 0 for none.
+        /// </summary>
+        public int GetLastLevelIndexWithFinishedPinAnim()
+        {
+            return _data.levelsWithFinishedPinAnimation.Count == 0 ? 0 : _data.levelsWithFinishedPinAnimation.Max();
         }
 
         public bool IsFreeReviveUsedInLevel(string levelId)

@@ -1,5 +1,5 @@
 // Stand-in for the analytics SDK's item of a transaction or reward.
-namespace TabTale.Analytics
+namespace TabTale
 {
     public class TransactionItemData
     {

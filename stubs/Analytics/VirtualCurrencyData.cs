@@ -1,5 +1,5 @@
 // Stand-in for the analytics SDK's virtual currency of a transaction or reward.
-namespace TabTale.Analytics
+namespace TabTale
 {
     public class VirtualCurrencyData
     {

@@ -185,6 +185,14 @@ namespace UnityEngine
             return (T)(object)GetComponent(typeof(T));
         }
 
+        /// <summary>
+        /// The first component whose class has the given name.
+        /// </summary>
+        public Component GetComponent(string type)
+        {
+            return m_Components.Find(c => c.GetType().Name == type);
+        }
+
         public Component[] GetComponents(Type type)
         {
             return m_Components.FindAll(c => type.IsInstanceOfType(c)).ToArray();

@@ -1,0 +1,19 @@
+using strange.extensions.signal.impl;
+
+// The yearbook: its opening, and its out clip's end
+public class ModalYearBookStarted : Signal { }
+public class ModalYearBookOutFinished : Signal { }
+
+// Select hero: its opening, and its out clip's end
+public class ModalSelectHeroPopupStarted : Signal { }
+public class ModalSelectHeroPopupAnimationOutFinished : Signal { }
+
+// The unlock popup: opened with (open the pre-level after, the gift's group, the level, the door's
+// item for a graduation-cap reward); its clips' ends and the gift box's open clip's end
+public class UnlockPopupModalStarted : Signal<bool, string, LevelStation, string> { }
+public class UnlockPopupAnimationOutFinished : Signal { }
+public class UnlocGiftBoxAnimOpenFinished : Signal { }
+public class PlaySoundInAnimation : Signal { }
+public class OpenPreLevelPopup : Signal<LevelStation> { }
+public class TutorialPowerupActivated : Signal<bool> { }
+public class NewStuffUnlocked : Signal<string> { }
