@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using TabTale;
 using UnityEngine;
@@ -101,6 +102,60 @@ namespace GameTests
             Assert.Equal(GameDefinitions.Cheaters.NONE, GameDefinitions.selectedCheater);
             Assert.False(Get<InventoryStateModel>().HasItem("CostumeClassicTom"));
             Assert.False(Get<InventoryStateModel>().HasItem("CostumeTaffyClassic"));
+        }
+    
+        /// <summary>
+        /// The yearbook's rows in the list's order, each row's entry.
+        /// </summary>
+        private static List<AllCharactersProperty> Entries(ModalAllCharactersPopUp popup)
+        {
+            return popup.listOfItemsObj.GetComponentsInChildren<AllCharactersProperty>(true).ToList();
+        }
+
+        private static string Shown(AllCharactersProperty entry)
+        {
+            GameObject image = entry.IconImgHolder.activeSelf ? entry.IconImgHolder : entry.UnlockImgHolder;
+            return image.GetComponent<Image>().sprite.name;
+        }
+
+        [Fact]
+        public void YearbookListsStudentsAndTeachersInUnlockOrderLockedUntilTheirLevelIsPassed()
+        {
+            // The map's pin has walked past level 1 and not level 2.
+            PlayerPrefs.SetString("mapState", "{\"levelsWithFinishedPinAnimation\":[0,1]}");
+            Launch();
+
+            // As the map's yearbook button does.
+            Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/AllCharactersPopUp", IModalMaskType.Masked), true, true);
+            Get<ModalYearBookStarted>().Dispatch();
+            Engine.RunFor(0.5f);
+            ModalAllCharactersPopUp popup = Object.FindObjectOfType<ModalAllCharactersPopUp>();
+            Assert.Equal(new[] { "AnimationIn" }, popup.GetComponent<Animator>().triggers);
+            Assert.Equal("Students", LastEvent("yearbook").parameters["yearbookName"]);
+            Assert.Equal(new[] { "cheerleader", "nerd_locked" }, Entries(popup).Select(Shown));
+            Assert.Equal("CHEERLEADER", popup.titleContainer.text);
+            Assert.Equal("Her double portions count twice.", popup.desriptionContainer.text);
+            Assert.Equal("cheerleader", Shown(popup.itemContainer.GetComponentInChildren<AllCharactersProperty>()));
+
+            Entries(popup)[1].GetComponent<Button>().onClick.Invoke();
+            Assert.Equal("???", popup.titleContainer.text);
+            Assert.Equal("Pass level 3 to meet this student.", popup.desriptionContainer.text);
+
+            popup.watcherButton.onClick.Invoke();
+            Engine.Frames(3);
+            Assert.False(popup.watcherButton.interactable);
+            Assert.Equal("Teachers", LastEvent("yearbook").parameters["yearbookName"]);
+            Assert.Equal(new[] { "principal", "jon_locked" }, Entries(popup).Select(Shown));
+            Assert.Equal("PRINCIPAL", popup.titleContainer.text);
+            Assert.Equal("principal", Shown(popup.itemContainer.GetComponentInChildren<AllCharactersProperty>()));
+            Assert.Equal(1, popup.itemContainer.transform.childCount);
+
+            Tap(popup, "CloseButton");
+            Engine.Frames(2);
+            Assert.Equal("AnimationOut", popup.GetComponent<Animator>().triggers.Last());
+            Get<ModalYearBookOutFinished>().Dispatch();
+            Engine.Frame();
+            Assert.False(Get<IModalityManager>().IsModalPresent);
         }
     }
 }
