@@ -514,8 +514,8 @@ public class ModalUnlockPopup : BaseModalView, IBackButtonListener
             return null;
         }
 
-        _startingUnlockItemInCalculation = itemConfigModel.GetItem(unlockItemId);
-        // Resets quantity on the config item returned by the model before summing.
+        _startingUnlockItemInCalculation = (ItemConfigData)itemConfigModel.GetItem(unlockItemId).Clone();
+        // Resets quantity on a copy of the config item before summing; each entry adds the config's own.
         _startingUnlockItemInCalculation.quantity = 0;
 
         for (int i = 0; i < _unlockDoorConfigData.properties.Count; i++)

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using Example;
+using LitJson;
 using TabTale;
 using UnityEngine;
 using UnityEngine.UI;
@@ -155,6 +157,135 @@ namespace GameTests
             Assert.Equal("AnimationOut", popup.GetComponent<Animator>().triggers.Last());
             Get<ModalYearBookOutFinished>().Dispatch();
             Engine.Frame();
+            Assert.False(Get<IModalityManager>().IsModalPresent);
+        }
+    
+        /// <summary>
+        /// As the map does for a level's gift box (no door) or a door's graduation-cap reward.
+        /// </summary>
+        private ModalUnlockPopup OpenUnlock(bool openPreLevel, string groupId, LevelStation station, string doorId = "")
+        {
+            Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/UnlockPopup", IModalMaskType.Masked), true, false);
+            Get<UnlockPopupModalStarted>().Dispatch(openPreLevel, groupId, station, doorId);
+            Engine.Frame();
+            return Object.FindObjectOfType<ModalUnlockPopup>();
+        }
+
+        private static LevelStation StationWithGift()
+        {
+            LevelStation station = new GameObject("LevelStation").AddComponent<LevelStation>();
+            station.unlockGiftBox = Scenes.Child("UnlockGiftBox", station.transform);
+            return station;
+        }
+
+        /// <summary>
+        /// The popup's out clip ends.
+        /// </summary>
+        private void UnlockOutEnds()
+        {
+            Get<UnlockPopupAnimationOutFinished>().Dispatch();
+            Engine.Frame();
+        }
+
+        private static MapStateData SavedMap()
+        {
+            return JsonMapper.ToObject<MapStateData>(PlayerPrefs.GetString("mapState"));
+        }
+
+        [Fact]
+        public void AGiftBoxOpensOnTheFirstTapShowsItsPowerupAndTheSecondTapUnlocksIt()
+        {
+            Launch();
+            LevelStation station = StationWithGift();
+            List<string> unlocked = new List<string>();
+            Get<NewStuffUnlocked>().AddListener(unlocked.Add);
+            LevelStation preLevelAt = null;
+            Get<OpenPreLevelPopup>().AddListener(s => preLevelAt = s);
+
+            ModalUnlockPopup popup = OpenUnlock(true, "Timefreeze", station);
+            Animator animator = popup.GetComponent<Animator>();
+            Animator box = popup.giftBox.GetComponent<Animator>();
+            Assert.Equal(new[] { "AnimationIn" }, animator.triggers);
+            Assert.Equal(new[] { "AnimationIn" }, box.triggers);
+            Assert.True(popup.bigTap.gameObject.activeSelf);
+
+            // A tap as the popup comes in is not taken.
+            Tap(popup, "TapArea");
+            Assert.Equal(new[] { "AnimationIn" }, box.triggers);
+
+            Engine.RunFor(0.7f);
+            Tap(popup, "TapArea");
+            Assert.Equal("AnimationOut", box.triggers.Last());
+            Assert.False(popup.bigTap.gameObject.activeSelf);
+            Get<UnlocGiftBoxAnimOpenFinished>().Dispatch();
+            Assert.Equal("NEW POWERUP!", popup.topTitle.text);
+            Assert.Equal("TIME FREEZE", popup.descTitle.text);
+            Assert.Equal("Stops the clock while you eat.", popup.description.text);
+            Assert.Equal("timefreeze", popup.imageHolder.GetComponent<Image>().sprite.name);
+            Assert.False(popup.tapToContinue.gameObject.activeSelf);
+
+            // Too soon after the box opened: still showing.
+            Tap(popup, "TapArea");
+            Assert.Equal("AnimationIn", animator.triggers.Last());
+
+            Engine.RunFor(2.1f);
+            Assert.True(popup.tapToContinue.gameObject.activeSelf);
+            Tap(popup, "TapArea");
+            Assert.Equal("AnimationOut", animator.triggers.Last());
+            Assert.False(station.unlockGiftBox.activeSelf);
+            Assert.Empty(unlocked);
+
+            UnlockOutEnds();
+            Assert.Equal(new[] { "Timefreeze" }, unlocked);
+            Assert.Equal(new[] { "Timefreeze" }, SavedMap().unlocked);
+            Assert.True(station.unlockSeen);
+            Assert.Same(station, preLevelAt);
+            Assert.False(Get<InventoryStateModel>().HasItem("Timefreeze_1"));
+            Assert.False(Get<IModalityManager>().IsModalPresent);
+        }
+
+        [Fact]
+        public void AGiftThatIsNoUpgradeGrantsItsItemAndTheTutorialPowerupHoldsThePreLevelBack()
+        {
+            Launch();
+            LevelStation station = StationWithGift();
+            bool preLevelOpened = false;
+            Get<OpenPreLevelPopup>().AddListener(s => preLevelOpened = true);
+
+            ModalUnlockPopup popup = OpenUnlock(true, "SummonTom", station);
+            Get<TutorialPowerupActivated>().Dispatch(true);
+            Engine.RunFor(0.7f);
+            Tap(popup, "TapArea");
+            Get<UnlocGiftBoxAnimOpenFinished>().Dispatch();
+            Engine.RunFor(2.1f);
+            Tap(popup, "TapArea");
+            UnlockOutEnds();
+
+            Assert.Equal(3, Get<InventoryStateModel>().GetQuantity("SummonTom"));
+            Assert.False(preLevelOpened);
+        }
+
+        [Fact]
+        public void ADoorsGraduationCapRewardAddsTheCapsOfItsGroupsOnClose()
+        {
+            Launch();
+            CurrencyStateModel currency = Get<CurrencyStateModel>();
+
+            ModalUnlockPopup popup = OpenUnlock(false, "", StationWithGift(), "CorridorDoor_Chemistry");
+            Assert.Equal("NEW CLASS!", popup.topTitle.text);
+            Assert.Equal("Your graduation caps open the chemistry class.", popup.descriptionGradCap.text);
+            Assert.True(popup.descriptionGradCap.gameObject.activeSelf);
+            Assert.False(popup.description.gameObject.activeSelf);
+            Assert.False(popup.BoxHolder.activeSelf);
+            Assert.Equal("graduation_cap", popup.imageHolder.GetComponent<Image>().sprite.name);
+            Assert.Equal(0, currency.GetCurrency(Currency.HARD).value);
+
+            Tap(popup, "TapArea");
+            Assert.Equal("AnimationOut", popup.GetComponent<Animator>().triggers.Last());
+            UnlockOutEnds();
+            Assert.Equal(10, currency.GetCurrency(Currency.HARD).value);
+            Assert.Equal(10, Get<InventoryStateModel>().GetQuantity("GraduationCap"));
+            Assert.Equal(new[] { "CorridorDoor_Chemistry" }, SavedMap().pickedHardCurrenciesForDoors);
             Assert.False(Get<IModalityManager>().IsModalPresent);
         }
     }
