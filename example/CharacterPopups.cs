@@ -18,13 +18,6 @@ namespace Example
             Engine.RegisterPrefab("Prefabs/Popup/Map/UnlockPopup", BuildUnlock);
         }
 
-        private static Button AddButton(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
-        {
-            Button button = Scenes.AddUI<Button>(name, parent);
-            button.onClick.AddListener(onClick);
-            return button;
-        }
-
         /// <summary>
         /// The yearbook: the students' and teachers' tabs with their titles, the scrolled list
         /// whose first row "item" is the template of the others, the detail pane and its texts.
@@ -33,10 +26,10 @@ namespace Example
         {
             root.AddComponent<Animator>();
             ModalAllCharactersPopUp popup = root.AddComponent<ModalAllCharactersPopUp>();
-            popup.patronButton = AddButton("StudentsTab", root.transform, popup.OnClickTabStudents);
+            popup.patronButton = Scenes.AddButton("StudentsTab", root.transform, popup.OnClickTabStudents);
             popup.patronTitleEnable = Scenes.AddUI<Text>("TitleEnabled", popup.patronButton.transform);
             popup.patronTitleDisable = Scenes.AddUI<Text>("TitleDisabled", popup.patronButton.transform);
-            popup.watcherButton = AddButton("TeachersTab", root.transform, popup.OnClickTabTeachers);
+            popup.watcherButton = Scenes.AddButton("TeachersTab", root.transform, popup.OnClickTabTeachers);
             popup.watcherTitleEnable = Scenes.AddUI<Text>("TitleEnabled", popup.watcherButton.transform);
             popup.watcherTitleDisable = Scenes.AddUI<Text>("TitleDisabled", popup.watcherButton.transform);
 
@@ -49,7 +42,7 @@ namespace Example
             popup.itemContainer = Scenes.AddUI<RectTransform>("SelectedCharacter", root.transform, 400f, 400f).gameObject;
             popup.titleContainer = Scenes.AddUI<Text>("SelectedName", root.transform);
             popup.desriptionContainer = Scenes.AddUI<Text>("SelectedDescription", root.transform);
-            AddButton("CloseButton", root.transform, popup.OnClickClose);
+            Scenes.AddButton("CloseButton", root.transform, popup.OnClickClose);
         }
 
         /// <summary>
@@ -68,8 +61,8 @@ namespace Example
         {
             root.AddComponent<Animator>();
             ModalSelectHeroPopup popup = root.AddComponent<ModalSelectHeroPopup>();
-            AddButton("TomButton", root.transform, popup.OnClickHandlerTom);
-            AddButton("TammyButton", root.transform, popup.OnClickHandlerTammy);
+            Scenes.AddButton("TomButton", root.transform, popup.OnClickHandlerTom);
+            Scenes.AddButton("TammyButton", root.transform, popup.OnClickHandlerTammy);
         }
 
         /// <summary>
@@ -97,7 +90,7 @@ namespace Example
             popup.tapToContinue.gameObject.SetActive(false);
             popup.graduatingCapElements = new List<GameObject>() { popup.descriptionGradCap.gameObject };
             popup.regularElements = new List<GameObject>() { popup.description.gameObject };
-            AddButton("TapArea", root.transform, popup.OnTapHandler);
+            Scenes.AddButton("TapArea", root.transform, popup.OnTapHandler);
         }
     }
 }

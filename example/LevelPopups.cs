@@ -32,13 +32,6 @@ namespace Example
             notification.iconImage = Scenes.AddUI<Image>("Icon", notification.transform);
         }
 
-        private static Button AddButton(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
-        {
-            Button button = Scenes.AddUI<Button>(name, parent);
-            button.onClick.AddListener(onClick);
-            return button;
-        }
-
         /// <summary>
         /// The social part: the friends' leaderboard, or the invitation to log in with its rewards.
         /// </summary>
@@ -95,8 +88,8 @@ namespace Example
             popup.levelFriendsLeaderboardView = AddLeaderboard(popup.bottomPart);
             popup.notConnectedPart = AddNotConnectedPart("NotConnectedPart", popup.bottomPart);
 
-            popup.startButton = AddButton("StartButton", t, popup.OnClickHandlerStart);
-            popup.closeButton = AddButton("CloseButton", t, popup.OnClickHandlerClosePreLevel);
+            popup.startButton = Scenes.AddButton("StartButton", t, popup.OnClickHandlerStart);
+            popup.closeButton = Scenes.AddButton("CloseButton", t, popup.OnClickHandlerClosePreLevel);
             popup.startButton.interactable = false;
             popup.closeButton.interactable = false;
         }
@@ -106,7 +99,7 @@ namespace Example
             ModalPopupPrelevelBooster booster = root.AddComponent<ModalPopupPrelevelBooster>();
             Transform t = root.transform;
             root.AddComponent<Animator>();
-            AddButton("Background", t, booster.OnClickBackground);
+            Scenes.AddButton("Background", t, booster.OnClickBackground);
             booster.Titletext = Scenes.AddUI<Text>("Title", t);
             booster.IconHolder = Scenes.AddUI<Image>("Icon", t);
             booster.tom_icon = Resources.Load<Sprite>("tom_icon");
@@ -114,10 +107,10 @@ namespace Example
             booster.Fill = Scenes.AddUI<Image>("Fill", t);
             booster.Counter = Scenes.AddUI<Text>("Counter", t);
             booster.coinBoxAmount = Scenes.AddUI<Text>("CoinBoxAmount", t);
-            booster.WatchVideo = AddButton("WatchVideoButton", t, booster.OnClickHandlerWatch);
-            Button buy = AddButton("BuyForCoinsButton", t, booster.OnClickHandlerBuyForCoins);
+            booster.WatchVideo = Scenes.AddButton("WatchVideoButton", t, booster.OnClickHandlerWatch);
+            Button buy = Scenes.AddButton("BuyForCoinsButton", t, booster.OnClickHandlerBuyForCoins);
             booster.coinButtonPriceAmount = Scenes.AddUI<Text>("Price", buy.transform);
-            AddButton("CloseButton", t, booster.OnClickClose);
+            Scenes.AddButton("CloseButton", t, booster.OnClickClose);
         }
 
         private static void BuildPausePanel(GameObject root)
@@ -127,14 +120,14 @@ namespace Example
             root.AddComponent<Animator>();
             panel.tomPauseImage = Scenes.AddUI<Image>("TomPauseImage", t).gameObject;
             panel.tammyPauseImage = Scenes.AddUI<Image>("TammyPauseImage", t).gameObject;
-            AddButton("ResumeButton", t, panel.OnClickHandlerResume).interactable = false;
-            AddButton("QuitButton", t, panel.OnClickHandlerQuit).interactable = false;
+            Scenes.AddButton("ResumeButton", t, panel.OnClickHandlerResume).interactable = false;
+            Scenes.AddButton("QuitButton", t, panel.OnClickHandlerQuit).interactable = false;
 
-            Button music = AddButton("MusicButton", t, panel.OnClickHandlerToggleMusic);
+            Button music = Scenes.AddButton("MusicButton", t, panel.OnClickHandlerToggleMusic);
             music.interactable = false;
             panel.musicButtonBg = music.gameObject.AddComponent<Image>();
             panel.musicButtonIcon = Scenes.AddUI<Image>("Icon", music.transform);
-            Button sound = AddButton("SoundButton", t, panel.OnClickHandlerToggleSound);
+            Button sound = Scenes.AddButton("SoundButton", t, panel.OnClickHandlerToggleSound);
             sound.interactable = false;
             panel.soundButtonBg = sound.gameObject.AddComponent<Image>();
             panel.soundButtonIcon = Scenes.AddUI<Image>("Icon", sound.transform);
@@ -162,8 +155,8 @@ namespace Example
         {
             ModalPopupQuitApp popup = root.AddComponent<ModalPopupQuitApp>();
             root.AddComponent<Animator>();
-            AddButton("OkButton", root.transform, popup.OnClickHandlerOkButton);
-            AddButton("NoButton", root.transform, popup.OnClickHandlerNoButton);
+            Scenes.AddButton("OkButton", root.transform, popup.OnClickHandlerOkButton);
+            Scenes.AddButton("NoButton", root.transform, popup.OnClickHandlerNoButton);
         }
 
         /// <summary>
@@ -199,8 +192,8 @@ namespace Example
             screen.winGrade = Scenes.AddUI<Text>("Grade", win);
             RectTransform coins = Scenes.AddUI<RectTransform>("Coins", win);
             screen.earnedCoinsText = Scenes.AddUI<Text>("EarnedCoins", coins);
-            AddButton("NextButton", win, screen.OnClickHandlerNextLevel);
-            AddButton("RestartButton", win, screen.OnClickHandlerRestart);
+            Scenes.AddButton("NextButton", win, screen.OnClickHandlerNextLevel);
+            Scenes.AddButton("RestartButton", win, screen.OnClickHandlerRestart);
 
             screen.loseTopPart = Scenes.AddUI<RectTransform>("LoseTopPart", t).gameObject;
             Transform lose = screen.loseTopPart.transform;
@@ -214,10 +207,10 @@ namespace Example
             RectTransform objective2 = Scenes.AddUI<RectTransform>("Objective2", lose);
             screen.loseObjective2Text = Scenes.AddUI<Text>("Text", objective2);
             screen.loseObjective2CheckmarkImage = Scenes.AddUI<Image>("Checkmark", objective2);
-            AddButton("RetryButton", lose, screen.OnClickHandlerRetry);
-            AddButton("ExitButton", lose, screen.OnClickHandlerExit);
+            Scenes.AddButton("RetryButton", lose, screen.OnClickHandlerRetry);
+            Scenes.AddButton("ExitButton", lose, screen.OnClickHandlerExit);
 
-            AddButton("CloseButton", t, screen.OnClickHandlerCloseButton);
+            Scenes.AddButton("CloseButton", t, screen.OnClickHandlerCloseButton);
 
             screen.bottomPart = Scenes.AddUI<RectTransform>("BottomPart", t, 1080f, 480f);
             Transform bottom = screen.bottomPart;
@@ -226,9 +219,9 @@ namespace Example
             screen.inviteFriendsButton = Scenes.AddUI<RectTransform>("InviteFriendsButton", screen.connectedPart);
             screen.notConnectedPart = AddNotConnectedPart("NotConnectedPart", bottom);
             screen.notConnectedPartWithCrossPromotion = AddNotConnectedPart("NotConnectedPartWithCrossPromotion", bottom);
-            Button crossPromotion = AddButton("CrossPromotion", bottom, screen.OnClickHandlerGetCheatingTom4);
+            Button crossPromotion = Scenes.AddButton("CrossPromotion", bottom, screen.OnClickHandlerGetCheatingTom4);
             screen.crossPromotionImage = Scenes.AddUI<RawImage>("Image", crossPromotion.transform);
-            Button crossPromotionWide = AddButton("CrossPromotionWide", bottom, screen.OnClickHandlerGetCheatingTom4);
+            Button crossPromotionWide = Scenes.AddButton("CrossPromotionWide", bottom, screen.OnClickHandlerGetCheatingTom4);
             screen.crossPromotionImageWide = Scenes.AddUI<RawImage>("Image", crossPromotionWide.transform);
         }
 
@@ -236,7 +229,7 @@ namespace Example
         {
             MysteryBoxRewardView view = root.AddComponent<MysteryBoxRewardView>();
             view.rewardText = Scenes.AddUI<Text>("RewardText", root.transform);
-            AddButton("CloseButton", root.transform, view.OnClickHandlerClose);
+            Scenes.AddButton("CloseButton", root.transform, view.OnClickHandlerClose);
         }
     }
 }

@@ -18,21 +18,14 @@ namespace Example
             Engine.RegisterPrefab("Prefabs/Popup/StoryIntro", BuildStoryIntro);
         }
 
-        private static Button AddButton(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
-        {
-            Button button = Scenes.AddUI<Button>(name, parent);
-            button.onClick.AddListener(onClick);
-            return button;
-        }
-
         private static void BuildRateUs(GameObject root)
         {
             root.AddComponent<Animator>();
             ModalPopupRateUs popup = root.AddComponent<ModalPopupRateUs>();
             popup.NeverShowToggle = Scenes.AddUI<Toggle>("NeverShowToggle", root.transform);
-            AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
-            AddButton("LaterButton", root.transform, popup.OnLaterClicked);
-            AddButton("RateButton", root.transform, popup.OnRateUsClicked);
+            Scenes.AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
+            Scenes.AddButton("LaterButton", root.transform, popup.OnLaterClicked);
+            Scenes.AddButton("RateButton", root.transform, popup.OnRateUsClicked);
         }
 
         /// <summary>
@@ -46,13 +39,13 @@ namespace Example
             popup.scrollRect = Scenes.AddUI<ScrollRect>("ScrollView", root.transform, 600f, 800f);
             popup.contentMessage = Scenes.AddUI<RectTransform>("Messages", popup.scrollRect.transform);
             popup.contentPrizes = Scenes.AddUI<RectTransform>("Prizes", popup.scrollRect.transform);
-            popup.tabMessagesEnabled = AddButton("MessagesTabEnabled", root.transform, popup.OnClickHandlerMessages).gameObject;
+            popup.tabMessagesEnabled = Scenes.AddButton("MessagesTabEnabled", root.transform, popup.OnClickHandlerMessages).gameObject;
             popup.tabMessagesDisabled = Scenes.AddUI<Image>("MessagesTabDisabled", root.transform).gameObject;
-            popup.tabPrizesEnabled = AddButton("PrizesTabEnabled", root.transform, popup.OnClickHandlerPrizes).gameObject;
+            popup.tabPrizesEnabled = Scenes.AddButton("PrizesTabEnabled", root.transform, popup.OnClickHandlerPrizes).gameObject;
             popup.tabPrizesDisabled = Scenes.AddUI<Image>("PrizesTabDisabled", root.transform).gameObject;
             popup.checkAll = Scenes.Child("CheckAll", root.transform);
             popup.sendButton = Scenes.AddUI<Button>("SendButton", root.transform).gameObject;
-            AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
+            Scenes.AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
 
             MessagesListView list = popup.scrollRect.gameObject.AddComponent<MessagesListView>();
             list.scrollRect = popup.scrollRect;
@@ -74,7 +67,7 @@ namespace Example
             root.AddComponent<Animator>();
             ModalPopupReadMessage popup = root.AddComponent<ModalPopupReadMessage>();
             Scenes.AddUI<Text>("Text", root.transform);
-            AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
+            Scenes.AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
         }
 
         /// <summary>
@@ -99,7 +92,7 @@ namespace Example
                 intro.frameHolder.Add(holder);
                 intro.animateHolder.Add(holder.gameObject.AddComponent<Animator>());
             }
-            AddButton("SkipButton", root.transform, intro.OnSkipButtonClick);
+            Scenes.AddButton("SkipButton", root.transform, intro.OnSkipButtonClick);
         }
     }
 }

@@ -42,6 +42,16 @@ namespace Example
         }
 
         /// <summary>
+        /// A UI button that calls the handler when tapped.
+        /// </summary>
+        public static Button AddButton(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
+        {
+            Button button = AddUI<Button>(name, parent);
+            button.onClick.AddListener(onClick);
+            return button;
+        }
+
+        /// <summary>
         /// A UI object with a RectTransform of the given size.
         /// </summary>
         public static T AddUI<T>(string name, Transform parent, float width = 100f, float height = 100f) where T : Component

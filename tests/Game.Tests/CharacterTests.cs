@@ -15,22 +15,6 @@ namespace GameTests
     /// </summary>
     public class CharacterTests : GameTest
     {
-        private static void Tap(Component popup, string button)
-        {
-            popup.transform.Find(button).GetComponent<Button>().onClick.Invoke();
-        }
-
-        /// <summary>
-        /// Presses the back key in a frame of its own.
-        /// </summary>
-        private static void PressBack()
-        {
-            Engine.Frame();
-            Input.SetKeyDown(KeyCode.Escape);
-            Engine.Frame();
-            Input.SetKeyUp(KeyCode.Escape);
-        }
-
         /// <summary>
         /// As the map does at the select-hero level.
         /// </summary>

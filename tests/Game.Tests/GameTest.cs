@@ -95,6 +95,25 @@ namespace GameTests
             Assert.Equal(Game.State.PLAYING, Game.game.state);
         }
 
+        /// <summary>
+        /// Taps the popup's button of the given path.
+        /// </summary>
+        protected static void Tap(Component popup, string button)
+        {
+            popup.transform.Find(button).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        }
+
+        /// <summary>
+        /// Presses the back key in a frame of its own.
+        /// </summary>
+        protected static void PressBack()
+        {
+            Engine.Frame();
+            Input.SetKeyDown(KeyCode.Escape);
+            Engine.Frame();
+            Input.SetKeyUp(KeyCode.Escape);
+        }
+
         protected static List<Patron> Students()
         {
             return new List<Patron>(Object.FindObjectsOfType<Patron>());

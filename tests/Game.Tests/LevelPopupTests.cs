@@ -48,17 +48,6 @@ namespace GameTests
             get { return Get<CurrencyStateModel>().GetCurrency(Currency.SOFT).value; }
         }
 
-        /// <summary>
-        /// Presses the back key in a frame of its own.
-        /// </summary>
-        private static void PressBack()
-        {
-            Engine.Frame();
-            Input.SetKeyDown(KeyCode.Escape);
-            Engine.Frame();
-            Input.SetKeyUp(KeyCode.Escape);
-        }
-
         private static ModalBoosterNotification Notice()
         {
             return GameObject.Find("Canvas").transform.Find("BoosterNotification").GetComponent<ModalBoosterNotification>();

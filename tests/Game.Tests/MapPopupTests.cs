@@ -10,11 +10,6 @@ namespace GameTests
 {
     public class MapPopupTests : GameTest
     {
-        private static void Tap(Component popup, string button)
-        {
-            popup.transform.Find(button).GetComponent<Button>().onClick.Invoke();
-        }
-
         private static KeyValuePair<RateUsDialogResult, bool> Result(RateUsDialogResult result, bool neverShow)
         {
             return new KeyValuePair<RateUsDialogResult, bool>(result, neverShow);
