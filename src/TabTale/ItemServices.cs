@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -37,7 +38,12 @@ namespace TabTale
         /// </summary>
         public string GetPropertyFromItemDataById(ItemConfigData item, string propertyId)
         {
-            GenericPropertyData property = item.properties.Find(p => p.id == propertyId);
+            return PropertyValue(item.properties, propertyId);
+        }
+
+        private static string PropertyValue(List<GenericPropertyData> properties, string propertyId)
+        {
+            GenericPropertyData property = properties.Find(p => p.id == propertyId);
             return property == null ? string.Empty : property.value;
         }
 
@@ -54,8 +60,7 @@ namespace TabTale
         /// </summary>
         public string GetPropertyFromItemGroupDataById(ItemGroupConfigData group, string propertyId)
         {
-            GenericPropertyData property = group.properties.Find(p => p.id == propertyId);
-            return property == null ? string.Empty : property.value;
+            return PropertyValue(group.properties, propertyId);
         }
 
         /// <summary>
