@@ -267,8 +267,8 @@ namespace GameTests
             Tap(popup, "TapArea");
             Assert.Equal("AnimationOut", popup.GetComponent<Animator>().triggers.Last());
             UnlockOutEnds();
-            Assert.Equal(10, currency.GetCurrency(Currency.HARD).value);
-            Assert.Equal(10, Get<InventoryStateModel>().GetQuantity("GraduationCap"));
+            Assert.Equal(2, currency.GetCurrency(Currency.HARD).value);
+            Assert.Equal(2, Get<InventoryStateModel>().GetQuantity("GraduationCap"));
             Assert.Equal(new[] { "CorridorDoor_Chemistry" }, SavedMap().pickedHardCurrenciesForDoors);
             Assert.False(Get<IModalityManager>().IsModalPresent);
         }
