@@ -24,6 +24,7 @@ namespace Example
             LevelScene.Register();
             MapPopups.Register();
             MapScene.Register();
+            CharacterPopups.Register();
         }
 
         public static T Add<T>(string name, Transform parent) where T : Component
@@ -39,6 +40,16 @@ namespace Example
                 go.transform.SetParent(parent, false);
             }
             return go;
+        }
+
+        /// <summary>
+        /// A UI button that calls the handler when tapped.
+        /// </summary>
+        public static Button AddButton(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
+        {
+            Button button = AddUI<Button>(name, parent);
+            button.onClick.AddListener(onClick);
+            return button;
         }
 
         /// <summary>
