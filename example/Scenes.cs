@@ -17,12 +17,11 @@ namespace Example
             Engine.RegisterScene(First, BuildStart);
             Engine.RegisterScene("TapToPlay", BuildTapToPlay);
             Engine.RegisterScene("Load", () => { });
-            Engine.RegisterScene("Corridor", () => { });
-            Engine.RegisterScene("CorridorUI", () => { });
             Engine.RegisterScene("Map", () => { });
             Engine.RegisterScene("MapUI", () => { });
             LevelScene.Register();
             MapPopups.Register();
+            CorridorScene.Register();
         }
 
         public static T Add<T>(string name, Transform parent) where T : Component

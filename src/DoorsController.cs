@@ -1,17 +1,13 @@
 using System;
-using Zenject;
 using TabTale;
 using System.Linq;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using GameDataEditor;
-using SmartLocalization;
 using LitJson;
 using UnityEngine;
 using System.Xml.Serialization;
 using System.Xml.Xsl;
 using System.Linq.Expressions;
-using TabTale.GenStateMachine;
 
 /// <summary>
 /// Corridor of doors. The view slides along x by DoorsOffset per door, and each door is entered by

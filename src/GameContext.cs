@@ -59,6 +59,8 @@ public class GameContext : MVCSContext
         injectionBinder.Bind<IGameDB>().To<GameDB>().ToSingleton();
         injectionBinder.Bind<RewardedAdsService>().ToSingleton();
         injectionBinder.Bind<GeneralServices>().ToSingleton();
+        injectionBinder.Bind<IStoreManager>().Bind<StoreManager>().To<StoreManager>().ToSingleton();
+        injectionBinder.Bind<RewardService>().ToSingleton();
         injectionBinder.Bind<MysteryBoxData>();
 
         // Stand-ins for outside services
@@ -72,14 +74,16 @@ public class GameContext : MVCSContext
         injectionBinder.Bind<MessagesService>().ToSingleton();
         injectionBinder.Bind<NetworkCheck>().ToSingleton();
         injectionBinder.Bind<IRateUsService>().To<RateUsService>().ToSingleton();
-        injectionBinder.Bind<IStoreManager>().Bind<StoreManager>().To<StoreManager>().ToSingleton();
+        injectionBinder.Bind<IBillingService>().To<BillingService>().ToSingleton();
         injectionBinder.Bind<ISocialNetworkService>().To<SocialNetworkService>().ToSingleton();
+        injectionBinder.Bind<SocialNetworkLoginCompletedSignal>().ToSingleton();
         injectionBinder.Bind<RemoteImageService>().ToSingleton();
 
         // Commands
         commandBinder.Bind<MatchStartedSignal>().To<MatchStartedCommand>();
         commandBinder.Bind<MatchEndedSignal>().To<MatchEndedCommand>();
         commandBinder.Bind<OpenMysteryBoxSignal>().To<ShowMysteryBoxModalCommand>();
+        commandBinder.Bind<CollectGameElementsSignal>().To<CollectGameElementsCommand>();
     }
 
     /// <summary>

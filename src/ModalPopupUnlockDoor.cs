@@ -212,7 +212,7 @@ public class ModalPopupUnlockDoor : BaseModalView, IBackButtonListener
                 .Done((BuyItemResult result) =>
             {
                 // A non-Ok result leaves the popup open, with nothing recorded or reported.
-                if (result.resultCode == ResultCode.Ok)
+                if (result.resultCode == BuyItemResultCode.Success)
                 {
                     _action = ActionAfterAnimOutFinished.BUY;
                     Close();

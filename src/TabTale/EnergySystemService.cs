@@ -27,6 +27,20 @@ namespace TabTale
             }
         }
 
+        public bool IsEnergyFull
+        {
+            get { return Energy >= MaxEnergy; }
+        }
+
+        /// <summary>
+        /// Adds lives, up to the full count unless it may go above it.
+        /// </summary>
+        public void ChargeEnergy(int amount, bool aboveMax = false)
+        {
+            int energy = Energy + amount;
+            progressStateModel.SetProgress(EnergyKey, aboveMax ? energy : System.Math.Min(MaxEnergy, energy));
+        }
+
         public void ConsumeEnergy(int amount)
         {
             progressStateModel.SetProgress(EnergyKey, System.Math.Max(0, Energy - amount));

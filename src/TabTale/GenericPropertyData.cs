@@ -6,6 +6,13 @@ namespace TabTale
     public class GenericPropertyData
     {
         public string id;
+        public PropertyType type;
         public string value;
+    }
+
+    public enum PropertyType
+    {
+        Text,
+        Image
     }
 }

@@ -8,6 +8,9 @@ namespace TabTale
     /// </summary>
     public class ImagesHolder
     {
+        public Sprite softCurrencyImage = Resources.Load<Sprite>("softCurrency");
+        public Sprite hardCurrencyImage = Resources.Load<Sprite>("hardCurrency");
+
         public void ReturnImageFromHolderToReturnPoint(GameObject holder)
         {
             holder.GetComponent<Image>().sprite = null;

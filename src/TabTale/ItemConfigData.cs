@@ -8,7 +8,9 @@ namespace TabTale
     public class ItemConfigData : IConfigData
     {
         public string id;
+        public string name;
         public int index;
+        public int quantity;
         public string category;
         public string itemTypeKey;
         public ItemType itemType;
@@ -29,7 +31,7 @@ namespace TabTale
 
         public IConfigData Clone()
         {
-            return new ItemConfigData() { id = id, index = index, category = category, itemTypeKey = itemTypeKey, itemType = itemType, iapConfigId = iapConfigId, costs = new List<GameElementData>(costs), properties = new List<GenericPropertyData>(properties), assets = new List<AssetData>(assets) };
+            return new ItemConfigData() { id = id, name = name, index = index, quantity = quantity, category = category, itemTypeKey = itemTypeKey, itemType = itemType, iapConfigId = iapConfigId, costs = new List<GameElementData>(costs), properties = new List<GenericPropertyData>(properties), assets = new List<AssetData>(assets) };
         }
 
         public bool IsBlob()

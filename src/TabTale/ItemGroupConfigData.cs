@@ -8,7 +8,12 @@ namespace TabTale
     public class ItemGroupConfigData : IConfigData
     {
         public string id;
+        public string name;
+        public ItemType type;
+        public string category;
         public List<string> items = new List<string>();
+        public List<AssetData> assets = new List<AssetData>();
+        public List<GenericPropertyData> properties = new List<GenericPropertyData>();
 
         public string GetTableName()
         {
@@ -22,7 +27,7 @@ namespace TabTale
 
         public IConfigData Clone()
         {
-            return new ItemGroupConfigData() { id = id, items = new List<string>(items) };
+            return new ItemGroupConfigData() { id = id, name = name, type = type, category = category, items = new List<string>(items), assets = new List<AssetData>(assets), properties = new List<GenericPropertyData>(properties) };
         }
 
         public bool IsBlob()

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+
 namespace TabTale
 {
     /// <summary>
@@ -5,5 +8,9 @@ namespace TabTale
     /// </summary>
     public class ItemGroupConfigModel : ConfigModel<ItemGroupConfigData>
     {
+        public List<ItemGroupConfigData> GetAllGroups()
+        {
+            return _configs.ToList();
+        }
     }
 }

@@ -52,6 +52,94 @@ namespace TabTale
             Save();
         }
 
+        public int NumOfUnlockedDoors()
+        {
+            return _data.unlockedDoorsInCorridor.Count;
+        }
+
+        /// <summary>
+        /// How many graduation-cap rewards were picked up for the door.
+        /// </summary>
+        public int CountPickedHardCurrenciesForDoor(string doorId)
+        {
+            return _data.pickedHardCurrenciesForDoors.FindAll(id => id == doorId).Count;
+        }
+
+        public bool ItemIsUnlocked(string itemId)
+        {
+            return _data.unlocked.Contains(itemId);
+        }
+
+        public bool IsTutorialGoToCorridorShown()
+        {
+            return _data.tutorialGoToCorridorShown;
+        }
+
+        public void SetTutorialGoToCorridorShown()
+        {
+            _data.tutorialGoToCorridorShown = true;
+            Save();
+        }
+
+        public bool IsTutorialCheckNextDoorInCorridorShown()
+        {
+            return _data.tutorialCheckNextDoorInCorridorShown;
+        }
+
+        public void SetTutorialCheckNextDoorInCorridorShown()
+        {
+            _data.tutorialCheckNextDoorInCorridorShown = true;
+            Save();
+        }
+
+        public bool IsTutorialClickOnFirstDoorInCorridorShown()
+        {
+            return _data.tutorialClickOnFirstDoorInCorridorShown;
+        }
+
+        public void SetTutorialClickOnFirstDoorInCorridorShown()
+        {
+            _data.tutorialClickOnFirstDoorInCorridorShown = true;
+            Save();
+        }
+
+        public bool IsTutorialFirstPowerupUpgradeShown()
+        {
+            return _data.tutorialFirstPowerupUpgradeShown;
+        }
+
+        public void SetTutorialFirstPowerupUpgradeShown()
+        {
+            _data.tutorialFirstPowerupUpgradeShown = true;
+            Save();
+        }
+
+        public bool IsMysteryBoxTutorialShown()
+        {
+            return _data.tutorialMysteryBoxShown;
+        }
+
+        public void SetMysteryBoxTutorial()
+        {
+            _data.tutorialMysteryBoxShown = true;
+            Save();
+        }
+
+        public void SetTutorialFirstOpenCharacterSelectionShown()
+        {
+            _data.tutorialFirstOpenCharacterSelection = true;
+            Save();
+        }
+
+        /// <summary>
+        /// Records the map level at which the social prompt was shown.
+        /// </summary>
+        public void AddLevelIndexWhereFBookShowed(int levelIndex)
+        {
+            _data.fbshowed.Add(levelIndex);
+            Save();
+        }
+
         public bool IsFreeReviveUsedInLevel(string levelId)
         {
             return _data.freeRevivesUsedInLevels.Contains(levelId);

@@ -8,6 +8,7 @@ namespace TabTale
     public class RewardItemConfigData : IConfigData
     {
         public string id;
+        public string rewardConfigId;
         public List<GameElementData> rewards = new List<GameElementData>();
 
         public string GetTableName()
@@ -22,7 +23,7 @@ namespace TabTale
 
         public IConfigData Clone()
         {
-            return new RewardItemConfigData() { id = id, rewards = new List<GameElementData>(rewards) };
+            return new RewardItemConfigData() { id = id, rewardConfigId = rewardConfigId, rewards = new List<GameElementData>(rewards) };
         }
 
         public bool IsBlob()

@@ -36,7 +36,7 @@ namespace TabTale
             return "soundMute/" + layer;
         }
 
-        public void PlaySound(CustomSoundMapping.Map sound, SoundLayer layer, bool loop = false)
+        public void PlaySound(CustomSoundMapping.Map sound, SoundLayer layer = SoundLayer.Main, bool loop = false)
         {
             lastPlayed = sound;
             if (loop)

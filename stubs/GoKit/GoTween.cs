@@ -8,6 +8,7 @@ public class GoTween : AbstractGoTween
     private readonly float duration;
     private readonly GoEaseType easeType;
     private readonly List<ScaleTweenProperty> properties;
+    private readonly System.Action<AbstractGoTween> onComplete;
     private readonly List<Vector3> starts = new List<Vector3>();
     private readonly List<Vector3> ends = new List<Vector3>();
     private float elapsed;
@@ -19,6 +20,7 @@ public class GoTween : AbstractGoTween
         this.duration = duration;
         easeType = config.easeType;
         properties = new List<ScaleTweenProperty>(config.properties);
+        onComplete = config.onCompleteHandler;
         state = GoTweenState.Running;
     }
 
@@ -35,7 +37,7 @@ public class GoTween : AbstractGoTween
             started = true;
             foreach (ScaleTweenProperty p in properties)
             {
-                Vector3 start = transform.localScale;
+                Vector3 start = p.isPosition ? transform.position : transform.localScale;
                 starts.Add(start);
                 ends.Add(p.isRelative ? start + p.endValue : p.endValue);
             }
@@ -45,11 +47,23 @@ public class GoTween : AbstractGoTween
         float t = done ? 1f : GoEasing.Ease(easeType, elapsed / duration);
         for (int i = 0; i < properties.Count; i++)
         {
-            transform.localScale = done ? ends[i] : Vector3.LerpUnclamped(starts[i], ends[i], t);
+            Vector3 value = done ? ends[i] : Vector3.LerpUnclamped(starts[i], ends[i], t);
+            if (properties[i].isPosition)
+            {
+                transform.position = value;
+            }
+            else
+            {
+                transform.localScale = value;
+            }
         }
         if (done)
         {
             state = GoTweenState.Complete;
+            if (onComplete != null)
+            {
+                onComplete(this);
+            }
         }
     }
 }

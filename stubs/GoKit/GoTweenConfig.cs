@@ -1,4 +1,5 @@
-// Stand-in for the GoKit tween library's tween config: the properties to tween and the ease.
+// Stand-in for the GoKit tween library's tween config: the properties to tween, the ease and the end's handler.
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -6,6 +7,7 @@ public class GoTweenConfig
 {
     internal readonly List<ScaleTweenProperty> properties = new List<ScaleTweenProperty>();
     internal GoEaseType easeType = GoEaseType.Linear;
+    internal Action<AbstractGoTween> onCompleteHandler;
 
     public GoTweenConfig clearProperties()
     {
@@ -24,6 +26,18 @@ public class GoTweenConfig
         return this;
     }
 
+    public GoTweenConfig position(Vector3 endValue, bool isRelative = false)
+    {
+        properties.Add(new ScaleTweenProperty(endValue, isRelative) { isPosition = true });
+        return this;
+    }
+
+    public GoTweenConfig onComplete(Action<AbstractGoTween> onComplete)
+    {
+        onCompleteHandler = onComplete;
+        return this;
+    }
+
     public GoTweenConfig setEaseType(GoEaseType easeType)
     {
         this.easeType = easeType;
@@ -31,11 +45,12 @@ public class GoTweenConfig
     }
 }
 
-// A tween of a transform's localScale to an end value (added to the start when relative).
+// A tween of a transform's localScale, or its position, to an end value (added to the start when relative).
 internal class ScaleTweenProperty
 {
     public readonly Vector3 endValue;
     public readonly bool isRelative;
+    public bool isPosition;
 
     public ScaleTweenProperty(Vector3 endValue, bool isRelative)
     {

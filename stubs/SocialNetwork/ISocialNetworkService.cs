@@ -5,5 +5,7 @@ namespace TabTale
     {
         bool IsLoggedIn { get; }
         string UserId { get; }
+
+        void Login();
     }
 }

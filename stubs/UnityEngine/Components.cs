@@ -11,6 +11,19 @@ namespace UnityEngine
         public Material material;
     }
 
+    public class MeshRenderer : Renderer
+    {
+        private Material[] instances;
+
+        /// <summary>
+        /// Copies of the renderer's material made on first use, as Unity instances them.
+        /// </summary>
+        public Material[] materials
+        {
+            get { return instances ?? (instances = new[] { new Material() { color = material != null ? material.color : Color.white } }); }
+        }
+    }
+
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
@@ -100,6 +113,15 @@ namespace UnityEngine
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
             return position;
+        }
+
+        /// <summary>
+        /// A ray along z through the camera's position moved by the point, the screen's centre
+        /// being 0,0 in world units.
+        /// </summary>
+        public Ray ScreenPointToRay(Vector3 position)
+        {
+            return new Ray(transform.position + new Vector3(position.x, position.y, 0f), Vector3.forward);
         }
     }
 

@@ -169,6 +169,7 @@ namespace UnityEngine
     public class Material : Object
     {
         public Color color = Color.white;
+        public Vector2 mainTextureScale = Vector2.one;
     }
 
     public class Font : Object

@@ -199,7 +199,7 @@ namespace GameTests
             Assert.Equal("150", booster.coinButtonPriceAmount.text);
             Assert.Equal("100", booster.coinBoxAmount.text);
             booster.OnClickHandlerBuyForCoins();
-            Assert.Equal(new[] { "StackOfCoins" }, ((StoreManager)Get<IStoreManager>()).asked);
+            Assert.Equal(new[] { "StackOfCoins" }, ((BillingService)Get<IBillingService>()).asked);
             Assert.Equal(100, Coins);
             Assert.Equal(0, Get<InventoryStateModel>().GetQuantity("SummonTom"));
 

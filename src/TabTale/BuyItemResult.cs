@@ -1,12 +1,15 @@
-// Stand-in for the store's answer to a purchase.
 namespace TabTale
 {
     public enum BuyItemResultCode
     {
         Success,
-        InAppPurchaseFailed
+        InAppPurchaseFailed,
+        InsufficientCurrency
     }
 
+    /// <summary>
+    /// The store's answer to a purchase.
+    /// </summary>
     public class BuyItemResult
     {
         public BuyItemResultCode resultCode;

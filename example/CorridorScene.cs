@@ -1,0 +1,61 @@
+using strange.extensions.context.impl;
+using strange.extensions.signal.impl;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Example
+{
+    /// <summary>
+    /// The corridor: the camera that slides along the doors (the doors' controller), the doors'
+    /// parent and the tiled background; the HUD's arrows; the door and watcher prefabs that the
+    /// doors' configs name.
+    /// </summary>
+    public static class CorridorScene
+    {
+        public static void Register()
+        {
+            Engine.RegisterScene("Corridor", BuildCorridor);
+            Engine.RegisterScene("CorridorUI", BuildCorridorUI);
+            Engine.RegisterPrefab("Prefabs/Corridor/Door", BuildDoor);
+            Engine.RegisterPrefab("Prefabs/Corridor/Watchers/WatcherMrsB", root => root.AddComponent<Animator>());
+            Engine.RegisterPrefab("Prefabs/Corridor/Watchers/WatcherMrK", root => root.AddComponent<Animator>());
+        }
+
+        private static void BuildCorridor()
+        {
+            GameObject camera = new GameObject("Main Camera");
+            camera.AddComponent<Camera>();
+            camera.transform.position = new Vector3(0f, 0f, -10f);
+            DoorsController doors = camera.AddComponent<DoorsController>();
+            doors.DoorsParent = new GameObject("Doors").transform;
+            doors.Background = new GameObject("Background").transform;
+            doors.Background.gameObject.AddComponent<MeshRenderer>();
+        }
+
+        /// <summary>
+        /// A door: the collider that a tap hits, the holder of its watcher and the watcher's
+        /// warning bubble.
+        /// </summary>
+        private static void BuildDoor(GameObject root)
+        {
+            root.AddComponent<BoxCollider>().size = new Vector3(5f, 8f, 1f);
+            Scenes.Child("WatcherHolder", root.transform);
+            Scenes.Child("Bubble", Scenes.Child("WarningHolder", root.transform).transform);
+        }
+
+        /// <summary>
+        /// The HUD's arrows: a tap sends the arrow's click, as the HUD's handlers do.
+        /// </summary>
+        private static void BuildCorridorUI()
+        {
+            Transform canvas = Scenes.Add<Canvas>("CorridorCanvas", null).transform;
+            Scenes.AddUI<Button>("LeftCorridorArrowButton", canvas).onClick.AddListener(() => Dispatch<LeftCorridorArrowButtonClick>());
+            Scenes.AddUI<Button>("RightCorridorArrowButton", canvas).onClick.AddListener(() => Dispatch<RightCorridorArrowButtonClick>());
+        }
+
+        private static void Dispatch<T>() where T : Signal
+        {
+            ((MVCSContext)Context.firstContext).injectionBinder.GetInstance<T>().Dispatch();
+        }
+    }
+}

@@ -1,0 +1,86 @@
+using System.Collections.Generic;
+using TabTale;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace GameTests
+{
+    public class CorridorTests : GameTest
+    {
+        private DoorsController Doors
+        {
+            get { return Object.FindObjectOfType<DoorsController>(); }
+        }
+
+        /// <summary>
+        /// From the tap-to-play button, with the age gate answered, to the corridor once its last
+        /// scene is loaded.
+        /// </summary>
+        private void EnterCorridor(bool tutorialShown = true)
+        {
+            PlayerPrefs.SetInt("isAgePromptAnswered", 1);
+            PlayerPrefs.SetInt("isSocialNetworkAllowed", 1);
+            Launch();
+            if (tutorialShown)
+            {
+                Get<MapStateModel>().SetTutorialClickOnFirstDoorInCorridorShown();
+            }
+            StartingLoader start = Find<StartingLoader>("CanvasTapToPlay");
+            RunUntil(() => start.tapToPlayButton.gameObject.activeSelf);
+            bool loaded = false;
+            Get<LastAdditiveSceneLoaded>().AddOnce(() => loaded = true);
+            start.tapToPlayButton.onClick.Invoke();
+            RunUntil(() => loaded && Doors != null);
+            Engine.Frames(2);
+        }
+
+        private float CameraX
+        {
+            get { return Doors.transform.position.x; }
+        }
+
+        private void Swipe(float dx)
+        {
+            IT_Gesture.DraggingEnd(new DragInfo(Vector2.zero, new Vector2(dx, 0f)));
+            Engine.RunFor(1f);
+        }
+
+        private void TapDoorInView()
+        {
+            IT_Gesture.ShortTap(Vector2.zero);
+        }
+
+        [Fact]
+        public void CorridorLaysOutItsDoorsMovesOneDoorAtATimeAndTheFirstDoorStartsItsFirstLevel()
+        {
+            EnterCorridor();
+            Assert.Equal("Corridor", Application.loadedLevelName);
+            Transform parent = Doors.DoorsParent;
+            Assert.Equal(new[] { "Biology", "History", "Chemistry" }, new[] { parent.GetChild(0).name, parent.GetChild(1).name, parent.GetChild(2).name });
+            Assert.Equal(new[] { 0f, 7f, 14f }, new[] { parent.GetChild(0).position.x, parent.GetChild(1).position.x, parent.GetChild(2).position.x });
+            Assert.Equal(1, parent.GetChild(0).Find("WatcherHolder").childCount);
+            Assert.Equal(22.5f, Doors.Background.localScale.x);
+            Assert.Equal(7.5f, Doors.Background.position.x);
+            Assert.Equal(3f, Doors.Background.GetComponent<MeshRenderer>().materials[0].mainTextureScale.x);
+
+            Find<Button>("RightCorridorArrowButton").onClick.Invoke();
+            Engine.RunFor(1f);
+            Assert.Equal(7f, CameraX);
+            Swipe(-50f);
+            Assert.Equal(14f, CameraX);
+            Swipe(-50f);
+            Assert.Equal(14f, CameraX);
+            Assert.True(parent.GetChild(2).Find("WarningHolder/Bubble").gameObject.activeSelf);
+            Swipe(50f);
+            Swipe(50f);
+            Swipe(50f);
+            Assert.Equal(0f, CameraX);
+
+            TapDoorInView();
+            Assert.Equal("1", Get<MatchStateModel>().GetLevel());
+            Assert.Equal("CorridorDoor_Biology", LevelLoader.doorConfigData.id);
+            RunUntil(() => Application.loadedLevelName == "Game");
+        }
+    }
+}
