@@ -22,6 +22,7 @@ namespace Example
             LevelScene.Register();
             MapPopups.Register();
             CorridorScene.Register();
+            ShopPopups.Register();
         }
 
         public static T Add<T>(string name, Transform parent) where T : Component

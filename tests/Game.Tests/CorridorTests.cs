@@ -82,5 +82,63 @@ namespace GameTests
             Assert.Equal("CorridorDoor_Biology", LevelLoader.doorConfigData.id);
             RunUntil(() => Application.loadedLevelName == "Game");
         }
+
+        private ModalPopupUnlockDoor UnlockPopup
+        {
+            get { return Object.FindObjectOfType<ModalPopupUnlockDoor>(); }
+        }
+
+        private int Caps
+        {
+            get { return Get<CurrencyStateModel>().GetCurrency(Currency.HARD).value; }
+        }
+
+        /// <summary>
+        /// Moves to the second door, History (10 caps), and taps it.
+        /// </summary>
+        private ModalPopupUnlockDoor TapHistoryDoor()
+        {
+            Find<Button>("RightCorridorArrowButton").onClick.Invoke();
+            Engine.RunFor(1f);
+            TapDoorInView();
+            Engine.Frames(2);
+            return UnlockPopup;
+        }
+
+        [Fact]
+        public void LockedDoorOpensTheUnlockPopupWhoseBuyIsAnsweredUnpaidAndWhosePlaySpendsEnoughCapsAndEnters()
+        {
+            EnterCorridor();
+            Get<CurrencyStateModel>().IncreaseCurrency(Currency.HARD, 3);
+            ModalPopupUnlockDoor popup = TapHistoryDoor();
+            Assert.Equal("History", popup.LevelName.text);
+            Assert.Equal("3/10", popup.UnlockCounterText.text);
+            Assert.Equal("$0.99", popup.PriceText.text);
+            Assert.Equal("door_history_big", popup.doorImageHolder.GetComponent<Image>().sprite.name);
+            Assert.False(popup.PlayButton.interactable);
+
+            Find<Button>("BuyButton").onClick.Invoke();
+            Assert.Equal(new[] { "CorridorDoor_History" }, ((BillingService)Get<IBillingService>()).asked);
+            Assert.DoesNotContain("AnimationOut", popup.GetComponent<Animator>().triggers);
+            Find<Button>("CloseButton").onClick.Invoke();
+            Assert.Contains("AnimationOut", popup.GetComponent<Animator>().triggers);
+            Get<UnlockDoorModalPopupAnimOutFinished>().Dispatch();
+            Assert.False(Get<IModalityManager>().IsModalPresent);
+            Assert.False(Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_History"));
+            Assert.Equal(3, Caps);
+
+            Get<CurrencyStateModel>().IncreaseCurrency(Currency.HARD, 9);
+            TapDoorInView();
+            Engine.Frames(2);
+            popup = UnlockPopup;
+            Assert.Equal("12/10", popup.UnlockCounterText.text);
+            Assert.True(popup.PlayButton.interactable);
+            popup.PlayButton.onClick.Invoke();
+            Get<UnlockDoorModalPopupAnimOutFinished>().Dispatch();
+            Assert.True(Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_History"));
+            Assert.Equal(2, Caps);
+            Assert.Equal("CorridorDoor_History", LevelLoader.doorConfigData.id);
+            RunUntil(() => Application.loadedLevelName == "Map");
+        }
     }
 }
