@@ -2044,6 +2044,7 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
 			// the list.
 			LoadByCategory(allGroupConfigDataList, contentFreeStuff.gameObject, "RewardVideo");
 			LoadByCategory(allGroupConfigDataList, contentFreeStuff.gameObject, "Boost");
+			LoadByCategory(allGroupConfigDataList, contentFreeStuff.gameObject, "Free");
 			LoadByCategory(allGroupConfigDataList, contentFreeStuff.gameObject, "CorridorDoors");
 			LoadByCategory(allGroupConfigDataList, contentStore.gameObject, "Store");
 		}

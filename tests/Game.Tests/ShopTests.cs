@@ -1,0 +1,101 @@
+using TabTale;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace GameTests
+{
+    public class ShopTests : GameTest
+    {
+        private ModalPopupShop shop;
+
+        private int Coins
+        {
+            get { return Get<CurrencyStateModel>().GetCurrency(Currency.SOFT).value; }
+        }
+
+        /// <summary>
+        /// Opens the shop as the map's shop button does, with the player's coins and first
+        /// Invisibility level.
+        /// </summary>
+        private void OpenShop(int coins)
+        {
+            PlayerPrefs.SetInt("isSocialNetworkAllowed", 1);
+            Launch();
+            Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, coins);
+            Get<InventoryStateModel>().IncreaseQuantity("Invisibility_1", 1);
+            bool opened = false;
+            Get<ShopOpenedSignal>().AddOnce(() => opened = true);
+            Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/Shop", IModalMaskType.Masked), true, true);
+            Get<ShopModalStarted>().Dispatch(ModalPopupShop.ShopTabs.NONE, string.Empty);
+            RunUntil(() => opened);
+            shop = Object.FindObjectOfType<ModalPopupShop>();
+        }
+
+        private static ShopListItem Row(Transform content, string name)
+        {
+            return content.Find(name).GetComponent<ShopListItem>();
+        }
+
+        private ModalPopupShopNotification Notice
+        {
+            get { return Object.FindObjectOfType<ModalPopupShopNotification>(); }
+        }
+
+        [Fact]
+        public void TabsSwitchAndAnUpgradeTakesItsCoinsAndRaisesItsLevelWhileTooFewCoinsLeadToTheStore()
+        {
+            OpenShop(250);
+            Assert.Equal("250", shop.softCurrency.text);
+            shop.unpressedFreeStuffButton.onClick.Invoke();
+            Assert.True(shop.contentFreeStuff.gameObject.activeSelf);
+            Assert.False(shop.contentUpgrades.gameObject.activeSelf);
+            shop.unpressedStoreButton.onClick.Invoke();
+            Assert.True(shop.contentStore.gameObject.activeSelf);
+            Assert.False(shop.contentFreeStuff.gameObject.activeSelf);
+            shop.unpressedUpgradesButton.onClick.Invoke();
+            Assert.True(shop.contentUpgrades.gameObject.activeSelf);
+
+            Transform powerups = shop.contentUpgradesPowerups.transform;
+            ShopListItem row = Row(powerups, "Invisibility_2");
+            Assert.Equal("200", row.priceLabel.text);
+            Assert.True(row.fullUpgradeStars[0].activeSelf);
+            Assert.False(row.fullUpgradeStars[1].activeSelf);
+            row.buyButton.onClick.Invoke();
+            Assert.Equal(50, Coins);
+            Assert.Equal(2, Get<ItemServices>().GetLevelOfItem(Get<ItemGroupConfigModel>().GetConfig("Invisibility")));
+            Assert.Equal("Invisibility_3", row.name);
+            Assert.Equal("400", row.priceLabel.text);
+            Assert.True(row.fullUpgradeStars[1].activeSelf);
+
+            row.buyButton.onClick.Invoke();
+            Assert.Equal(50, Coins);
+            Assert.Equal("Not enough coins!", Notice.message.text);
+            Notice.GetComponent<ModalPopupShopNotification>().OnClickHandlerClose();
+            Assert.True(shop.contentStore.gameObject.activeSelf);
+            Assert.True(shop.pressedStoreButton.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void AFreeRewardIsGrantedOnceAndAVideosRewardAfterTheAd()
+        {
+            OpenShop(0);
+            Transform free = shop.contentFreeStuff;
+            ShopListItem follow = Row(free, "FollowFb");
+            follow.buyButton.onClick.Invoke();
+            Assert.Equal(50, Coins);
+            Assert.Contains("https://www.facebook.com/samplestudio/", Application.openedUrls);
+            Assert.False(follow.buyButton.gameObject.activeSelf);
+            Assert.True(follow.claimedButton.gameObject.activeSelf);
+            follow.claimedButton.onClick.Invoke();
+            Assert.Equal(50, Coins);
+
+            ShopListItem video = Row(free, "FreeCoinsVideo");
+            Assert.True(video.buyButton.interactable);
+            video.buyButton.onClick.Invoke();
+            Assert.Equal(50, Coins);
+            RunUntil(() => Coins == 75);
+            Assert.Equal("Purchase successful!", Notice.message.text);
+        }
+    }
+}
