@@ -71,7 +71,7 @@ namespace GameTests
             row.buyButton.onClick.Invoke();
             Assert.Equal(50, Coins);
             Assert.Equal("Not enough coins!", Notice.message.text);
-            Notice.GetComponent<ModalPopupShopNotification>().OnClickHandlerClose();
+            Notice.OnClickHandlerClose();
             Assert.True(shop.contentStore.gameObject.activeSelf);
             Assert.True(shop.pressedStoreButton.gameObject.activeSelf);
         }
@@ -95,6 +95,34 @@ namespace GameTests
             video.buyButton.onClick.Invoke();
             Assert.Equal(50, Coins);
             RunUntil(() => Coins == 75);
+            Assert.Equal("Purchase successful!", Notice.message.text);
+        }
+
+        [Fact]
+        public void RealMoneyItemsAskTheBillingWhoseUnpaidAnswerGrantsNothingAndAPaidDoorsPackUnlocksTheDoors()
+        {
+            OpenShop(0);
+            BillingService billing = (BillingService)Get<IBillingService>();
+            ShopListItem coins = Row(shop.contentStore, "StackOfCoins");
+            Assert.Equal("$1.99", coins.priceLabel.text);
+            coins.buyButton.onClick.Invoke();
+            Assert.Equal(new[] { "StackOfCoins" }, billing.asked);
+            Assert.Equal(0, Coins);
+            Assert.Equal("Purchase failed!", Notice.message.text);
+            Notice.OnClickHandlerClose();
+            Engine.Frames(1);
+
+            ShopListItem doors = Row(shop.contentFreeStuff, "Corridor doors");
+            Assert.Equal("$2.99", doors.priceLabel.text);
+            Assert.False(doors.onCheckmark.activeSelf);
+            billing.PayNextPurchase();
+            doors.buyButton.onClick.Invoke();
+            Assert.Equal("AllClassesUnlock", billing.asked[1]);
+            Assert.True(Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_History"));
+            Assert.True(Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_Chemistry"));
+            Assert.True(Get<InventoryStateModel>().HasItem("AllClassesUnlockCost"));
+            Assert.True(doors.onCheckmark.activeSelf);
+            Assert.False(doors.buyButton.gameObject.activeSelf);
             Assert.Equal("Purchase successful!", Notice.message.text);
         }
     }
