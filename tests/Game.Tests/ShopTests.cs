@@ -125,5 +125,37 @@ namespace GameTests
             Assert.False(doors.buyButton.gameObject.activeSelf);
             Assert.Equal("Purchase successful!", Notice.message.text);
         }
+
+        [Fact]
+        public void TheSocialPromptListsItsRewardsAndALoginGrantsThemOnce()
+        {
+            Launch();
+            Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/PromptPopup", IModalMaskType.NonMasked), true, true);
+            Get<PromptModalStarted>().Dispatch(true, false);
+            Engine.Frames(1);
+            ModalPopupPrompt prompt = Object.FindObjectOfType<ModalPopupPrompt>();
+            Assert.True(prompt.faceBookGift.activeSelf);
+            Assert.Equal("x100", prompt.rewardSoftCurrencyNumberText.text);
+            Assert.Equal("x1", prompt.rewardTokenNumberText.text);
+            Assert.Contains("AnimationIn", prompt.GetComponent<Animator>().triggers);
+
+            SocialNetworkService network = (SocialNetworkService)Get<ISocialNetworkService>();
+            network.loginFails = true;
+            prompt.fbButton.GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(0, Coins);
+            Assert.DoesNotContain("AnimationOut", prompt.GetComponent<Animator>().triggers);
+
+            network.loginFails = false;
+            prompt.fbButton.GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(100, Coins);
+            Assert.Equal(1, Get<InventoryStateModel>().GetQuantity("SummonTom"));
+            Assert.Contains("AnimationOut", prompt.GetComponent<Animator>().triggers);
+            network.Login();
+            Assert.Equal(100, Coins);
+            Assert.Equal(1, Get<InventoryStateModel>().GetQuantity("SummonTom"));
+
+            Get<PromptAnimationOutFinished>().Dispatch();
+            Assert.False(Get<IModalityManager>().IsModalPresent);
+        }
     }
 }
