@@ -140,5 +140,57 @@ namespace GameTests
             Assert.Equal("CorridorDoor_History", LevelLoader.doorConfigData.id);
             RunUntil(() => Application.loadedLevelName == "Map");
         }
+
+        /// <summary>
+        /// Opens the shop as the HUD's shop button does.
+        /// </summary>
+        private ModalPopupShop OpenShop()
+        {
+            Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/Shop", IModalMaskType.Masked), true, true);
+            Get<ShopModalStarted>().Dispatch(ModalPopupShop.ShopTabs.NONE, string.Empty);
+            Engine.Frames(3);
+            return Object.FindObjectOfType<ModalPopupShop>();
+        }
+
+        [Fact]
+        public void RestoringPurchasesShowsItsPopupUntilTheStoreAnswersThenRefreshesTheDoorsAndTheShop()
+        {
+            EnterCorridor();
+            DoorsController doors = Doors;
+            Get<ObjectPool>().AddToPool("Prefabs/Popup/Map/Shop", 1);
+            ModalPopupShop shop = OpenShop();
+            ShopListItem pack = shop.contentFreeStuff.Find("Corridor doors").GetComponent<ShopListItem>();
+            Assert.False(pack.onCheckmark.activeSelf);
+            Assert.False(doors.gameObject.activeSelf);
+            shop.closeButton.onClick.Invoke();
+            Assert.True(doors.gameObject.activeSelf);
+
+            // The doors bought on another device are in the synced inventory; the restore, as the
+            // map's restore button asks it, refreshes what they unlock.
+            Get<InventoryStateModel>().IncreaseQuantity("CorridorDoor_History", 1);
+            Get<InventoryStateModel>().IncreaseQuantity("CorridorDoor_Chemistry", 1);
+            IBillingService billing = Get<IBillingService>();
+            Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/RestoringPurchasesPopup", IModalMaskType.Masked), true, true);
+            billing.purchasesRestoredSignal.AddListener(done => Get<RestoringPurchasesCloseModal>().Dispatch());
+            billing.RestorePurchases();
+            Assert.True(Object.FindObjectOfType<ModalPopupRestoringPurchases>().gameObject.activeSelf);
+            Assert.False(Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_History"));
+            Engine.Frames(2);
+            Assert.Null(Object.FindObjectOfType<ModalPopupRestoringPurchases>());
+            Assert.False(Get<IModalityManager>().IsModalPresent);
+            Assert.True(Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_History"));
+            Assert.True(Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_Chemistry"));
+            Assert.True(ModalPopupShop.refreshAfterPurchasesRestored);
+
+            Assert.Same(shop, OpenShop());
+            Assert.True(pack.onCheckmark.activeSelf);
+            Assert.False(ModalPopupShop.refreshAfterPurchasesRestored);
+            shop.closeButton.onClick.Invoke();
+
+            TapHistoryDoor();
+            Assert.Null(UnlockPopup);
+            Assert.Equal("CorridorDoor_History", LevelLoader.doorConfigData.id);
+            RunUntil(() => Application.loadedLevelName == "Map");
+        }
     }
 }

@@ -41,6 +41,8 @@ namespace GameTests
             ModalUnderAgeScrollControl.SetCENTARElement = null;
             ModalUnderAgeScrollControl.SetDOWNElement = null;
             LevelLoader.doorConfigData = null;
+            ModalPopupShop.reloadShop = false;
+            ModalPopupShop.refreshAfterPurchasesRestored = false;
             GameDefinitions.selectedCheater = GameDefinitions.Cheaters.NONE;
             Scenes.RegisterAll();
         }
