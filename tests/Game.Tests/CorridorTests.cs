@@ -81,6 +81,18 @@ namespace GameTests
             Assert.Equal("1", Get<MatchStateModel>().GetLevel());
             Assert.Equal("CorridorDoor_Biology", LevelLoader.doorConfigData.id);
             RunUntil(() => Application.loadedLevelName == "Game");
+
+            // Once its first level has a star, the first door opens its map.
+            LevelStateData first = new LevelStateData() { id = "1" };
+            first.progress.Add(new GameElementData(GameElementType.State, Game.LevelProgress.LEVEL_STARS.ToString(), 1));
+            Get<LevelStateModel>().SetLevel(first);
+            bool loaded = false;
+            Get<LastAdditiveSceneLoaded>().AddOnce(() => loaded = true);
+            LevelLoader.LoadCorridor();
+            RunUntil(() => loaded);
+            Engine.Frames(2);
+            TapDoorInView();
+            RunUntil(() => Application.loadedLevelName == "Map");
         }
 
         private ModalPopupUnlockDoor UnlockPopup
