@@ -17,14 +17,14 @@ namespace Example
             Engine.RegisterScene(First, BuildStart);
             Engine.RegisterScene("TapToPlay", BuildTapToPlay);
             Engine.RegisterScene("Load", () => { });
-            Engine.RegisterScene("Corridor", () => { });
-            Engine.RegisterScene("CorridorUI", () => { });
             Engine.RegisterScene("Map", () => { });
             Engine.RegisterScene("MapUI", () => { });
             LevelScene.Register();
             MapPopups.Register();
             MapScene.Register();
             CharacterPopups.Register();
+            CorridorScene.Register();
+            ShopPopups.Register();
         }
 
         public static T Add<T>(string name, Transform parent) where T : Component

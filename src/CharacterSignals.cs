@@ -16,4 +16,3 @@ public class UnlocGiftBoxAnimOpenFinished : Signal { }
 public class PlaySoundInAnimation : Signal { }
 public class OpenPreLevelPopup : Signal<LevelStation> { }
 public class TutorialPowerupActivated : Signal<bool> { }
-public class NewStuffUnlocked : Signal<string> { }

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+
 namespace TabTale
 {
     /// <summary>
@@ -8,6 +11,11 @@ namespace TabTale
         public ItemGroupConfigData GetGroup(string groupId)
         {
             return GetConfig(groupId);
+        }
+
+        public List<ItemGroupConfigData> GetAllGroups()
+        {
+            return _configs.ToList();
         }
     }
 }

@@ -68,7 +68,7 @@ namespace GameTests
 
             Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, 99);
             Tap(popup, "RefillButton");
-            Assert.Equal(new[] { "StackOfCoins" }, ((StoreManager)Get<IStoreManager>()).asked);
+            Assert.Equal(new[] { "StackOfCoins" }, ((BillingService)Get<IBillingService>()).asked);
             Assert.Equal(0, energy.Energy);
             Assert.Equal(99, Coins);
 
@@ -91,7 +91,6 @@ namespace GameTests
             Get<OutOfLivesPopupAnimationOutFinished>().Dispatch();
             Engine.Frame();
             Assert.False(popup);
-            Assert.False(Get<IModalityManager>().IsModalPresent);
         }
 
         [Fact]

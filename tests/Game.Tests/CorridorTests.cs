@@ -1,0 +1,208 @@
+using System.Collections.Generic;
+using TabTale;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace GameTests
+{
+    public class CorridorTests : GameTest
+    {
+        private DoorsController Doors
+        {
+            get { return Object.FindObjectOfType<DoorsController>(); }
+        }
+
+        /// <summary>
+        /// From the tap-to-play button, with the age gate answered, to the corridor once its last
+        /// scene is loaded.
+        /// </summary>
+        private void EnterCorridor(bool tutorialShown = true)
+        {
+            PlayerPrefs.SetInt("isAgePromptAnswered", 1);
+            PlayerPrefs.SetInt("isSocialNetworkAllowed", 1);
+            Launch();
+            if (tutorialShown)
+            {
+                Get<MapStateModel>().SetTutorialClickOnFirstDoorInCorridorShown();
+            }
+            StartingLoader start = Find<StartingLoader>("CanvasTapToPlay");
+            RunUntil(() => start.tapToPlayButton.gameObject.activeSelf);
+            bool loaded = false;
+            Get<LastAdditiveSceneLoaded>().AddOnce(() => loaded = true);
+            start.tapToPlayButton.onClick.Invoke();
+            RunUntil(() => loaded && Doors != null);
+            Engine.Frames(2);
+        }
+
+        private float CameraX
+        {
+            get { return Doors.transform.position.x; }
+        }
+
+        private void Swipe(float dx)
+        {
+            IT_Gesture.DraggingEnd(new DragInfo(Vector2.zero, new Vector2(dx, 0f)));
+            Engine.RunFor(1f);
+        }
+
+        private void TapDoorInView()
+        {
+            IT_Gesture.ShortTap(Vector2.zero);
+        }
+
+        [Fact]
+        public void CorridorLaysOutItsDoorsMovesOneDoorAtATimeAndTheFirstDoorStartsItsFirstLevel()
+        {
+            EnterCorridor();
+            Assert.Equal("Corridor", Application.loadedLevelName);
+            Transform parent = Doors.DoorsParent;
+            Assert.Equal(new[] { "Biology", "History", "Chemistry" }, new[] { parent.GetChild(0).name, parent.GetChild(1).name, parent.GetChild(2).name });
+            Assert.Equal(new[] { 0f, 7f, 14f }, new[] { parent.GetChild(0).position.x, parent.GetChild(1).position.x, parent.GetChild(2).position.x });
+            Assert.Equal(1, parent.GetChild(0).Find("WatcherHolder").childCount);
+            Assert.Equal(22.5f, Doors.Background.localScale.x);
+            Assert.Equal(7.5f, Doors.Background.position.x);
+            Assert.Equal(3f, Doors.Background.GetComponent<MeshRenderer>().materials[0].mainTextureScale.x);
+
+            Find<Button>("RightCorridorArrowButton").onClick.Invoke();
+            Engine.RunFor(1f);
+            Assert.Equal(7f, CameraX);
+            Swipe(-50f);
+            Assert.Equal(14f, CameraX);
+            Swipe(-50f);
+            Assert.Equal(14f, CameraX);
+            Assert.True(parent.GetChild(2).Find("WarningHolder/Bubble").gameObject.activeSelf);
+            Swipe(50f);
+            Swipe(50f);
+            Swipe(50f);
+            Assert.Equal(0f, CameraX);
+
+            TapDoorInView();
+            Assert.Equal("1", Get<MatchStateModel>().GetLevel());
+            Assert.Equal("CorridorDoor_Biology", LevelLoader.doorConfigData.id);
+            RunUntil(() => Application.loadedLevelName == "Game");
+
+            // Once its first level has a star, the first door opens its map.
+            LevelStateData first = new LevelStateData() { id = "1" };
+            first.progress.Add(new GameElementData(GameElementType.State, Game.LevelProgress.LEVEL_STARS.ToString(), 1));
+            Get<LevelStateModel>().SetLevel(first);
+            bool loaded = false;
+            Get<LastAdditiveSceneLoaded>().AddOnce(() => loaded = true);
+            LevelLoader.LoadCorridor();
+            RunUntil(() => loaded);
+            Engine.Frames(2);
+            TapDoorInView();
+            RunUntil(() => Application.loadedLevelName == "Map");
+        }
+
+        private ModalPopupUnlockDoor UnlockPopup
+        {
+            get { return Object.FindObjectOfType<ModalPopupUnlockDoor>(); }
+        }
+
+        private int Caps
+        {
+            get { return Get<CurrencyStateModel>().GetCurrency(Currency.HARD).value; }
+        }
+
+        /// <summary>
+        /// Moves to the second door, History (10 caps), and taps it.
+        /// </summary>
+        private ModalPopupUnlockDoor TapHistoryDoor()
+        {
+            Find<Button>("RightCorridorArrowButton").onClick.Invoke();
+            Engine.RunFor(1f);
+            TapDoorInView();
+            Engine.Frames(2);
+            return UnlockPopup;
+        }
+
+        [Fact]
+        public void LockedDoorOpensTheUnlockPopupWhoseBuyIsAnsweredUnpaidAndWhosePlaySpendsEnoughCapsAndEnters()
+        {
+            EnterCorridor();
+            Get<CurrencyStateModel>().IncreaseCurrency(Currency.HARD, 3);
+            ModalPopupUnlockDoor popup = TapHistoryDoor();
+            Assert.Equal("History", popup.LevelName.text);
+            Assert.Equal("3/10", popup.UnlockCounterText.text);
+            Assert.Equal("$0.99", popup.PriceText.text);
+            Assert.Equal("door_history_big", popup.doorImageHolder.GetComponent<Image>().sprite.name);
+            Assert.False(popup.PlayButton.interactable);
+
+            Find<Button>("BuyButton").onClick.Invoke();
+            Assert.Equal(new[] { "CorridorDoor_History" }, ((BillingService)Get<IBillingService>()).asked);
+            Assert.DoesNotContain("AnimationOut", popup.GetComponent<Animator>().triggers);
+            Find<Button>("CloseButton").onClick.Invoke();
+            Assert.Contains("AnimationOut", popup.GetComponent<Animator>().triggers);
+            Get<UnlockDoorModalPopupAnimOutFinished>().Dispatch();
+            Assert.False(Get<IModalityManager>().IsModalPresent);
+            Assert.False(Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_History"));
+            Assert.Equal(3, Caps);
+
+            Get<CurrencyStateModel>().IncreaseCurrency(Currency.HARD, 9);
+            TapDoorInView();
+            Engine.Frames(2);
+            popup = UnlockPopup;
+            Assert.Equal("12/10", popup.UnlockCounterText.text);
+            Assert.True(popup.PlayButton.interactable);
+            popup.PlayButton.onClick.Invoke();
+            Get<UnlockDoorModalPopupAnimOutFinished>().Dispatch();
+            Assert.True(Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_History"));
+            Assert.Equal(2, Caps);
+            Assert.Equal("CorridorDoor_History", LevelLoader.doorConfigData.id);
+            RunUntil(() => Application.loadedLevelName == "Map");
+        }
+
+        /// <summary>
+        /// Opens the shop as the HUD's shop button does.
+        /// </summary>
+        private ModalPopupShop OpenShop()
+        {
+            Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/Shop", IModalMaskType.Masked), true, true);
+            Get<ShopModalStarted>().Dispatch(ModalPopupShop.ShopTabs.NONE, string.Empty);
+            Engine.Frames(3);
+            return Object.FindObjectOfType<ModalPopupShop>();
+        }
+
+        [Fact]
+        public void RestoringPurchasesShowsItsPopupUntilTheStoreAnswersThenRefreshesTheDoorsAndTheShop()
+        {
+            EnterCorridor();
+            DoorsController doors = Doors;
+            Get<ObjectPool>().AddToPool("Prefabs/Popup/Map/Shop", 1);
+            ModalPopupShop shop = OpenShop();
+            ShopListItem pack = shop.contentFreeStuff.Find("Corridor doors").GetComponent<ShopListItem>();
+            Assert.False(pack.onCheckmark.activeSelf);
+            Assert.False(doors.gameObject.activeSelf);
+            shop.closeButton.onClick.Invoke();
+            Assert.True(doors.gameObject.activeSelf);
+
+            // The doors bought on another device are in the synced inventory; the restore, as the
+            // map's restore button asks it, refreshes what they unlock.
+            Get<InventoryStateModel>().IncreaseQuantity("CorridorDoor_History", 1);
+            Get<InventoryStateModel>().IncreaseQuantity("CorridorDoor_Chemistry", 1);
+            IBillingService billing = Get<IBillingService>();
+            Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/RestoringPurchasesPopup", IModalMaskType.Masked), true, true);
+            billing.purchasesRestoredSignal.AddListener(done => Get<RestoringPurchasesCloseModal>().Dispatch());
+            billing.RestorePurchases();
+            Assert.True(Object.FindObjectOfType<ModalPopupRestoringPurchases>().gameObject.activeSelf);
+            Assert.False(Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_History"));
+            Engine.Frames(2);
+            Assert.Null(Object.FindObjectOfType<ModalPopupRestoringPurchases>());
+            Assert.False(Get<IModalityManager>().IsModalPresent);
+            Assert.True(Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_History"));
+            Assert.True(Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_Chemistry"));
+            Assert.True(ModalPopupShop.refreshAfterPurchasesRestored);
+
+            Assert.Same(shop, OpenShop());
+            Assert.True(pack.onCheckmark.activeSelf);
+            Assert.False(ModalPopupShop.refreshAfterPurchasesRestored);
+            shop.closeButton.onClick.Invoke();
+
+            TapHistoryDoor();
+            Assert.Null(UnlockPopup);
+            Assert.Equal("CorridorDoor_History", LevelLoader.doorConfigData.id);
+            RunUntil(() => Application.loadedLevelName == "Map");
+        }
+    }
+}
