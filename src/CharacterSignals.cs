@@ -1,4 +1,5 @@
 using strange.extensions.signal.impl;
+using TabTale;
 
 // The yearbook: its opening, and its out clip's end
 public class ModalYearBookStarted : Signal { }
@@ -16,3 +17,11 @@ public class UnlocGiftBoxAnimOpenFinished : Signal { }
 public class PlaySoundInAnimation : Signal { }
 public class OpenPreLevelPopup : Signal<LevelStation> { }
 public class TutorialPowerupActivated : Signal<bool> { }
+
+// Character selection: its opening, its clips' ends, the costume shown big (with its group) and
+// the costume brought to the centre of the list (its group)
+public class CharacterSelectionModalStarted : Signal { }
+public class CharacterSelectionPopupAnimationInFinished : Signal { }
+public class CharacterSelectionPopupAnimationOutFinished : Signal { }
+public class CharacterSelectionShowBig : Signal<ItemConfigData, string> { }
+public class CharacterSelectionNewElementInCenter : Signal<string> { }

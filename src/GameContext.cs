@@ -46,6 +46,7 @@ public class GameContext : MVCSContext
         injectionBinder.Bind<AchievementManager>().ToSingleton();
         injectionBinder.Bind<SignalBoard>().ToSingleton();
         injectionBinder.Bind<ItemServices>().ToSingleton();
+        injectionBinder.Bind<RestrictionVerifier>().ToSingleton();
         injectionBinder.Bind<EnergySystemService>().ToSingleton();
         injectionBinder.Bind<TickerService>().ToSingleton();
         injectionBinder.Bind<EventSystemService>().ToSingleton();

@@ -15,7 +15,8 @@ public class ItemServices
 
     public enum CheckAvailabilityIn
     {
-        SHOP
+        SHOP,
+        CHARACTER_SELECTION
     }
 
     [Inject]
@@ -179,8 +180,9 @@ public class ItemServices
     }
 
     /// <summary>
-    /// The ids of the upgrades the player could buy now with the currency: unlocked, not at their
-    /// last level, and costing no more than the balance.
+    /// The ids of what the player could buy now with the currency, costing no more than the
+    /// balance: in the shop the upgrades unlocked and not at their last level, in the character
+    /// selection the costumes not owned.
     /// </summary>
     public List<string> GetItemsAvailableToBuy(CheckAvailabilityIn where, Currency currency)
     {
@@ -188,12 +190,28 @@ public class ItemServices
         int balance = currencyStateModel.GetCurrency(currency).value;
         foreach (ItemGroupConfigData group in itemGroupConfigModel.GetAllGroups())
         {
-            int level = GetLevelOfItem(group);
-            if (!isUpgradebale(group) || level >= group.items.Count || (level == 0 && !mapStateModel.ItemIsUnlocked(group.id)))
+            ItemConfigData item;
+            if (where == CheckAvailabilityIn.CHARACTER_SELECTION)
             {
-                continue;
+                if (group.category != "TomCostumes" && group.category != "TaffyCostumes")
+                {
+                    continue;
+                }
+                item = itemConfigModel.GetItem(group.items[group.items.Count - 1]);
+                if (inventoryStateModel.HasItem(item.id))
+                {
+                    continue;
+                }
             }
-            ItemConfigData item = GetItemForRefreshOrUnlock(group);
+            else
+            {
+                int level = GetLevelOfItem(group);
+                if (!isUpgradebale(group) || level >= group.items.Count || (level == 0 && !mapStateModel.ItemIsUnlocked(group.id)))
+                {
+                    continue;
+                }
+                item = GetItemForRefreshOrUnlock(group);
+            }
             GameElementData cost = item.costs.Find(c => c.key == currency.ToString());
             if (cost != null && cost.value <= balance)
             {
@@ -201,5 +219,27 @@ public class ItemServices
             }
         }
         return available;
+    }
+
+    /// <summary>
+    /// Whether the item is unlocked by connecting to Facebook.
+    /// </summary>
+    public bool HasFbConnectedRestriction(ItemConfigData item)
+    {
+        return item.restrictions.Exists(r => r.key == "FbConnect");
+    }
+
+    public List<ItemConfigData> GetAllItemsWithFbConnectedRestriction()
+    {
+        return new List<ItemConfigData>(itemConfigModel.GetAllConfigs()).FindAll(HasFbConnectedRestriction);
+    }
+
+    /// <summary>
+    /// The image of the token a restriction collects: its item's "image" property, empty for none.
+    /// </summary>
+    public string GetCollectibleRewardImage(string key)
+    {
+        ItemConfigData token = itemConfigModel.GetItem(key);
+        return token == null ? string.Empty : GetPropertyFromItemDataById(token, "image");
     }
 }

@@ -711,7 +711,7 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
                 //Take soft currency if tutorial player dont have enough
                 foreach (var item in itemData.costs)
                 {
-                    if (item.type == GameElementType.VIRTUAL_CURRENCY)
+                    if (item.type == GameElementType.Currency)
                     {
                         int temp = currencyStateModel.GetCurrency(Currency.SOFT).value - item.value;
                         if (temp < 0)
@@ -880,7 +880,7 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
         {
             inventoryStateModel.SetItemUnUsed(item.Value.id);
         }
-        GameDefinitions.selectedCheater = currentTab == CharacterSelectionTabs.TOM ? GameDefinitions.Cheaters.TOM : GameDefinitions.Cheaters.TAFFY;
+        GameDefinitions.selectedCheater = currentTab == CharacterSelectionTabs.TOM ? GameDefinitions.Cheaters.TOM : GameDefinitions.Cheaters.TAMMY;
         inventoryStateModel.SetItemInUse(currentItemID);
 
         buyPartSwitch.SetActive(false);
@@ -1043,7 +1043,7 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
         // is shown for every result code.
         storeManager.BuyItem(currentItemID, CurrencyType.AutoDetect).Done((BuyItemResult result) =>
         {
-            if (result.resultCode == BuyItemResultCode.SUCCESS)
+            if (result.resultCode == BuyItemResultCode.Success)
             {
                 contactingStoreOverlay.SetActive(false);
                 buyPartStandardBuy.SetActive(false);

@@ -18,6 +18,7 @@ namespace TabTale
         public List<GameElementData> costs = new List<GameElementData>();
         public List<GenericPropertyData> properties = new List<GenericPropertyData>();
         public List<AssetData> assets = new List<AssetData>();
+        public List<GameElementData> restrictions = new List<GameElementData>();
 
         public string GetTableName()
         {
@@ -31,7 +32,7 @@ namespace TabTale
 
         public IConfigData Clone()
         {
-            return new ItemConfigData() { id = id, name = name, index = index, quantity = quantity, category = category, itemTypeKey = itemTypeKey, itemType = itemType, iapConfigId = iapConfigId, costs = new List<GameElementData>(costs), properties = new List<GenericPropertyData>(properties), assets = new List<AssetData>(assets) };
+            return new ItemConfigData() { id = id, name = name, index = index, quantity = quantity, category = category, itemTypeKey = itemTypeKey, itemType = itemType, iapConfigId = iapConfigId, costs = new List<GameElementData>(costs), properties = new List<GenericPropertyData>(properties), assets = new List<AssetData>(assets), restrictions = new List<GameElementData>(restrictions) };
         }
 
         public bool IsBlob()

@@ -18,6 +18,14 @@ namespace TabTale
             return item == null ? new List<GenericPropertyData>() : item.properties;
         }
 
+        /// <summary>
+        /// What the player must reach before the item may be used.
+        /// </summary>
+        public List<GameElementData> GetRestrictions(string itemId)
+        {
+            return GetConfig(itemId).restrictions;
+        }
+
         public AssetData GetAsset(string itemId, string assetId)
         {
             ItemConfigData item = GetConfig(itemId);

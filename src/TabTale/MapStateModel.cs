@@ -136,6 +136,11 @@ namespace TabTale
             Save();
         }
 
+        public bool IsTutorialFirstOpenCharacterSelectionShown()
+        {
+            return _data.tutorialFirstOpenCharacterSelection;
+        }
+
         public void SetTutorialFirstOpenCharacterSelectionShown()
         {
             _data.tutorialFirstOpenCharacterSelection = true;
