@@ -4,8 +4,8 @@ using UnityEngine.UI;
 namespace Example
 {
     /// <summary>
-    /// The map's scene as far as its back key, and the popups about lives: out of lives and asking
-    /// friends for lives.
+    /// The map's scene as far as its back key, the popups about lives (out of lives and asking
+    /// friends for lives), and the dialog shown while the saved game syncs.
     /// </summary>
     public static class MapScene
     {
@@ -14,6 +14,7 @@ namespace Example
             Engine.RegisterScene("Map", BuildMap);
             Engine.RegisterPrefab("Prefabs/Popup/Level/OutOfLivesPopup", BuildOutOfLives);
             Engine.RegisterPrefab("Prefabs/Popup/Map/AskForLivesPopup", BuildAskForLives);
+            Engine.RegisterPrefab("UpdatingGameProgress", BuildUpdatingGameProgress);
         }
 
         private static void BuildMap()
@@ -37,6 +38,11 @@ namespace Example
             popup.refillHardCurrencyText = Scenes.AddUI<Text>("Cost", refill.transform);
             popup.fbButton = AddButton("AskForLivesButton", root.transform, popup.OnClickHandlerAskForLives);
             AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
+        }
+
+        private static void BuildUpdatingGameProgress(GameObject root)
+        {
+            Scenes.AddUI<Text>("Text", root.transform).text = "Updating game progress...";
         }
 
         private static void BuildAskForLives(GameObject root)

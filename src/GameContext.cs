@@ -62,6 +62,7 @@ public class GameContext : MVCSContext
         injectionBinder.Bind<GeneralServices>().ToSingleton();
         injectionBinder.Bind<IStoreManager>().Bind<StoreManager>().To<StoreManager>().ToSingleton();
         injectionBinder.Bind<RewardService>().ToSingleton();
+        injectionBinder.Bind<SaveGameChecker>().ToSingleton();
         injectionBinder.Bind<MysteryBoxData>();
 
         // Stand-ins for outside services
@@ -98,6 +99,7 @@ public class GameContext : MVCSContext
         injectionBinder.GetInstance<RewardedAdsService>();
         injectionBinder.GetInstance<IBackButtonService>();
         injectionBinder.GetInstance<EnergySystemService>();
+        injectionBinder.GetInstance<SaveGameChecker>();
         Application.LoadLevel("TapToPlay");
     }
 }

@@ -1,4 +1,4 @@
-// Plain stand-in for the game server's model sync: an uploaded config is written as JSON to the folder GAME_SERVER_FOLDER names.
+// Plain stand-in for the game server's model sync: a sync completes at once; an uploaded config is written as JSON to the folder GAME_SERVER_FOLDER names.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -21,6 +21,12 @@ namespace TabTale
                 string folder = Environment.GetEnvironmentVariable("GAME_SERVER_FOLDER");
                 return string.IsNullOrEmpty(folder) ? Path.Combine(Path.GetTempPath(), "game-server") : folder;
             }
+        }
+
+        // The sync completes at once, never timed out.
+        public bool IsTimeOut()
+        {
+            return false;
         }
 
         // The config's own table name and id name its file: <folder>/<table>/<id>.json.

@@ -145,5 +145,39 @@ namespace GameTests
             Assert.Equal(1, quits);
             Assert.Equal("Corridor", Application.loadedLevelName);
         }
+
+        [Fact]
+        public void ASyncStartShowsTheUpdatingDialogAndItsEndRemovesItAndReloadsTheScreen()
+        {
+            Launch();
+            LevelLoader.LoadMap();
+            WaitForLoaded("Map");
+            GameObject handler = GameObject.Find("MapNativeBackHandler");
+
+            Get<ModelSyncStartSignal>().Dispatch();
+            Engine.Frame();
+            GameObject dialog = GameObject.Find("UpdatingGameProgress(Clone)");
+            Assert.True(dialog.activeInHierarchy);
+            Assert.Equal("Updating game progress...", dialog.GetComponentInChildren<Text>().text);
+
+            Get<ModelSyncCompletedSignal>().Dispatch();
+            Engine.Frame();
+            Assert.False(dialog);
+            Assert.True(LevelLoader.Loader.loadingPanel.gameObject.activeSelf);
+            WaitForLoaded("Map");
+            Assert.False(handler);
+            Assert.NotNull(GameObject.Find("MapNativeBackHandler"));
+
+            // In the corridor too: its end reloads the corridor.
+            LevelLoader.LoadCorridor();
+            WaitForLoaded("Corridor");
+            Get<ModelSyncStartSignal>().Dispatch();
+            Assert.NotNull(GameObject.Find("UpdatingGameProgress(Clone)"));
+            Get<ModelSyncCompletedSignal>().Dispatch();
+            Engine.Frame();
+            Assert.Null(GameObject.Find("UpdatingGameProgress(Clone)"));
+            Assert.True(LevelLoader.Loader.loadingPanel.gameObject.activeSelf);
+            WaitForLoaded("Corridor");
+        }
     }
 }
