@@ -63,6 +63,7 @@ public class GameContext : MVCSContext
         injectionBinder.Bind<IStoreManager>().Bind<StoreManager>().To<StoreManager>().ToSingleton();
         injectionBinder.Bind<RewardService>().ToSingleton();
         injectionBinder.Bind<SaveGameChecker>().ToSingleton();
+        injectionBinder.Bind<RequestsManager>().ToSingleton();
         injectionBinder.Bind<MysteryBoxData>();
 
         // Stand-ins for outside services
@@ -70,7 +71,7 @@ public class GameContext : MVCSContext
         injectionBinder.Bind<IAnalyticsService>().To<AnalyticsService>().ToSingleton();
         injectionBinder.Bind<IAudience>().To<Audience>().ToSingleton();
         injectionBinder.Bind<ILocationManager>().To<LocationManager>().ToSingleton();
-        injectionBinder.Bind<IRewardedAds>().To<RewardedAds>().ToSingleton();
+        injectionBinder.Bind<TabTale.Publishing.IRewardedAds>().Bind<TabTale.IRewardedAds>().To<RewardedAds>().ToSingleton();
         injectionBinder.Bind<ServerTime>().ToSingleton();
         injectionBinder.Bind<ModelSyncService>().ToSingleton();
         injectionBinder.Bind<MessagesService>().ToSingleton();
@@ -80,6 +81,7 @@ public class GameContext : MVCSContext
         injectionBinder.Bind<ISocialNetworkService>().To<SocialNetworkService>().ToSingleton();
         injectionBinder.Bind<SocialNetworkLoginCompletedSignal>().ToSingleton();
         injectionBinder.Bind<RemoteImageService>().ToSingleton();
+        injectionBinder.Bind<ISocialSync>().To<SocialSync>().ToSingleton();
 
         // Commands
         commandBinder.Bind<MatchStartedSignal>().To<MatchStartedCommand>();

@@ -15,7 +15,8 @@ public class ItemServices
 
     public enum CheckAvailabilityIn
     {
-        SHOP
+        SHOP,
+        CHARACTER_SELECTION
     }
 
     [Inject]
@@ -176,6 +177,11 @@ public class ItemServices
     public string GetUrlForFreeItem(ItemConfigData item)
     {
         return GetPropertyFromItemDataById(item, "url");
+    }
+
+    public bool AnyItemAvailableToBuy(CheckAvailabilityIn where, Currency currency)
+    {
+        return GetItemsAvailableToBuy(where, currency).Count > 0;
     }
 
     /// <summary>

@@ -1,5 +1,3 @@
-using ABTest;
-using Core.Settings;
 using UnityEngine;
 using System.Collections;
 using TabTale;

@@ -41,6 +41,16 @@ namespace TabTale
             }
         }
 
+        public void Complete(string id)
+        {
+            AchievementTracker tracker;
+            if (trackers.TryGetValue(id, out tracker))
+            {
+                tracker.Complete(socialService);
+                achievementStateModel.SaveAchievementProgress();
+            }
+        }
+
         public void RemoveTrackerById(string id)
         {
             trackers.Remove(id);

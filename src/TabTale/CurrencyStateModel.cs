@@ -19,6 +19,11 @@ namespace TabTale
             return balance;
         }
 
+        public int GetCurrencyAmount(Currency currency)
+        {
+            return GetCurrency(currency).value;
+        }
+
         public bool SufficientCurrency(Currency currency, int amount)
         {
             return GetCurrency(currency).value >= amount;

@@ -78,7 +78,7 @@ namespace TabTale
         /// <summary>
         /// Adds lives up to the most, or past it when asked; full energy stops the refill.
         /// </summary>
-        public void ChargeEnergy(int amount, bool aboveMax)
+        public void ChargeEnergy(int amount, bool aboveMax = false)
         {
             int energy = Energy + amount;
             progressStateModel.SetProgress(EnergyKey, aboveMax ? energy : Math.Min(MaxEnergy, energy));

@@ -23,6 +23,11 @@ namespace TabTale
             return events;
         }
 
+        public bool HaveAvailableEvents()
+        {
+            return GetCurrentEvents().Count > 0;
+        }
+
         public void UpdateEventScore(string eventId, int score)
         {
             eventStateModel.SetScore(eventId, score);

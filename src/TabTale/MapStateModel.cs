@@ -209,5 +209,81 @@ namespace TabTale
             int startLevel = generalParameterConfigModel.GetInt("EnergySystemStartLevel", 0);
             return startLevel > 0 && levelNumber >= startLevel;
         }
+    
+
+        public bool HudButtonIsUnlocked(string button)
+        {
+            return _data.unlockedHUDButtons.Contains(button);
+        }
+
+        public void AddToUnlockedHudButtons(string button)
+        {
+            _data.unlockedHUDButtons.Add(button);
+            Save();
+        }
+
+        public void AddLevelWithFinishedPinAnimation(int levelIndex)
+        {
+            _data.levelsWithFinishedPinAnimation.Add(levelIndex);
+            _data.LevelIndexPositionOfPin = levelIndex;
+            Save();
+        }
+
+        public bool FBShowedAtLevel(int levelIndex)
+        {
+            return _data.fbshowed.Contains(levelIndex);
+        }
+
+        public bool IsGateUnlockedWithCurrency(int gate)
+        {
+            return _data.gatesUnlockedWithCurrency.Contains(gate);
+        }
+
+        public bool IsSelectHeroPopupShown()
+        {
+            return _data.selectHeroPopupShown;
+        }
+
+        public void SetSelectHeroPopupShown()
+        {
+            _data.selectHeroPopupShown = true;
+            Save();
+        }
+
+        public bool IsTutorialFirstOpenCharacterSelectionShown()
+        {
+            return _data.tutorialFirstOpenCharacterSelection;
+        }
+
+        public bool IsTutorialFirstEventShown()
+        {
+            return _data.tutorialFirstEventShown;
+        }
+
+        public void SetTutorialFirstEventShown()
+        {
+            _data.tutorialFirstEventShown = true;
+            Save();
+        }
+
+        public void SetLifesOnMapTutorial()
+        {
+            _data.tutorialLifesOnMapShown = true;
+            Save();
+        }
+
+        /// <summary>
+        /// The daily video is watched once a day: the day of the year it was last watched.
+        /// </summary>
+        public bool isEdgarVideoUsedToday(int dayOfYear)
+        {
+            return _data.dayOfYearLastVideoEdgar == dayOfYear;
+        }
+
+        public void setDayEdgarVideoWatched(int dayOfYear)
+        {
+            _data.dayOfYearLastVideoEdgar = dayOfYear;
+            Save();
+        }
     }
 }

@@ -9,7 +9,7 @@ namespace TabTale
     public class RewardedAdsService
     {
         [Inject]
-        public IRewardedAds rewardedAds { get; set; }
+        public TabTale.Publishing.IRewardedAds rewardedAds { get; set; }
 
         [Inject]
         public RequestRewardedAdsSignal requestRewardedAdsSignal { get; set; }

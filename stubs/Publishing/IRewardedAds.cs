@@ -3,9 +3,9 @@ using System;
 
 namespace TabTale.Publishing
 {
-    public interface IRewardedAds
+    public interface IRewardedAds : TabTale.IRewardedAds
     {
-        bool IsAdReady();
+
         void ShowAd(Action<bool> onClosed);
     }
 }

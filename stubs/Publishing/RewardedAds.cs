@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace TabTale.Plugins.Ads
 {
-    public class RewardedAds : IRewardedAds
+    public class RewardedAds : TabTale.Publishing.IRewardedAds
     {
         public bool ready = true;
         public bool watched = true;

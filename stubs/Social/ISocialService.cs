@@ -3,6 +3,7 @@ namespace TabTale
 {
     public interface ISocialService
     {
+        bool IsAuthenticated { get; }
         void Init();
         void ReportProgress(string achievementId, int percent);
         void SetPlayerScore(string leaderboardId, long score);

@@ -9,6 +9,12 @@ namespace TabTale
         public List<KeyValuePair<string, int>> reported = new List<KeyValuePair<string, int>>();
         public List<KeyValuePair<string, long>> scores = new List<KeyValuePair<string, long>>();
 
+        // Signed in to the platform's game service once it is started.
+        public bool IsAuthenticated
+        {
+            get { return initialized; }
+        }
+
         public void Init()
         {
             initialized = true;

@@ -96,6 +96,8 @@ namespace UnityEngine.UI
     public class Selectable : Behaviour
     {
         public bool interactable = true;
+        // The image the selectable tints: the scene sets it.
+        public Image image;
     }
 
     public class Button : Selectable

@@ -154,7 +154,7 @@ namespace GameTests
             inventory.IncreaseQuantity("CostumeKing", 1);
             inventory.SetItemInUse("CostumeKing");
             Play("2");
-            ((RewardedAds)Get<IRewardedAds>()).ready = false;
+            ((RewardedAds)Get<TabTale.Publishing.IRewardedAds>()).ready = false;
             Engine.RunFor(20f, Fast);
             Get<Caught>().Dispatch();
             float left = Level.levelTimeLeft;
@@ -167,7 +167,7 @@ namespace GameTests
 
             Restart();
             Play("2");
-            ((RewardedAds)Get<IRewardedAds>()).ready = false;
+            ((RewardedAds)Get<TabTale.Publishing.IRewardedAds>()).ready = false;
             Get<Caught>().Dispatch();
             RunUntil(() => Level.state == Game.State.SHOWING_ENDSCREEN, 3f);
         }

@@ -308,7 +308,7 @@ namespace GameTests
         {
             PlayLevel(levelId);
             LevelLoader.doorConfigData = Get<ItemConfigModel>().GetItem("CorridorDoor_Biology");
-            ((RewardedAds)Get<IRewardedAds>()).ready = false;
+            ((RewardedAds)Get<TabTale.Publishing.IRewardedAds>()).ready = false;
             Game.game.hero.invisible = true;
         }
 

@@ -27,7 +27,7 @@ namespace GameTests
         {
             PlayLevel(levelId);
             Level.hero.invisible = true;
-            ((RewardedAds)Get<IRewardedAds>()).ready = false;
+            ((RewardedAds)Get<TabTale.Publishing.IRewardedAds>()).ready = false;
             Get<LevelFailed>().AddListener(failed.Add);
             Get<LevelWon>().AddListener(won.Add);
         }

@@ -157,7 +157,7 @@ namespace GameTests
         public void ACatchEndsThePowerupAtOnceAndTheLevelsSpawnsAndUsesAreReported()
         {
             Play("32");
-            ((RewardedAds)Get<IRewardedAds>()).ready = false;
+            ((RewardedAds)Get<TabTale.Publishing.IRewardedAds>()).ready = false;
             bool warned = false;
             Get<WatcherWarningShown>().AddListener(() => warned = true);
             RunUntil(() => warned, 13f, Fast);
