@@ -179,6 +179,11 @@ public class ItemServices
         return GetPropertyFromItemDataById(item, "url");
     }
 
+    public bool AnyItemAvailableToBuy(CheckAvailabilityIn where, Currency currency)
+    {
+        return GetItemsAvailableToBuy(where, currency).Count > 0;
+    }
+
     /// <summary>
     /// The ids of what the player could buy now with the currency, costing no more than the
     /// balance: in the shop the upgrades unlocked and not at their last level, in the character
