@@ -1,17 +1,35 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
 namespace Example
 {
     /// <summary>
-    /// The map's scene as far as its back key, the popups about lives (out of lives and asking
-    /// friends for lives), and the dialog shown while the saved game syncs.
+    /// The map: its scene with the back handler; its UI scene with the map's scroll view, its hills
+    /// of level buttons, the pin, the HUD and the tutorial's balloon and hands; the popups about
+    /// lives (out of lives and asking friends for lives), and the dialog shown while the saved game
+    /// syncs.
     /// </summary>
     public static class MapScene
     {
+        /// <summary>
+        /// Two hills to a door, for the corridor's three doors.
+        /// </summary>
+        private const int Hills = 6;
+
+        private const int LevelsPerHill = 10;
+
+        private const float HillHeight = 2000f;
+
         public static void Register()
         {
             Engine.RegisterScene("Map", BuildMap);
+            Engine.RegisterScene("MapUI", BuildMapUI);
+            for (int i = 1; i <= Hills; i++)
+            {
+                Engine.RegisterPrefab("Prefabs/Map/Hill" + i, BuildHill);
+            }
+            Engine.RegisterPrefab("Prefabs/Map/StarsEffect", BuildStarsEffect);
             Engine.RegisterPrefab("Prefabs/Popup/Level/OutOfLivesPopup", BuildOutOfLives);
             Engine.RegisterPrefab("Prefabs/Popup/Map/AskForLivesPopup", BuildAskForLives);
             Engine.RegisterPrefab("UpdatingGameProgress", BuildUpdatingGameProgress);
@@ -20,6 +38,190 @@ namespace Example
         private static void BuildMap()
         {
             new GameObject("MapNativeBackHandler").AddComponent<MapNativeBackHandler>();
+        }
+
+        /// <summary>
+        /// The map's view and the HUD, built inactive and woken once their references are set.
+        /// </summary>
+        private static void BuildMapUI()
+        {
+            GameObject root = new GameObject("MapUI");
+            root.SetActive(false);
+            root.AddComponent<Canvas>();
+            MapUI map = root.AddComponent<MapUI>();
+            map.mapCamera = Scenes.Add<Camera>("MapCamera", root.transform);
+            map.hudCamera = Scenes.Add<Camera>("HudCamera", root.transform);
+            map.manager = Scenes.Add<DailyRewardManager>("Manager", root.transform).gameObject;
+
+            map.scrollRect = Scenes.AddUI<ScrollRect>("ScrollView", root.transform, 1536f, 2048f);
+            map.mapRect = Scenes.AddUI<RectTransform>("Map", map.scrollRect.transform, 1536f, 4547f);
+            map.scrollRect.content = map.mapRect;
+            map.mapModelParent = Scenes.Child("Hills", map.mapRect);
+            map.mapPrefabs = new List<GameObject>();
+            for (int i = 1; i <= Hills; i++)
+            {
+                map.mapPrefabs.Add(Resources.Load<GameObject>("Prefabs/Map/Hill" + i));
+            }
+            map.mapPinPointer = Scenes.Child("Pin", map.mapRect);
+            map.tomPinPointer = Scenes.Child("Tom", map.mapPinPointer.transform);
+            map.tammyPinPointer = Scenes.Child("Tammy", map.mapPinPointer.transform);
+            map.starsEffectMapPrefab = Resources.Load<GameObject>("Prefabs/Map/StarsEffect");
+
+            map.starOn = Resources.Load<Sprite>("starOn");
+            map.starOff = Resources.Load<Sprite>("starOff");
+            map.vanquishedLevelSprite = Resources.Load<Sprite>("levelVanquished");
+            map.graduationLevelSprite = Resources.Load<Sprite>("levelGraduation");
+            map.currentLevelSprite = Resources.Load<Sprite>("levelCurrent");
+            map.disabledLevelSprite = Resources.Load<Sprite>("levelDisabled");
+            map.gateSprite = Resources.Load<Sprite>("gate");
+            map.gateSpriteUnlocked = Resources.Load<Sprite>("gateUnlocked");
+            map.tom = Resources.Load<Sprite>("iconTom");
+            map.tammy = Resources.Load<Sprite>("iconTammy");
+
+            BuildHud(root.transform, map);
+            root.SetActive(true);
+        }
+
+        /// <summary>
+        /// The HUD: its buttons under UIRoot, each tap going to the map's handler, and the
+        /// tutorial under "TutorialMap".
+        /// </summary>
+        private static void BuildHud(Transform parent, MapUI map)
+        {
+            GameObject hud = Scenes.Child("HUD", parent);
+            UIMap ui = hud.AddComponent<UIMap>();
+            TutorialMapUI tutorial = hud.AddComponent<TutorialMapUI>();
+            map.hud = hud;
+            map.tutorialMap = tutorial;
+            ui.UIRoot = Scenes.Child("UIRoot", hud.transform);
+            Transform root = ui.UIRoot.transform;
+
+            Button shop = HudButton("Shop", root, true, map.OnClickHandlerShop);
+            Button me = HudButton("Me", root, true, map.OnClickHandlerGarfield);
+            map.meButtonIcone = Scenes.AddUI<Image>("Icon", me.transform);
+            ui.meButtonIcone = map.meButtonIcone;
+            ui.tom = map.tom;
+            ui.tammy = map.tammy;
+            Button yearbook = Scenes.AddButton("YearbookButton", root, map.OnClickHandlerYearBook);
+            Button corridor = Scenes.AddButton("GoToCorridorButton", root, map.OnClickHandlerBackOnCorridor);
+            ui.LeftCorridorArrowButton = Scenes.AddButton("LeftCorridorArrowButton", root, ui.OnClickHandlerLeftCorridorArrow);
+            ui.LeftCorridorArrowButton.gameObject.SetActive(false);
+            ui.RightCorridorArrowButton = Scenes.AddButton("RightCorridorArrowButton", root, ui.OnClickHandlerRightCorridorArrow);
+            ui.RightCorridorArrowButton.gameObject.SetActive(false);
+            map.hudButtons = new List<UIMap.UIMapButtonPair>
+            {
+                Pair(UIMap.UIMapButtons.SHOP, shop, true),
+                Pair(UIMap.UIMapButtons.CHARACTER_SELECTION, me, true),
+                Pair(UIMap.UIMapButtons.YEARBOOK, yearbook, false),
+                Pair(UIMap.UIMapButtons.HOME_GO_TO_CORRIDOR, corridor, false)
+            };
+            ui.hudButtons = map.hudButtons;
+
+            map.energy = Scenes.AddUI<RectTransform>("Energy", root).gameObject;
+            map.energyHudAnimator = map.energy.AddComponent<Animator>();
+            map.settingsAndMessageParent = Scenes.AddUI<RectTransform>("SettingsAndMessage", root).gameObject;
+            Transform settings = map.settingsAndMessageParent.transform;
+            tutorial.MessageButton = Scenes.AddButton("MessageButton", settings, map.OnClickHandlerMessage).gameObject;
+            tutorial.SettingsButton = Scenes.AddButton("SettingsButton", settings, map.OnClickHandlerSettings).gameObject;
+            map.getMoneyButton = Scenes.AddButton("DailyVideoButton", root, map.OnClickHandlerWatchRewardVideo).gameObject;
+            tutorial.EventButton = Scenes.AddButton("EventButton", root, map.OnClickHandlerEvents).gameObject;
+            tutorial.DailyRewardButton = Scenes.AddUI<Button>("DailyRewardButton", root).gameObject;
+            tutorial.EnergyObject = map.energy;
+            tutorial.MeButton = me.gameObject;
+            tutorial.ShopButton = shop.gameObject;
+            tutorial.GoToCorridorButton = corridor.gameObject;
+
+            BuildTutorial(root, tutorial, shop, me, corridor);
+        }
+
+        private static Button HudButton(string name, Transform parent, bool withMark, UnityEngine.Events.UnityAction onClick)
+        {
+            Transform holder = Scenes.AddUI<RectTransform>(name, parent);
+            Scenes.Child("CallToActionMark", holder).SetActive(false);
+            return Scenes.AddButton(name + "Button", holder, onClick);
+        }
+
+        private static UIMap.UIMapButtonPair Pair(UIMap.UIMapButtons value, Button button, bool hasParent)
+        {
+            return new UIMap.UIMapButtonPair { enumValue = value, button = button, hasParent = hasParent };
+        }
+
+        /// <summary>
+        /// The balloon with Tom's head, the dark overlay, the hand and arrows that pulse, and the
+        /// holders that the balloon and the hand are placed on.
+        /// </summary>
+        private static void BuildTutorial(Transform parent, TutorialMapUI tutorial, Button shop, Button me, Button corridor)
+        {
+            Transform t = Scenes.AddUI<RectTransform>("TutorialMap", parent);
+            tutorial.tutorialDarkOverlay = Scenes.AddUI<Image>("DarkOverlay", t).gameObject;
+            tutorial.tutorialDarkOverlay.SetActive(false);
+            tutorial.headAndBaloon = Scenes.AddUI<RectTransform>("HeadAndBaloon", t);
+            tutorial.TutorialMapAnimator = tutorial.headAndBaloon.gameObject.AddComponent<Animator>();
+            tutorial.TutorialTomAnimator = Scenes.Add<Animator>("TomHead", tutorial.headAndBaloon);
+            tutorial.tutorialBaloon = Scenes.AddUI<TutorialBaloon>("Baloon", tutorial.headAndBaloon, 400f, 210f);
+            tutorial.baloonText = Scenes.AddUI<Text>("Text", tutorial.tutorialBaloon.transform, 380f, 210f);
+            tutorial.tutorialBaloon.baloonText = tutorial.baloonText;
+            tutorial.RemovePopupButton = Scenes.AddButton("RemovePopupButton", t, tutorial.OnClickHandlerRemovePopup).gameObject;
+            tutorial.RemovePopupButton.SetActive(false);
+
+            tutorial.tutorialHand = Scenes.Add<Pulsar>("TutorialHand", t).gameObject;
+            tutorial.tutorialArrowShop = Scenes.Add<Pulsar>("TutorialArrowShop", t).gameObject;
+            tutorial.tutorialArrowEvents = Scenes.Add<Pulsar>("TutorialArrowEvents", t).gameObject;
+            tutorial.tutorialArrowLifes = Scenes.Add<Pulsar>("TutorialArrowLifes", t).gameObject;
+            tutorial.allTutorialosArrows = new List<Pulsar>
+            {
+                tutorial.tutorialHand.GetComponent<Pulsar>(),
+                tutorial.tutorialArrowShop.GetComponent<Pulsar>(),
+                tutorial.tutorialArrowEvents.GetComponent<Pulsar>(),
+                tutorial.tutorialArrowLifes.GetComponent<Pulsar>()
+            };
+
+            tutorial.shopTutorialPosHolder = Scenes.Child("ShopTutorialPosHolder", shop.transform);
+            tutorial.characterSelTutorialPosHolder = Scenes.Child("CharacterSelTutorialPosHolder", me.transform);
+            tutorial.goToCorridorTutorialPosHolder = Scenes.Child("GoToCorridorTutorialPosHolder", corridor.transform);
+            foreach (string holder in new[] { "CenterPointTutorialPosHolder", "CorridorFirstTutorialPosHolder", "LivesOnMapTutorialPosHolder" })
+            {
+                tutorial.tutorialPostionHolders.Add(Scenes.Child(holder, t).transform);
+            }
+        }
+
+        /// <summary>
+        /// A hill: its levels stacked up its height, each a button that asks the map for its
+        /// popup, and the text that shows above the map's last level once it is won.
+        /// </summary>
+        private static void BuildHill(GameObject root)
+        {
+            root.AddComponent<RectTransform>().sizeDelta = new Vector2(1536f, HillHeight);
+            MapPrefabElement hill = root.AddComponent<MapPrefabElement>();
+            hill.height = HillHeight;
+            for (int i = 0; i < LevelsPerHill; i++)
+            {
+                LevelStation station = Scenes.AddUI<LevelStation>("Level" + (i + 1), root.transform, 150f, 150f);
+                station.transform.localPosition = new Vector3((i % 2 == 0 ? -300f : 300f), i * HillHeight / LevelsPerHill, 0f);
+                station.button = station.gameObject.AddComponent<Button>();
+                station.button.image = station.gameObject.AddComponent<Image>();
+                station.button.onClick.AddListener(station.OnClickHandler);
+                station.buttonText = Scenes.AddUI<Text>("Text", station.transform);
+                station.stars = Scenes.Child("Stars", station.transform);
+                station.star1 = Scenes.AddUI<Image>("Star1", station.stars.transform);
+                station.star2 = Scenes.AddUI<Image>("Star2", station.stars.transform);
+                station.star3 = Scenes.AddUI<Image>("Star3", station.stars.transform);
+                station.threeStarLights = Scenes.Child("ThreeStarLights", station.transform);
+                station.unlockGiftBoxSpawnPoint = Scenes.Child("GiftBoxSpawnPoint", station.transform);
+                hill.levels.Add(station);
+            }
+            Scenes.AddUI<Text>("MoreLevelsText", root.transform).gameObject.SetActive(false);
+        }
+
+        /// <summary>
+        /// The stars' particles over a won level, one for each count of stars.
+        /// </summary>
+        private static void BuildStarsEffect(GameObject root)
+        {
+            for (int i = 1; i <= 3; i++)
+            {
+                Scenes.Add<ParticleSystem>("Star" + i, root.transform).gameObject.SetActive(false);
+            }
         }
 
         private static Button AddButton(string name, Transform parent, UnityEngine.Events.UnityAction onClick)

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using TabTale;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -17,8 +18,6 @@ namespace Example
             Engine.RegisterScene(First, BuildStart);
             Engine.RegisterScene("TapToPlay", BuildTapToPlay);
             Engine.RegisterScene("Load", () => { });
-            Engine.RegisterScene("Map", () => { });
-            Engine.RegisterScene("MapUI", () => { });
             LevelScene.Register();
             MapPopups.Register();
             MapScene.Register();
@@ -141,6 +140,7 @@ namespace Example
             loader.CorridorScenes = new List<string> { "Corridor", "CorridorUI" };
             loader.MapScenes = new List<string> { "Map", "MapUI" };
             loader.LevelScenes = new List<string> { "Game", "GameUI" };
+            loader.ActiveModals = new List<AppModalView>();
             loader.loadingPanel = Child("LoadingPanel", loader.transform).transform;
             loader.loadingPanel.gameObject.SetActive(false);
             loader.tipPanel = AddUI<RectTransform>("TipPanel", loader.loadingPanel);

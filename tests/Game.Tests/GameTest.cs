@@ -74,9 +74,28 @@ namespace GameTests
         protected void PlayLevel(string levelId)
         {
             Launch();
+            EnterFirstDoor();
             Get<MatchStateModel>().StartMatchInLevel(levelId);
             LevelLoader.LoadLevel();
             PlayLoadedLevel();
+        }
+
+        /// <summary>
+        /// Picks the corridor's first door, as tapping it does, so that its map can be entered.
+        /// </summary>
+        protected void EnterFirstDoor()
+        {
+            LevelLoader.doorConfigData = Get<ItemConfigModel>().GetConfig("CorridorDoor_Biology");
+        }
+
+        /// <summary>
+        /// Saves the level as won with the stars.
+        /// </summary>
+        protected void SetStars(string levelId, int stars)
+        {
+            LevelStateData level = new LevelStateData() { id = levelId };
+            level.progress.Add(new GameElementData(GameElementType.State, Game.LevelProgress.LEVEL_STARS.ToString(), stars));
+            Get<LevelStateModel>().SetLevel(level);
         }
 
         /// <summary>
@@ -103,6 +122,18 @@ namespace GameTests
         protected static void Tap(Component popup, string button)
         {
             popup.transform.Find(button).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        }
+
+        /// <summary>
+        /// A player's tap on the button: as the event system, it reaches the button only when the
+        /// button is shown and interactable.
+        /// </summary>
+        protected static void Tap(UnityEngine.UI.Button button)
+        {
+            if (button.gameObject.activeInHierarchy && button.interactable)
+            {
+                button.onClick.Invoke();
+            }
         }
 
         /// <summary>

@@ -123,6 +123,7 @@ namespace GameTests
         public void OnTheMapBackClosesTheTopPopupElseGoesToTheCorridorElsewhereItAsksToQuit()
         {
             Launch();
+            EnterFirstDoor();
             LevelLoader.LoadMap();
             WaitForLoaded("Map");
 
@@ -150,6 +151,8 @@ namespace GameTests
         public void ASyncStartShowsTheUpdatingDialogAndItsEndRemovesItAndReloadsTheScreen()
         {
             Launch();
+            EnterFirstDoor();
+            SetStars("1", 1);
             LevelLoader.LoadMap();
             WaitForLoaded("Map");
             GameObject handler = GameObject.Find("MapNativeBackHandler");

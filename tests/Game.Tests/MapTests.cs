@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using TabTale;
 using UnityEngine;
 using UnityEngine.UI;
@@ -14,6 +15,58 @@ namespace GameTests
             station.transform.SetParent(hill.transform);
             station.buttonText = new GameObject("Text").AddComponent<Text>();
             return station;
+        }
+
+        /// <summary>
+        /// Enters the first door's map as tapping the door does, and waits until it is loaded.
+        /// </summary>
+        private MapUI EnterMap()
+        {
+            EnterFirstDoor();
+            LevelLoader.LoadMap();
+            RunUntil(() => Application.loadedLevelName == "Map" && !LevelLoader.Loader.loadingPanel.gameObject.activeSelf);
+            Engine.Frame();
+            return Object.FindObjectOfType<MapUI>();
+        }
+
+        private static LevelStation Level(int number)
+        {
+            return Object.FindObjectsOfType<LevelStation>().First(l => l.buttonText.text == number.ToString());
+        }
+
+        private static ModalPopupPreLevel PreLevel
+        {
+            get { return Object.FindObjectOfType<ModalPopupPreLevel>(); }
+        }
+
+        [Fact]
+        public void TheMapShowsWonLevelsWithTheirStarsTheNextOneCurrentAndTheRestLockedAndTheCurrentOneOpensItsPreLevel()
+        {
+            Launch();
+            SetStars("1", 3);
+            SetStars("2", 1);
+            Get<MapStateModel>().AddLevelWithFinishedPinAnimation(2);
+            EnterMap();
+
+            Assert.Equal(20, Object.FindObjectsOfType<LevelStation>().Length);
+            Assert.Equal("levelVanquished", Level(1).button.image.sprite.name);
+            Assert.Equal(new[] { "starOn", "starOn", "starOn" }, new[] { Level(1).star1.sprite.name, Level(1).star2.sprite.name, Level(1).star3.sprite.name });
+            Assert.True(Level(1).threeStarLights.activeSelf);
+            Assert.Equal(new[] { "starOn", "starOff", "starOff" }, new[] { Level(2).star1.sprite.name, Level(2).star2.sprite.name, Level(2).star3.sprite.name });
+            Assert.False(Level(2).threeStarLights.activeSelf);
+            Assert.Equal("levelCurrent", Level(3).button.image.sprite.name);
+            Assert.True(Level(3).button.interactable);
+            Assert.False(Level(3).stars.activeSelf);
+            Assert.Equal("levelDisabled", Level(4).button.image.sprite.name);
+            Assert.False(Level(4).button.interactable);
+
+            Tap(Level(4).button);
+            Engine.Frame();
+            Assert.Null(PreLevel);
+
+            Tap(Level(3).button);
+            Engine.Frame();
+            Assert.Equal("Level 3", PreLevel.title.text);
         }
 
         [Fact]
