@@ -69,6 +69,59 @@ namespace GameTests
             Assert.Equal("Level 3", PreLevel.title.text);
         }
 
+        /// <summary>
+        /// Enters the first door's map anew, with its levels up to the given one won and the pin
+        /// already brought to the next one.
+        /// </summary>
+        private void EnterMapWithLevelsWon(int won)
+        {
+            Restart();
+            Launch();
+            for (int i = 1; i <= won; i++)
+            {
+                SetStars(i.ToString(), 1);
+            }
+            Get<MapStateModel>().AddLevelWithFinishedPinAnimation(won);
+            EnterMap();
+        }
+
+        private static bool Shown(string button)
+        {
+            return GameObject.Find(button) != null && GameObject.Find(button).activeInHierarchy;
+        }
+
+        [Fact]
+        public void HudButtonsShowAtTheirLevelsAndOpenTheirPopupsAndBackGoesToTheCorridor()
+        {
+            EnterMapWithLevelsWon(3);
+            Assert.False(Shown("ShopButton"));
+            Assert.False(Shown("YearbookButton"));
+
+            EnterMapWithLevelsWon(4);
+            Assert.True(Shown("ShopButton"));
+            Assert.True(Shown("YearbookButton"));
+            Assert.False(Shown("MeButton"));
+            Assert.False(Shown("GoToCorridorButton"));
+            Tap(Find<Button>("ShopButton"));
+            Engine.Frame();
+            Assert.NotNull(Object.FindObjectOfType<ModalPopupShop>());
+
+            EnterMapWithLevelsWon(7);
+            Assert.True(Shown("MeButton"));
+            Tap(Find<Button>("MeButton"));
+            Engine.Frame();
+            Assert.NotNull(Object.FindObjectOfType<ModalPopupCharacterSelection>());
+
+            EnterMapWithLevelsWon(8);
+            Tap(Find<Button>("YearbookButton"));
+            Engine.Frame();
+            Assert.NotNull(Object.FindObjectOfType<ModalAllCharactersPopUp>());
+
+            EnterMapWithLevelsWon(10);
+            Tap(Find<Button>("GoToCorridorButton"));
+            RunUntil(() => Application.loadedLevelName == "Corridor");
+        }
+
         [Fact]
         public void AHillNumbersItsLevelsFromItsDoorsFirstLevelAfterThoseAlreadyOnTheMap()
         {
