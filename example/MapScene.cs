@@ -33,6 +33,7 @@ namespace Example
             Engine.RegisterPrefab("Prefabs/Popup/Level/OutOfLivesPopup", BuildOutOfLives);
             Engine.RegisterPrefab("Prefabs/Popup/Map/AskForLivesPopup", BuildAskForLives);
             Engine.RegisterPrefab("UpdatingGameProgress", BuildUpdatingGameProgress);
+            Engine.RegisterPrefab("Prefabs/Popup/Map/RewardNotificationPopup", BuildRewardNotification);
         }
 
         private static void BuildMap()
@@ -245,6 +246,12 @@ namespace Example
         private static void BuildUpdatingGameProgress(GameObject root)
         {
             Scenes.AddUI<Text>("Text", root.transform).text = "Updating game progress...";
+        }
+
+        private static void BuildRewardNotification(GameObject root)
+        {
+            ModalPopupRewardNotification popup = root.AddComponent<ModalPopupRewardNotification>();
+            AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
         }
 
         private static void BuildAskForLives(GameObject root)

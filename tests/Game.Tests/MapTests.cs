@@ -123,6 +123,25 @@ namespace GameTests
         }
 
         [Fact]
+        public void TheDailyVideoGrantsOneSummonTomAndShowsTheNoticeOnceADay()
+        {
+            EnterMapWithLevelsWon(1);
+            int before = Get<InventoryStateModel>().GetQuantity("SummonTom");
+            Assert.True(Shown("DailyVideoButton"));
+            Tap(Find<Button>("DailyVideoButton"));
+            Engine.Frames(2);
+
+            Assert.Equal(before + 1, Get<InventoryStateModel>().GetQuantity("SummonTom"));
+            Assert.NotNull(Object.FindObjectOfType<ModalPopupRewardNotification>());
+            Assert.False(Shown("DailyVideoButton"));
+
+            Restart();
+            Launch();
+            EnterMap();
+            Assert.False(Shown("DailyVideoButton"));
+        }
+
+        [Fact]
         public void AHillNumbersItsLevelsFromItsDoorsFirstLevelAfterThoseAlreadyOnTheMap()
         {
             LevelLoader.doorConfigData = new ItemConfigData { index = 2 };
