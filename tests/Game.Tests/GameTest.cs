@@ -42,6 +42,7 @@ namespace GameTests
             ModalUnderAgeScrollControl.SetDOWNElement = null;
             LevelLoader.doorConfigData = null;
             ModalPopupShop.reloadShop = false;
+            ModalPopupShop.showUpgradeTut = false;
             ModalPopupShop.refreshAfterPurchasesRestored = false;
             GameDefinitions.selectedCheater = GameDefinitions.Cheaters.NONE;
             Scenes.RegisterAll();

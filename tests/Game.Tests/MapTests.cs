@@ -142,6 +142,21 @@ namespace GameTests
         }
 
         [Fact]
+        public void AtLevelFiveTheUpgradeTutorialPointsAtTheShopAndFinishesWhenTheShopOpens()
+        {
+            EnterMapWithLevelsWon(4);
+            TutorialMapUI tutorial = Object.FindObjectOfType<TutorialMapUI>();
+            Assert.Equal("Don’t forget to UPGRADE your powerups!", tutorial.baloonText.text);
+            Assert.True(tutorial.tutorialDarkOverlay.activeSelf);
+            Assert.Equal("TriggerTutorialMapPopupIn", tutorial.TutorialMapAnimator.triggers.Last());
+            Assert.True(ModalPopupShop.showUpgradeTut);
+
+            Tap(Find<Button>("ShopButton"));
+            Assert.False(tutorial.tutorialDarkOverlay.activeSelf);
+            Assert.Equal("TriggerTutorialMapPopupOut", tutorial.TutorialMapAnimator.triggers.Last());
+        }
+
+        [Fact]
         public void AHillNumbersItsLevelsFromItsDoorsFirstLevelAfterThoseAlreadyOnTheMap()
         {
             LevelLoader.doorConfigData = new ItemConfigData { index = 2 };
