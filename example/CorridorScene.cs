@@ -1,13 +1,10 @@
-using strange.extensions.context.impl;
-using strange.extensions.signal.impl;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace Example
 {
     /// <summary>
     /// The corridor: the camera that slides along the doors (the doors' controller), the doors'
-    /// parent and the tiled background; the HUD's arrows; the door and watcher prefabs that the
+    /// parent and the tiled background; the HUD with its arrows; the door and watcher prefabs that the
     /// doors' configs name.
     /// </summary>
     public static class CorridorScene
@@ -44,18 +41,11 @@ namespace Example
         }
 
         /// <summary>
-        /// The HUD's arrows: a tap sends the arrow's click, as the HUD's handlers do.
+        /// The HUD, as on the map, with the arrows that move along the doors.
         /// </summary>
         private static void BuildCorridorUI()
         {
-            Transform canvas = Scenes.Add<Canvas>("CorridorCanvas", null).transform;
-            Scenes.AddUI<Button>("LeftCorridorArrowButton", canvas).onClick.AddListener(() => Dispatch<LeftCorridorArrowButtonClick>());
-            Scenes.AddUI<Button>("RightCorridorArrowButton", canvas).onClick.AddListener(() => Dispatch<RightCorridorArrowButtonClick>());
-        }
-
-        private static void Dispatch<T>() where T : Signal
-        {
-            ((MVCSContext)Context.firstContext).injectionBinder.GetInstance<T>().Dispatch();
+            MapScene.BuildHud(Scenes.Add<Canvas>("CorridorCanvas", null).transform, null);
         }
     }
 }

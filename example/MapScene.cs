@@ -76,66 +76,73 @@ namespace Example
             map.disabledLevelSprite = Resources.Load<Sprite>("levelDisabled");
             map.gateSprite = Resources.Load<Sprite>("gate");
             map.gateSpriteUnlocked = Resources.Load<Sprite>("gateUnlocked");
-            map.tom = Resources.Load<Sprite>("iconTom");
-            map.tammy = Resources.Load<Sprite>("iconTammy");
 
             BuildHud(root.transform, map);
             root.SetActive(true);
         }
 
         /// <summary>
-        /// The HUD: its buttons under UIRoot, each tap going to the map's handler, and the
-        /// tutorial under "TutorialMap".
+        /// The HUD of the map, or of the corridor when there is no map: its buttons under UIRoot,
+        /// each tap going to the map's handler or else the HUD's own, the corridor's arrows, and
+        /// the tutorial under "TutorialMap".
         /// </summary>
-        private static void BuildHud(Transform parent, MapUI map)
+        public static void BuildHud(Transform parent, MapUI map)
         {
             GameObject hud = Scenes.Child("HUD", parent);
             UIMap ui = hud.AddComponent<UIMap>();
             TutorialMapUI tutorial = hud.AddComponent<TutorialMapUI>();
-            map.hud = hud;
-            map.tutorialMap = tutorial;
             ui.UIRoot = Scenes.Child("UIRoot", hud.transform);
             Transform root = ui.UIRoot.transform;
 
-            Button shop = HudButton("Shop", root, true, map.OnClickHandlerShop);
-            Button me = HudButton("Me", root, true, map.OnClickHandlerGarfield);
-            map.meButtonIcone = Scenes.AddUI<Image>("Icon", me.transform);
-            ui.meButtonIcone = map.meButtonIcone;
-            ui.tom = map.tom;
-            ui.tammy = map.tammy;
-            Button yearbook = Scenes.AddButton("YearbookButton", root, map.OnClickHandlerYearBook);
-            Button corridor = Scenes.AddButton("GoToCorridorButton", root, map.OnClickHandlerBackOnCorridor);
+            Button shop = HudButton("Shop", root, map != null ? map.OnClickHandlerShop : (UnityEngine.Events.UnityAction)ui.OnClickHandlerShop);
+            Button me = HudButton("Me", root, map != null ? map.OnClickHandlerGarfield : (UnityEngine.Events.UnityAction)ui.OnClickHandlerGarfield);
+            ui.meButtonIcone = Scenes.AddUI<Image>("Icon", me.transform);
+            ui.tom = Resources.Load<Sprite>("iconTom");
+            ui.tammy = Resources.Load<Sprite>("iconTammy");
+            Button yearbook = Scenes.AddButton("YearbookButton", root, map != null ? map.OnClickHandlerYearBook : (UnityEngine.Events.UnityAction)ui.OnClickHandlerYearBook);
             ui.LeftCorridorArrowButton = Scenes.AddButton("LeftCorridorArrowButton", root, ui.OnClickHandlerLeftCorridorArrow);
-            ui.LeftCorridorArrowButton.gameObject.SetActive(false);
             ui.RightCorridorArrowButton = Scenes.AddButton("RightCorridorArrowButton", root, ui.OnClickHandlerRightCorridorArrow);
-            ui.RightCorridorArrowButton.gameObject.SetActive(false);
-            map.hudButtons = new List<UIMap.UIMapButtonPair>
+            ui.hudButtons = new List<UIMap.UIMapButtonPair>
             {
                 Pair(UIMap.UIMapButtons.SHOP, shop, true),
                 Pair(UIMap.UIMapButtons.CHARACTER_SELECTION, me, true),
-                Pair(UIMap.UIMapButtons.YEARBOOK, yearbook, false),
-                Pair(UIMap.UIMapButtons.HOME_GO_TO_CORRIDOR, corridor, false)
+                Pair(UIMap.UIMapButtons.YEARBOOK, yearbook, false)
             };
-            ui.hudButtons = map.hudButtons;
 
-            map.energy = Scenes.AddUI<RectTransform>("Energy", root).gameObject;
-            map.energyHudAnimator = map.energy.AddComponent<Animator>();
-            map.settingsAndMessageParent = Scenes.AddUI<RectTransform>("SettingsAndMessage", root).gameObject;
-            Transform settings = map.settingsAndMessageParent.transform;
-            tutorial.MessageButton = Scenes.AddButton("MessageButton", settings, map.OnClickHandlerMessage).gameObject;
-            tutorial.SettingsButton = Scenes.AddButton("SettingsButton", settings, map.OnClickHandlerSettings).gameObject;
-            map.getMoneyButton = Scenes.AddButton("DailyVideoButton", root, map.OnClickHandlerWatchRewardVideo).gameObject;
-            tutorial.EventButton = Scenes.AddButton("EventButton", root, map.OnClickHandlerEvents).gameObject;
+            GameObject energy = Scenes.AddUI<RectTransform>("Energy", root).gameObject;
+            Transform settings = Scenes.AddUI<RectTransform>("SettingsAndMessage", root);
+            tutorial.MessageButton = Scenes.AddButton("MessageButton", settings, map != null ? map.OnClickHandlerMessage : (UnityEngine.Events.UnityAction)ui.OnClickHandlerMessage).gameObject;
+            tutorial.SettingsButton = Scenes.AddButton("SettingsButton", settings, map != null ? map.OnClickHandlerSettings : (UnityEngine.Events.UnityAction)ui.OnClickHandlerSettings).gameObject;
+            tutorial.EventButton = Scenes.AddButton("EventButton", root, map != null ? map.OnClickHandlerEvents : (UnityEngine.Events.UnityAction)ui.OnClickHandlerEvents).gameObject;
             tutorial.DailyRewardButton = Scenes.AddUI<Button>("DailyRewardButton", root).gameObject;
-            tutorial.EnergyObject = map.energy;
+            tutorial.EnergyObject = energy;
             tutorial.MeButton = me.gameObject;
             tutorial.ShopButton = shop.gameObject;
-            tutorial.GoToCorridorButton = corridor.gameObject;
+            Button corridor = null;
+            if (map != null)
+            {
+                ui.LeftCorridorArrowButton.gameObject.SetActive(false);
+                ui.RightCorridorArrowButton.gameObject.SetActive(false);
+                corridor = Scenes.AddButton("GoToCorridorButton", root, map.OnClickHandlerBackOnCorridor);
+                tutorial.GoToCorridorButton = corridor.gameObject;
+                map.hud = hud;
+                map.tutorialMap = tutorial;
+                map.meButtonIcone = ui.meButtonIcone;
+                map.tom = ui.tom;
+                map.tammy = ui.tammy;
+                map.hudButtons = new List<UIMap.UIMapButtonPair>(ui.hudButtons);
+                map.hudButtons.Add(Pair(UIMap.UIMapButtons.HOME_GO_TO_CORRIDOR, corridor, false));
+                ui.hudButtons = map.hudButtons;
+                map.energy = energy;
+                map.energyHudAnimator = energy.AddComponent<Animator>();
+                map.settingsAndMessageParent = settings.gameObject;
+                map.getMoneyButton = Scenes.AddButton("DailyVideoButton", root, map.OnClickHandlerWatchRewardVideo).gameObject;
+            }
 
             BuildTutorial(root, tutorial, shop, me, corridor);
         }
 
-        private static Button HudButton(string name, Transform parent, bool withMark, UnityEngine.Events.UnityAction onClick)
+        private static Button HudButton(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
         {
             Transform holder = Scenes.AddUI<RectTransform>(name, parent);
             Scenes.Child("CallToActionMark", holder).SetActive(false);
@@ -179,7 +186,10 @@ namespace Example
 
             tutorial.shopTutorialPosHolder = Scenes.Child("ShopTutorialPosHolder", shop.transform);
             tutorial.characterSelTutorialPosHolder = Scenes.Child("CharacterSelTutorialPosHolder", me.transform);
-            tutorial.goToCorridorTutorialPosHolder = Scenes.Child("GoToCorridorTutorialPosHolder", corridor.transform);
+            if (corridor != null)
+            {
+                tutorial.goToCorridorTutorialPosHolder = Scenes.Child("GoToCorridorTutorialPosHolder", corridor.transform);
+            }
             foreach (string holder in new[] { "CenterPointTutorialPosHolder", "CorridorFirstTutorialPosHolder", "LivesOnMapTutorialPosHolder" })
             {
                 tutorial.tutorialPostionHolders.Add(Scenes.Child(holder, t).transform);

@@ -95,6 +95,21 @@ namespace GameTests
             RunUntil(() => Application.loadedLevelName == "Map");
         }
 
+        [Fact]
+        public void UntilTheFirstDoorIsTappedTheHandPointsAtItAloneOnce()
+        {
+            EnterCorridor(false);
+            TutorialMapUI tutorial = Object.FindObjectOfType<TutorialMapUI>();
+            Assert.True(tutorial.tutorialHand.GetComponent<Pulsar>().active);
+            Assert.Equal(GameObject.Find("CorridorFirstTutorialPosHolder").transform.position, tutorial.tutorialHand.transform.position);
+            Assert.False(Find<UIMap>("CorridorCanvas/HUD").LeftCorridorArrowButton.gameObject.activeSelf);
+            Assert.Null(GameObject.Find("Energy"));
+            Assert.NotNull(GameObject.Find("TutorialMap"));
+
+            TapDoorInView();
+            Assert.True(Get<MapStateModel>().IsTutorialClickOnFirstDoorInCorridorShown());
+        }
+
         private ModalPopupUnlockDoor UnlockPopup
         {
             get { return Object.FindObjectOfType<ModalPopupUnlockDoor>(); }
