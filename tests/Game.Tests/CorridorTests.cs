@@ -17,7 +17,7 @@ namespace GameTests
         /// From the tap-to-play button, with the age gate answered, to the corridor once its last
         /// scene is loaded.
         /// </summary>
-        private void EnterCorridor(bool tutorialShown = true)
+        private void EnterCorridor(bool tutorialShown = true, bool fromTheMapsTutorial = false)
         {
             PlayerPrefs.SetInt("isAgePromptAnswered", 1);
             PlayerPrefs.SetInt("isSocialNetworkAllowed", 1);
@@ -25,6 +25,10 @@ namespace GameTests
             if (tutorialShown)
             {
                 Get<MapStateModel>().SetTutorialClickOnFirstDoorInCorridorShown();
+            }
+            if (fromTheMapsTutorial)
+            {
+                Get<MapStateModel>().SetTutorialGoToCorridorShown();
             }
             StartingLoader start = Find<StartingLoader>("CanvasTapToPlay");
             RunUntil(() => start.tapToPlayButton.gameObject.activeSelf);
@@ -108,6 +112,25 @@ namespace GameTests
 
             TapDoorInView();
             Assert.True(Get<MapStateModel>().IsTutorialClickOnFirstDoorInCorridorShown());
+        }
+
+        [Fact]
+        public void AfterTheMapsGoToCorridorTutorialTheCorridorSlidesToTheNextDoorAndPointsAtItOnce()
+        {
+            EnterCorridor(true, true);
+            Engine.RunFor(2f);
+            Assert.Equal(7f, CameraX);
+            TutorialMapUI tutorial = Object.FindObjectOfType<TutorialMapUI>();
+            Assert.True(tutorial.tutorialHand.GetComponent<Pulsar>().active);
+            Assert.Null(GameObject.Find("Energy"));
+
+            // Unlocking the door ends it for good.
+            Get<CurrencyStateModel>().IncreaseCurrency(Currency.HARD, 10);
+            TapDoorInView();
+            Engine.Frames(2);
+            UnlockPopup.PlayButton.onClick.Invoke();
+            Get<UnlockDoorModalPopupAnimOutFinished>().Dispatch();
+            Assert.True(Get<MapStateModel>().IsTutorialCheckNextDoorInCorridorShown());
         }
 
         private ModalPopupUnlockDoor UnlockPopup
