@@ -157,6 +157,26 @@ namespace GameTests
         }
 
         [Fact]
+        public void OnAndroidTheMapRestoresPurchasesOnceAndRecordsIt()
+        {
+            Launch();
+            int restores = 0;
+            Get<IBillingService>().purchasesRestoredSignal.AddListener(done => restores++);
+            EnterMap();
+            Engine.Frames(2);
+            Assert.True(restores > 0);
+            Assert.Equal(1, PlayerPrefs.GetInt("PurchasesRestored"));
+
+            Restart();
+            Launch();
+            restores = 0;
+            Get<IBillingService>().purchasesRestoredSignal.AddListener(done => restores++);
+            EnterMap();
+            Engine.Frames(2);
+            Assert.Equal(0, restores);
+        }
+
+        [Fact]
         public void AHillNumbersItsLevelsFromItsDoorsFirstLevelAfterThoseAlreadyOnTheMap()
         {
             LevelLoader.doorConfigData = new ItemConfigData { index = 2 };
