@@ -157,6 +157,24 @@ namespace GameTests
         }
 
         [Fact]
+        public void AtLevelElevenTheEventsTutorialShowsOnceAndClosesOnItsButton()
+        {
+            EnterMapWithLevelsWon(10);
+            TutorialMapUI tutorial = Object.FindObjectOfType<TutorialMapUI>();
+            Assert.Equal("You unlocked EVENTS! Compete for rare PRIZES!", tutorial.baloonText.text);
+            Assert.True(tutorial.tutorialDarkOverlay.activeSelf);
+            Assert.True(Get<MapStateModel>().IsTutorialFirstEventShown());
+
+            Get<TutorialMapAnimInFinised>().Dispatch();
+            Tap(tutorial.RemovePopupButton.GetComponent<Button>());
+            Assert.False(tutorial.tutorialDarkOverlay.activeSelf);
+            Assert.Equal("TriggerTutorialMapPopupOut", tutorial.TutorialMapAnimator.triggers.Last());
+
+            EnterMapWithLevelsWon(10);
+            Assert.False(Object.FindObjectOfType<TutorialMapUI>().tutorialDarkOverlay.activeSelf);
+        }
+
+        [Fact]
         public void OnAndroidTheMapRestoresPurchasesOnceAndRecordsIt()
         {
             Launch();
