@@ -91,6 +91,21 @@ namespace GameTests
         }
 
         [Fact]
+        public void AfterAWinThePinMovesToTheNextLevelAndItsPreLevelOpens()
+        {
+            Launch();
+            SetStars("1", 3);
+            SetStars("2", 2);
+            MapUI map = EnterMap();
+            Assert.Null(PreLevel);
+
+            Engine.RunFor(2.5f);
+            Assert.Equal(new[] { "starOn", "starOn", "starOff" }, new[] { Level(2).star1.sprite.name, Level(2).star2.sprite.name, Level(2).star3.sprite.name });
+            Assert.Equal(Level(3).transform.position.y + 0.3f, map.mapPinPointer.transform.position.y, 3);
+            Assert.Equal("Level 3", PreLevel.title.text);
+        }
+
+        [Fact]
         public void HudButtonsShowAtTheirLevelsAndOpenTheirPopupsAndBackGoesToTheCorridor()
         {
             EnterMapWithLevelsWon(3);
