@@ -34,6 +34,7 @@ namespace Example
             Engine.RegisterPrefab("Prefabs/Popup/Map/AskForLivesPopup", BuildAskForLives);
             Engine.RegisterPrefab("UpdatingGameProgress", BuildUpdatingGameProgress);
             Engine.RegisterPrefab("Prefabs/Popup/Map/RewardNotificationPopup", BuildRewardNotification);
+            Engine.RegisterPrefab("Prefabs/Popup/Map/SettingsPopup", BuildSettings);
         }
 
         private static void BuildMap()
@@ -261,6 +262,12 @@ namespace Example
         private static void BuildRewardNotification(GameObject root)
         {
             ModalPopupRewardNotification popup = root.AddComponent<ModalPopupRewardNotification>();
+            AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
+        }
+
+        private static void BuildSettings(GameObject root)
+        {
+            ModalPopupSettings popup = root.AddComponent<ModalPopupSettings>();
             AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
         }
 

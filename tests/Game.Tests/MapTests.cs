@@ -138,6 +138,22 @@ namespace GameTests
         }
 
         [Fact]
+        public void SettingsOpenOverTheHiddenHudAndClosingThemShowsItAgain()
+        {
+            EnterMapWithLevelsWon(1);
+            Tap(Find<Button>("SettingsButton"));
+            Engine.Frame();
+            ModalPopupSettings settings = Object.FindObjectOfType<ModalPopupSettings>();
+            Assert.NotNull(settings);
+            Assert.False(Shown("UIRoot"));
+
+            Tap(settings, "CloseButton");
+            Engine.RunFor(0.5f);
+            Assert.Null(Object.FindObjectOfType<ModalPopupSettings>());
+            Assert.True(Shown("UIRoot"));
+        }
+
+        [Fact]
         public void TheDailyVideoGrantsOneSummonTomAndShowsTheNoticeOnceADay()
         {
             EnterMapWithLevelsWon(1);
