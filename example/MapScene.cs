@@ -30,6 +30,8 @@ namespace Example
                 Engine.RegisterPrefab("Prefabs/Map/Hill" + i, BuildHill);
             }
             Engine.RegisterPrefab("Prefabs/Map/StarsEffect", BuildStarsEffect);
+            Engine.RegisterPrefab("Prefabs/UnlockGiftBox", BuildUnlockGiftBox);
+            Engine.RegisterPrefab("Prefabs/GraduatingCapBox", root => root.AddComponent<RectTransform>());
             Engine.RegisterPrefab("Prefabs/Popup/Level/OutOfLivesPopup", BuildOutOfLives);
             Engine.RegisterPrefab("Prefabs/Popup/Map/AskForLivesPopup", BuildAskForLives);
             Engine.RegisterPrefab("UpdatingGameProgress", BuildUpdatingGameProgress);
@@ -234,6 +236,16 @@ namespace Example
             {
                 Scenes.Add<ParticleSystem>("Star" + i, root.transform).gameObject.SetActive(false);
             }
+        }
+
+        /// <summary>
+        /// The gift box on a level: a button, with the glow that shows on the current level's box.
+        /// </summary>
+        private static void BuildUnlockGiftBox(GameObject root)
+        {
+            root.AddComponent<RectTransform>();
+            root.AddComponent<Button>();
+            Scenes.Child("Glow", root.transform).SetActive(false);
         }
 
         private static Button AddButton(string name, Transform parent, UnityEngine.Events.UnityAction onClick)

@@ -69,6 +69,26 @@ namespace GameTests
             Assert.Equal("Level 3", PreLevel.title.text);
         }
 
+        [Fact]
+        public void TheSecondDoorsMapShowsItsLevelsAfterTheFirstDoorsOnes()
+        {
+            Launch();
+            for (int i = 1; i <= 21; i++)
+            {
+                SetStars(i.ToString(), 1);
+            }
+            Get<MapStateModel>().AddLevelWithFinishedPinAnimation(21);
+            LevelLoader.doorConfigData = Get<ItemConfigModel>().GetConfig("CorridorDoor_History");
+            LevelLoader.LoadMap();
+            RunUntil(() => Application.loadedLevelName == "Map" && !LevelLoader.Loader.loadingPanel.gameObject.activeSelf);
+            Engine.Frame();
+
+            Assert.Equal(Enumerable.Range(21, 20).Select(n => n.ToString()), Object.FindObjectsOfType<LevelStation>().Select(l => l.buttonText.text).OrderBy(int.Parse));
+            Assert.Equal("levelVanquished", Level(21).button.image.sprite.name);
+            Assert.Equal("levelCurrent", Level(22).button.image.sprite.name);
+            Assert.Equal("levelDisabled", Level(23).button.image.sprite.name);
+        }
+
         /// <summary>
         /// Enters the first door's map anew, with its levels up to the given one won and the pin
         /// already brought to the next one.
