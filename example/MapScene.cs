@@ -27,7 +27,8 @@ namespace Example
             Engine.RegisterScene("MapUI", BuildMapUI);
             for (int i = 1; i <= Hills; i++)
             {
-                Engine.RegisterPrefab("Prefabs/Map/Hill" + i, BuildHill);
+                bool gate = i % 2 == 1;
+                Engine.RegisterPrefab("Prefabs/Map/Hill" + i, root => BuildHill(root, gate));
             }
             Engine.RegisterPrefab("Prefabs/Map/StarsEffect", BuildStarsEffect);
             Engine.RegisterPrefab("Prefabs/UnlockGiftBox", BuildUnlockGiftBox);
@@ -37,6 +38,7 @@ namespace Example
             Engine.RegisterPrefab("UpdatingGameProgress", BuildUpdatingGameProgress);
             Engine.RegisterPrefab("Prefabs/Popup/Map/RewardNotificationPopup", BuildRewardNotification);
             Engine.RegisterPrefab("Prefabs/Popup/Map/SettingsPopup", BuildSettings);
+            Engine.RegisterPrefab("Prefabs/Popup/Map/GatesListView", BuildGates);
         }
 
         private static void BuildMap()
@@ -79,6 +81,8 @@ namespace Example
             map.disabledLevelSprite = Resources.Load<Sprite>("levelDisabled");
             map.gateSprite = Resources.Load<Sprite>("gate");
             map.gateSpriteUnlocked = Resources.Load<Sprite>("gateUnlocked");
+            map.gateIndexes = new[] { LevelsPerHill };
+            map.gateRequirements = new[] { 15 };
 
             BuildHud(root.transform, map);
             root.SetActive(true);
@@ -201,21 +205,17 @@ namespace Example
 
         /// <summary>
         /// A hill: its levels stacked up its height, each a button that asks the map for its
-        /// popup, and the text that shows above the map's last level once it is won.
+        /// popup, the gate at its top on a door's first hill, and the text that shows above the
+        /// map's last level once it is won.
         /// </summary>
-        private static void BuildHill(GameObject root)
+        private static void BuildHill(GameObject root, bool hasGate)
         {
             root.AddComponent<RectTransform>().sizeDelta = new Vector2(1536f, HillHeight);
             MapPrefabElement hill = root.AddComponent<MapPrefabElement>();
             hill.height = HillHeight;
             for (int i = 0; i < LevelsPerHill; i++)
             {
-                LevelStation station = Scenes.AddUI<LevelStation>("Level" + (i + 1), root.transform, 150f, 150f);
-                station.transform.localPosition = new Vector3((i % 2 == 0 ? -300f : 300f), i * HillHeight / LevelsPerHill, 0f);
-                station.button = station.gameObject.AddComponent<Button>();
-                station.button.image = station.gameObject.AddComponent<Image>();
-                station.button.onClick.AddListener(station.OnClickHandler);
-                station.buttonText = Scenes.AddUI<Text>("Text", station.transform);
+                LevelStation station = AddStation("Level" + (i + 1), root.transform, new Vector3((i % 2 == 0 ? -300f : 300f), i * HillHeight / LevelsPerHill, 0f));
                 station.stars = Scenes.Child("Stars", station.transform);
                 station.star1 = Scenes.AddUI<Image>("Star1", station.stars.transform);
                 station.star2 = Scenes.AddUI<Image>("Star2", station.stars.transform);
@@ -224,7 +224,25 @@ namespace Example
                 station.unlockGiftBoxSpawnPoint = Scenes.Child("GiftBoxSpawnPoint", station.transform);
                 hill.levels.Add(station);
             }
+            if (hasGate)
+            {
+                hill.gates.Add(AddStation("Gate", root.transform, new Vector3(0f, HillHeight, 0f)));
+            }
             Scenes.AddUI<Text>("MoreLevelsText", root.transform).gameObject.SetActive(false);
+        }
+
+        /// <summary>
+        /// A level's or gate's button at its place on its hill, whose tap goes to the station.
+        /// </summary>
+        private static LevelStation AddStation(string name, Transform hill, Vector3 position)
+        {
+            LevelStation station = Scenes.AddUI<LevelStation>(name, hill, 150f, 150f);
+            station.transform.localPosition = position;
+            station.button = station.gameObject.AddComponent<Button>();
+            station.button.image = station.gameObject.AddComponent<Image>();
+            station.button.onClick.AddListener(station.OnClickHandler);
+            station.buttonText = Scenes.AddUI<Text>("Text", station.transform);
+            return station;
         }
 
         /// <summary>
@@ -280,6 +298,15 @@ namespace Example
         private static void BuildSettings(GameObject root)
         {
             ModalPopupSettings popup = root.AddComponent<ModalPopupSettings>();
+            AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
+        }
+
+        private static void BuildGates(GameObject root)
+        {
+            GatesListView popup = root.AddComponent<GatesListView>();
+            popup.starsText = Scenes.AddUI<Text>("Stars", root.transform);
+            Button unlock = AddButton("UnlockButton", root.transform, popup.OnClickHandlerUnlock);
+            popup.costText = Scenes.AddUI<Text>("Cost", unlock.transform);
             AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
         }
 

@@ -244,6 +244,15 @@ namespace TabTale
             return _data.gatesUnlockedWithCurrency.Contains(gate);
         }
 
+        /// <summary>
+        /// Records the gate, by its index on its door's map, as opened with currency.
+        /// </summary>
+        public void AddGateUnlockedWithCurrency(int gate)
+        {
+            _data.gatesUnlockedWithCurrency.Add(gate);
+            Save();
+        }
+
         public bool IsSelectHeroPopupShown()
         {
             return _data.selectHeroPopupShown;

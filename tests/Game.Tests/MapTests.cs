@@ -48,7 +48,7 @@ namespace GameTests
             Get<MapStateModel>().AddLevelWithFinishedPinAnimation(2);
             EnterMap();
 
-            Assert.Equal(20, Object.FindObjectsOfType<LevelStation>().Length);
+            Assert.Equal(20, Object.FindObjectsOfType<LevelStation>().Count(l => !l.isGate));
             Assert.Equal("levelVanquished", Level(1).button.image.sprite.name);
             Assert.Equal(new[] { "starOn", "starOn", "starOn" }, new[] { Level(1).star1.sprite.name, Level(1).star2.sprite.name, Level(1).star3.sprite.name });
             Assert.True(Level(1).threeStarLights.activeSelf);
@@ -83,7 +83,7 @@ namespace GameTests
             RunUntil(() => Application.loadedLevelName == "Map" && !LevelLoader.Loader.loadingPanel.gameObject.activeSelf);
             Engine.Frame();
 
-            Assert.Equal(Enumerable.Range(21, 20).Select(n => n.ToString()), Object.FindObjectsOfType<LevelStation>().Select(l => l.buttonText.text).OrderBy(int.Parse));
+            Assert.Equal(Enumerable.Range(21, 20).Select(n => n.ToString()), Object.FindObjectsOfType<LevelStation>().Where(l => !l.isGate).Select(l => l.buttonText.text).OrderBy(int.Parse));
             Assert.Equal("levelVanquished", Level(21).button.image.sprite.name);
             Assert.Equal("levelCurrent", Level(22).button.image.sprite.name);
             Assert.Equal("levelDisabled", Level(23).button.image.sprite.name);
@@ -103,6 +103,39 @@ namespace GameTests
             }
             Get<MapStateModel>().AddLevelWithFinishedPinAnimation(won);
             EnterMap();
+        }
+
+        [Fact]
+        public void AGateHoldsTheLevelsBehindItUntilItsStarsAreReachedOrItIsUnlockedWithCurrency()
+        {
+            EnterMapWithLevelsWon(10);
+            LevelStation gate = Object.FindObjectsOfType<LevelStation>().First(l => l.isGate);
+            Assert.Equal("10/15", gate.buttonText.text);
+            Assert.Equal("levelDisabled", Level(11).button.image.sprite.name);
+            Tap(Level(11).button);
+            Assert.Null(PreLevel);
+
+            Get<CurrencyStateModel>().IncreaseCurrency(Currency.HARD, 10);
+            Tap(gate.button);
+            Engine.Frame();
+            GatesListView popup = Object.FindObjectOfType<GatesListView>();
+            Assert.Equal("10/15", popup.starsText.text);
+            Tap(popup, "UnlockButton");
+            Engine.Frame();
+            Assert.Null(Object.FindObjectOfType<GatesListView>());
+            Assert.Equal(0, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.HARD));
+            Assert.Equal("levelCurrent", Level(11).button.image.sprite.name);
+            Assert.Equal("gateUnlocked", gate.button.image.sprite.name);
+
+            Restart();
+            Launch();
+            for (int i = 1; i <= 10; i++)
+            {
+                SetStars(i.ToString(), i <= 5 ? 2 : 1);
+            }
+            Get<MapStateModel>().AddLevelWithFinishedPinAnimation(10);
+            EnterMap();
+            Assert.Equal("levelCurrent", Level(11).button.image.sprite.name);
         }
 
         private static bool Shown(string button)
