@@ -138,6 +138,35 @@ namespace GameTests
             Assert.Equal("levelCurrent", Level(11).button.image.sprite.name);
         }
 
+        [Fact]
+        public void TheGiftBoxOnTheCurrentLevelOpensTheUnlockPopupWhoseSecondTapUnlocksItsItem()
+        {
+            Launch();
+            for (int i = 1; i <= 11; i++)
+            {
+                SetStars(i.ToString(), 2);
+            }
+            Get<MapStateModel>().AddLevelWithFinishedPinAnimation(11);
+            EnterMap();
+            Assert.Equal(1, Level(20).unlockGiftBoxSpawnPoint.transform.childCount);
+            Assert.Equal("levelGraduation", Level(19).button.image.sprite.name);
+
+            Tap(Level(12).unlockGiftBox.GetComponent<Button>());
+            Engine.Frame();
+            ModalUnlockPopup popup = Object.FindObjectOfType<ModalUnlockPopup>();
+            Engine.RunFor(0.7f);
+            Tap(popup, "TapArea");
+            Get<UnlocGiftBoxAnimOpenFinished>().Dispatch();
+            Assert.Equal("TIME FREEZE", popup.descTitle.text);
+            Engine.RunFor(2.1f);
+            Tap(popup, "TapArea");
+            Get<UnlockPopupAnimationOutFinished>().Dispatch();
+            Engine.Frame();
+
+            Assert.True(Get<MapStateModel>().ItemIsUnlocked("Timefreeze"));
+            Assert.False(Level(12).unlockGiftBox.activeSelf);
+        }
+
         private static bool Shown(string button)
         {
             return GameObject.Find(button) != null && GameObject.Find(button).activeInHierarchy;
