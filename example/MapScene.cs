@@ -7,7 +7,7 @@ namespace Example
     /// <summary>
     /// The map: its scene with the back handler; its UI scene with the map's scroll view, its hills
     /// of level buttons, the pin, the HUD and the tutorial's balloon and hands; the popups about
-    /// lives (out of lives and asking friends for lives), and the dialog shown while the saved game
+    /// lives (out of lives, asking friends for lives and the notice that they are full), and the dialog shown while the saved game
     /// syncs.
     /// </summary>
     public static class MapScene
@@ -39,6 +39,7 @@ namespace Example
             Engine.RegisterPrefab("Prefabs/Popup/Map/RewardNotificationPopup", BuildRewardNotification);
             Engine.RegisterPrefab("Prefabs/Popup/Map/SettingsPopup", BuildSettings);
             Engine.RegisterPrefab("Prefabs/Popup/Map/GatesListView", BuildGates);
+            Engine.RegisterPrefab("Prefabs/Popup/Map/NotificationMaxEnergyPopup", BuildNotificationMaxEnergy);
         }
 
         private static void BuildMap()
@@ -307,6 +308,12 @@ namespace Example
             popup.starsText = Scenes.AddUI<Text>("Stars", root.transform);
             Button unlock = AddButton("UnlockButton", root.transform, popup.OnClickHandlerUnlock);
             popup.costText = Scenes.AddUI<Text>("Cost", unlock.transform);
+            AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
+        }
+
+        private static void BuildNotificationMaxEnergy(GameObject root)
+        {
+            ModalPopupNotificationMaxEnergy popup = root.AddComponent<ModalPopupNotificationMaxEnergy>();
             AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
         }
 
