@@ -193,6 +193,7 @@ namespace GameTests
             EnterMapWithLevelsWon(3);
             Assert.False(Shown("ShopButton"));
             Assert.False(Shown("YearbookButton"));
+            Assert.Contains(new KeyValuePair<CustomSoundMapping.Map, SoundLayer>(CustomSoundMapping.Map.MusicMenu, SoundLayer.Music), Get<SoundManager>().playingLoops);
 
             EnterMapWithLevelsWon(4);
             Assert.True(Shown("ShopButton"));
