@@ -267,22 +267,15 @@ namespace Example
             Scenes.Child("Glow", root.transform).SetActive(false);
         }
 
-        private static Button AddButton(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
-        {
-            Button button = Scenes.AddUI<Button>(name, parent);
-            button.onClick.AddListener(onClick);
-            return button;
-        }
-
         private static void BuildOutOfLives(GameObject root)
         {
             root.AddComponent<Animator>();
             ModalPopupOutOfLives popup = root.AddComponent<ModalPopupOutOfLives>();
             popup.timerCounter = Scenes.AddUI<Text>("TimerCounter", root.transform);
-            Button refill = AddButton("RefillButton", root.transform, popup.OnClickHandlerRefillEnergyForHardCurrency);
+            Button refill = Scenes.AddButton("RefillButton", root.transform, popup.OnClickHandlerRefillEnergyForHardCurrency);
             popup.refillHardCurrencyText = Scenes.AddUI<Text>("Cost", refill.transform);
-            popup.fbButton = AddButton("AskForLivesButton", root.transform, popup.OnClickHandlerAskForLives);
-            AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
+            popup.fbButton = Scenes.AddButton("AskForLivesButton", root.transform, popup.OnClickHandlerAskForLives);
+            Scenes.AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
         }
 
         private static void BuildUpdatingGameProgress(GameObject root)
@@ -293,34 +286,34 @@ namespace Example
         private static void BuildRewardNotification(GameObject root)
         {
             ModalPopupRewardNotification popup = root.AddComponent<ModalPopupRewardNotification>();
-            AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
+            Scenes.AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
         }
 
         private static void BuildSettings(GameObject root)
         {
             ModalPopupSettings popup = root.AddComponent<ModalPopupSettings>();
-            AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
+            Scenes.AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
         }
 
         private static void BuildGates(GameObject root)
         {
             GatesListView popup = root.AddComponent<GatesListView>();
             popup.starsText = Scenes.AddUI<Text>("Stars", root.transform);
-            Button unlock = AddButton("UnlockButton", root.transform, popup.OnClickHandlerUnlock);
+            Button unlock = Scenes.AddButton("UnlockButton", root.transform, popup.OnClickHandlerUnlock);
             popup.costText = Scenes.AddUI<Text>("Cost", unlock.transform);
-            AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
+            Scenes.AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
         }
 
         private static void BuildNotificationMaxEnergy(GameObject root)
         {
             ModalPopupNotificationMaxEnergy popup = root.AddComponent<ModalPopupNotificationMaxEnergy>();
-            AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
+            Scenes.AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
         }
 
         private static void BuildAskForLives(GameObject root)
         {
             ModalPopupAskForLives popup = root.AddComponent<ModalPopupAskForLives>();
-            AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
+            Scenes.AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
         }
     }
 }

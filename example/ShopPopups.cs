@@ -24,13 +24,6 @@ namespace Example
             Engine.RegisterPrefab("Prefabs/MysteryBox/MysteryBoxPrizeListView", BuildPrizeList);
         }
 
-        private static Button AddButton(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
-        {
-            Button button = Scenes.AddUI<Button>(name, parent);
-            button.onClick.AddListener(onClick);
-            return button;
-        }
-
         private static void BuildUnlockDoor(GameObject root)
         {
             root.AddComponent<Animator>();
@@ -42,9 +35,9 @@ namespace Example
             popup.doorImageHolder = Scenes.AddUI<Image>("DoorImage", root.transform).gameObject;
             popup.TutorialHand = Scenes.Add<Pulsar>("TutorialHand", root.transform).gameObject;
             popup.TutorialHand.SetActive(false);
-            popup.PlayButton = AddButton("PlayButton", root.transform, popup.OnClickHandlerPlay);
-            AddButton("BuyButton", root.transform, popup.OnClickHandlerBuy);
-            AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
+            popup.PlayButton = Scenes.AddButton("PlayButton", root.transform, popup.OnClickHandlerPlay);
+            Scenes.AddButton("BuyButton", root.transform, popup.OnClickHandlerBuy);
+            Scenes.AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
         }
 
         /// <summary>
@@ -60,20 +53,20 @@ namespace Example
             shop.contentUpgradesPowerups = Scenes.AddUI<RectTransform>("Powerups", shop.contentUpgrades, 600f, 0f).gameObject;
             shop.contentFreeStuff = Scenes.AddUI<RectTransform>("FreeStuff", shop.scrollList.transform, 600f, 0f);
             shop.contentStore = Scenes.AddUI<RectTransform>("Store", shop.scrollList.transform, 600f, 0f);
-            shop.unpressedUpgradesButton = AddButton("UpgradesTab", root.transform, shop.OnClickHandlerUpgrades);
-            shop.unpressedFreeStuffButton = AddButton("FreeStuffTab", root.transform, shop.OnClickHandlerFreeStuff);
-            shop.unpressedStoreButton = AddButton("StoreTab", root.transform, shop.OnClickHandlerStore);
+            shop.unpressedUpgradesButton = Scenes.AddButton("UpgradesTab", root.transform, shop.OnClickHandlerUpgrades);
+            shop.unpressedFreeStuffButton = Scenes.AddButton("FreeStuffTab", root.transform, shop.OnClickHandlerFreeStuff);
+            shop.unpressedStoreButton = Scenes.AddButton("StoreTab", root.transform, shop.OnClickHandlerStore);
             shop.pressedUpgradesButton = Scenes.AddUI<Image>("UpgradesTabPressed", root.transform);
             shop.pressedFreeStuffButton = Scenes.AddUI<Image>("FreeStuffTabPressed", root.transform);
             shop.pressedStoreButton = Scenes.AddUI<Image>("StoreTabPressed", root.transform);
             shop.softCurrency = Scenes.AddUI<Text>("SoftCurrency", root.transform);
-            AddButton("SoftCurrencyPlus", root.transform, shop.OnClickHandlerSoftCurrencyPlus);
+            Scenes.AddButton("SoftCurrencyPlus", root.transform, shop.OnClickHandlerSoftCurrencyPlus);
             shop.contactingStoreOverlay = Scenes.Child("ContactingStore", root.transform);
             shop.contactingStoreOverlay.SetActive(false);
             shop.tutorialHand = Scenes.Add<Pulsar>("TutorialHand", root.transform).gameObject;
             shop.tutorialHand.SetActive(false);
             shop.tutorialHandPosHolder = Scenes.AddUI<RectTransform>("TutorialHandPos", root.transform);
-            shop.closeButton = AddButton("CloseButton", root.transform, shop.OnClickHandlerClose);
+            shop.closeButton = Scenes.AddButton("CloseButton", root.transform, shop.OnClickHandlerClose);
         }
 
         /// <summary>
@@ -142,7 +135,7 @@ namespace Example
         {
             ModalPopupShopNotification notice = root.AddComponent<ModalPopupShopNotification>();
             notice.message = Scenes.AddUI<Text>("Message", root.transform);
-            AddButton("CloseButton", root.transform, notice.OnClickHandlerClose);
+            Scenes.AddButton("CloseButton", root.transform, notice.OnClickHandlerClose);
         }
 
         /// <summary>
@@ -164,27 +157,27 @@ namespace Example
             prompt.rewardUnlockItemImageHolder2 = Scenes.AddUI<Image>("UnlockItemImage2", gift).gameObject;
             prompt.rewardUnlockItemText = Scenes.AddUI<Text>("UnlockItem", gift);
             prompt.bottomDescription = Scenes.AddUI<Text>("BottomDescription", gift);
-            prompt.fbButton = AddButton("FacebookButton", gift, prompt.OnFacebookButtonClick).gameObject;
+            prompt.fbButton = Scenes.AddButton("FacebookButton", gift, prompt.OnFacebookButtonClick).gameObject;
             prompt.checkMarks = new GameObject[3];
             for (int i = 0; i < 3; i++)
             {
                 prompt.checkMarks[i] = Scenes.Child("Checkmark" + i, gift);
                 prompt.checkMarks[i].SetActive(false);
             }
-            AddButton("CloseButton", root.transform, prompt.OnCloseButtonClick);
+            Scenes.AddButton("CloseButton", root.transform, prompt.OnCloseButtonClick);
         }
 
         private static void BuildRestoringPurchases(GameObject root)
         {
             ModalPopupRestoringPurchases popup = root.AddComponent<ModalPopupRestoringPurchases>();
-            AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
+            Scenes.AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
         }
 
         private static void BuildPrizeList(GameObject root)
         {
             MysteryBoxPrizeListView view = root.AddComponent<MysteryBoxPrizeListView>();
             view.prizes = Scenes.AddUI<Text>("Prizes", root.transform);
-            AddButton("CloseButton", root.transform, view.OnClickHandlerClose);
+            Scenes.AddButton("CloseButton", root.transform, view.OnClickHandlerClose);
         }
     }
 }

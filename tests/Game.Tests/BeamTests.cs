@@ -38,11 +38,6 @@ namespace GameTests
             return shown;
         }
 
-        private static Patron Student(string name)
-        {
-            return Students().Find(p => p.config.id == name);
-        }
-
         private static WatcherBeamDescription QuickBeam(string look, float weight)
         {
             WatcherBeamConfigData config = new WatcherBeamConfigData() { visual = look, warningDuration = 0.5f, sweepDuration = 0.5f };

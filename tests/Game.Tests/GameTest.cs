@@ -153,6 +153,11 @@ namespace GameTests
             return new List<Patron>(Object.FindObjectsOfType<Patron>());
         }
 
+        protected static Patron Student(string name)
+        {
+            return Students().Find(p => p.config.id == name);
+        }
+
         /// <summary>
         /// Holds on the student until the hero has taken the given meals from it, then releases.
         /// </summary>

@@ -53,11 +53,6 @@ namespace GameTests
             return GameObject.Find("Canvas").transform.Find("BoosterNotification").GetComponent<ModalBoosterNotification>();
         }
 
-        private static Patron Student(string name)
-        {
-            return Students().Find(p => p.config.id == name);
-        }
-
         private void WaitForLoaded(string scene)
         {
             RunUntil(() => Application.loadedLevelName == scene && !LevelLoader.Loader.loadingPanel.gameObject.activeSelf);

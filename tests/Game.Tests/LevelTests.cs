@@ -32,11 +32,6 @@ namespace GameTests
             Get<LevelWon>().AddListener(won.Add);
         }
 
-        private static Patron Student(string name)
-        {
-            return Students().Find(p => p.config.id == name);
-        }
-
         [Fact]
         public void HoldingOnAStudentTakesMealsUntilReleasedAndTheTimerRunsDown()
         {

@@ -44,11 +44,6 @@ namespace GameTests
             return Find<Pickup>(id);
         }
 
-        private static Patron Student(string name)
-        {
-            return Students().Find(p => p.config.id == name);
-        }
-
         private static string LastTrigger(Animator animator)
         {
             return animator.triggers[animator.triggers.Count - 1];

@@ -20,11 +20,6 @@ namespace GameTests
             get { return Object.FindObjectOfType<TutorialLevel>(); }
         }
 
-        private static Patron Student(string name)
-        {
-            return Students().Find(p => p.config.id == name);
-        }
-
         private void PlayTutorial(string levelId)
         {
             steps.Clear();
