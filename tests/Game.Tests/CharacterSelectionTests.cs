@@ -76,7 +76,7 @@ namespace GameTests
             popup.tuffyButton.GetComponent<Button>().onClick.Invoke();
             Assert.True(popup.dancesContent.gameObject.activeSelf);
             Assert.False(popup.charactersContent.gameObject.activeSelf);
-            Assert.Equal("CLASSIC TAMMY", popup.title.text);
+            Assert.Equal("PRINCESS TAMMY", popup.title.text);
 
             Get<ProgressStateModel>().SetProgress("TomToken", 3);
             Centre(popup.dancesContent, "CostumeTaffyPrincess");

@@ -271,6 +271,28 @@ namespace GameTests
         }
 
         [Fact]
+        public void AtLevelEightTheOutfitTutorialPointsAtMeUntilTheFirstOutfitIsBought()
+        {
+            EnterMapWithLevelsWon(7);
+            TutorialMapUI tutorial = Object.FindObjectOfType<TutorialMapUI>();
+            Assert.Equal("You have enough coins to buy a new outfit. It has special powers!", tutorial.baloonText.text);
+            Assert.True(tutorial.tutorialDarkOverlay.activeSelf);
+
+            Tap(Find<Button>("MeButton"));
+            Assert.False(tutorial.tutorialDarkOverlay.activeSelf);
+            Engine.Frames(2);
+            ModalPopupCharacterSelection popup = Object.FindObjectOfType<ModalPopupCharacterSelection>();
+            Assert.False(popup.closeButton.interactable);
+            popup.charactersContent.Find("CostumeTomRocker").GetComponent<ItemCharacter>().charachterButton.onClick.Invoke();
+            popup.buyPartStandardBuy.GetComponent<Button>().onClick.Invoke();
+            Assert.True(Get<InventoryStateModel>().ItemInUse("CostumeTomRocker"));
+            Assert.True(popup.closeButton.interactable);
+
+            EnterMapWithLevelsWon(7);
+            Assert.False(Object.FindObjectOfType<TutorialMapUI>().tutorialDarkOverlay.activeSelf);
+        }
+
+        [Fact]
         public void AtLevelElevenTheEventsTutorialShowsOnceAndClosesOnItsButton()
         {
             EnterMapWithLevelsWon(10);
