@@ -190,6 +190,13 @@ namespace GameTests
         [Fact]
         public void HudButtonsShowAtTheirLevelsAndOpenTheirPopupsAndBackGoesToTheCorridor()
         {
+            EnterMapWithLevelsWon(2);
+            Assert.False(Shown("ShopButton"));
+            // The hidden button's own handler: before level 3 it tells what unlocks the shop.
+            Object.FindObjectOfType<MapUI>().OnClickHandlerShop();
+            Assert.Equal("Complete level 3 to unlock!", Object.FindObjectOfType<TutorialMapUI>().baloonText.text);
+            Assert.Null(Object.FindObjectOfType<ModalPopupShop>());
+
             EnterMapWithLevelsWon(3);
             Assert.False(Shown("ShopButton"));
             Assert.False(Shown("YearbookButton"));
