@@ -72,12 +72,7 @@ namespace GameTests
         [Fact]
         public void TheSecondDoorsMapShowsItsLevelsAfterTheFirstDoorsOnes()
         {
-            Launch();
-            for (int i = 1; i <= 21; i++)
-            {
-                SetStars(i.ToString(), 1);
-            }
-            Get<MapStateModel>().AddLevelWithFinishedPinAnimation(21);
+            WinLevels(21, 1);
             LevelLoader.doorConfigData = Get<ItemConfigModel>().GetConfig("CorridorDoor_History");
             LevelLoader.LoadMap();
             RunUntil(() => Application.loadedLevelName == "Map" && !LevelLoader.Loader.loadingPanel.gameObject.activeSelf);
@@ -90,18 +85,26 @@ namespace GameTests
         }
 
         /// <summary>
-        /// Enters the first door's map anew, with its levels up to the given one won and the pin
+        /// Starts anew with the levels up to the given one won with the given stars and the pin
         /// already brought to the next one.
         /// </summary>
-        private void EnterMapWithLevelsWon(int won)
+        private void WinLevels(int won, int stars)
         {
             Restart();
             Launch();
             for (int i = 1; i <= won; i++)
             {
-                SetStars(i.ToString(), 1);
+                SetStars(i.ToString(), stars);
             }
             Get<MapStateModel>().AddLevelWithFinishedPinAnimation(won);
+        }
+
+        /// <summary>
+        /// Enters the first door's map anew, with its levels up to the given one won.
+        /// </summary>
+        private void EnterMapWithLevelsWon(int won)
+        {
+            WinLevels(won, 1);
             EnterMap();
         }
 
@@ -141,12 +144,7 @@ namespace GameTests
         [Fact]
         public void TheGiftBoxOnTheCurrentLevelOpensTheUnlockPopupWhoseSecondTapUnlocksItsItem()
         {
-            Launch();
-            for (int i = 1; i <= 11; i++)
-            {
-                SetStars(i.ToString(), 2);
-            }
-            Get<MapStateModel>().AddLevelWithFinishedPinAnimation(11);
+            WinLevels(11, 2);
             EnterMap();
             Assert.Equal(1, Level(20).unlockGiftBoxSpawnPoint.transform.childCount);
             Assert.Equal("levelGraduation", Level(19).button.image.sprite.name);
