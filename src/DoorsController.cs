@@ -341,8 +341,8 @@ public class DoorsController : TabTale.GameView
     }
 
     /// <summary>
-    /// Moves the view by offset along x. A duration of 0 means MaxSpeed - Speed, which is -1 with
-    /// the defaults.
+    /// Moves the view by offset along x. A duration of 0 means MaxSpeed - Speed, which the scene
+    /// sets above 0 (the defaults give -1).
     /// </summary>
     private void Move(float offset, float duration = 0)
     {

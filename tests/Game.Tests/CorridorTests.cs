@@ -71,6 +71,7 @@ namespace GameTests
             Find<Button>("RightCorridorArrowButton").onClick.Invoke();
             Engine.RunFor(1f);
             Assert.Equal(7f, CameraX);
+            Assert.True(parent.GetChild(1).Find("WarningHolder/Bubble").gameObject.activeSelf);
             Swipe(-50f);
             Assert.Equal(14f, CameraX);
             Swipe(-50f);
