@@ -4,8 +4,8 @@ namespace Example
 {
     /// <summary>
     /// The corridor: the camera that slides along the doors (the doors' controller), the doors'
-    /// parent and the tiled background; the HUD with its arrows; the door and watcher prefabs that the
-    /// doors' configs name.
+    /// parent and the tiled background, the back handler; the HUD with its arrows; the door and
+    /// watcher prefabs that the doors' configs name.
     /// </summary>
     public static class CorridorScene
     {
@@ -28,6 +28,7 @@ namespace Example
             doors.DoorsParent = new GameObject("Doors").transform;
             doors.Background = new GameObject("Background").transform;
             doors.Background.gameObject.AddComponent<MeshRenderer>();
+            new GameObject("MapNativeBackHandler").AddComponent<MapNativeBackHandler>();
         }
 
         /// <summary>

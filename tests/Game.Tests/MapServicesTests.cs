@@ -137,14 +137,12 @@ namespace GameTests
 
             PressBack();
             WaitForLoaded("Corridor");
-
-            // The corridor's scene holds the back handler too.
-            new GameObject("MapNativeBackHandler").AddComponent<MapNativeBackHandler>();
             int quits = 0;
             Get<QuitAppModalOpen>().AddListener(() => quits++);
             PressBack();
             Assert.Equal(1, quits);
             Assert.Equal("Corridor", Application.loadedLevelName);
+            Assert.NotNull(Object.FindObjectOfType<ModalPopupQuitApp>());
         }
 
         [Fact]
