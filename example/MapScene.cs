@@ -293,6 +293,7 @@ namespace Example
         {
             ModalPopupSettings popup = root.AddComponent<ModalPopupSettings>();
             Scenes.AddButton("CloseButton", root.transform, popup.OnClickHandlerClose);
+            Scenes.AddButton("RestoreButton", root.transform, popup.OnClickHandlerRestore);
         }
 
         private static void BuildGates(GameObject root)

@@ -2,12 +2,14 @@ using TabTale;
 
 /// <summary>
 /// The map's settings: it closes on its close button or the back key, and tells the HUD that it
-/// has gone.
+/// has gone; its restore button asks for the purchases to be restored.
 /// </summary>
 public class ModalPopupSettings : BaseModalView, IBackButtonListener
 {
     [Inject]
     public SettingsPopupAnimationOutFinished settingsPopupAnimationOutFinished { get; set; }
+    [Inject]
+    public RestorePurchaseClicked restorePurchaseClicked { get; set; }
 
     public void SubscribeToBackButtonEvent()
     {
@@ -27,5 +29,10 @@ public class ModalPopupSettings : BaseModalView, IBackButtonListener
     {
         GetComponent<AppModalView>().Close();
         settingsPopupAnimationOutFinished.Dispatch();
+    }
+
+    public void OnClickHandlerRestore()
+    {
+        restorePurchaseClicked.Dispatch();
     }
 }

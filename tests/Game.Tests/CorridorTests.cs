@@ -217,17 +217,17 @@ namespace GameTests
             Assert.True(doors.gameObject.activeSelf);
 
             // The doors bought on another device are in the synced inventory; the restore, as the
-            // map's restore button asks it, refreshes what they unlock.
+            // settings' restore button asks it, refreshes what they unlock.
             Get<InventoryStateModel>().IncreaseQuantity("CorridorDoor_History", 1);
             Get<InventoryStateModel>().IncreaseQuantity("CorridorDoor_Chemistry", 1);
-            IBillingService billing = Get<IBillingService>();
-            Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/RestoringPurchasesPopup", IModalMaskType.Masked), true, true);
-            billing.purchasesRestoredSignal.AddListener(done => Get<RestoringPurchasesCloseModal>().Dispatch());
-            billing.RestorePurchases();
+            Tap(Find<Button>("SettingsButton"));
+            ModalPopupSettings settings = Object.FindObjectOfType<ModalPopupSettings>();
+            Tap(settings, "RestoreButton");
             Assert.True(Object.FindObjectOfType<ModalPopupRestoringPurchases>().gameObject.activeSelf);
             Assert.False(Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_History"));
             Engine.Frames(2);
             Assert.Null(Object.FindObjectOfType<ModalPopupRestoringPurchases>());
+            Tap(settings, "CloseButton");
             Assert.False(Get<IModalityManager>().IsModalPresent);
             Assert.True(Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_History"));
             Assert.True(Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_Chemistry"));
