@@ -42,7 +42,8 @@ namespace Example
 
         /// <summary>
         /// The shop: three tabs, each a pressed image and an unpressed button, over one scroll
-        /// view; the upgrades' content wraps the single-use and power-up lists.
+        /// view; the upgrades' content wraps the single-use and power-up lists. It starts on the
+        /// upgrades tab.
         /// </summary>
         private static void BuildShop(GameObject root)
         {
@@ -59,6 +60,12 @@ namespace Example
             shop.pressedUpgradesButton = Scenes.AddUI<Image>("UpgradesTabPressed", root.transform);
             shop.pressedFreeStuffButton = Scenes.AddUI<Image>("FreeStuffTabPressed", root.transform);
             shop.pressedStoreButton = Scenes.AddUI<Image>("StoreTabPressed", root.transform);
+            shop.scrollList.content = shop.contentUpgrades;
+            shop.unpressedUpgradesButton.gameObject.SetActive(false);
+            shop.pressedFreeStuffButton.gameObject.SetActive(false);
+            shop.pressedStoreButton.gameObject.SetActive(false);
+            shop.contentFreeStuff.gameObject.SetActive(false);
+            shop.contentStore.gameObject.SetActive(false);
             shop.softCurrency = Scenes.AddUI<Text>("SoftCurrency", root.transform);
             Scenes.AddButton("SoftCurrencyPlus", root.transform, shop.OnClickHandlerSoftCurrencyPlus);
             shop.contactingStoreOverlay = Scenes.Child("ContactingStore", root.transform);

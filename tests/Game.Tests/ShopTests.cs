@@ -47,6 +47,8 @@ namespace GameTests
         {
             OpenShop(250);
             Assert.Equal("250", shop.softCurrency.text);
+            Assert.Equal(new[] { true, false, false }, new[] { shop.pressedUpgradesButton.gameObject.activeSelf, shop.pressedFreeStuffButton.gameObject.activeSelf, shop.pressedStoreButton.gameObject.activeSelf });
+            Assert.False(shop.contentFreeStuff.gameObject.activeSelf || shop.contentStore.gameObject.activeSelf);
             shop.unpressedFreeStuffButton.onClick.Invoke();
             Assert.True(shop.contentFreeStuff.gameObject.activeSelf);
             Assert.False(shop.contentUpgrades.gameObject.activeSelf);
