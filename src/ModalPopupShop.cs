@@ -1980,10 +1980,8 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
     
     void OnShopModalStarted(ShopTabs forcedTab, string insufficientCurrencyType)
 	{
-		// Fast path: when items already exist and a model sync or a purchase restore has flagged
-		// the shop, only refresh the built items and clear both flags. The early return skips tab
-		// selection, currency text and the next-frame open, so the popup is not re-activated by
-		// this call.
+		// When items already exist and a model sync or a purchase restore has flagged the shop,
+		// refresh the built items and clear both flags; the opening then goes on as usual.
 		if(allItems.Count > 0 && reloadShop || (allItems.Count > 0 && refreshAfterPurchasesRestored))
 		{
 		    if (refreshAfterPurchasesRestored)
@@ -1995,7 +1993,6 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
 		    RefreshAllItems();
 			reloadShop = false;
 		    refreshAfterPurchasesRestored = false;
-			return;
 		}
 
 		this.forcedTab = forcedTab;

@@ -233,9 +233,12 @@ namespace GameTests
             Assert.True(Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_Chemistry"));
             Assert.True(ModalPopupShop.refreshAfterPurchasesRestored);
 
+            Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, 5);
             Assert.Same(shop, OpenShop());
             Assert.True(pack.onCheckmark.activeSelf);
             Assert.False(ModalPopupShop.refreshAfterPurchasesRestored);
+            Assert.False(doors.gameObject.activeSelf);
+            Assert.Equal(Get<CurrencyStateModel>().GetCurrency(Currency.SOFT).value.ToString(), shop.softCurrency.text);
             shop.closeButton.onClick.Invoke();
 
             TapHistoryDoor();
