@@ -103,6 +103,7 @@ public class GameContext : MVCSContext
         injectionBinder.GetInstance<IBackButtonService>();
         injectionBinder.GetInstance<EnergySystemService>();
         injectionBinder.GetInstance<SaveGameChecker>();
+        GameDefinitions.selectedCheater = injectionBinder.GetInstance<MapStateModel>().GetSelectedChar();
         Application.LoadLevel("TapToPlay");
     }
 }

@@ -881,6 +881,7 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
             inventoryStateModel.SetItemUnUsed(item.Value.id);
         }
         GameDefinitions.selectedCheater = currentTab == CharacterSelectionTabs.TOM ? GameDefinitions.Cheaters.TOM : GameDefinitions.Cheaters.TAMMY;
+        mapStateModel.SetSelectedChar(GameDefinitions.selectedCheater);
         inventoryStateModel.SetItemInUse(currentItemID);
 
         buyPartSwitch.SetActive(false);

@@ -64,6 +64,7 @@ public class ModalSelectHeroPopup : BaseModalView, IBackButtonListener
 	{
 		soundManager.PlaySound (CustomSoundMapping.Map.MenuTap, SoundLayer.Main);
 		GameDefinitions.selectedCheater = GameDefinitions.Cheaters.TOM;
+		mapStateModel.SetSelectedChar(GameDefinitions.selectedCheater);
         inventoryStateModel.SetItemUnUsed("CostumeTaffyClassic");
 		// The costume is granted only once, so picking the same hero again never adds a duplicate.
 		if (!inventoryStateModel.HasItem("CostumeClassicTom")) {
@@ -81,6 +82,7 @@ public class ModalSelectHeroPopup : BaseModalView, IBackButtonListener
 	{
 		soundManager.PlaySound (CustomSoundMapping.Map.MenuTap, SoundLayer.Main);
 		GameDefinitions.selectedCheater = GameDefinitions.Cheaters.TAMMY;
+		mapStateModel.SetSelectedChar(GameDefinitions.selectedCheater);
         inventoryStateModel.SetItemUnUsed("CostumeClassicTom");
 		if (!inventoryStateModel.HasItem("CostumeTaffyClassic")) {
 			inventoryStateModel.IncreaseQuantity ("CostumeTaffyClassic", 1);

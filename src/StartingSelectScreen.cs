@@ -22,6 +22,7 @@ public class StartingSelectScreen : TabTale.GameView
         soundManager.PlaySound(CustomSoundMapping.Map.MenuTap, TabTale.SoundLayer.Main, false);
 
         GameDefinitions.selectedCheater = GameDefinitions.Cheaters.TOM;
+        mapStateModel.SetSelectedChar(GameDefinitions.selectedCheater);
 
         inventoryStateModel.SetItemUnUsed("CostumeTaffyClassic");
         // The costume is granted only if missing, so choosing the same character again adds no
@@ -38,6 +39,7 @@ public class StartingSelectScreen : TabTale.GameView
         soundManager.PlaySound(CustomSoundMapping.Map.MenuTap, TabTale.SoundLayer.Main, false);
         
         GameDefinitions.selectedCheater = GameDefinitions.Cheaters.TAMMY;
+        mapStateModel.SetSelectedChar(GameDefinitions.selectedCheater);
 
         inventoryStateModel.SetItemUnUsed("CostumeClassicTom");
         if(!inventoryStateModel.HasItem("CostumeTaffyClassic"))

@@ -32,7 +32,7 @@ namespace TabTale
 		public List<string> freeRevivesUsedInLevels = new List<string>();
 		public List<int> gatesUnlockedWithCurrency = new List<int>();
         public List<int> levelsWithFinishedPinAnimation = new List<int>();
-        public GameDefinitions.Cheaters selectedChar = GameDefinitions.Cheaters.TOM;
+        public GameDefinitions.Cheaters selectedChar = GameDefinitions.Cheaters.NONE;
 
 
         public MapStateData()

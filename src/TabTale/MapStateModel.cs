@@ -264,6 +264,17 @@ namespace TabTale
             Save();
         }
 
+        public GameDefinitions.Cheaters GetSelectedChar()
+        {
+            return _data.selectedChar;
+        }
+
+        public void SetSelectedChar(GameDefinitions.Cheaters selectedChar)
+        {
+            _data.selectedChar = selectedChar;
+            Save();
+        }
+
         public bool IsTutorialFirstEventShown()
         {
             return _data.tutorialFirstEventShown;

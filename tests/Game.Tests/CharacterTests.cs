@@ -54,6 +54,11 @@ namespace GameTests
             Assert.Equal("AnimationOut", animator.triggers.Last());
             SelectHeroOutEnds();
             Assert.False(Get<IModalityManager>().IsModalPresent);
+
+            // The choice is saved: after a restart the level plays Tammy.
+            Restart();
+            PlayLevel("2");
+            Assert.Equal("hero_female(Clone)", Game.game.hero.name);
         }
 
         [Fact]

@@ -147,7 +147,8 @@ namespace GameTests
         [Fact]
         public void BoosterOfferCountsDownAndWatchingAnAdGrantsSummonTomWithTheNotice()
         {
-            GameDefinitions.selectedCheater = GameDefinitions.Cheaters.TOM;
+            // Tom was chosen.
+            PlayerPrefs.SetString("mapState", "{\"selectedChar\":1}");
             ModalPopupPrelevelBooster booster = OpenBoosterOffer("2");
             Assert.Equal("6", booster.Counter.text);
             Assert.Equal("tammy_icon", SpriteName(booster.IconHolder));
@@ -207,7 +208,8 @@ namespace GameTests
         [Fact]
         public void BackKeyPausesTheLevelAndResumeCountsDownBeforePlayGoesOn()
         {
-            GameDefinitions.selectedCheater = GameDefinitions.Cheaters.TOM;
+            // Tom was chosen.
+            PlayerPrefs.SetString("mapState", "{\"selectedChar\":1}");
             PlayLevel("2");
             PressBack();
             ModalPopupPausePanel panel = Popup<ModalPopupPausePanel>();
