@@ -327,7 +327,7 @@ public class ModalPopupEndScreen : BaseModalView, IBackButtonListener
 			loseObjective2Text.gameObject.transform.parent.gameObject.SetActive(false);
 		}
 
-		isTomSelected = GameDefinitions.selectedCheater == GameDefinitions.Cheaters.TOM ? true : false;
+		isTomSelected = GameDefinitions.selectedCheater != GameDefinitions.Cheaters.TAMMY ? true : false;
 		
 		if(isWin) {
 			winTopPart.SetActive(true);

@@ -327,6 +327,7 @@ namespace GameTests
             Assert.False(screen.loseTopPart.activeSelf);
             Assert.Equal("A+", screen.winGrade.text);
             Assert.Equal("win_three_stars", SpriteName(screen.mainWinImage));
+            Assert.True(screen.tomWinImage.activeSelf);
             Assert.True(screen.GetComponent<Animator>().bools["isWin"]);
             Assert.Equal("starOff", SpriteName(screen.winStar3));
             Assert.False(screen.earnedCoinsText.transform.parent.gameObject.activeSelf);
