@@ -70,6 +70,12 @@ namespace TabTale
         private void SetInUse(string itemConfigId, bool inUse)
         {
             ItemData item = GetItem(itemConfigId);
+            if (item == null && inUse)
+            {
+                // A costume whose restriction is met is worn without being owned.
+                IncreaseQuantity(itemConfigId, 0);
+                item = GetItem(itemConfigId);
+            }
             if (item != null)
             {
                 item.inUse = inUse;

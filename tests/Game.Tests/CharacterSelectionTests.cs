@@ -37,6 +37,14 @@ namespace GameTests
             GameDefinitions.selectedCheater = GameDefinitions.Cheaters.TOM;
             Get<MapStateModel>().SetTutorialFirstOpenCharacterSelectionShown();
             Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, coins);
+            Open();
+        }
+
+        /// <summary>
+        /// As the map's character button does.
+        /// </summary>
+        private void Open()
+        {
             bool opened = false;
             Get<CharacterSelectionOpenedSignal>().AddOnce(() => opened = true);
             Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/CharacterSelectionPopup", IModalMaskType.Masked), true, true);
@@ -95,6 +103,14 @@ namespace GameTests
             Assert.Equal(GameDefinitions.Cheaters.TAMMY, GameDefinitions.selectedCheater);
             Engine.Frame();
             Assert.False(Get<IModalityManager>().IsModalPresent);
+
+            // At 10 of 10 tokens the princess is switched to without being bought.
+            Get<ProgressStateModel>().SetProgress("TomToken", 10);
+            Open();
+            Centre(popup.dancesContent, "CostumeTaffyPrincess");
+            popup.buyPartSwitch.GetComponent<Button>().onClick.Invoke();
+            Assert.True(Get<InventoryStateModel>().ItemInUse("CostumeTaffyPrincess"));
+            Assert.False(Get<InventoryStateModel>().ItemInUse("CostumeTaffyClassic"));
         }
 
         [Fact]
