@@ -714,7 +714,7 @@ public class ModalPopupEndScreen : BaseModalView, IBackButtonListener
 					// rather than Next. The NEXT_LEVEL path clears it.
 					LevelLoader.Loader.isClickedOnCloseButtonOnEndScreen = true;
 
-					goToMap.Dispatch(GoToMap.ReasonForLeavingLevel.NEXT_LEVEL);	
+					goToMap.Dispatch(GoToMap.ReasonForLeavingLevel.WON);	
 				} else {
 					goToMap.Dispatch(GoToMap.ReasonForLeavingLevel.EXIT_FROM_FAIL);
 				}

@@ -351,6 +351,18 @@ namespace GameTests
         }
 
         [Fact]
+        public void LeavingAWinByTheCloseButtonSavesItAsNextDoes()
+        {
+            PlayFromTheFirstDoor("2");
+            ModalPopupEndScreen screen = WinWithAllStars();
+            screen.OnClickHandlerCloseButton();
+            Get<EndScreenAnimationOutFinished>().Dispatch();
+            Assert.Equal(3, Stars("2"));
+            Assert.Equal(60, Coins);
+            WaitForLoaded("Map");
+        }
+
+        [Fact]
         public void EndScreenOfALossShowsItsCauseAndExitLeavesWhileRetryReplays()
         {
             PlayFromTheFirstDoor("3");
