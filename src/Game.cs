@@ -1596,6 +1596,7 @@ public class Game : GameView
 	{
 		matchStateModel.SetScore (score);
 		matchStateModel.SetProgress (LevelProgress.LEVEL_SCORE, score, true);
+		progressStateModel.SetProgress (LevelProgress.LEVEL_SCORE.ToString(), score);
 
 		int starsAlreadyEarned = levelStateModel.GetLevelProgress (level.id, LevelProgress.LEVEL_STARS).value;
 		int newStarCount 	   = levelData.currentStarIndex;

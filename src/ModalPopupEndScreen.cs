@@ -527,7 +527,6 @@ public class ModalPopupEndScreen : BaseModalView, IBackButtonListener
 		StartAnimationOut(ActionAfterAnimOut.RESTART);
 		soundManager.StopSound(CustomSoundMapping.Map.CoinCounterLoop, SoundLayer.Main);
 		soundManager.PlaySound(CustomSoundMapping.Map.MenuTap, SoundLayer.Main, false);
-		ReportProgressToSocialService();
 	}
 	
 	public void OnClickHandlerRetry ()
@@ -699,6 +698,7 @@ public class ModalPopupEndScreen : BaseModalView, IBackButtonListener
 				// The level is paused before it restarts or retries.
 				levelTogglePause.Dispatch(true);
 				levelRestart.Dispatch();
+				ReportProgressToSocialService();
 				break;
 				
 			case ActionAfterAnimOut.RETRY:

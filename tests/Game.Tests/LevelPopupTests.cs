@@ -413,6 +413,7 @@ namespace GameTests
             Get<EndScreenAnimationOutFinished>().Dispatch();
             Assert.Equal(3, Stars("20"));
             Assert.Equal(60, Coins);
+            Assert.Equal(100, ((SocialService)Get<ISocialService>()).scores[0].Value);
 
             PlayLoadedLevel();
             Game.game.hero.invisible = true;
