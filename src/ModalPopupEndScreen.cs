@@ -327,7 +327,7 @@ public class ModalPopupEndScreen : BaseModalView, IBackButtonListener
 			loseObjective2Text.gameObject.transform.parent.gameObject.SetActive(false);
 		}
 
-		isTomSelected = GameDefinitions.selectedCheater == GameDefinitions.Cheaters.TOM ? true : false;
+		isTomSelected = GameDefinitions.selectedCheater != GameDefinitions.Cheaters.TAMMY ? true : false;
 		
 		if(isWin) {
 			winTopPart.SetActive(true);
@@ -527,7 +527,6 @@ public class ModalPopupEndScreen : BaseModalView, IBackButtonListener
 		StartAnimationOut(ActionAfterAnimOut.RESTART);
 		soundManager.StopSound(CustomSoundMapping.Map.CoinCounterLoop, SoundLayer.Main);
 		soundManager.PlaySound(CustomSoundMapping.Map.MenuTap, SoundLayer.Main, false);
-		ReportProgressToSocialService();
 	}
 	
 	public void OnClickHandlerRetry ()
@@ -699,6 +698,7 @@ public class ModalPopupEndScreen : BaseModalView, IBackButtonListener
 				// The level is paused before it restarts or retries.
 				levelTogglePause.Dispatch(true);
 				levelRestart.Dispatch();
+				ReportProgressToSocialService();
 				break;
 				
 			case ActionAfterAnimOut.RETRY:
@@ -714,7 +714,7 @@ public class ModalPopupEndScreen : BaseModalView, IBackButtonListener
 					// rather than Next. The NEXT_LEVEL path clears it.
 					LevelLoader.Loader.isClickedOnCloseButtonOnEndScreen = true;
 
-					goToMap.Dispatch(GoToMap.ReasonForLeavingLevel.NEXT_LEVEL);	
+					goToMap.Dispatch(GoToMap.ReasonForLeavingLevel.WON);	
 				} else {
 					goToMap.Dispatch(GoToMap.ReasonForLeavingLevel.EXIT_FROM_FAIL);
 				}

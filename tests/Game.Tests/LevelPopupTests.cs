@@ -147,7 +147,8 @@ namespace GameTests
         [Fact]
         public void BoosterOfferCountsDownAndWatchingAnAdGrantsSummonTomWithTheNotice()
         {
-            GameDefinitions.selectedCheater = GameDefinitions.Cheaters.TOM;
+            // Tom was chosen.
+            PlayerPrefs.SetString("mapState", "{\"selectedChar\":1}");
             ModalPopupPrelevelBooster booster = OpenBoosterOffer("2");
             Assert.Equal("6", booster.Counter.text);
             Assert.Equal("tammy_icon", SpriteName(booster.IconHolder));
@@ -207,7 +208,8 @@ namespace GameTests
         [Fact]
         public void BackKeyPausesTheLevelAndResumeCountsDownBeforePlayGoesOn()
         {
-            GameDefinitions.selectedCheater = GameDefinitions.Cheaters.TOM;
+            // Tom was chosen.
+            PlayerPrefs.SetString("mapState", "{\"selectedChar\":1}");
             PlayLevel("2");
             PressBack();
             ModalPopupPausePanel panel = Popup<ModalPopupPausePanel>();
@@ -325,6 +327,7 @@ namespace GameTests
             Assert.False(screen.loseTopPart.activeSelf);
             Assert.Equal("A+", screen.winGrade.text);
             Assert.Equal("win_three_stars", SpriteName(screen.mainWinImage));
+            Assert.True(screen.tomWinImage.activeSelf);
             Assert.True(screen.GetComponent<Animator>().bools["isWin"]);
             Assert.Equal("starOff", SpriteName(screen.winStar3));
             Assert.False(screen.earnedCoinsText.transform.parent.gameObject.activeSelf);
@@ -344,6 +347,18 @@ namespace GameTests
             Assert.Equal(3, Stars("2"));
             Assert.Equal(60, Coins);
             Assert.Equal(100, Get<LevelStateModel>().GetLevel("2").score);
+            WaitForLoaded("Map");
+        }
+
+        [Fact]
+        public void LeavingAWinByTheCloseButtonSavesItAsNextDoes()
+        {
+            PlayFromTheFirstDoor("2");
+            ModalPopupEndScreen screen = WinWithAllStars();
+            screen.OnClickHandlerCloseButton();
+            Get<EndScreenAnimationOutFinished>().Dispatch();
+            Assert.Equal(3, Stars("2"));
+            Assert.Equal(60, Coins);
             WaitForLoaded("Map");
         }
 
@@ -398,6 +413,7 @@ namespace GameTests
             Get<EndScreenAnimationOutFinished>().Dispatch();
             Assert.Equal(3, Stars("20"));
             Assert.Equal(60, Coins);
+            Assert.Equal(100, ((SocialService)Get<ISocialService>()).scores[0].Value);
 
             PlayLoadedLevel();
             Game.game.hero.invisible = true;
