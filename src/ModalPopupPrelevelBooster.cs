@@ -220,9 +220,7 @@ public class ModalPopupPrelevelBooster : BaseModalView,IBackButtonListener {
 
         soundManager.PlaySound(CustomSoundMapping.Map.MenuTap,SoundLayer.Main,false);
 
-        // With a balance equal to the cost, this branch still sends the player to the coin-pack
-        // purchase first.
-        if(currencyStateModel.GetCurrency(Currency.SOFT).value<=coinCost)
+        if(currencyStateModel.GetCurrency(Currency.SOFT).value<coinCost)
         {
             updater -= TickingReviveTimer;
 

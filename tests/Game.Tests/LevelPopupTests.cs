@@ -195,9 +195,9 @@ namespace GameTests
 
             Restart();
             booster = OpenBoosterOffer("2");
-            Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, 100);
+            Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, 50);
             booster.OnClickHandlerBuyForCoins();
-            Assert.Equal(50, Coins);
+            Assert.Equal(0, Coins);
             Assert.Equal(1, Get<InventoryStateModel>().GetQuantity("SummonTom"));
             Assert.Equal(1, LastEvent("boosterScreen").parameters["boosterReceivedCoin"]);
             Get<PrelevelBoosterAnimationOutFinished>().Dispatch();
