@@ -130,10 +130,6 @@ public class ModalPopupPausePanel : BaseModalView, IBackButtonListener
         animator.SetTrigger("AnimationOut");
         reasonForClose = ReasonForClose.QUIT;
         soundManager.PlaySound(CustomSoundMapping.Map.MenuTap, TabTale.SoundLayer.Main);
-		// Energy is taken and the quit is reported at the tap, before the out animation has
-		// finished.
-		Game.game.ReduceEnergy();
-				Game.game.ReportQuitToAnalytics();
     }
 
     public void OnClickHandlerToggleMusic()
@@ -249,6 +245,8 @@ public class ModalPopupPausePanel : BaseModalView, IBackButtonListener
         }
         else if (reasonForClose == ReasonForClose.QUIT)
         {
+            Game.game.ReduceEnergy();
+            Game.game.ReportQuitToAnalytics();
             goToMap.Dispatch(GoToMap.ReasonForLeavingLevel.QUIT);
         }
     }

@@ -224,6 +224,8 @@ namespace GameTests
             Engine.RunFor(1f);
             Assert.Equal(timeLeft, Game.game.levelTimeLeft);
 
+            int energy = Get<EnergySystemService>().Energy;
+            Tap(panel, "QuitButton");
             PressBack();
             Assert.Contains("AnimationOut", panel.GetComponent<Animator>().triggers);
             Get<PausePanelAnimationOutFinished>().Dispatch();
@@ -243,6 +245,8 @@ namespace GameTests
             Assert.Equal(new[] { "Three", "Two", "One" }, shown);
             Assert.Equal(Game.State.PLAYING, Game.game.state);
             Assert.False(Game.game.isPaused);
+            Assert.Equal(energy, Get<EnergySystemService>().Energy);
+            Assert.Null(LastEvent("missionAbandoned"));
             Engine.Frame();
             Assert.False(Get<IModalityManager>().IsModalPresent);
         }
@@ -269,10 +273,13 @@ namespace GameTests
             Assert.Equal("normalBlueButton", SpriteName(panel.musicButtonBg));
 
             int energy = Get<EnergySystemService>().Energy;
-            panel.OnClickHandlerQuit();
-            Assert.Equal(energy - 1, Get<EnergySystemService>().Energy);
-            Assert.Equal("QUIT", LastEvent("missionAbandoned").parameters["terminationReason"]);
+            Tap(panel, "QuitButton");
+            Tap(panel, "QuitButton");
+            Assert.Equal(energy, Get<EnergySystemService>().Energy);
             Get<PausePanelAnimationOutFinished>().Dispatch();
+            Assert.Equal(energy - 1, Get<EnergySystemService>().Energy);
+            Assert.Single(Events().FindAll(e => e.name == "missionAbandoned"));
+            Assert.Equal("QUIT", LastEvent("missionAbandoned").parameters["terminationReason"]);
             Assert.Equal(1f, Time.timeScale);
             Assert.Contains("\"status\":" + (int)MatchStatus.Lost, PlayerPrefs.GetString("matchState"));
             WaitForLoaded("Map");
