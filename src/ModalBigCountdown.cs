@@ -59,12 +59,12 @@ public class ModalBigCountdown : BaseModalView, IBackButtonListener {
 
 
     /// <summary>
-    /// Uses unscaled time so it still runs while the game is paused. Rounding means "3" shows from
-    /// 3.0 down to 2.5, and "1" down to 0.5; below 0.5 the rounded value is 0, so no digit shows.
+    /// Uses unscaled time so it still runs while the game is paused. Rounding up shows each digit
+    /// for one second: "3" from 3.0 down to 2.0, and "1" down to 0.
     /// </summary>
     private void Count() {
         timerfLeft -= Time.unscaledDeltaTime;
-        timer = Mathf.RoundToInt(timerfLeft);
+        timer = Mathf.CeilToInt(timerfLeft);
 
         if (timerfLeft <= 0) {
             updater -= Count;

@@ -231,6 +231,7 @@ namespace GameTests
             Get<PausePanelAnimationOutFinished>().Dispatch();
             ModalBigCountdown countdown = Popup<ModalBigCountdown>();
             List<string> shown = new List<string>();
+            List<float> shownAt = new List<float>();
             Wait(() =>
             {
                 foreach (GameObject digit in new[] { countdown.countdownThree, countdown.countdownTwo, countdown.countdownOne })
@@ -238,11 +239,17 @@ namespace GameTests
                     if (digit.activeSelf && (shown.Count == 0 || shown[shown.Count - 1] != digit.name))
                     {
                         shown.Add(digit.name);
+                        shownAt.Add(Time.realtimeSinceStartup);
                     }
                 }
                 return Time.timeScale == 1f;
             }, 4f);
             Assert.Equal(new[] { "Three", "Two", "One" }, shown);
+            shownAt.Add(Time.realtimeSinceStartup);
+            for (int i = 1; i < shownAt.Count; i++)
+            {
+                Assert.InRange(shownAt[i] - shownAt[i - 1], 0.98f, 1.02f);
+            }
             Assert.Equal(Game.State.PLAYING, Game.game.state);
             Assert.False(Game.game.isPaused);
             Assert.Equal(energy, Get<EnergySystemService>().Energy);
