@@ -323,7 +323,7 @@ public class Game : GameView
 
 	public string chosenOutfit = "";
 
-	public int remainingTimeUntilEndLevel;
+	public int remainingTimeUntilEndLevel { get { return levelData.currentTime; } }
 	public int numberAngryPatrons;
 	public int numberOfRevivesUsed;
 

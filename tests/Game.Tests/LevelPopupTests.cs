@@ -287,6 +287,7 @@ namespace GameTests
             Assert.Equal(energy - 1, Get<EnergySystemService>().Energy);
             Assert.Single(Events().FindAll(e => e.name == "missionAbandoned"));
             Assert.Equal("QUIT", LastEvent("missionAbandoned").parameters["terminationReason"]);
+            Assert.Equal(60, LastEvent("missionAbandoned").parameters["timeLeft"]);
             Assert.Equal(1f, Time.timeScale);
             Assert.Contains("\"status\":" + (int)MatchStatus.Lost, PlayerPrefs.GetString("matchState"));
             WaitForLoaded("Map");
@@ -358,6 +359,7 @@ namespace GameTests
             Assert.Equal(3, Stars("2"));
             Assert.Equal(60, Coins);
             Assert.Equal(100, Get<LevelStateModel>().GetLevel("2").score);
+            Assert.Equal("0:" + LastEvent("missionCompleted").parameters["timeLeft"], Find<UnityEngine.UI.Text>("Canvas/Hud/TimerHolder/TimerText").text);
             WaitForLoaded("Map");
         }
 
