@@ -26,6 +26,12 @@ public class ModalPopupRevive : GameView
     [Inject]
     public GeneralParameterConfigModel generalParameterConfigModel { get; set; }
 
+    [Inject]
+    public RequestRewardedAdsSignal requestRewardedAdsSignal { get; set; }
+
+    [Inject]
+    public RewardedAdResultSignal rewardedAdResultSignal { get; set; }
+
     public Text reasonText;
     public Text countdownText;
 
@@ -64,10 +70,24 @@ public class ModalPopupRevive : GameView
         }
     }
 
+    /// <summary>
+    /// The countdown waits while the rewarded ad is shown; only an ad watched to its end revives.
+    /// </summary>
     public void OnClickHandlerWatchAd()
     {
-        reviveSuccess.Dispatch(generalParameterConfigModel.GetInt("additionalTimeRevive", 0));
-        GetComponent<AppModalView>().Close();
+        enabled = false;
+        rewardedAdResultSignal.AddOnce(OnRewardedAdResult);
+        requestRewardedAdsSignal.Dispatch(null);
+    }
+
+    private void OnRewardedAdResult(bool watched, GameElementData reward)
+    {
+        enabled = true;
+        if (watched)
+        {
+            reviveSuccess.Dispatch(generalParameterConfigModel.GetInt("additionalTimeRevive", 0));
+            GetComponent<AppModalView>().Close();
+        }
     }
 
     public void OnClickHandlerDecline()

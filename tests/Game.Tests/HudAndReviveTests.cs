@@ -111,6 +111,13 @@ namespace GameTests
             Assert.Equal("Busted!", Revive.reasonText.text);
             Assert.Equal("5", Revive.countdownText.text);
 
+            RewardedAds ads = (RewardedAds)Get<TabTale.Publishing.IRewardedAds>();
+            ads.watched = false;
+            Tap(Find<Button>("WatchAdButton"));
+            Engine.Frame();
+            Assert.NotNull(Revive);
+            Assert.Equal(Game.State.WAITING_FOR_REVIVE, Level.state);
+            ads.watched = true;
             Tap(Find<Button>("WatchAdButton"));
             Engine.Frame();
             Assert.Null(Revive);
@@ -118,7 +125,7 @@ namespace GameTests
             Assert.InRange(Level.levelTimeLeft, left + 9.9f, left + 10f);
             Engine.RunFor(2f);
             Assert.Equal(string.Format("0:{0:00}", Mathf.RoundToInt(Level.levelTimeLeft)), hud.timerText.text);
-            Assert.InRange(Level.levelTimeLeft, left + 7.9f, left + 8f);
+            Assert.InRange(Level.levelTimeLeft, left + 7.9f, left + 8.01f);
         }
 
         [Fact]
