@@ -2541,6 +2541,7 @@ public class Game : GameView
 		if (level.gameMode == GameDefinitions.GameModes.ANGER_MANAGEMENT)
 		{
 			angerManagementModeObjectiveMet = true;
+			patronAngeredSignal.AddListener(OnPatronAngeredInAngerManagementMode);
 			patronLeftXMark.gameObject.SetActive(false);
 		}
 		else if (level.gameMode == GameDefinitions.GameModes.FIRST_TO_FINISH)
@@ -2632,7 +2633,7 @@ public class Game : GameView
 		{
 			patron.xMark.gameObject.SetActive (true);
 			// The first angry patron fails the objective; the listener is dropped so later anger
-			// events cannot fail it again.
+			// events cannot fail it again until a revive listens again.
 			patronAngeredSignal.RemoveListener (OnPatronAngeredInAngerManagementMode);
 			angerManagementModeObjectiveMet = false;
 			game.FailObjectiveUnfulfilled ();

@@ -84,11 +84,18 @@ namespace GameTests
         public void AngerManagementFailsAtTheFirstAngryStudent()
         {
             Play("3");
+            ((RewardedAds)Get<TabTale.Publishing.IRewardedAds>()).ready = true;
             Patron student = Student("Cheerleader");
             Cheat(student, 3);
             Assert.Equal(PatronConfigData.Mood.ANGRY, student.data.mood);
             Assert.True(student.xMark.gameObject.activeSelf);
             Assert.Equal(new[] { Game.LevelEndCause.FAIL_OBJECTIVE_UNFULFILLED }, failed);
+
+            RunUntil(() => GameObject.Find("WatchAdButton") != null, 3f);
+            Tap(Find<UnityEngine.UI.Button>("WatchAdButton"));
+            RunUntil(() => Level.state == Game.State.PLAYING, 1f);
+            Cheat(Student("Nerd"), 4);
+            Assert.Equal(new[] { Game.LevelEndCause.FAIL_OBJECTIVE_UNFULFILLED, Game.LevelEndCause.FAIL_OBJECTIVE_UNFULFILLED }, failed);
         }
 
         [Fact]
