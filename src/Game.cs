@@ -323,7 +323,7 @@ public class Game : GameView
 
 	public string chosenOutfit = "";
 
-	public int remainingTimeUntilEndLevel;
+	public int remainingTimeUntilEndLevel { get { return levelData.currentTime; } }
 	public int numberAngryPatrons;
 	public int numberOfRevivesUsed;
 
@@ -2542,6 +2542,7 @@ public class Game : GameView
 		if (level.gameMode == GameDefinitions.GameModes.ANGER_MANAGEMENT)
 		{
 			angerManagementModeObjectiveMet = true;
+			patronAngeredSignal.AddListener(OnPatronAngeredInAngerManagementMode);
 			patronLeftXMark.gameObject.SetActive(false);
 		}
 		else if (level.gameMode == GameDefinitions.GameModes.FIRST_TO_FINISH)
@@ -2633,7 +2634,7 @@ public class Game : GameView
 		{
 			patron.xMark.gameObject.SetActive (true);
 			// The first angry patron fails the objective; the listener is dropped so later anger
-			// events cannot fail it again.
+			// events cannot fail it again until a revive listens again.
 			patronAngeredSignal.RemoveListener (OnPatronAngeredInAngerManagementMode);
 			angerManagementModeObjectiveMet = false;
 			game.FailObjectiveUnfulfilled ();

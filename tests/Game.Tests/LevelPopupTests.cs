@@ -196,9 +196,9 @@ namespace GameTests
 
             Restart();
             booster = OpenBoosterOffer("2");
-            Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, 100);
+            Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, 50);
             booster.OnClickHandlerBuyForCoins();
-            Assert.Equal(50, Coins);
+            Assert.Equal(0, Coins);
             Assert.Equal(1, Get<InventoryStateModel>().GetQuantity("SummonTom"));
             Assert.Equal(1, LastEvent("boosterScreen").parameters["boosterReceivedCoin"]);
             Get<PrelevelBoosterAnimationOutFinished>().Dispatch();
@@ -226,11 +226,14 @@ namespace GameTests
             Engine.RunFor(1f);
             Assert.Equal(timeLeft, Game.game.levelTimeLeft);
 
+            int energy = Get<EnergySystemService>().Energy;
+            Tap(panel, "QuitButton");
             PressBack();
             Assert.Contains("AnimationOut", panel.GetComponent<Animator>().triggers);
             Get<PausePanelAnimationOutFinished>().Dispatch();
             ModalBigCountdown countdown = Popup<ModalBigCountdown>();
             List<string> shown = new List<string>();
+            List<float> shownAt = new List<float>();
             Wait(() =>
             {
                 foreach (GameObject digit in new[] { countdown.countdownThree, countdown.countdownTwo, countdown.countdownOne })
@@ -238,13 +241,21 @@ namespace GameTests
                     if (digit.activeSelf && (shown.Count == 0 || shown[shown.Count - 1] != digit.name))
                     {
                         shown.Add(digit.name);
+                        shownAt.Add(Time.realtimeSinceStartup);
                     }
                 }
                 return Time.timeScale == 1f;
             }, 4f);
             Assert.Equal(new[] { "Three", "Two", "One" }, shown);
+            shownAt.Add(Time.realtimeSinceStartup);
+            for (int i = 1; i < shownAt.Count; i++)
+            {
+                Assert.InRange(shownAt[i] - shownAt[i - 1], 0.98f, 1.02f);
+            }
             Assert.Equal(Game.State.PLAYING, Game.game.state);
             Assert.False(Game.game.isPaused);
+            Assert.Equal(energy, Get<EnergySystemService>().Energy);
+            Assert.Null(LastEvent("missionAbandoned"));
             Engine.Frame();
             Assert.False(Get<IModalityManager>().IsModalPresent);
         }
@@ -271,10 +282,14 @@ namespace GameTests
             Assert.Equal("normalBlueButton", SpriteName(panel.musicButtonBg));
 
             int energy = Get<EnergySystemService>().Energy;
-            panel.OnClickHandlerQuit();
-            Assert.Equal(energy - 1, Get<EnergySystemService>().Energy);
-            Assert.Equal("QUIT", LastEvent("missionAbandoned").parameters["terminationReason"]);
+            Tap(panel, "QuitButton");
+            Tap(panel, "QuitButton");
+            Assert.Equal(energy, Get<EnergySystemService>().Energy);
             Get<PausePanelAnimationOutFinished>().Dispatch();
+            Assert.Equal(energy - 1, Get<EnergySystemService>().Energy);
+            Assert.Single(Events().FindAll(e => e.name == "missionAbandoned"));
+            Assert.Equal("QUIT", LastEvent("missionAbandoned").parameters["terminationReason"]);
+            Assert.Equal(60, LastEvent("missionAbandoned").parameters["timeLeft"]);
             Assert.Equal(1f, Time.timeScale);
             Assert.Contains("\"status\":" + (int)MatchStatus.Lost, PlayerPrefs.GetString("matchState"));
             WaitForLoaded("Map");
@@ -347,6 +362,7 @@ namespace GameTests
             Assert.Equal(3, Stars("2"));
             Assert.Equal(60, Coins);
             Assert.Equal(100, Get<LevelStateModel>().GetLevel("2").score);
+            Assert.Equal("0:" + LastEvent("missionCompleted").parameters["timeLeft"], Find<UnityEngine.UI.Text>("Canvas/Hud/TimerHolder/TimerText").text);
             WaitForLoaded("Map");
         }
 
