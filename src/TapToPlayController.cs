@@ -64,6 +64,7 @@ public class TapToPlayController : GameView {
 					ToggleSound();
 				}
 			);
+			UpdateSoundButtons();
 		}
 	}
 

@@ -95,6 +95,14 @@ namespace GameTests
             Assert.Equal("musicOff", sound.transform.GetChild(0).GetComponent<Image>().sprite.name);
             Assert.Equal(1, PlayerPrefs.GetInt("soundMute/Music"));
 
+            Restart();
+            ReachTapToPlay();
+            sound = StartScreen.soundButton.GetComponent<Button>();
+            soundManager = Get<SoundManager>();
+            Assert.True(soundManager.IsLayerMuted(SoundLayer.Main));
+            Assert.True(soundManager.IsLayerMuted(SoundLayer.Music));
+            Assert.Equal("musicOff", sound.transform.GetChild(0).GetComponent<Image>().sprite.name);
+
             sound.onClick.Invoke();
             Assert.False(soundManager.IsLayerMuted(SoundLayer.Main));
             Assert.False(soundManager.IsLayerMuted(SoundLayer.Music));
