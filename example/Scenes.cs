@@ -18,6 +18,7 @@ namespace Example
             Engine.RegisterScene(First, BuildStart);
             Engine.RegisterScene("TapToPlay", BuildTapToPlay);
             Engine.RegisterScene("Load", () => { });
+            Engine.RegisterScene("UploadConfig", BuildUploadConfig);
             LevelScene.Register();
             MapPopups.Register();
             MapScene.Register();
@@ -71,6 +72,16 @@ namespace Example
             new GameObject("LoadingDefinitions").AddComponent<LoadingDefinitions>();
             BuildStartScreen();
             BuildLevelLoader();
+        }
+
+        /// <summary>
+        /// The developers' scene that uploads the configs to the game's server: the context view
+        /// and the config upload view.
+        /// </summary>
+        private static void BuildUploadConfig()
+        {
+            new GameObject("Context").AddComponent<GameContextView>();
+            new GameObject("UploadConfig").AddComponent<GarfieldUploadConfig>();
         }
 
         private static void BuildStartScreen()

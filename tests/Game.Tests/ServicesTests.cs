@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using TabTale;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace GameTests
@@ -74,7 +75,7 @@ namespace GameTests
             Assert.Equal("Other", Application.loadedLevelName);
             Assert.NotNull(GameObject.Find("OtherThing"));
 
-            new GameObject("Change").AddComponent<UIChangeScene>().LoadLevel(10);
+            new GameObject("Change").AddComponent<UIChangeScene>().LoadLevel(SceneManager.sceneCountInBuildSettings - 1);
             Engine.Frame();
             Assert.Equal("Another", Application.loadedLevelName);
         }

@@ -4,8 +4,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using strange.extensions.context.impl;
 using TabTale;
-using UnityEngine;
 using Xunit;
 
 namespace GameTests
@@ -17,9 +17,7 @@ namespace GameTests
         {
             string server = Path.Combine(folder, "server");
             Environment.SetEnvironmentVariable("GAME_SERVER_FOLDER", server);
-            Launch();
-            GarfieldUploadConfig view = new GameObject("UploadConfig").AddComponent<GarfieldUploadConfig>();
-            Engine.Frame();
+            Example.Program.Main(new[] { "UploadConfig" });
 
             List<string> expected = new List<string>();
             foreach (PropertyInfo property in typeof(GarfieldUploadConfig).GetProperties())
@@ -27,7 +25,7 @@ namespace GameTests
                 MethodInfo all = property.PropertyType.GetMethod("GetAllConfigs");
                 if (all != null)
                 {
-                    foreach (IConfigData config in (IEnumerable)all.Invoke(property.GetValue(view), null))
+                    foreach (IConfigData config in (IEnumerable)all.Invoke(((MVCSContext)Context.firstContext).injectionBinder.GetInstance(property.PropertyType), null))
                     {
                         expected.Add(Path.Combine(server, config.GetTableName(), config.GetId() + ".json"));
                     }
