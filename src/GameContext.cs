@@ -60,6 +60,7 @@ public class GameContext : MVCSContext
         injectionBinder.Bind<RateUsStateModel>().ToSingleton();
         injectionBinder.Bind<IGameDB>().To<GameDB>().ToSingleton();
         injectionBinder.Bind<RewardedAdsService>().ToSingleton();
+        injectionBinder.Bind<InterstitialService>().ToSingleton();
         injectionBinder.Bind<GeneralServices>().ToSingleton();
         injectionBinder.Bind<IStoreManager>().Bind<StoreManager>().To<StoreManager>().ToSingleton();
         injectionBinder.Bind<RewardService>().ToSingleton();
@@ -100,6 +101,7 @@ public class GameContext : MVCSContext
         injectionBinder.GetInstance<AchievementManager>();
         injectionBinder.GetInstance<SignalBoard>();
         injectionBinder.GetInstance<RewardedAdsService>();
+        injectionBinder.GetInstance<InterstitialService>();
         injectionBinder.GetInstance<IBackButtonService>();
         injectionBinder.GetInstance<EnergySystemService>();
         injectionBinder.GetInstance<SaveGameChecker>();

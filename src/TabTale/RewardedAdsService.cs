@@ -3,8 +3,9 @@ using TabTale.Publishing;
 namespace TabTale
 {
     /// <summary>
-    /// Shows a rewarded ad when one is asked for, and tells whether it was watched to earn the
-    /// reward; with no ad ready the answer is no at once.
+    /// Shows a rewarded ad when one is asked for, passes on the ad's will-show and closed events,
+    /// and tells whether it was watched to earn the reward; with no ad ready the answer is no at
+    /// once.
     /// </summary>
     public class RewardedAdsService
     {
@@ -16,6 +17,12 @@ namespace TabTale
 
         [Inject]
         public RewardedAdResultSignal rewardedAdResultSignal { get; set; }
+
+        [Inject]
+        public RewardedAdWillShowSignal rewardedAdWillShowSignal { get; set; }
+
+        [Inject]
+        public RewardedAdClosedSignal rewardedAdClosedSignal { get; set; }
 
         [PostConstruct]
         public void Init()
@@ -30,7 +37,13 @@ namespace TabTale
                 rewardedAdResultSignal.Dispatch(false, reward);
                 return;
             }
-            rewardedAds.ShowAd(watched => rewardedAdResultSignal.Dispatch(watched, reward));
+            // Closed goes before the result, so the sound is restored before the reward's handlers
+            // run.
+            rewardedAds.ShowAd(rewardedAdWillShowSignal.Dispatch, watched =>
+            {
+                rewardedAdClosedSignal.Dispatch(watched);
+                rewardedAdResultSignal.Dispatch(watched, reward);
+            });
         }
     }
 }

@@ -1,7 +1,10 @@
-// Stand-in for the ad SDK's location (ad placement) manager interface; nothing calls a member yet.
+// Stand-in for the ad SDK's location (ad placement) manager interface: it shows the interstitial.
+using System;
+
 namespace TabTale.Publishing
 {
     public interface ILocationManager
     {
+        void Show(Action<LocationResult> onClosed);
     }
 }

@@ -6,6 +6,6 @@ namespace TabTale.Publishing
     public interface IRewardedAds : TabTale.IRewardedAds
     {
 
-        void ShowAd(Action<bool> onClosed);
+        void ShowAd(Action onWillShow, Action<bool> onClosed);
     }
 }

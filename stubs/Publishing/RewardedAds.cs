@@ -1,7 +1,6 @@
-// Plain stand-in for the ad SDK's rewarded ads: ready, and a shown ad closes watched on the next frame, unless a test says otherwise.
+// Plain stand-in for the ad SDK's rewarded ads: ready; a shown ad tells it will show at once and closes watched on the next frame, unless a test says otherwise.
 using System;
 using TabTale.Publishing;
-using UnityEngine;
 
 namespace TabTale.Plugins.Ads
 {
@@ -15,32 +14,11 @@ namespace TabTale.Plugins.Ads
             return ready;
         }
 
-        public void ShowAd(Action<bool> onClosed)
+        public void ShowAd(Action onWillShow, Action<bool> onClosed)
         {
-            GameObject ad = new GameObject("RewardedAd");
-            UnityEngine.Object.DontDestroyOnLoad(ad);
-            ad.AddComponent<ShownAd>().Show(watched, onClosed);
-        }
-
-        /// <summary>
-        /// The ad on the screen, until the next frame.
-        /// </summary>
-        private class ShownAd : MonoBehaviour
-        {
-            private bool watched;
-            private Action<bool> onClosed;
-
-            public void Show(bool watched, Action<bool> onClosed)
-            {
-                this.watched = watched;
-                this.onClosed = onClosed;
-            }
-
-            void Update()
-            {
-                Destroy(gameObject);
-                onClosed(watched);
-            }
+            bool result = watched;
+            onWillShow();
+            ShownAd.Show("RewardedAd", () => onClosed(result));
         }
     }
 }

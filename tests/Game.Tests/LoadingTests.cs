@@ -68,7 +68,7 @@ namespace GameTests
             RunLoading(LevelLoader.LoadLevel, out widest);
             RunLoading(LevelLoader.LoadLevel, out widest);
             RunLoading(LevelLoader.LoadMap, out widest);
-            Assert.Equal(SignalBoard.AdState.INTERSTITIAL_OPENED, board.adState);
+            Assert.Equal(SignalBoard.AdState.INTERSTITIAL_CLOSED, board.adState);
             Assert.False(Get<InterstitialChecker>().ShouldDisplayInterstitial());
         }
 

@@ -36,13 +36,11 @@ namespace GameTests
             sound.MuteSoundLayer(SoundLayer.Music);
 
             Get<RequestRewardedAdsSignal>().Dispatch(new GameElementData());
-            Assert.Equal(SignalBoard.AdState.VIDEO_REQUESTED, board.adState);
-            Get<RewardedAdWillShowSignal>().Dispatch();
             Assert.True(sound.IsLayerMuted(SoundLayer.Main));
             Assert.True(sound.IsLayerMuted(SoundLayer.Music));
             Assert.Equal(SignalBoard.AdState.VIDEO_OPENED, board.adState);
 
-            Get<RewardedAdClosedSignal>().Dispatch(true);
+            Engine.Frame();
             Assert.False(sound.IsLayerMuted(SoundLayer.Main));
             Assert.True(sound.IsLayerMuted(SoundLayer.Music));
             Assert.Equal(SignalBoard.AdState.VIDEO_CLOSED, board.adState);
