@@ -10,6 +10,7 @@ public class OutfitEffect
     }
 
     public Effect type;
-    public PowerupConfigData.Type power;
+    // Only an effect on a power-up's duration names its power.
+    public PowerupConfigData.Type? power;
     public float value;
 }

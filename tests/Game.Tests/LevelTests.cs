@@ -183,6 +183,15 @@ namespace GameTests
             Restart();
             Play("6");
             Assert.InRange(Level.levelTimeLeft, 39f, 40f);
+
+            Restart();
+            Play("31");
+            float left = 0f;
+            Get<PowerUpTimerUpdated>().AddListener((power, seconds) => left = seconds);
+            RunUntil(() => GameObject.Find("Invisibility") != null, 12f, Fast);
+            Find<Pickup>("Invisibility").OnPointerClick(null);
+            Engine.Frame();
+            Assert.InRange(left, 14.9f, 15f);
         }
     }
 }
