@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using TabTale;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace GameTests
@@ -35,13 +36,11 @@ namespace GameTests
             sound.MuteSoundLayer(SoundLayer.Music);
 
             Get<RequestRewardedAdsSignal>().Dispatch(new GameElementData());
-            Assert.Equal(SignalBoard.AdState.VIDEO_REQUESTED, board.adState);
-            Get<RewardedAdWillShowSignal>().Dispatch();
             Assert.True(sound.IsLayerMuted(SoundLayer.Main));
             Assert.True(sound.IsLayerMuted(SoundLayer.Music));
             Assert.Equal(SignalBoard.AdState.VIDEO_OPENED, board.adState);
 
-            Get<RewardedAdClosedSignal>().Dispatch(true);
+            Engine.Frame();
             Assert.False(sound.IsLayerMuted(SoundLayer.Main));
             Assert.True(sound.IsLayerMuted(SoundLayer.Music));
             Assert.Equal(SignalBoard.AdState.VIDEO_CLOSED, board.adState);
@@ -74,7 +73,7 @@ namespace GameTests
             Assert.Equal("Other", Application.loadedLevelName);
             Assert.NotNull(GameObject.Find("OtherThing"));
 
-            new GameObject("Change").AddComponent<UIChangeScene>().LoadLevel(10);
+            new GameObject("Change").AddComponent<UIChangeScene>().LoadLevel(SceneManager.sceneCountInBuildSettings - 1);
             Engine.Frame();
             Assert.Equal("Another", Application.loadedLevelName);
         }
