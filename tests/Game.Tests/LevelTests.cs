@@ -150,6 +150,19 @@ namespace GameTests
         }
 
         [Fact]
+        public void EveryLevelOnTheMapLoadsAndPlays()
+        {
+            Launch();
+            foreach (string levelId in Get<MapConfigModel>().GetMapConfigById("Default").levelNames)
+            {
+                Get<MatchStateModel>().StartMatchInLevel(levelId);
+                LevelLoader.LoadLevel();
+                PlayLoadedLevel();
+                Assert.Equal(levelId, Level.level.id);
+            }
+        }
+
+        [Fact]
         public void BlinkingStudentsLeaveUnlessTappedAndAllGoneEndsTheLevel()
         {
             Play("9");
