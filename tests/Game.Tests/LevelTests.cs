@@ -140,7 +140,7 @@ namespace GameTests
         [Fact]
         public void EventModeCountsMealsAsItsScoreAndWinsAtTheTopPrize()
         {
-            Play("8");
+            Play("SpringEvent");
             int shownScore = 0;
             Get<ScoreChanged>().AddListener((score, max) => shownScore = score);
             Cheat(Student("Nerd"), 8);
@@ -159,6 +159,7 @@ namespace GameTests
                 LevelLoader.LoadLevel();
                 PlayLoadedLevel();
                 Assert.Equal(levelId, Level.level.id);
+                Assert.NotEqual(GameDefinitions.GameModes.EVENT_MODE, Level.level.gameMode);
             }
         }
 
