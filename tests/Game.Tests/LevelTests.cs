@@ -147,13 +147,27 @@ namespace GameTests
         [Fact]
         public void EventModeCountsMealsAsItsScoreAndWinsAtTheTopPrize()
         {
-            Play("8");
+            Play("SpringEvent");
             int shownScore = 0;
             Get<ScoreChanged>().AddListener((score, max) => shownScore = score);
             Cheat(Student("Nerd"), 8);
             Assert.Equal(8, shownScore);
             Assert.Equal(new[] { true }, won);
             Assert.Equal(0, Level.levelData.currentStarIndex);
+        }
+
+        [Fact]
+        public void EveryLevelOnTheMapLoadsAndPlays()
+        {
+            Launch();
+            foreach (string levelId in Get<MapConfigModel>().GetMapConfigById("Default").levelNames)
+            {
+                Get<MatchStateModel>().StartMatchInLevel(levelId);
+                LevelLoader.LoadLevel();
+                PlayLoadedLevel();
+                Assert.Equal(levelId, Level.level.id);
+                Assert.NotEqual(GameDefinitions.GameModes.EVENT_MODE, Level.level.gameMode);
+            }
         }
 
         [Fact]
