@@ -59,6 +59,7 @@ namespace Example
             map.mapCamera = Scenes.Add<Camera>("MapCamera", root.transform);
             map.hudCamera = Scenes.Add<Camera>("HudCamera", root.transform);
             map.manager = Scenes.Add<DailyRewardManager>("Manager", root.transform).gameObject;
+            root.AddComponent<RateUsManager>();
 
             map.scrollRect = Scenes.AddUI<ScrollRect>("ScrollView", root.transform, 1536f, 2048f);
             map.mapRect = Scenes.AddUI<RectTransform>("Map", map.scrollRect.transform, 1536f, 4547f);

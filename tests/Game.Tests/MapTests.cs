@@ -183,6 +183,18 @@ namespace GameTests
             Assert.Equal(new[] { "starOn", "starOn", "starOff" }, new[] { Level(2).star1.sprite.name, Level(2).star2.sprite.name, Level(2).star3.sprite.name });
             Assert.Equal(Level(3).transform.position.y + 0.3f, map.mapPinPointer.transform.position.y, 3);
             Assert.Equal("Level 3", PreLevel.title.text);
+
+            // On a rate-us level the pin waits for its popup, and moves once it is closed.
+            WinLevels(4, 2);
+            SetStars("5", 2);
+            Get<MapStateModel>().SetSelectHeroPopupShown();
+            EnterMap();
+            Engine.RunFor(2.5f);
+            Assert.Null(PreLevel);
+            Tap(Object.FindObjectOfType<ModalPopupRateUs>(), "LaterButton");
+            Get<RateUsAnimationOutFinished>().Dispatch();
+            Engine.RunFor(2.5f);
+            Assert.Equal("Level 6", PreLevel.title.text);
         }
 
         [Fact]
