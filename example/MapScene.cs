@@ -60,6 +60,7 @@ namespace Example
             map.hudCamera = Scenes.Add<Camera>("HudCamera", root.transform);
             map.manager = Scenes.Add<DailyRewardManager>("Manager", root.transform).gameObject;
             root.AddComponent<RateUsManager>();
+            root.AddComponent<PromptManager>();
 
             map.scrollRect = Scenes.AddUI<ScrollRect>("ScrollView", root.transform, 1536f, 2048f);
             map.mapRect = Scenes.AddUI<RectTransform>("Map", map.scrollRect.transform, 1536f, 4547f);

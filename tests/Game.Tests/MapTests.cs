@@ -170,8 +170,22 @@ namespace GameTests
             return GameObject.Find(button) != null && GameObject.Find(button).activeInHierarchy;
         }
 
+        /// <summary>
+        /// Enters the map anew with the levels before the given one won and the pin not yet brought
+        /// to it, and waits: the popup due there holds the pin, so no pre-level opens.
+        /// </summary>
+        private T PopupHoldingThePinOn<T>(int level) where T : Component
+        {
+            WinLevels(level - 2, 2);
+            SetStars((level - 1).ToString(), 2);
+            EnterMap();
+            Engine.RunFor(2.5f);
+            Assert.Null(PreLevel);
+            return Object.FindObjectOfType<T>();
+        }
+
         [Fact]
-        public void AfterAWinThePinMovesToTheNextLevelAndItsPreLevelOpens()
+        public void AfterAWinThePinMovesToTheNextLevelAndItsPreLevelOpensOnceAPopupDueThereCloses()
         {
             Launch();
             SetStars("1", 3);
@@ -185,16 +199,19 @@ namespace GameTests
             Assert.Equal("Level 3", PreLevel.title.text);
 
             // On a rate-us level the pin waits for its popup, and moves once it is closed.
-            WinLevels(4, 2);
-            SetStars("5", 2);
             Get<MapStateModel>().SetSelectHeroPopupShown();
-            EnterMap();
-            Engine.RunFor(2.5f);
-            Assert.Null(PreLevel);
-            Tap(Object.FindObjectOfType<ModalPopupRateUs>(), "LaterButton");
+            Tap(PopupHoldingThePinOn<ModalPopupRateUs>(6), "LaterButton");
             Get<RateUsAnimationOutFinished>().Dispatch();
             Engine.RunFor(2.5f);
             Assert.Equal("Level 6", PreLevel.title.text);
+
+            // On a social prompt's level too, and the prompt records the level.
+            PlayerPrefs.SetInt("isSocialNetworkAllowed", 1);
+            Tap(PopupHoldingThePinOn<ModalPopupPrompt>(9), "CloseButton");
+            Get<PromptAnimationOutFinished>().Dispatch();
+            Engine.RunFor(2.5f);
+            Assert.Equal("Level 9", PreLevel.title.text);
+            Assert.True(Get<MapStateModel>().FBShowedAtLevel(8));
         }
 
         [Fact]
