@@ -16,6 +16,7 @@ namespace Example
             Engine.RegisterPrefab("Prefabs/Popup/Map/Shop", BuildShop);
             Engine.RegisterPrefab("Prefabs/Shop/UpgradeItem", BuildUpgradeItem);
             Engine.RegisterPrefab("Prefabs/Shop/FreeItem", BuildFreeItem);
+            Engine.RegisterPrefab("Prefabs/Shop/FbConnectItem", BuildFbConnectItem);
             Engine.RegisterPrefab("Prefabs/Shop/StoreItem", root => BuildRow(root));
             Engine.RegisterPrefab("Prefabs/Shop/PackItem", BuildPackItem);
             Engine.RegisterPrefab("Prefabs/Popup/Map/ShopNotificationPopup", BuildShopNotification);
@@ -120,6 +121,19 @@ namespace Example
             row.priceLabelPrefix = Scenes.AddUI<Text>("PricePrefix", root.transform);
             row.notAvailableLabel = Scenes.AddUI<Text>("NotAvailable", root.transform);
             row.notAvailableLabel.gameObject.SetActive(false);
+        }
+
+        /// <summary>
+        /// The social network's row: a free row with the connect button, shown while the player is
+        /// not logged in, and the part that lists the rewards.
+        /// </summary>
+        private static void BuildFbConnectItem(GameObject root)
+        {
+            BuildFreeItem(root);
+            ShopListItem row = root.GetComponent<ShopListItem>();
+            row.FbConnectButton = Scenes.AddUI<Button>("FbConnectButton", root.transform);
+            row.FbConnectButton.gameObject.SetActive(false);
+            Scenes.Add<NotConnectedPart>("NotConnectPart", root.transform);
         }
 
         private static void BuildPackItem(GameObject root)

@@ -715,7 +715,7 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
 
 		// Rows with a claimed button swap to it once the item is owned. Its listener is added on
 		// every fill and never removed, so repeated refreshes stack calls.
-		if (shopListItem.claimedButton != null)
+		if (shopListItem.claimedButton != null && data.id != "FbConnect")
 		{
 			bool hasItem = inventoryStateModel.HasItem(data.id);
 			shopListItem.buyButton.gameObject.SetActive(!hasItem);

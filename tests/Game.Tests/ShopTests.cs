@@ -129,9 +129,11 @@ namespace GameTests
         [Fact]
         public void TheSocialPromptListsItsRewardsAndALoginGrantsThemOnce()
         {
-            Launch();
-            Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/PromptPopup", IModalMaskType.NonMasked), true, true);
-            Get<PromptModalStarted>().Dispatch(true, false);
+            OpenShop(0);
+            ShopListItem connect = Row(shop.contentFreeStuff, "FbConnect");
+            Assert.Equal("Connect", connect.title.text);
+            Assert.False(connect.buyButton.gameObject.activeSelf);
+            connect.FbConnectButton.onClick.Invoke();
             Engine.Frames(1);
             ModalPopupPrompt prompt = Object.FindObjectOfType<ModalPopupPrompt>();
             Assert.True(prompt.faceBookGift.activeSelf);
@@ -150,12 +152,14 @@ namespace GameTests
             Assert.Equal(100, Coins);
             Assert.Equal(1, Get<InventoryStateModel>().GetQuantity("SummonTom"));
             Assert.Contains("AnimationOut", prompt.GetComponent<Animator>().triggers);
+            Assert.True(connect.claimedButton.gameObject.activeSelf);
             network.Login();
             Assert.Equal(100, Coins);
             Assert.Equal(1, Get<InventoryStateModel>().GetQuantity("SummonTom"));
 
             Get<PromptAnimationOutFinished>().Dispatch();
-            Assert.False(Get<IModalityManager>().IsModalPresent);
+            Engine.Frame();
+            Assert.Null(Object.FindObjectOfType<ModalPopupPrompt>());
         }
     }
 }
