@@ -64,7 +64,7 @@ namespace Example
             Scenes.AddButton("SoftCurrencyPlus", root.transform, shop.OnClickHandlerSoftCurrencyPlus);
             shop.contactingStoreOverlay = Scenes.Child("ContactingStore", root.transform);
             shop.contactingStoreOverlay.SetActive(false);
-            shop.tutorialHand = Scenes.Add<Pulsar>("TutorialHand", root.transform).gameObject;
+            shop.tutorialHand = Scenes.AddUI<Pulsar>("TutorialHand", root.transform).gameObject;
             shop.tutorialHand.SetActive(false);
             shop.tutorialHandPosHolder = Scenes.AddUI<RectTransform>("TutorialHandPos", root.transform);
             shop.closeButton = Scenes.AddButton("CloseButton", root.transform, shop.OnClickHandlerClose);

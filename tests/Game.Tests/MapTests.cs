@@ -141,6 +141,31 @@ namespace GameTests
             Assert.Equal("levelCurrent", Level(11).button.image.sprite.name);
         }
 
+        /// <summary>
+        /// Taps the level's gift box and then the box in its popup, which opens to show the gift.
+        /// </summary>
+        private ModalUnlockPopup OpenGiftBox(int level)
+        {
+            Tap(Level(level).unlockGiftBox.GetComponent<Button>());
+            Engine.Frame();
+            ModalUnlockPopup popup = Object.FindObjectOfType<ModalUnlockPopup>();
+            Engine.RunFor(0.7f);
+            Tap(popup, "TapArea");
+            Get<UnlocGiftBoxAnimOpenFinished>().Dispatch();
+            return popup;
+        }
+
+        /// <summary>
+        /// Taps on once "tap to continue" shows, and the popup's out clip ends.
+        /// </summary>
+        private void TakeGift(ModalUnlockPopup popup)
+        {
+            Engine.RunFor(2.1f);
+            Tap(popup, "TapArea");
+            Get<UnlockPopupAnimationOutFinished>().Dispatch();
+            Engine.Frame();
+        }
+
         [Fact]
         public void TheGiftBoxOnTheCurrentLevelOpensTheUnlockPopupWhoseSecondTapUnlocksItsItem()
         {
@@ -149,17 +174,9 @@ namespace GameTests
             Assert.Equal(1, Level(20).unlockGiftBoxSpawnPoint.transform.childCount);
             Assert.Equal("levelGraduation", Level(19).button.image.sprite.name);
 
-            Tap(Level(12).unlockGiftBox.GetComponent<Button>());
-            Engine.Frame();
-            ModalUnlockPopup popup = Object.FindObjectOfType<ModalUnlockPopup>();
-            Engine.RunFor(0.7f);
-            Tap(popup, "TapArea");
-            Get<UnlocGiftBoxAnimOpenFinished>().Dispatch();
+            ModalUnlockPopup popup = OpenGiftBox(12);
             Assert.Equal("TIME FREEZE", popup.descTitle.text);
-            Engine.RunFor(2.1f);
-            Tap(popup, "TapArea");
-            Get<UnlockPopupAnimationOutFinished>().Dispatch();
-            Engine.Frame();
+            TakeGift(popup);
 
             Assert.True(Get<MapStateModel>().ItemIsUnlocked("Timefreeze"));
             Assert.False(Level(12).unlockGiftBox.activeSelf);
@@ -290,8 +307,15 @@ namespace GameTests
         }
 
         [Fact]
-        public void AtLevelFiveTheUpgradeTutorialPointsAtTheShopAndFinishesWhenTheShopOpens()
+        public void AtLevelFiveTheUpgradeTutorialPointsAtTheShopWhoseFirstInvisibilityUpgradeEndsIt()
         {
+            EnterMapWithLevelsWon(3);
+            ModalUnlockPopup gift = OpenGiftBox(4);
+            Assert.Equal("Invisibility", gift.descTitle.text);
+            Assert.Equal("Stay hidden longer.", gift.description.text);
+            TakeGift(gift);
+            Assert.True(Get<MapStateModel>().ItemIsUnlocked("Invisibility"));
+
             EnterMapWithLevelsWon(4);
             TutorialMapUI tutorial = Object.FindObjectOfType<TutorialMapUI>();
             Assert.Equal("Don’t forget to UPGRADE your powerups!", tutorial.baloonText.text);
@@ -302,6 +326,17 @@ namespace GameTests
             Tap(Find<Button>("ShopButton"));
             Assert.False(tutorial.tutorialDarkOverlay.activeSelf);
             Assert.Equal("TriggerTutorialMapPopupOut", tutorial.TutorialMapAnimator.triggers.Last());
+
+            // The shop's step holds its close until Invisibility's first upgrade, bought with coins.
+            Engine.RunFor(2f);
+            ModalPopupShop shop = Object.FindObjectOfType<ModalPopupShop>();
+            Assert.False(shop.closeButton.interactable);
+            Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, 100);
+            Tap(shop.contentUpgradesPowerups.transform.Find("Invisibility_1").GetComponent<ShopListItem>().buyButton);
+            Assert.True(shop.closeButton.interactable);
+
+            EnterMapWithLevelsWon(4);
+            Assert.False(Object.FindObjectOfType<TutorialMapUI>().tutorialDarkOverlay.activeSelf);
         }
 
         [Fact]
