@@ -82,6 +82,7 @@ namespace GameTests
             Assert.Equal("levelVanquished", Level(21).button.image.sprite.name);
             Assert.Equal("levelCurrent", Level(22).button.image.sprite.name);
             Assert.Equal("levelDisabled", Level(23).button.image.sprite.name);
+            Assert.Equal("SUMMON TOM", OpenGiftBox(22).descTitle.text);
         }
 
         /// <summary>
