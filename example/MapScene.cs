@@ -93,8 +93,9 @@ namespace Example
 
         /// <summary>
         /// The HUD of the map, or of the corridor when there is no map: its buttons under UIRoot,
-        /// each tap going to the map's handler or else the HUD's own, the corridor's arrows, and
-        /// the tutorial under "TutorialMap".
+        /// each tap going to the map's handler or else the HUD's own (the yearbook's always to the
+        /// HUD's, whose handle shows the HUD again when it closes), the corridor's arrows, and the
+        /// tutorial under "TutorialMap".
         /// </summary>
         public static void BuildHud(Transform parent, MapUI map)
         {
@@ -109,7 +110,7 @@ namespace Example
             ui.meButtonIcone = Scenes.AddUI<Image>("Icon", me.transform);
             ui.tom = Resources.Load<Sprite>("iconTom");
             ui.tammy = Resources.Load<Sprite>("iconTammy");
-            Button yearbook = Scenes.AddButton("YearbookButton", root, map != null ? map.OnClickHandlerYearBook : (UnityEngine.Events.UnityAction)ui.OnClickHandlerYearBook);
+            Button yearbook = Scenes.AddButton("YearbookButton", root, ui.OnClickHandlerYearBook);
             ui.LeftCorridorArrowButton = Scenes.AddButton("LeftCorridorArrowButton", root, ui.OnClickHandlerLeftCorridorArrow);
             ui.RightCorridorArrowButton = Scenes.AddButton("RightCorridorArrowButton", root, ui.OnClickHandlerRightCorridorArrow);
             ui.hudButtons = new List<UIMap.UIMapButtonPair>

@@ -264,8 +264,14 @@ namespace GameTests
 
             EnterMapWithLevelsWon(8);
             Tap(Find<Button>("YearbookButton"));
+            Engine.RunFor(0.5f);
+            ModalAllCharactersPopUp yearbook = Object.FindObjectOfType<ModalAllCharactersPopUp>();
+            Assert.False(Shown("UIRoot"));
+            Tap(yearbook, "CloseButton");
+            Engine.Frames(2);
+            Get<ModalYearBookOutFinished>().Dispatch();
             Engine.Frame();
-            Assert.NotNull(Object.FindObjectOfType<ModalAllCharactersPopUp>());
+            Assert.True(Shown("UIRoot"));
 
             EnterMapWithLevelsWon(10);
             Tap(Find<Button>("GoToCorridorButton"));
