@@ -1517,7 +1517,7 @@ public class MapUI : GameView
 			soundWasON = true;
 			soundManager.MuteSoundLayer(SoundLayer.Music);
 		}
-		else
+		else if(soundWasON)
 		{
 			soundWasON = false;
 			soundManager.UnMuteSoundLayer(SoundLayer.Music);

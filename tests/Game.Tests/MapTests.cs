@@ -297,11 +297,16 @@ namespace GameTests
         [Fact]
         public void TheDailyVideoGrantsOneSummonTomAndShowsTheNoticeOnceADay()
         {
-            EnterMapWithLevelsWon(1);
+            // The player has muted the sound on the start screen; the video leaves it muted.
+            WinLevels(1, 1);
+            Find<StartingLoader>("CanvasTapToPlay").soundButton.GetComponent<Button>().onClick.Invoke();
+            EnterMap();
             int before = Get<InventoryStateModel>().GetQuantity("SummonTom");
             Assert.True(Shown("DailyVideoButton"));
             Tap(Find<Button>("DailyVideoButton"));
+            Assert.True(Get<SoundManager>().IsLayerMuted(SoundLayer.Music));
             Engine.Frames(2);
+            Assert.True(Get<SoundManager>().IsLayerMuted(SoundLayer.Music));
 
             Assert.Equal(before + 1, Get<InventoryStateModel>().GetQuantity("SummonTom"));
             Assert.NotNull(Object.FindObjectOfType<ModalPopupRewardNotification>());
