@@ -955,12 +955,11 @@ public class MapUI : GameView
 					
 						_currentGlobalLevelIndex = levelStation.levelindex;
 
-						// On a door point where the player lacks enough picked caps, the unlock
-						// popup opens here, and that sets _waitWithPinAnim.
+						// On a door point whose caps are not picked yet, the unlock popup opens
+						// here, and that sets _waitWithPinAnim.
 						if(mapConfigData.unlockDoorPoints.TryGetValue(levelName, out _unlockNextDoorkId))
 						{
-							if(mapStateModel.CountPickedHardCurrenciesForDoor(_unlockNextDoorkId) <
-								itemServices.GetCapsCostForUnlockingCorridorDoor(_unlockNextDoorkId))
+							if(mapStateModel.CountPickedHardCurrenciesForDoor(_unlockNextDoorkId) == 0)
 							{
 								OpenUnlockPopup(false, levelStation, _unlockNextDoorkId);
 							}
@@ -1033,11 +1032,10 @@ public class MapUI : GameView
 			
 			if(mapConfigData.unlockDoorPoints.TryGetValue(levelName, out _unlockNextDoorkId))
 			{
-				// Graduation caps appear on door points past the current level while caps are
-				// still owed. The level before each cap gets the graduation sprite.
+				// Graduation caps appear on door points other than the current level while their
+				// caps are not picked yet. The level before each cap gets the graduation sprite.
 				if(_currentGlobalLevelIndex > 0 &&  _currentGlobalLevelIndex != levelStation.levelindex && 
-					mapStateModel.CountPickedHardCurrenciesForDoor(_unlockNextDoorkId) < 
-					itemServices.GetCapsCostForUnlockingCorridorDoor(_unlockNextDoorkId))
+					mapStateModel.CountPickedHardCurrenciesForDoor(_unlockNextDoorkId) == 0)
 				{
 					var gftBoxRes = Resources.Load("Prefabs/GraduatingCapBox");
 					

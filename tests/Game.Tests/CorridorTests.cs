@@ -17,7 +17,7 @@ namespace GameTests
         /// From the tap-to-play button, with the age gate answered, to the corridor once its last
         /// scene is loaded.
         /// </summary>
-        private void EnterCorridor(bool tutorialShown = true, bool fromTheMapsTutorial = false)
+        private void EnterCorridor(bool tutorialShown = true)
         {
             PlayerPrefs.SetInt("isAgePromptAnswered", 1);
             PlayerPrefs.SetInt("isSocialNetworkAllowed", 1);
@@ -26,15 +26,19 @@ namespace GameTests
             {
                 Get<MapStateModel>().SetTutorialClickOnFirstDoorInCorridorShown();
             }
-            if (fromTheMapsTutorial)
-            {
-                Get<MapStateModel>().SetTutorialGoToCorridorShown();
-            }
             StartingLoader start = Find<StartingLoader>("CanvasTapToPlay");
             RunUntil(() => start.tapToPlayButton.gameObject.activeSelf);
+            ReachCorridor(start.tapToPlayButton.onClick.Invoke);
+        }
+
+        /// <summary>
+        /// Does what loads the corridor, and waits until its last scene is loaded.
+        /// </summary>
+        private void ReachCorridor(System.Action load)
+        {
             bool loaded = false;
             Get<LastAdditiveSceneLoaded>().AddOnce(() => loaded = true);
-            start.tapToPlayButton.onClick.Invoke();
+            load();
             RunUntil(() => loaded && Doors != null);
             Engine.Frames(2);
         }
@@ -90,11 +94,7 @@ namespace GameTests
             LevelStateData first = new LevelStateData() { id = "1" };
             first.progress.Add(new GameElementData(GameElementType.State, Game.LevelProgress.LEVEL_STARS.ToString(), 1));
             Get<LevelStateModel>().SetLevel(first);
-            bool loaded = false;
-            Get<LastAdditiveSceneLoaded>().AddOnce(() => loaded = true);
-            LevelLoader.LoadCorridor();
-            RunUntil(() => loaded);
-            Engine.Frames(2);
+            ReachCorridor(LevelLoader.LoadCorridor);
             TapDoorInView();
             RunUntil(() => Application.loadedLevelName == "Map");
         }
@@ -115,22 +115,41 @@ namespace GameTests
         }
 
         [Fact]
-        public void AfterTheMapsGoToCorridorTutorialTheCorridorSlidesToTheNextDoorAndPointsAtItOnce()
+        public void AtLevelElevenHistorysCapsAndTheMapsTutorialLeadToTheCorridorWhichSlidesToItsDoorAndPointsAtItOnce()
         {
-            EnterCorridor(true, true);
+            // The map's level 11 (past the gate) is History's point: its popup gives the caps once.
+            WinLevels(10, 2);
+            Get<MapStateModel>().SetTutorialClickOnFirstDoorInCorridorShown();
+            EnterMap();
+            ModalUnlockPopup caps = Object.FindObjectOfType<ModalUnlockPopup>();
+            Assert.Equal("Your graduation caps open the history class.", caps.descriptionGradCap.text);
+            Tap(caps, "TapArea");
+            Get<UnlockPopupAnimationOutFinished>().Dispatch();
+            Assert.Equal(10, Caps);
+
+            // Then the map's tutorial points at the way to the corridor.
+            TutorialMapUI tutorial = Object.FindObjectOfType<TutorialMapUI>();
+            Assert.Equal(GameObject.Find("GoToCorridorTutorialPosHolder").transform.position, tutorial.tutorialHand.transform.position);
+            ReachCorridor(() => Tap(Find<Button>("GoToCorridorButton")));
             Engine.RunFor(2f);
             Assert.Equal(7f, CameraX);
-            TutorialMapUI tutorial = Object.FindObjectOfType<TutorialMapUI>();
+            tutorial = Object.FindObjectOfType<TutorialMapUI>();
             Assert.True(tutorial.tutorialHand.GetComponent<Pulsar>().active);
             Assert.Null(GameObject.Find("Energy"));
 
-            // Unlocking the door ends it for good.
-            Get<CurrencyStateModel>().IncreaseCurrency(Currency.HARD, 10);
+            // Unlocking the door with the caps ends it for good.
             TapDoorInView();
             Engine.Frames(2);
+            Assert.Equal("10/10", UnlockPopup.UnlockCounterText.text);
             UnlockPopup.PlayButton.onClick.Invoke();
             Get<UnlockDoorModalPopupAnimOutFinished>().Dispatch();
             Assert.True(Get<MapStateModel>().IsTutorialCheckNextDoorInCorridorShown());
+            Assert.Equal(0, Caps);
+            RunUntil(() => Application.loadedLevelName == "Map");
+
+            EnterMap();
+            Assert.Null(Object.FindObjectOfType<ModalUnlockPopup>());
+            Assert.Equal(0, Caps);
         }
 
         private ModalPopupUnlockDoor UnlockPopup

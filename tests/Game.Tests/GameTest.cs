@@ -90,6 +90,33 @@ namespace GameTests
         }
 
         /// <summary>
+        /// Enters the first door's map as tapping the door does, and waits until it is loaded.
+        /// </summary>
+        protected MapUI EnterMap()
+        {
+            EnterFirstDoor();
+            LevelLoader.LoadMap();
+            RunUntil(() => Application.loadedLevelName == "Map" && !LevelLoader.Loader.loadingPanel.gameObject.activeSelf);
+            Engine.Frame();
+            return Object.FindObjectOfType<MapUI>();
+        }
+
+        /// <summary>
+        /// Starts anew with the levels up to the given one won with the given stars and the pin
+        /// already brought to the next one.
+        /// </summary>
+        protected void WinLevels(int won, int stars)
+        {
+            Restart();
+            Launch();
+            for (int i = 1; i <= won; i++)
+            {
+                SetStars(i.ToString(), stars);
+            }
+            Get<MapStateModel>().AddLevelWithFinishedPinAnimation(won);
+        }
+
+        /// <summary>
         /// Saves the level as won with the stars.
         /// </summary>
         protected void SetStars(string levelId, int stars)

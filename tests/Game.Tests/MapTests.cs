@@ -17,18 +17,6 @@ namespace GameTests
             return station;
         }
 
-        /// <summary>
-        /// Enters the first door's map as tapping the door does, and waits until it is loaded.
-        /// </summary>
-        private MapUI EnterMap()
-        {
-            EnterFirstDoor();
-            LevelLoader.LoadMap();
-            RunUntil(() => Application.loadedLevelName == "Map" && !LevelLoader.Loader.loadingPanel.gameObject.activeSelf);
-            Engine.Frame();
-            return Object.FindObjectOfType<MapUI>();
-        }
-
         private static LevelStation Level(int number)
         {
             return Object.FindObjectsOfType<LevelStation>().First(l => l.buttonText.text == number.ToString());
@@ -83,21 +71,6 @@ namespace GameTests
             Assert.Equal("levelCurrent", Level(22).button.image.sprite.name);
             Assert.Equal("levelDisabled", Level(23).button.image.sprite.name);
             Assert.Equal("SUMMON TOM", OpenGiftBox(22).descTitle.text);
-        }
-
-        /// <summary>
-        /// Starts anew with the levels up to the given one won with the given stars and the pin
-        /// already brought to the next one.
-        /// </summary>
-        private void WinLevels(int won, int stars)
-        {
-            Restart();
-            Launch();
-            for (int i = 1; i <= won; i++)
-            {
-                SetStars(i.ToString(), stars);
-            }
-            Get<MapStateModel>().AddLevelWithFinishedPinAnimation(won);
         }
 
         /// <summary>
@@ -172,8 +145,8 @@ namespace GameTests
         {
             WinLevels(11, 2);
             EnterMap();
-            Assert.Equal(1, Level(20).unlockGiftBoxSpawnPoint.transform.childCount);
-            Assert.Equal("levelGraduation", Level(19).button.image.sprite.name);
+            Assert.Equal(1, Level(11).unlockGiftBoxSpawnPoint.transform.childCount);
+            Assert.Equal("levelGraduation", Level(10).button.image.sprite.name);
 
             ModalUnlockPopup popup = OpenGiftBox(12);
             Assert.Equal("TIME FREEZE", popup.descTitle.text);
