@@ -129,7 +129,13 @@ namespace GameTests
         [Fact]
         public void TheSocialPromptListsItsRewardsAndALoginGrantsThemOnce()
         {
-            OpenShop(0);
+            // From the map's shop button, logged out.
+            PlayerPrefs.SetInt("isSocialNetworkAllowed", 1);
+            WinLevels(4, 1);
+            EnterMap();
+            Tap(Find<Button>("ShopButton"));
+            Engine.Frames(3);
+            shop = Object.FindObjectOfType<ModalPopupShop>();
             ShopListItem connect = Row(shop.contentFreeStuff, "FbConnect");
             Assert.Equal("Connect", connect.title.text);
             Assert.False(connect.buyButton.gameObject.activeSelf);
