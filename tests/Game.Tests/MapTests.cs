@@ -17,18 +17,6 @@ namespace GameTests
             return station;
         }
 
-        /// <summary>
-        /// Enters the first door's map as tapping the door does, and waits until it is loaded.
-        /// </summary>
-        private MapUI EnterMap()
-        {
-            EnterFirstDoor();
-            LevelLoader.LoadMap();
-            RunUntil(() => Application.loadedLevelName == "Map" && !LevelLoader.Loader.loadingPanel.gameObject.activeSelf);
-            Engine.Frame();
-            return Object.FindObjectOfType<MapUI>();
-        }
-
         private static LevelStation Level(int number)
         {
             return Object.FindObjectsOfType<LevelStation>().First(l => l.buttonText.text == number.ToString());
@@ -82,21 +70,7 @@ namespace GameTests
             Assert.Equal("levelVanquished", Level(21).button.image.sprite.name);
             Assert.Equal("levelCurrent", Level(22).button.image.sprite.name);
             Assert.Equal("levelDisabled", Level(23).button.image.sprite.name);
-        }
-
-        /// <summary>
-        /// Starts anew with the levels up to the given one won with the given stars and the pin
-        /// already brought to the next one.
-        /// </summary>
-        private void WinLevels(int won, int stars)
-        {
-            Restart();
-            Launch();
-            for (int i = 1; i <= won; i++)
-            {
-                SetStars(i.ToString(), stars);
-            }
-            Get<MapStateModel>().AddLevelWithFinishedPinAnimation(won);
+            Assert.Equal("SUMMON TOM", OpenGiftBox(22).descTitle.text);
         }
 
         /// <summary>
@@ -141,25 +115,42 @@ namespace GameTests
             Assert.Equal("levelCurrent", Level(11).button.image.sprite.name);
         }
 
-        [Fact]
-        public void TheGiftBoxOnTheCurrentLevelOpensTheUnlockPopupWhoseSecondTapUnlocksItsItem()
+        /// <summary>
+        /// Taps the level's gift box and then the box in its popup, which opens to show the gift.
+        /// </summary>
+        private ModalUnlockPopup OpenGiftBox(int level)
         {
-            WinLevels(11, 2);
-            EnterMap();
-            Assert.Equal(1, Level(20).unlockGiftBoxSpawnPoint.transform.childCount);
-            Assert.Equal("levelGraduation", Level(19).button.image.sprite.name);
-
-            Tap(Level(12).unlockGiftBox.GetComponent<Button>());
+            Tap(Level(level).unlockGiftBox.GetComponent<Button>());
             Engine.Frame();
             ModalUnlockPopup popup = Object.FindObjectOfType<ModalUnlockPopup>();
             Engine.RunFor(0.7f);
             Tap(popup, "TapArea");
             Get<UnlocGiftBoxAnimOpenFinished>().Dispatch();
-            Assert.Equal("TIME FREEZE", popup.descTitle.text);
+            return popup;
+        }
+
+        /// <summary>
+        /// Taps on once "tap to continue" shows, and the popup's out clip ends.
+        /// </summary>
+        private void TakeGift(ModalUnlockPopup popup)
+        {
             Engine.RunFor(2.1f);
             Tap(popup, "TapArea");
             Get<UnlockPopupAnimationOutFinished>().Dispatch();
             Engine.Frame();
+        }
+
+        [Fact]
+        public void TheGiftBoxOnTheCurrentLevelOpensTheUnlockPopupWhoseSecondTapUnlocksItsItem()
+        {
+            WinLevels(11, 2);
+            EnterMap();
+            Assert.Equal(1, Level(11).unlockGiftBoxSpawnPoint.transform.childCount);
+            Assert.Equal("levelGraduation", Level(10).button.image.sprite.name);
+
+            ModalUnlockPopup popup = OpenGiftBox(12);
+            Assert.Equal("TIME FREEZE", popup.descTitle.text);
+            TakeGift(popup);
 
             Assert.True(Get<MapStateModel>().ItemIsUnlocked("Timefreeze"));
             Assert.False(Level(12).unlockGiftBox.activeSelf);
@@ -170,8 +161,22 @@ namespace GameTests
             return GameObject.Find(button) != null && GameObject.Find(button).activeInHierarchy;
         }
 
+        /// <summary>
+        /// Enters the map anew with the levels before the given one won and the pin not yet brought
+        /// to it, and waits: the popup due there holds the pin, so no pre-level opens.
+        /// </summary>
+        private T PopupHoldingThePinOn<T>(int level) where T : Component
+        {
+            WinLevels(level - 2, 2);
+            SetStars((level - 1).ToString(), 2);
+            EnterMap();
+            Engine.RunFor(2.5f);
+            Assert.Null(PreLevel);
+            return Object.FindObjectOfType<T>();
+        }
+
         [Fact]
-        public void AfterAWinThePinMovesToTheNextLevelAndItsPreLevelOpens()
+        public void AfterAWinThePinMovesToTheNextLevelAndItsPreLevelOpensOnceAPopupDueThereCloses()
         {
             Launch();
             SetStars("1", 3);
@@ -183,6 +188,21 @@ namespace GameTests
             Assert.Equal(new[] { "starOn", "starOn", "starOff" }, new[] { Level(2).star1.sprite.name, Level(2).star2.sprite.name, Level(2).star3.sprite.name });
             Assert.Equal(Level(3).transform.position.y + 0.3f, map.mapPinPointer.transform.position.y, 3);
             Assert.Equal("Level 3", PreLevel.title.text);
+
+            // On a rate-us level the pin waits for its popup, and moves once it is closed.
+            Get<MapStateModel>().SetSelectHeroPopupShown();
+            Tap(PopupHoldingThePinOn<ModalPopupRateUs>(6), "LaterButton");
+            Get<RateUsAnimationOutFinished>().Dispatch();
+            Engine.RunFor(2.5f);
+            Assert.Equal("Level 6", PreLevel.title.text);
+
+            // On a social prompt's level too, and the prompt records the level.
+            PlayerPrefs.SetInt("isSocialNetworkAllowed", 1);
+            Tap(PopupHoldingThePinOn<ModalPopupPrompt>(9), "CloseButton");
+            Get<PromptAnimationOutFinished>().Dispatch();
+            Engine.RunFor(2.5f);
+            Assert.Equal("Level 9", PreLevel.title.text);
+            Assert.True(Get<MapStateModel>().FBShowedAtLevel(8));
         }
 
         [Fact]
@@ -217,8 +237,14 @@ namespace GameTests
 
             EnterMapWithLevelsWon(8);
             Tap(Find<Button>("YearbookButton"));
+            Engine.RunFor(0.5f);
+            ModalAllCharactersPopUp yearbook = Object.FindObjectOfType<ModalAllCharactersPopUp>();
+            Assert.False(Shown("UIRoot"));
+            Tap(yearbook, "CloseButton");
+            Engine.Frames(2);
+            Get<ModalYearBookOutFinished>().Dispatch();
             Engine.Frame();
-            Assert.NotNull(Object.FindObjectOfType<ModalAllCharactersPopUp>());
+            Assert.True(Shown("UIRoot"));
 
             EnterMapWithLevelsWon(10);
             Tap(Find<Button>("GoToCorridorButton"));
@@ -244,11 +270,16 @@ namespace GameTests
         [Fact]
         public void TheDailyVideoGrantsOneSummonTomAndShowsTheNoticeOnceADay()
         {
-            EnterMapWithLevelsWon(1);
+            // The player has muted the sound on the start screen; the video leaves it muted.
+            WinLevels(1, 1);
+            Find<StartingLoader>("CanvasTapToPlay").soundButton.GetComponent<Button>().onClick.Invoke();
+            EnterMap();
             int before = Get<InventoryStateModel>().GetQuantity("SummonTom");
             Assert.True(Shown("DailyVideoButton"));
             Tap(Find<Button>("DailyVideoButton"));
+            Assert.True(Get<SoundManager>().IsLayerMuted(SoundLayer.Music));
             Engine.Frames(2);
+            Assert.True(Get<SoundManager>().IsLayerMuted(SoundLayer.Music));
 
             Assert.Equal(before + 1, Get<InventoryStateModel>().GetQuantity("SummonTom"));
             Assert.NotNull(Object.FindObjectOfType<ModalPopupRewardNotification>());
@@ -261,8 +292,15 @@ namespace GameTests
         }
 
         [Fact]
-        public void AtLevelFiveTheUpgradeTutorialPointsAtTheShopAndFinishesWhenTheShopOpens()
+        public void AtLevelFiveTheUpgradeTutorialPointsAtTheShopWhoseFirstInvisibilityUpgradeEndsIt()
         {
+            EnterMapWithLevelsWon(3);
+            ModalUnlockPopup gift = OpenGiftBox(4);
+            Assert.Equal("Invisibility", gift.descTitle.text);
+            Assert.Equal("Stay hidden longer.", gift.description.text);
+            TakeGift(gift);
+            Assert.True(Get<MapStateModel>().ItemIsUnlocked("Invisibility"));
+
             EnterMapWithLevelsWon(4);
             TutorialMapUI tutorial = Object.FindObjectOfType<TutorialMapUI>();
             Assert.Equal("Don’t forget to UPGRADE your powerups!", tutorial.baloonText.text);
@@ -273,6 +311,17 @@ namespace GameTests
             Tap(Find<Button>("ShopButton"));
             Assert.False(tutorial.tutorialDarkOverlay.activeSelf);
             Assert.Equal("TriggerTutorialMapPopupOut", tutorial.TutorialMapAnimator.triggers.Last());
+
+            // The shop's step holds its close until Invisibility's first upgrade, bought with coins.
+            Engine.RunFor(2f);
+            ModalPopupShop shop = Object.FindObjectOfType<ModalPopupShop>();
+            Assert.False(shop.closeButton.interactable);
+            Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, 100);
+            Tap(shop.contentUpgradesPowerups.transform.Find("Invisibility_1").GetComponent<ShopListItem>().buyButton);
+            Assert.True(shop.closeButton.interactable);
+
+            EnterMapWithLevelsWon(4);
+            Assert.False(Object.FindObjectOfType<TutorialMapUI>().tutorialDarkOverlay.activeSelf);
         }
 
         [Fact]
