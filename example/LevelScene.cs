@@ -42,6 +42,8 @@ namespace Example
             Engine.RegisterPrefab("Prefabs/hero_female", BuildHero);
             Engine.RegisterPrefab("Prefabs/outfit_studious", root => root.AddComponent<Animator>());
             Engine.RegisterPrefab("Prefabs/outfit_king", root => root.AddComponent<Animator>());
+            Engine.RegisterPrefab("Prefabs/outfit_rocker", root => root.AddComponent<Animator>());
+            Engine.RegisterPrefab("Prefabs/outfit_princess", root => root.AddComponent<Animator>());
             Engine.RegisterPrefab("Prefabs/Odie", root => root.AddComponent<Odie>().animator = root.AddComponent<Animator>());
             BeamAndPowerupPrefabs.Register();
             LevelHudAndPopups.Register();

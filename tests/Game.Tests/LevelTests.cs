@@ -192,15 +192,19 @@ namespace GameTests
         {
             Launch();
             InventoryStateModel inventory = Get<InventoryStateModel>();
-            inventory.IncreaseQuantity("CostumeStudious", 1);
-            inventory.SetItemInUse("CostumeStudious");
+            inventory.IncreaseQuantity("CostumeTomRocker", 1);
+            inventory.SetItemInUse("CostumeTomRocker");
             Restart();
             Play("2");
-            Assert.InRange(Level.levelTimeLeft, 74f, 75f);
-            Assert.Equal("CostumeStudious", Level.chosenOutfit);
+            Assert.InRange(Level.levelTimeLeft, 66f, 67f);
+            Assert.Equal("CostumeTomRocker", Level.chosenOutfit);
             Assert.False(Level.hero.defaultHero.activeSelf);
             Assert.Same(Level.hero.visual.Find("Outfit").GetChild(0).GetComponent<Animator>(), Level.hero.heroAnimator);
 
+            inventory = Get<InventoryStateModel>();
+            inventory.SetItemUnUsed("CostumeTomRocker");
+            inventory.IncreaseQuantity("CostumeStudious", 1);
+            inventory.SetItemInUse("CostumeStudious");
             Restart();
             Play("6");
             Assert.InRange(Level.levelTimeLeft, 39f, 40f);
