@@ -438,8 +438,10 @@ public class MapUI : GameView
 	private void ManageHudElementsAndPopups()
 	{
 		// A rate-us, prompt or daily reward popup is due on this level, so the pin waits until it
-		// closes.
-		if(_rateUsSpawnPoints.Contains(_currentGlobalLevelIndex) || _promptSpawnPoints.Contains(_currentGlobalLevelIndex) ||
+		// closes: rate us unless it was turned off for good, the prompt while social features are
+		// allowed.
+		if((_rateUsSpawnPoints.Contains(_currentGlobalLevelIndex) && PlayerPrefs.GetInt("NeverShow", 0) == 0) ||
+			(_promptSpawnPoints.Contains(_currentGlobalLevelIndex) && PlayerPrefs.GetInt("isSocialNetworkAllowed") == 1) ||
 			_dailyRewardManager.IsAvailable())
 		{
 			_waitWithPinAnim = true;

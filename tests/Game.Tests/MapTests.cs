@@ -167,12 +167,18 @@ namespace GameTests
         /// </summary>
         private T PopupHoldingThePinOn<T>(int level) where T : Component
         {
-            WinLevels(level - 2, 2);
-            SetStars((level - 1).ToString(), 2);
-            EnterMap();
-            Engine.RunFor(2.5f);
+            EnterMapBeforeThePinReaches(level);
             Assert.Null(PreLevel);
             return Object.FindObjectOfType<T>();
+        }
+
+        private void EnterMapBeforeThePinReaches(int level, System.Action beforeEntering = null)
+        {
+            WinLevels(level - 2, 2);
+            SetStars((level - 1).ToString(), 2);
+            beforeEntering?.Invoke();
+            EnterMap();
+            Engine.RunFor(2.5f);
         }
 
         [Fact]
@@ -203,6 +209,16 @@ namespace GameTests
             Engine.RunFor(2.5f);
             Assert.Equal("Level 9", PreLevel.title.text);
             Assert.True(Get<MapStateModel>().FBShowedAtLevel(8));
+
+            // Without social features no prompt comes, and once rate us is turned off for good it
+            // comes no more: the pin goes on.
+            PlayerPrefs.DeleteAll();
+            PlayerPrefs.SetInt("isSocialNetworkAllowed", 0);
+            PlayerPrefs.SetInt("NeverShow", 1);
+            EnterMapBeforeThePinReaches(6, () => Get<MapStateModel>().SetSelectHeroPopupShown());
+            Assert.Equal("Level 6", PreLevel.title.text);
+            EnterMapBeforeThePinReaches(9);
+            Assert.Equal("Level 9", PreLevel.title.text);
         }
 
         [Fact]
