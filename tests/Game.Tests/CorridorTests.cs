@@ -92,9 +92,7 @@ namespace GameTests
             RunUntil(() => Application.loadedLevelName == "Game");
 
             // Once its first level has a star, the first door opens its map.
-            LevelStateData first = new LevelStateData() { id = "1" };
-            first.progress.Add(new GameElementData(GameElementType.State, Game.LevelProgress.LEVEL_STARS.ToString(), 1));
-            Get<LevelStateModel>().SetLevel(first);
+            SetStars("1", 1);
             ReachCorridor(LevelLoader.LoadCorridor);
             TapDoorInView();
             RunUntil(() => Application.loadedLevelName == "Map");
