@@ -90,6 +90,7 @@ public class GameContext : MVCSContext
         commandBinder.Bind<MatchEndedSignal>().To<MatchEndedCommand>();
         commandBinder.Bind<OpenMysteryBoxSignal>().To<ShowMysteryBoxModalCommand>();
         commandBinder.Bind<CollectGameElementsSignal>().To<CollectGameElementsCommand>();
+        commandBinder.Bind<SocialNetworkLoginCompletedSignal>().To<SocialLoginCompletedCommand>();
     }
 
     /// <summary>

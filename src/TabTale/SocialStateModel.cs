@@ -9,5 +9,11 @@ namespace TabTale
         {
             return _data;
         }
+
+        public void SetFacebookId(string facebookId)
+        {
+            _data.facebookId = facebookId;
+            Save();
+        }
     }
 }

@@ -149,8 +149,9 @@ namespace GameTests
             Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, 499);
             Assert.Empty(items.GetItemsAvailableToBuy(ItemServices.CheckAvailabilityIn.CHARACTER_SELECTION, Currency.SOFT));
             Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, 1);
-            Assert.Equal(new[] { "CostumeTomRocker" }, items.GetItemsAvailableToBuy(ItemServices.CheckAvailabilityIn.CHARACTER_SELECTION, Currency.SOFT));
+            Assert.Equal(new[] { "CostumeTomRocker", "CostumeTaffyPrincess" }, items.GetItemsAvailableToBuy(ItemServices.CheckAvailabilityIn.CHARACTER_SELECTION, Currency.SOFT));
             Get<InventoryStateModel>().IncreaseQuantity("CostumeTomRocker", 1);
+            Get<InventoryStateModel>().IncreaseQuantity("CostumeTaffyPrincess", 1);
             Assert.Empty(items.GetItemsAvailableToBuy(ItemServices.CheckAvailabilityIn.CHARACTER_SELECTION, Currency.SOFT));
         }
     }

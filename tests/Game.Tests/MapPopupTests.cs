@@ -96,7 +96,7 @@ namespace GameTests
             MapShowsLevel(5);
             Assert.Null(Object.FindObjectOfType<ModalPopupRateUs>());
 
-            MapShowsLevel(10);
+            MapShowsLevel(9);
             ModalPopupRateUs popup = Object.FindObjectOfType<ModalPopupRateUs>();
             popup.NeverShowToggle.isOn = true;
             Tap(popup, "CloseButton");

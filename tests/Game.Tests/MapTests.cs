@@ -88,6 +88,8 @@ namespace GameTests
             EnterMapWithLevelsWon(10);
             LevelStation gate = Object.FindObjectsOfType<LevelStation>().First(l => l.isGate);
             Assert.Equal("10/15", gate.buttonText.text);
+            Engine.RunFor(1.5f);
+            Assert.Null(Object.FindObjectOfType<ModalPopupRateUs>());
             Assert.Equal("levelDisabled", Level(11).button.image.sprite.name);
             Tap(Level(11).button);
             Assert.Null(PreLevel);
@@ -343,7 +345,9 @@ namespace GameTests
         [Fact]
         public void AtLevelEightTheOutfitTutorialPointsAtMeUntilTheFirstOutfitIsBought()
         {
-            EnterMapWithLevelsWon(7);
+            WinLevels(7, 1);
+            Find<StartingSelectScreen>("StartingSelectScreen").OnClickHandlerTammy();
+            EnterMap();
             TutorialMapUI tutorial = Object.FindObjectOfType<TutorialMapUI>();
             Assert.Equal("You have enough coins to buy a new outfit. It has special powers!", tutorial.baloonText.text);
             Assert.True(tutorial.tutorialDarkOverlay.activeSelf);
@@ -353,9 +357,10 @@ namespace GameTests
             Engine.Frames(2);
             ModalPopupCharacterSelection popup = Object.FindObjectOfType<ModalPopupCharacterSelection>();
             Assert.False(popup.closeButton.interactable);
-            popup.charactersContent.Find("CostumeTomRocker").GetComponent<ItemCharacter>().charachterButton.onClick.Invoke();
+            popup.dancesContent.Find("CostumeTaffyPrincess").GetComponent<ItemCharacter>().charachterButton.onClick.Invoke();
+            Assert.True(popup.buyPartStandardBuy.activeSelf);
             popup.buyPartStandardBuy.GetComponent<Button>().onClick.Invoke();
-            Assert.True(Get<InventoryStateModel>().ItemInUse("CostumeTomRocker"));
+            Assert.True(Get<InventoryStateModel>().ItemInUse("CostumeTaffyPrincess"));
             Assert.True(popup.closeButton.interactable);
 
             EnterMapWithLevelsWon(7);

@@ -168,6 +168,13 @@ namespace GameTests
             Get<PromptAnimationOutFinished>().Dispatch();
             Engine.Frame();
             Assert.Null(Object.FindObjectOfType<ModalPopupPrompt>());
+
+            // The login is kept: the row, built afresh on the next visit, shows claimed.
+            EnterMap();
+            Tap(Find<Button>("ShopButton"));
+            Engine.Frames(3);
+            shop = Object.FindObjectOfType<ModalPopupShop>();
+            Assert.False(Row(shop.contentFreeStuff, "FbConnect").FbConnectButton.gameObject.activeSelf);
         }
     }
 }
