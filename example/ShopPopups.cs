@@ -19,6 +19,7 @@ namespace Example
             Engine.RegisterPrefab("Prefabs/Shop/FbConnectItem", BuildFbConnectItem);
             Engine.RegisterPrefab("Prefabs/Shop/StoreItem", root => BuildRow(root));
             Engine.RegisterPrefab("Prefabs/Shop/PackItem", BuildPackItem);
+            Engine.RegisterPrefab("Prefabs/Shop/MysteryBoxItem", BuildMysteryBoxItem);
             Engine.RegisterPrefab("Prefabs/Popup/Map/ShopNotificationPopup", BuildShopNotification);
             Engine.RegisterPrefab("Prefabs/Popup/Map/PromptPopup", BuildPrompt);
             Engine.RegisterPrefab("Prefabs/Popup/Map/RestoringPurchasesPopup", BuildRestoringPurchases);
@@ -102,6 +103,7 @@ namespace Example
         {
             ShopListItem row = BuildRow(root);
             row.statusLabel = Scenes.AddUI<Text>("Status", root.transform);
+            row.quantityLabel = Scenes.AddUI<Text>("Quantity", root.transform);
             row.shakeAnimator = root.AddComponent<Animator>();
             row.emptyUpgradeStars = new GameObject[5];
             row.fullUpgradeStars = new GameObject[5];
@@ -141,6 +143,16 @@ namespace Example
             row.FbConnectButton = Scenes.AddUI<Button>("FbConnectButton", root.transform);
             row.FbConnectButton.gameObject.SetActive(false);
             Scenes.Add<NotConnectedPart>("NotConnectPart", root.transform);
+        }
+
+        /// <summary>
+        /// The mystery box's row: a row with the button that lists the box's prizes.
+        /// </summary>
+        private static void BuildMysteryBoxItem(GameObject root)
+        {
+            ShopListItem row = BuildRow(root);
+            row.showPrizesButton = Scenes.AddUI<Button>("ShowPrizesButton", root.transform);
+            row.showPrizesButton.gameObject.SetActive(false);
         }
 
         private static void BuildPackItem(GameObject root)

@@ -100,11 +100,12 @@ public class ItemServices
     }
 
     /// <summary>
-    /// A group's upgrade level: how many of its items the player owns.
+    /// A power-up's upgrade level: how many of its items the player owns. Other groups, such as
+    /// the single-use ones bought again and again, have no levels.
     /// </summary>
     public int GetLevelOfItem(ItemGroupConfigData group)
     {
-        return group == null ? 0 : group.items.FindAll(inventoryStateModel.HasItem).Count;
+        return group == null || !isUpgradebale(group) ? 0 : group.items.FindAll(inventoryStateModel.HasItem).Count;
     }
 
     public int GetQuantityForItem(string itemId)

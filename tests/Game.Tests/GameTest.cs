@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Example;
 using TabTale;
 using TabTale.Analytics;
 using strange.extensions.context.impl;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -114,6 +116,36 @@ namespace GameTests
                 SetStars(i.ToString(), stars);
             }
             Get<MapStateModel>().AddLevelWithFinishedPinAnimation(won);
+        }
+
+        protected static LevelStation Level(int number)
+        {
+            return Object.FindObjectsOfType<LevelStation>().First(l => l.buttonText.text == number.ToString());
+        }
+
+        /// <summary>
+        /// Taps the level's gift box and then the box in its popup, which opens to show the gift.
+        /// </summary>
+        protected ModalUnlockPopup OpenGiftBox(int level)
+        {
+            Tap(Level(level).unlockGiftBox.GetComponent<Button>());
+            Engine.Frame();
+            ModalUnlockPopup popup = Object.FindObjectOfType<ModalUnlockPopup>();
+            Engine.RunFor(0.7f);
+            Tap(popup, "TapArea");
+            Get<UnlocGiftBoxAnimOpenFinished>().Dispatch();
+            return popup;
+        }
+
+        /// <summary>
+        /// Taps on once "tap to continue" shows, and the popup's out clip ends.
+        /// </summary>
+        protected void TakeGift(ModalUnlockPopup popup)
+        {
+            Engine.RunFor(2.1f);
+            Tap(popup, "TapArea");
+            Get<UnlockPopupAnimationOutFinished>().Dispatch();
+            Engine.Frame();
         }
 
         /// <summary>

@@ -17,11 +17,6 @@ namespace GameTests
             return station;
         }
 
-        private static LevelStation Level(int number)
-        {
-            return Object.FindObjectsOfType<LevelStation>().First(l => l.buttonText.text == number.ToString());
-        }
-
         private static ModalPopupPreLevel PreLevel
         {
             get { return Object.FindObjectOfType<ModalPopupPreLevel>(); }
@@ -115,31 +110,6 @@ namespace GameTests
             Get<MapStateModel>().AddLevelWithFinishedPinAnimation(10);
             EnterMap();
             Assert.Equal("levelCurrent", Level(11).button.image.sprite.name);
-        }
-
-        /// <summary>
-        /// Taps the level's gift box and then the box in its popup, which opens to show the gift.
-        /// </summary>
-        private ModalUnlockPopup OpenGiftBox(int level)
-        {
-            Tap(Level(level).unlockGiftBox.GetComponent<Button>());
-            Engine.Frame();
-            ModalUnlockPopup popup = Object.FindObjectOfType<ModalUnlockPopup>();
-            Engine.RunFor(0.7f);
-            Tap(popup, "TapArea");
-            Get<UnlocGiftBoxAnimOpenFinished>().Dispatch();
-            return popup;
-        }
-
-        /// <summary>
-        /// Taps on once "tap to continue" shows, and the popup's out clip ends.
-        /// </summary>
-        private void TakeGift(ModalUnlockPopup popup)
-        {
-            Engine.RunFor(2.1f);
-            Tap(popup, "TapArea");
-            Get<UnlockPopupAnimationOutFinished>().Dispatch();
-            Engine.Frame();
         }
 
         [Fact]

@@ -101,7 +101,7 @@ namespace GameTests
         }
 
         [Fact]
-        public void RealMoneyItemsAskTheBillingWhoseUnpaidAnswerGrantsNothingAndAPaidDoorsPackUnlocksTheDoors()
+        public void RealMoneyItemsAskTheBillingWhoseUnpaidAnswerGrantsNothingAndPaidPacksGrantTheirItems()
         {
             OpenShop(0);
             BillingService billing = (BillingService)Get<IBillingService>();
@@ -126,6 +126,77 @@ namespace GameTests
             Assert.True(doors.onCheckmark.activeSelf);
             Assert.False(doors.buyButton.gameObject.activeSelf);
             Assert.Equal("Purchase successful!", Notice.message.text);
+            Notice.OnClickHandlerClose();
+
+            // The full pack grants the costumes and both sub-packs, so the costumes' pack shows bought.
+            ShopListItem all = Row(shop.contentFreeStuff, "Unlock all");
+            Assert.Equal("$4.99", all.priceLabel.text);
+            billing.PayNextPurchase();
+            all.buyButton.onClick.Invoke();
+            Assert.Equal("UnlockAllStaff", billing.asked[2]);
+            Assert.True(Get<InventoryStateModel>().HasItem("CostumeTaffyPrincess"));
+            Assert.True(Get<InventoryStateModel>().HasItem("AllCostumesUnlockCost"));
+            Assert.True(all.onCheckmark.activeSelf);
+            Notice.OnClickHandlerClose();
+            Assert.True(Row(shop.contentFreeStuff, "All costumes").onCheckmark.activeSelf);
+        }
+
+        /// <summary>
+        /// Opens the shop from the map's shop button.
+        /// </summary>
+        private void OpenShopFromTheMap()
+        {
+            Tap(Find<Button>("ShopButton"));
+            Engine.Frames(3);
+            shop = Object.FindObjectOfType<ModalPopupShop>();
+        }
+
+        [Fact]
+        public void AMysteryBoxOpensWhenBoughtAndHeartsAreSoldOnlyWhileTheyAreNotFull()
+        {
+            // Level 15's gift box unlocks the hearts' row; the shop's button came at level 5.
+            WinLevels(14, 2);
+            Get<MapStateModel>().AddToUnlockedHudButtons(UIMap.UIMapButtons.SHOP.ToString());
+            Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, 300);
+            Get<EnergySystemService>().ConsumeEnergy(1);
+            EnterMap();
+            Assert.Equal("MAX OUT HEARTS", OpenGiftBox(15).descTitle.text);
+            TakeGift(Object.FindObjectOfType<ModalUnlockPopup>());
+            EnterMap();
+            OpenShopFromTheMap();
+            Transform singleUse = shop.contentUpgradesSingleUse.transform;
+
+            ShopListItem box = Row(singleUse, "MysteryBox");
+            Assert.Equal("200", box.priceLabel.text);
+            box.showPrizesButton.onClick.Invoke();
+            MysteryBoxPrizeListView prizes = Object.FindObjectOfType<MysteryBoxPrizeListView>();
+            Assert.Equal("SOFT x50\nSummonTom x1", prizes.prizes.text);
+            Tap(prizes, "CloseButton");
+            box.buyButton.onClick.Invoke();
+            Engine.Frame();
+            Assert.Equal("+50 SOFT\n+1 SummonTom", Object.FindObjectOfType<MysteryBoxRewardView>().rewardText.text);
+            Assert.Equal(150, Coins);
+            Assert.False(Get<InventoryStateModel>().HasItem("MysteryBox"));
+
+            ShopListItem hearts = Row(singleUse, "MaxOutHearts");
+            Assert.Equal("100", hearts.priceLabel.text);
+            Assert.True(hearts.buyButton.interactable);
+            hearts.buyButton.onClick.Invoke();
+            Assert.True(Get<EnergySystemService>().IsEnergyFull);
+            Assert.Equal(50, Coins);
+            Assert.False(hearts.buyButton.interactable);
+            Assert.Equal("MAX \n HEARTS", hearts.statusLabel.text);
+
+            // Summon Tom, once unlocked, is bought again and again.
+            Get<MapStateModel>().AddToUnlocked("SummonTom");
+            Get<InventoryStateModel>().IncreaseQuantity("SummonTom", 3);
+            Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, 100);
+            EnterMap();
+            OpenShopFromTheMap();
+            ShopListItem summon = Row(shop.contentUpgradesSingleUse.transform, "SummonTom");
+            Assert.True(summon.buyButton.interactable);
+            summon.buyButton.onClick.Invoke();
+            Assert.Equal("YOU HAVE: 5", summon.quantityLabel.text);
         }
 
         [Fact]
