@@ -811,6 +811,7 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
 		if(data.id == "MysteryBox")
 		{
 			shopListItem.showPrizesButton.gameObject.SetActive(true);
+			shopListItem.showPrizesButton.onClick.RemoveAllListeners();
 			shopListItem.showPrizesButton.onClick.AddListener(ShowprizeList);
 		}
 

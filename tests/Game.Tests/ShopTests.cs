@@ -186,6 +186,9 @@ namespace GameTests
             Assert.Equal(50, Coins);
             Assert.False(hearts.buyButton.interactable);
             Assert.Equal("MAX \n HEARTS", hearts.statusLabel.text);
+            Notice.OnClickHandlerClose();
+            box.showPrizesButton.onClick.Invoke();
+            Assert.Single(Object.FindObjectsOfType<MysteryBoxPrizeListView>());
 
             // Summon Tom, once unlocked, is bought again and again.
             Get<MapStateModel>().AddToUnlocked("SummonTom");
