@@ -118,17 +118,12 @@ namespace GameTests
             Get<MapStateModel>().AddLevelWithFinishedPinAnimation(won);
         }
 
-        protected static LevelStation Level(int number)
-        {
-            return Object.FindObjectsOfType<LevelStation>().First(l => l.buttonText.text == number.ToString());
-        }
-
         /// <summary>
         /// Taps the level's gift box and then the box in its popup, which opens to show the gift.
         /// </summary>
         protected ModalUnlockPopup OpenGiftBox(int level)
         {
-            Tap(Level(level).unlockGiftBox.GetComponent<Button>());
+            Tap(Object.FindObjectsOfType<LevelStation>().First(l => l.buttonText.text == level.ToString()).unlockGiftBox.GetComponent<Button>());
             Engine.Frame();
             ModalUnlockPopup popup = Object.FindObjectOfType<ModalUnlockPopup>();
             Engine.RunFor(0.7f);

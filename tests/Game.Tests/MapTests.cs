@@ -17,6 +17,11 @@ namespace GameTests
             return station;
         }
 
+        private static LevelStation Level(int number)
+        {
+            return Object.FindObjectsOfType<LevelStation>().First(l => l.buttonText.text == number.ToString());
+        }
+
         private static ModalPopupPreLevel PreLevel
         {
             get { return Object.FindObjectOfType<ModalPopupPreLevel>(); }
