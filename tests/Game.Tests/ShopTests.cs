@@ -129,7 +129,7 @@ namespace GameTests
             Notice.OnClickHandlerClose();
 
             // The full pack grants the costumes and both sub-packs, so the costumes' pack shows bought.
-            ShopListItem all = Row(shop.contentFreeStuff, "Unlock all");
+            ShopListItem all = Row(shop.contentStore, "Unlock all");
             Assert.Equal("$4.99", all.priceLabel.text);
             billing.PayNextPurchase();
             all.buyButton.onClick.Invoke();
@@ -138,7 +138,7 @@ namespace GameTests
             Assert.True(Get<InventoryStateModel>().HasItem("AllCostumesUnlockCost"));
             Assert.True(all.onCheckmark.activeSelf);
             Notice.OnClickHandlerClose();
-            Assert.True(Row(shop.contentFreeStuff, "All costumes").onCheckmark.activeSelf);
+            Assert.True(Row(shop.contentStore, "All costumes").onCheckmark.activeSelf);
         }
 
         /// <summary>
