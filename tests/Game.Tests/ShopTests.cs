@@ -160,8 +160,9 @@ namespace GameTests
             Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, 300);
             Get<EnergySystemService>().ConsumeEnergy(1);
             EnterMap();
-            Assert.Equal("MAX OUT HEARTS", OpenGiftBox(15).descTitle.text);
-            TakeGift(Object.FindObjectOfType<ModalUnlockPopup>());
+            ModalUnlockPopup gift = OpenGiftBox(15);
+            Assert.Equal("MAX OUT HEARTS", gift.descTitle.text);
+            TakeGift(gift);
             EnterMap();
             OpenShopFromTheMap();
             Transform singleUse = shop.contentUpgradesSingleUse.transform;
@@ -209,9 +210,7 @@ namespace GameTests
             PlayerPrefs.SetInt("isSocialNetworkAllowed", 1);
             WinLevels(4, 1);
             EnterMap();
-            Tap(Find<Button>("ShopButton"));
-            Engine.Frames(3);
-            shop = Object.FindObjectOfType<ModalPopupShop>();
+            OpenShopFromTheMap();
             ShopListItem connect = Row(shop.contentFreeStuff, "FbConnect");
             Assert.Equal("Connect", connect.title.text);
             Assert.False(connect.buyButton.gameObject.activeSelf);
@@ -243,11 +242,9 @@ namespace GameTests
             Engine.Frame();
             Assert.Null(Object.FindObjectOfType<ModalPopupPrompt>());
 
-            // The login is kept: the row, built afresh on the next visit, shows claimed.
+            // The login is kept: the row, built afresh on the next visit, no longer offers Connect.
             EnterMap();
-            Tap(Find<Button>("ShopButton"));
-            Engine.Frames(3);
-            shop = Object.FindObjectOfType<ModalPopupShop>();
+            OpenShopFromTheMap();
             Assert.False(Row(shop.contentFreeStuff, "FbConnect").FbConnectButton.gameObject.activeSelf);
         }
     }
