@@ -611,6 +611,7 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
 					if(!generalServices.FacebookIsLoggedInAndVerified())
 					{
 						shopListItem.FbConnectButton.gameObject.SetActive(true);
+						shopListItem.FbConnectButton.onClick.RemoveAllListeners();
 						shopListItem.FbConnectButton.onClick.AddListener(OnClickHandlerFbConnect);
 					}
 					else
@@ -713,13 +714,14 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
 			shopListItem.buyButton.onClick.RemoveAllListeners();
 		}
 
-		// Rows with a claimed button swap to it once the item is owned. Its listener is added on
-		// every fill and never removed, so repeated refreshes stack calls.
+		// Rows with a claimed button swap to it once the item is owned. Its listener is cleared
+		// before it is added, so one tap makes one call however often the row is refilled.
 		if (shopListItem.claimedButton != null && data.id != "FbConnect")
 		{
 			bool hasItem = inventoryStateModel.HasItem(data.id);
 			shopListItem.buyButton.gameObject.SetActive(!hasItem);
 			shopListItem.claimedButton.gameObject.SetActive(hasItem);
+			shopListItem.claimedButton.onClick.RemoveAllListeners();
 			shopListItem.claimedButton.onClick.AddListener(() => OnClickHandlerBuyInStore(groupData.id, data.id, false));
 		}
 		

@@ -98,6 +98,11 @@ namespace GameTests
             Assert.Equal(50, Coins);
             RunUntil(() => Coins == 75);
             Assert.Equal("Purchase successful!", Notice.message.text);
+            // The notice's close refills the rows; the claimed button still makes one call a tap.
+            Notice.OnClickHandlerClose();
+            int opened = Application.openedUrls.Count;
+            follow.claimedButton.onClick.Invoke();
+            Assert.Equal(opened + 1, Application.openedUrls.Count);
         }
 
         [Fact]
