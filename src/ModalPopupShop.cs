@@ -857,8 +857,8 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
 			{
 				if (newItem.id == item.id)
 				{
-					// The merge adds into the ItemConfigData returned by the model, so quantities
-					// in that shared instance grow each time a pack is populated.
+					// The merge adds into the row's own copy, so the model's item keeps its
+					// quantity however often the pack is populated.
 					newItem.quantity += item.quantity;
 					dublicate = true;
 					break;
@@ -866,7 +866,7 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
 			}
 
 			if (!dublicate)
-				items.Add(item);
+				items.Add((ItemConfigData)item.Clone());
 		}
 
 		items.Sort((ItemConfigData x, ItemConfigData y) => {

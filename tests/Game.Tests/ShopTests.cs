@@ -108,6 +108,8 @@ namespace GameTests
         [Fact]
         public void RealMoneyItemsAskTheBillingWhoseUnpaidAnswerGrantsNothingAndPaidPacksGrantTheirItems()
         {
+            Launch();
+            Get<ItemGroupConfigModel>().GetConfig("AllCostumesUnlock").items.InsertRange(0, new[] { "StackOfCoins", "StackOfCoins" });
             OpenShop(0);
             BillingService billing = (BillingService)Get<IBillingService>();
             ShopListItem coins = Row(shop.contentStore, "StackOfCoins");
@@ -144,6 +146,10 @@ namespace GameTests
             Assert.True(all.onCheckmark.activeSelf);
             Notice.OnClickHandlerClose();
             Assert.True(Row(shop.contentStore, "All costumes").onCheckmark.activeSelf);
+            // The costumes' pack, listing the stack twice, left the stack's 500 coins as they are.
+            billing.PayNextPurchase();
+            coins.buyButton.onClick.Invoke();
+            Assert.Equal(500, Coins);
         }
 
         /// <summary>
