@@ -1215,9 +1215,9 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
     
 	void RefreshPowerupItem(ItemGroupConfigData groupData)
 	{
-		// The first Invisibility upgrade ends the locked tutorial step: tabs and close are
-		// re-enabled and the hand moves to its holder.
-		if(groupData.id == "Invisibility" && itemServices.GetLevelOfItem(groupData) == 1)
+		// The first Invisibility upgrade, or the upgrade tutorial row's, ends the locked tutorial
+		// step: tabs and close are re-enabled and the hand moves to its holder.
+		if((groupData.id == "Invisibility" || groupData.category == "Tutorial Shop") && itemServices.GetLevelOfItem(groupData) == 1)
 		{
 			scrollList.content = contentUpgrades;
 			
@@ -1239,7 +1239,8 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
 
 	void RefillItem(ItemGroupConfigData groupData)
 	{
-		GameObject item = allItems[groupData.id];
+		// Tutorial rows are kept out of allItems; the upgrade tutorial's row is its own element.
+		GameObject item = groupData.category != "Tutorial Shop" ? allItems[groupData.id] : tutorialUpgradeElement;
 		ItemConfigData itemConfigData = itemServices.GetItemForRefreshOrUnlock(groupData);
 		FillItem(item, itemConfigData, groupData, true);
 	}
