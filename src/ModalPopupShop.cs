@@ -1968,14 +1968,13 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
 							break;
 					}
 				}
-				
-				// Checked inside the loop, so it can fire before all powerups are counted: when
-				// the first powerup is maxed it fires at once.
-				if(numberOfPowerups == powerupsWithFiveStars)
-				{
-					achievementManager.IncreaseProgress("Power_Cheater", 1);
-				}
 			}
+		}
+		
+		// Checked after the loop, once every powerup is counted, so it needs all of them maxed.
+		if(numberOfPowerups == powerupsWithFiveStars)
+		{
+			achievementManager.IncreaseProgress("Power_Cheater", 1);
 		}
 	}
 	
