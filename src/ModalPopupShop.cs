@@ -1618,19 +1618,19 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
 				Application.OpenURL(url);
 			}
 			
-			// The reward is granted and claimed before the store confirms; a failed store result
-			// is only logged.
+			// The reward is granted and claimed once the store confirms; a failed store result
+			// is only logged, and the reward stays to be collected.
 			if (!inventoryStateModel.HasItem(itemID))
 			{
 				RewardItemConfigData rewardItemConfigData = rewardItemConfigModel.GetItemById(itemConfigData.itemTypeKey);
-				rewardService.CollectReward(rewardItemConfigData.rewardConfigId);
-				rewardStateModel.ClaimReward(rewardItemConfigData.rewardConfigId, rewardItemConfigData.id);
-				ChangeCurrencyText();
 				storeManager.BuyItem(itemID)
 					.Done((result) =>
 				      	{
 				    		if (result.resultCode == BuyItemResultCode.Success)
 				    		{
+				    			rewardService.CollectReward(rewardItemConfigData.rewardConfigId);
+				    			rewardStateModel.ClaimReward(rewardItemConfigData.rewardConfigId, rewardItemConfigData.id);
+				    			ChangeCurrencyText();
 				    			RefreshFreeItem(groupID);
 				    			AnalyticsTransactionReport(groupID, itemID);
 							} 
