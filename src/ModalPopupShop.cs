@@ -2048,6 +2048,7 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
 			LoadByCategory(allGroupConfigDataList, contentFreeStuff.gameObject, "CorridorDoors");
 			LoadByCategory(allGroupConfigDataList, contentStore.gameObject, "Store");
 		}
+		AddNewUnlockedItemsIfExist();
 		
 		ChangeCurrencyText();
 		CheckIsVideoReadyAndSetElementsForBuyButton();
