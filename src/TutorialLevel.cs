@@ -967,8 +967,8 @@ public class TutorialLevel : GameView
             this.CurrentStepFinished();
         }
         // Any feeding in a SUMMON_TOM level ends whatever step is current, until SUMMON_TOM_STEP_2
-        // has been finished.
-        if (this.currentLevelType == TutorialLevelType.SUMMON_TOM && !this.isFinishedStep(TutorialStep.SUMMON_TOM_STEP_2))
+        // has been finished. Between steps there is none to end.
+        if (this.currentLevelType == TutorialLevelType.SUMMON_TOM && this.currentStep != TutorialStep.NONE && !this.isFinishedStep(TutorialStep.SUMMON_TOM_STEP_2))
         {
             this.CurrentStepFinished();
         }

@@ -97,10 +97,15 @@ namespace GameTests
         {
             PlayTutorial("42");
             Assert.Equal(1, Get<InventoryStateModel>().GetQuantity("SummonTom"));
+            Patron student = Students()[0];
+            student.OnPointerDown(null);
             Shown(TutorialLevel.TutorialStep.SUMMON_TOM_STEP_1, "Tap here to distract the teacher!");
             Engine.RunFor(1f);
             Assert.Equal(0f, Time.timeScale);
+            student.OnPointerUp(null);
             Tap(Find<Button>("Canvas/Hud/SummonTomButton"));
+            // The hero is near, so the meal starts before step 2 comes a second later.
+            Cheat(student, 1);
             Shown(TutorialLevel.TutorialStep.SUMMON_TOM_STEP_2, "Cheat while I distract him!");
             Assert.True(Tutorial.tailStreight.activeSelf);
             Assert.Equal(0, Get<InventoryStateModel>().GetQuantity("SummonTom"));
