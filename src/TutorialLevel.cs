@@ -948,10 +948,10 @@ public class TutorialLevel : GameView
 
     void OnSetupTutorialInLevel(LevelConfigData levelConfData)
     {
-        // Clears the old list before the reference is replaced by the config's list, which is then
-        // used directly.
+        // Clears the old list before it is replaced by a copy of the config's list, so the config's
+        // own list is never cleared.
         steps.Clear();
-        steps = levelConfData.tutorialSteps;
+        steps = new List<TutorialStep>(levelConfData.tutorialSteps);
         this.currentLevelType = levelConfData.tutorialType;
     }
 
