@@ -362,7 +362,8 @@ public class TutorialLevel : GameView
         TutorialTomAnimator.SetTrigger("TriggerTutorialTomTalking");
         if (autoDismissTime > 0)
         {
-            StartCoroutine(AutoDismiss(autoDismissTime));
+            autoDismissCoroutine = AutoDismiss(autoDismissTime);
+            StartCoroutine(autoDismissCoroutine);
         }
 
         SetPointerWithOffset(targetTransform, pointer, offsetX, offsetY);
@@ -388,7 +389,8 @@ public class TutorialLevel : GameView
         TutorialTomAnimator.SetTrigger("TriggerTutorialTomTalking");
         if (autoDismissTime > 0)
         {
-            StartCoroutine(AutoDismiss(autoDismissTime));
+            autoDismissCoroutine = AutoDismiss(autoDismissTime);
+            StartCoroutine(autoDismissCoroutine);
         }
 
         SetPointerWithOffset(targetTransform, pointer, offsetX, offsetY);
@@ -767,16 +769,20 @@ public class TutorialLevel : GameView
     }
 
     /// <summary>
-    /// Ends the active step: stops its coroutine, restores any featured element's depth, notifies
-    /// listeners, records the step, clears currentStep and hides the balloon. It can run while
-    /// currentStep is NONE, for example from the end screen; then no analytics event is sent, but
-    /// tutorialStepFinished still fires with NONE.
+    /// Ends the active step: stops its coroutine and auto-dismiss, restores any featured element's
+    /// depth, notifies listeners, records the step, clears currentStep and hides the balloon. It
+    /// can run while currentStep is NONE, for example from the end screen; then no analytics event
+    /// is sent, but tutorialStepFinished still fires with NONE.
     /// </summary>
     void CurrentStepFinished()
     {
         if (this.currentStepCoroutine != null)
         {
             StopCoroutine(this.currentStepCoroutine);
+        }
+        if (this.autoDismissCoroutine != null)
+        {
+            StopCoroutine(this.autoDismissCoroutine);
         }
         if (currentStep != TutorialStep.NONE)
         {
@@ -1245,6 +1251,7 @@ public class TutorialLevel : GameView
     bool relatedWithNextStep = false;
     bool allStepsInLevelFinished = false;
     IEnumerator currentStepCoroutine = null;
+    IEnumerator autoDismissCoroutine = null;
     float offsetX = 0, offsetY = 0;
     private Transform patronPos;
     private Transform angredPatronVisualEffects;
