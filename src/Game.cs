@@ -1764,7 +1764,7 @@ public class Game : GameView
 		if (levelTimeLeft > levelTotalTime) 
 		{
 			levelTimeLeft = levelTotalTime;
-			levelData.currentTime += (int)levelTotalTime;
+			levelData.currentTime = (int)levelTotalTime;
 		}
 		soundManager.PlaySound (CustomSoundMapping.Map.Revive, SoundLayer.Main, false);
 		// Resets the anger-management and first-to-finish objective flags and hides the X mark, so
