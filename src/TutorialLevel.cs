@@ -362,7 +362,8 @@ public class TutorialLevel : GameView
         TutorialTomAnimator.SetTrigger("TriggerTutorialTomTalking");
         if (autoDismissTime > 0)
         {
-            StartCoroutine(AutoDismiss(autoDismissTime));
+            autoDismissCoroutine = AutoDismiss(autoDismissTime);
+            StartCoroutine(autoDismissCoroutine);
         }
 
         SetPointerWithOffset(targetTransform, pointer, offsetX, offsetY);
@@ -388,7 +389,8 @@ public class TutorialLevel : GameView
         TutorialTomAnimator.SetTrigger("TriggerTutorialTomTalking");
         if (autoDismissTime > 0)
         {
-            StartCoroutine(AutoDismiss(autoDismissTime));
+            autoDismissCoroutine = AutoDismiss(autoDismissTime);
+            StartCoroutine(autoDismissCoroutine);
         }
 
         SetPointerWithOffset(targetTransform, pointer, offsetX, offsetY);
@@ -767,16 +769,20 @@ public class TutorialLevel : GameView
     }
 
     /// <summary>
-    /// Ends the active step: stops its coroutine, restores any featured element's depth, notifies
-    /// listeners, records the step, clears currentStep and hides the balloon. It can run while
-    /// currentStep is NONE, for example from the end screen; then no analytics event is sent, but
-    /// tutorialStepFinished still fires with NONE.
+    /// Ends the active step: stops its coroutine and auto-dismiss, restores any featured element's
+    /// depth, notifies listeners, records the step, clears currentStep and hides the balloon. It
+    /// can run while currentStep is NONE, for example from the end screen; then no analytics event
+    /// is sent, but tutorialStepFinished still fires with NONE.
     /// </summary>
     void CurrentStepFinished()
     {
         if (this.currentStepCoroutine != null)
         {
             StopCoroutine(this.currentStepCoroutine);
+        }
+        if (this.autoDismissCoroutine != null)
+        {
+            StopCoroutine(this.autoDismissCoroutine);
         }
         if (currentStep != TutorialStep.NONE)
         {
@@ -948,10 +954,10 @@ public class TutorialLevel : GameView
 
     void OnSetupTutorialInLevel(LevelConfigData levelConfData)
     {
-        // Clears the old list before the reference is replaced by the config's list, which is then
-        // used directly.
+        // Clears the old list before it is replaced by a copy of the config's list, so the config's
+        // own list is never cleared.
         steps.Clear();
-        steps = levelConfData.tutorialSteps;
+        steps = new List<TutorialStep>(levelConfData.tutorialSteps);
         this.currentLevelType = levelConfData.tutorialType;
     }
 
@@ -967,8 +973,8 @@ public class TutorialLevel : GameView
             this.CurrentStepFinished();
         }
         // Any feeding in a SUMMON_TOM level ends whatever step is current, until SUMMON_TOM_STEP_2
-        // has been finished.
-        if (this.currentLevelType == TutorialLevelType.SUMMON_TOM && !this.isFinishedStep(TutorialStep.SUMMON_TOM_STEP_2))
+        // has been finished. Between steps there is none to end.
+        if (this.currentLevelType == TutorialLevelType.SUMMON_TOM && this.currentStep != TutorialStep.NONE && !this.isFinishedStep(TutorialStep.SUMMON_TOM_STEP_2))
         {
             this.CurrentStepFinished();
         }
@@ -1245,6 +1251,7 @@ public class TutorialLevel : GameView
     bool relatedWithNextStep = false;
     bool allStepsInLevelFinished = false;
     IEnumerator currentStepCoroutine = null;
+    IEnumerator autoDismissCoroutine = null;
     float offsetX = 0, offsetY = 0;
     private Transform patronPos;
     private Transform angredPatronVisualEffects;
