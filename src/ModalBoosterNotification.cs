@@ -42,15 +42,15 @@ public class ModalBoosterNotification : BaseModalView {
     }
 
     /// <summary>
-    /// The listener is attached only while the object is enabled, so a start event that arrives
-    /// while it is disabled is not received.
+    /// The listener stays attached from Start until the object is destroyed, so a start event
+    /// still reaches it after a hide request has disabled it.
     /// </summary>
-    protected override void OnEnable() {
-        base.OnEnable();
+    protected override void AddListeners() {
+        base.AddListeners();
         boosterNotificationAnimStarted.AddListener(OnStartNotificatio);
     }
-    protected override void OnDisable() {
-        base.OnDisable();
+    protected override void RemoveListeners() {
+        base.RemoveListeners();
         boosterNotificationAnimStarted.RemoveListener(OnStartNotificatio);
     }
     #endregion
@@ -82,6 +82,8 @@ public class ModalBoosterNotification : BaseModalView {
                 iconImage.sprite = iconToffy;
             }
             gameObject.transform.localPosition = Vector3.zero;
+            // The icon was faded out at the end of the previous notice.
+            iconImage.CrossFadeAlpha(1, 0, true);
 
             StartAnim();
         }

@@ -173,6 +173,8 @@ namespace GameTests
             notice.AnimaOutFinish();
             Assert.Equal(Game.State.PLAYING, Game.game.state);
             Assert.False(Get<IModalityManager>().IsModalPresent);
+            Get<BoosterNotificationAnimStarted>().Dispatch(true);
+            Assert.Equal(1f, notice.iconImage.alpha);
         }
 
         [Fact]
@@ -193,6 +195,8 @@ namespace GameTests
             Get<PrelevelBoosterAnimationOutFinished>().Dispatch();
             Assert.Equal(Game.State.PLAYING, Game.game.state);
             Assert.False(Notice().gameObject.activeSelf);
+            Get<BoosterNotificationAnimStarted>().Dispatch(true);
+            Assert.True(Notice().gameObject.activeSelf);
 
             Restart();
             booster = OpenBoosterOffer("2");
