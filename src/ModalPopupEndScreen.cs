@@ -286,7 +286,7 @@ public class ModalPopupEndScreen : BaseModalView, IBackButtonListener
 			case 2:
 				gradeRequirement = levelConfigData.threeStarsScore;
 				break;
-			case 4:
+			case 3:
 				gradeRequirement = levelData.maxScore;
 				break;
 		}
@@ -567,7 +567,7 @@ public class ModalPopupEndScreen : BaseModalView, IBackButtonListener
 		_crossPromotionConfig = itemConfigModel.GetItem("CrossPromotionDataAndroid");
 		// Whichever part is picked here gets the reward fields filled below, and it is also the
 		// one whose images are returned to their holders after the out animation.
-		_notConnectedPart = _crossPromotionConfig != null ? notConnectedPartWithCrossPromotion : notConnectedPart;
+		_notConnectedPart = _crossPromotionConfig != null && generalServices.CrossPromotionIsEnabled() ? notConnectedPartWithCrossPromotion : notConnectedPart;
 
 		crossPromotionImage.transform.parent.gameObject.SetActive(_crossPromotionConfig != null &&
 			generalServices.CrossPromotionIsEnabled() && PlayerPrefs.GetInt("isSocialNetworkAllowed") == 1);

@@ -374,7 +374,11 @@ namespace GameTests
         public void LeavingAWinByTheCloseButtonSavesItAsNextDoes()
         {
             PlayFromTheFirstDoor("2");
+            PlayerPrefs.SetInt("isSocialNetworkAllowed", 1);
+            ((List<ItemConfigData>)Get<ItemConfigModel>().GetAllConfigs()).Add(new ItemConfigData() { id = "CrossPromotionDataAndroid" });
             ModalPopupEndScreen screen = WinWithAllStars();
+            // Cross-promotion is off, so the plain part shows, with the rewards.
+            Assert.Equal("x100", screen.notConnectedPart.rewardSoftCurrencyNumberText.text);
             screen.OnClickHandlerCloseButton();
             Get<EndScreenAnimationOutFinished>().Dispatch();
             Assert.Equal(3, Stars("2"));
@@ -407,11 +411,13 @@ namespace GameTests
 
             Restart();
             PlayFromTheFirstDoor("2");
+            SaveStars("2", 3);
             Cheat(Student("Nerd"), 1);
             RunUntil(() => Game.game.state == Game.State.SHOWING_ENDSCREEN, 70f, Fast);
             screen = Popup<ModalPopupEndScreen>();
             Assert.Equal("Time out!", screen.loseTitle.GetComponent<UnityEngine.UI.Text>().text);
             Assert.Equal("lose_time_out", SpriteName(screen.mainLoseImage));
+            Assert.Equal("noCheckmark", SpriteName(screen.loseObjective1CheckmarkImage));
             Assert.False(screen.loseObjective2Text.transform.parent.gameObject.activeSelf);
             Engine.Frame();
             screen.OnClickHandlerRetry();
