@@ -38,6 +38,7 @@ public class Pulsar : MonoBehaviour
 
     /// <summary>
     /// Removing before adding keeps FadeIn subscribed at most once, even if called repeatedly.
+    /// A shrink still in progress is dropped, so it does not work against the grow.
     /// </summary>
     public void StartPulse( bool unscaledTime = false )
     {
@@ -45,17 +46,19 @@ public class Pulsar : MonoBehaviour
         active = true;
         this.unscaledTime = unscaledTime;
         gameObject.SetActive( true );
+        updater -= FadeOut;
         updater -= FadeIn;
         updater += FadeIn;
     }
 
     /// <summary>
-    /// Pulse is dropped first so the pulse and the shrink never both change the scale in the same
-    /// frame.
+    /// Pulse and a grow still in progress are dropped first so neither changes the scale in the
+    /// same frame as the shrink.
     /// </summary>
     public void StopPulse()
     {
         updater -= Pulse;
+        updater -= FadeIn;
         updater -= FadeOut;
         updater += FadeOut;
     }

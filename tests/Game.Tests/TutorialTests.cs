@@ -67,6 +67,10 @@ namespace GameTests
             Vector3 hand = Tutorial.tutorialHand.position;
             Patron pointed = Students().Find(p => Vector2.Distance(p.transform.position + new Vector3(0.1f, 1f), hand) < 0.01f);
             Cheat(pointed, 1);
+            // Pointed at again while it shrinks, the hand grows back and pulses.
+            Tutorial.tutorialHand.GetComponent<Pulsar>().StartPulse();
+            Engine.RunFor(0.5f);
+            Assert.InRange(Tutorial.tutorialHand.localScale.x, 0.9f, 1.2f);
             Done("+MAIN_STEP_1", "-MAIN_STEP_1");
         }
 
