@@ -96,6 +96,7 @@ public class Odie : GameView
         if (power.powerType == PowerupConfigData.Type.ODIE)
         {
             state = State.PACK;
+            counter = 0;
         }
     }
 
@@ -223,8 +224,6 @@ public class Odie : GameView
         counter += Time.deltaTime;
         if (counter >= 0.53f)
         {
-            // PACK does not reset counter on entry, so it may carry a partial value from Idle and
-            // leave early.
             state = State.OUTRO;
             counter = 0;
         }
