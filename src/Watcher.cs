@@ -233,6 +233,7 @@ public class Watcher : GameView {
 
 	private void ResetVisibilityOfWatcherToy()
 	{
+		updater -= ToggleVisibilityElementsForHide;
 		hidden = false;
 		for (int i = 0; i < elementsForHide.Count; i++)
 		{
