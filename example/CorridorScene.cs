@@ -24,7 +24,6 @@ namespace Example
             camera.AddComponent<Camera>();
             camera.transform.position = new Vector3(0f, 0f, -10f);
             DoorsController doors = camera.AddComponent<DoorsController>();
-            doors.MaxSpeed = 2.5f;
             doors.DoorsParent = new GameObject("Doors").transform;
             doors.Background = new GameObject("Background").transform;
             doors.Background.gameObject.AddComponent<MeshRenderer>();

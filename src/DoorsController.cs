@@ -23,7 +23,7 @@ public class DoorsController : TabTale.GameView
     private float _cloudsOffset = 8.1f;
     [Range(1, 5)]
     public float Speed = 2f;
-    public float MaxSpeed = 1f;
+    public float MaxSpeed = 2.5f;
     public float WidthScaleFactorPerDoor = 7.5f;
     public Transform DoorsParent;
     public Button LeftButton;
@@ -341,8 +341,8 @@ public class DoorsController : TabTale.GameView
     }
 
     /// <summary>
-    /// Moves the view by offset along x. A duration of 0 means MaxSpeed - Speed, which the scene
-    /// sets above 0 (the defaults give -1).
+    /// Moves the view by offset along x. A duration of 0 means MaxSpeed - Speed (0.5 s with the
+    /// defaults).
     /// </summary>
     private void Move(float offset, float duration = 0)
     {
