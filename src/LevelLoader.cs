@@ -423,9 +423,8 @@ public class LevelLoader : GameView
     void LoadAdditiveScene()
     {
   
-        // Moves the offset forward by the count of queued scenes times the share, so the bar
-        // position depends on how many additive scenes are still waiting.
-        offset += _additiveScenes.Count * _divider;
+        // Moves the offset forward by one share, past the scene loaded before this one.
+        offset += _divider;
         toLoad = _additiveScenes[0];
         asyncOperation = Application.LoadLevelAdditiveAsync(toLoad);
         updater -= CheckAsyncOperationProgress;

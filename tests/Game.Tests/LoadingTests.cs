@@ -50,7 +50,9 @@ namespace GameTests
 
             Assert.Equal(new[] { "Corridor", "CorridorUI", "Load", "Map", "MapUI" }, RunLoading(LevelLoader.LoadMap, out widest));
             Assert.Equal(672f, widest);
-            Assert.Equal(new[] { "Map", "MapUI", "Load", "Game", "GameUI" }, RunLoading(LevelLoader.LoadLevel, out widest));
+            Engine.RegisterScene("GameExtra", () => { });
+            LevelLoader.Loader.LevelScenes.Add("GameExtra");
+            Assert.Equal(new[] { "Map", "MapUI", "Load", "Game", "GameUI", "GameExtra" }, RunLoading(LevelLoader.LoadLevel, out widest));
             Assert.Equal(672f, widest);
             Assert.Equal("Game", Application.loadedLevelName);
         }
