@@ -388,8 +388,9 @@ public class LevelLoader : GameView
     {
         Loader.RefreshTip();
         // This value is overwritten by LoadLoaderScene right away; the real target is kept in
-        // _currentMainScene.
+        // _currentMainScene, which LoadMainScene loads once the loading scene is done.
         Loader.toLoad = sceneName;
+        Loader._currentMainScene = sceneName;
         Resources.UnloadUnusedAssets();
         Loader.LoadLoaderScene();
     }

@@ -55,6 +55,10 @@ namespace GameTests
             Assert.Equal(new[] { "Map", "MapUI", "Load", "Game", "GameUI", "GameExtra" }, RunLoading(LevelLoader.LoadLevel, out widest));
             Assert.Equal(672f, widest);
             Assert.Equal("Game", Application.loadedLevelName);
+
+            // A scene asked for by name is the one loaded after the loading scene.
+            LevelLoader.LoadCustomScene("Map");
+            RunUntil(() => Application.loadedLevelName == "Map" && !LevelLoader.Loader.loadingPanel.gameObject.activeSelf);
         }
 
         [Fact]
