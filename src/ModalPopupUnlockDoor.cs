@@ -107,6 +107,7 @@ public class ModalPopupUnlockDoor : BaseModalView, IBackButtonListener
 			_animator = gameObject.GetComponent<Animator> ();
         }
         itemServices.Init();
+        _action = ActionAfterAnimOutFinished.NONE;
         _currentDoorConfigData = currentDoorConfigData;
         LevelName.text = currentDoorConfigData.name;
 
@@ -236,8 +237,8 @@ public class ModalPopupUnlockDoor : BaseModalView, IBackButtonListener
     }
 
     /// <summary>
-    /// The back button never sets _action, so it keeps its last value, which starts as NONE.
-    /// Neither NONE nor CLOSE unlocks anything.
+    /// The back button never sets _action, so it keeps NONE, which each opening sets. Neither NONE
+    /// nor CLOSE unlocks anything.
     /// </summary>
     private void OnUnlockDoorModalPopupAnimOutFinished()
     {

@@ -207,6 +207,18 @@ namespace GameTests
             Assert.Equal(2, Caps);
             Assert.Equal("CorridorDoor_History", LevelLoader.doorConfigData.id);
             RunUntil(() => Application.loadedLevelName == "Map");
+
+            // The same popup, shown again for the next door and closed with the back key, unlocks
+            // nothing.
+            ReachCorridor(LevelLoader.LoadCorridor);
+            Find<Button>("RightCorridorArrowButton").onClick.Invoke();
+            Engine.RunFor(1f);
+            Assert.Same(popup, TapHistoryDoor());
+            Assert.Equal("Chemistry", popup.LevelName.text);
+            PressBack();
+            Get<UnlockDoorModalPopupAnimOutFinished>().Dispatch();
+            Assert.False(Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_Chemistry"));
+            Assert.Equal(2, Caps);
         }
 
         /// <summary>
