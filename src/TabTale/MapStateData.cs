@@ -137,9 +137,7 @@ namespace TabTale
             ret.tutorialFirstEventShown = tutorialFirstEventShown;
             ret.tutorialMysteryBoxShown = tutorialMysteryBoxShown;
             ret.dayOfYearLastVideoEdgar = dayOfYearLastVideoEdgar;
-			// This list is assigned by reference, unlike the others, so the clone and the original
-			// share it.
-			ret.freeRevivesUsedInLevels = freeRevivesUsedInLevels;
+			ret.freeRevivesUsedInLevels = new List<string>(freeRevivesUsedInLevels);
             ret.selectHeroPopupShown = selectHeroPopupShown;
             ret.selectedChar = selectedChar;
             // Copied element by element into a new list, so changes to the clone do not reach the
