@@ -151,6 +151,7 @@ public class UIMap : GameView
         // last entry, so entries must be appended in the order the modals open.
         _allAppModaleHandle = new List<AppModalHandle>();
 
+        _tutorialMapUI = gameObject.GetComponent<TutorialMapUI>();
         // These two are subscribed in Awake rather than Start, so an unlock-door popup that starts
         // before Start still hides and restores UIRoot.
         UnlockDoorModalPopupStarted.AddListener(OnUnlockDoorModalPopupStarted);
