@@ -1232,7 +1232,7 @@ public class MapUI : GameView
 		
 		if(levelStation != null)
 		{
-			var levelData = levelStateModel.GetLevelProgress(mapConfigData.levelNames[previousLevelIndex], Game.LevelProgress.LEVEL_STARS);
+			var levelData = levelStateModel.GetLevelProgress(mapConfigData.levelNames[levelStation.levelindex], Game.LevelProgress.LEVEL_STARS);
 			var currentLevelEarnedStars = levelData.value;
 			
 			levelStation.stars.SetActive(true);

@@ -71,6 +71,12 @@ namespace GameTests
             Assert.Equal("levelCurrent", Level(22).button.image.sprite.name);
             Assert.Equal("levelDisabled", Level(23).button.image.sprite.name);
             Assert.Equal("SUMMON TOM", OpenGiftBox(22).descTitle.text);
+
+            // After a win there, the stars effect fills the won level's own stars.
+            SetStars("22", 3);
+            LevelLoader.LoadMap();
+            Engine.RunFor(5f);
+            Assert.Equal(new[] { "starOn", "starOn", "starOn" }, new[] { Level(22).star1.sprite.name, Level(22).star2.sprite.name, Level(22).star3.sprite.name });
         }
 
         /// <summary>
