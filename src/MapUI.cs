@@ -427,7 +427,7 @@ public class MapUI : GameView
 		}
 
 
-		meButtonIcone.sprite = (GameDefinitions.selectedCheater == GameDefinitions.Cheaters.TOM ? tom : tammy);
+		meButtonIcone.sprite = (GameDefinitions.selectedCheater == GameDefinitions.Cheaters.TAMMY ? tammy : tom);
 	}
 
 	/// <summary>

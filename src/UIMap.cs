@@ -243,7 +243,7 @@ public class UIMap : GameView
             CheckHUDButtons();
         }
 
-        meButtonIcone.sprite = GameDefinitions.selectedCheater == GameDefinitions.Cheaters.TOM ? tom : tammy;
+        meButtonIcone.sprite = GameDefinitions.selectedCheater == GameDefinitions.Cheaters.TAMMY ? tammy : tom;
     }
     
     /// <summary>
