@@ -1070,7 +1070,7 @@ public class MapUI : GameView
 		}
 
 		mapConfigData = mapConfigModel.GetMapConfigById("Default");
-		levelName = mapConfigData.levelNames[allLevels.Count-1];
+		levelName = mapConfigData.levelNames[allLevels[allLevels.Count-1].GetComponent<LevelStation>().levelindex];
 		var lastLevelDefaultStars = levelStateModel.GetLevelProgress(levelName, Game.LevelProgress.LEVEL_STARS);
 		var lvl_max_stars = lastLevelDefaultStars.value;
 		// "MoreLevelsText" on the top hill only shows once the last level has stars.
