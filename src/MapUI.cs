@@ -872,6 +872,7 @@ public class MapUI : GameView
 	private void ResolveAllLevels()
 	{
 		totalInGameEarnedStars = 0;
+		lastFoundLevel = -1;
 		// -1 marks "no previous level", so the first level counts as reachable.
 		int previous_level_earned_stars = -1;
 		for(int j = 0; j < allGates.Count;++j)
@@ -880,6 +881,7 @@ public class MapUI : GameView
 			
 			levelStation.SetMapUI(this);
 			levelStation.levelindex = j;
+			levelStation.gateStars = 0;
 
 			// A gate beyond the configured requirements keeps its own value.
 			if(j < gateRequirements.Length)
