@@ -84,15 +84,18 @@ public class ModalStoryIntro : BaseModalView, IBackButtonListener
     }
 
     /// <summary>
-    /// This sets the same flags as SkipAndFinishStory, but without the skipIsClicked guard, so it
-    /// can dispatch again.
+    /// This sets the same flags as SkipAndFinishStory, with the same skipIsClicked guard, so a
+    /// second press dispatches nothing more.
     /// </summary>
     public bool HandleBackButtonPress()
     {
         updater -= WaitForNextScrean;
-        skipIsClicked = true;
-        isFinishStory = true;
-        storyIntroAnimationOutFinished.Dispatch();
+        if (!skipIsClicked)
+        {
+            skipIsClicked = true;
+            isFinishStory = true;
+            storyIntroAnimationOutFinished.Dispatch();
+        }
         return true;
     }
 
