@@ -293,6 +293,7 @@ public class ModalStoryIntro : BaseModalView, IBackButtonListener
 
         numberOfFrames = frames.Count;
         nextFrame = 0;
+        i = 0f;
         updater -= WaitForNextScrean;
         isStartedStory = false;
         isFinishStory = false;
