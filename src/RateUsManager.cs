@@ -105,19 +105,19 @@ public class RateUsManager : GameView
             {
                 ShowRateUs();
             }
-            if (value == spawnPoint_2)
+            else if (value == spawnPoint_2)
             {
                 ShowRateUs();
             }
-            if (value == spawnPoint_3)
+            else if (value == spawnPoint_3)
             {
                 ShowRateUs();
             }
-            if (value == spawnPoint_4)
+            else if (value == spawnPoint_4)
             {
                 ShowRateUs();
             }
-            if (value == spawnPoint_5)
+            else if (value == spawnPoint_5)
             {
                 ShowRateUs();
             }
