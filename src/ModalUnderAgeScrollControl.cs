@@ -134,8 +134,8 @@ public class ModalUnderAgeScrollControl : MonoBehaviour, IBeginDragHandler, IDra
 
         if (subsscribeOnSnapMethod)
         {
-            // Snapping begins once a drag has slowed to 20 or less vertical velocity.
-            if (scrollView.velocity.y <= 20)
+            // Snapping begins once a drag has slowed to 20 or less vertical speed, either way.
+            if (Mathf.Abs(scrollView.velocity.y) <= 20)
             {
                 // Removing before adding keeps a single subscription, so snapping never runs twice
                 // in one frame.
