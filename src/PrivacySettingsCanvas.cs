@@ -44,6 +44,11 @@ public class PrivacySettingsCanvas : MonoBehaviour
         PsdkSingleton< PsdkEventSystem >.Instance.onPsdkReady += OnPsdkReady;
     }
 	
+    void OnDestroy()
+    {
+        PsdkSingleton< PsdkEventSystem >.Instance.onPsdkReady -= OnPsdkReady;
+    }
+
     void ShowPrivacySettingsButton()
     {
         Debug.Log("PrivacySettingsCanvas: ShowPrivacySettingsButton");
