@@ -306,6 +306,8 @@ public class UIMap : GameView
 
         UnlockDoorModalPopupStarted.RemoveListener(OnUnlockDoorModalPopupStarted);
         UnlockDoorModalPopupAnimOutFinished.RemoveListener(OnUnlockDoorModalPopupAnimOutFinished);
+        LeftCorridorArrowButtonChanged.RemoveListener(OnLeftCorridorArrowButtonChanged);
+        RightCorridorArrowButtonChanged.RemoveListener(OnRightCorridorArrowButtonChanged);
         CheckNextDoorTutorialInCorridorStart.RemoveListener(OnCheckNextDoorTutorialInCorridorStart);
         TutorialClickOnFirstDoorInCorridorStart.RemoveListener(OnTutorialClickOnFirstDoorInCorridorStart);
         LastAdditiveSceneLoaded.RemoveListener(OnLastAdditiveSceneLoaded);
