@@ -427,7 +427,7 @@ public class MapUI : GameView
 		}
 
 
-		meButtonIcone.sprite = (GameDefinitions.selectedCheater == GameDefinitions.Cheaters.TOM ? tom : tammy);
+		meButtonIcone.sprite = (GameDefinitions.selectedCheater == GameDefinitions.Cheaters.TAMMY ? tammy : tom);
 	}
 
 	/// <summary>
@@ -872,6 +872,7 @@ public class MapUI : GameView
 	private void ResolveAllLevels()
 	{
 		totalInGameEarnedStars = 0;
+		lastFoundLevel = -1;
 		// -1 marks "no previous level", so the first level counts as reachable.
 		int previous_level_earned_stars = -1;
 		for(int j = 0; j < allGates.Count;++j)
@@ -880,6 +881,7 @@ public class MapUI : GameView
 			
 			levelStation.SetMapUI(this);
 			levelStation.levelindex = j;
+			levelStation.gateStars = 0;
 
 			// A gate beyond the configured requirements keeps its own value.
 			if(j < gateRequirements.Length)
@@ -1070,7 +1072,7 @@ public class MapUI : GameView
 		}
 
 		mapConfigData = mapConfigModel.GetMapConfigById("Default");
-		levelName = mapConfigData.levelNames[allLevels.Count-1];
+		levelName = mapConfigData.levelNames[allLevels[allLevels.Count-1].GetComponent<LevelStation>().levelindex];
 		var lastLevelDefaultStars = levelStateModel.GetLevelProgress(levelName, Game.LevelProgress.LEVEL_STARS);
 		var lvl_max_stars = lastLevelDefaultStars.value;
 		// "MoreLevelsText" on the top hill only shows once the last level has stars.
@@ -1232,7 +1234,7 @@ public class MapUI : GameView
 		
 		if(levelStation != null)
 		{
-			var levelData = levelStateModel.GetLevelProgress(mapConfigData.levelNames[previousLevelIndex], Game.LevelProgress.LEVEL_STARS);
+			var levelData = levelStateModel.GetLevelProgress(mapConfigData.levelNames[levelStation.levelindex], Game.LevelProgress.LEVEL_STARS);
 			var currentLevelEarnedStars = levelData.value;
 			
 			levelStation.stars.SetActive(true);

@@ -151,6 +151,7 @@ public class UIMap : GameView
         // last entry, so entries must be appended in the order the modals open.
         _allAppModaleHandle = new List<AppModalHandle>();
 
+        _tutorialMapUI = gameObject.GetComponent<TutorialMapUI>();
         // These two are subscribed in Awake rather than Start, so an unlock-door popup that starts
         // before Start still hides and restores UIRoot.
         UnlockDoorModalPopupStarted.AddListener(OnUnlockDoorModalPopupStarted);
@@ -242,7 +243,7 @@ public class UIMap : GameView
             CheckHUDButtons();
         }
 
-        meButtonIcone.sprite = GameDefinitions.selectedCheater == GameDefinitions.Cheaters.TOM ? tom : tammy;
+        meButtonIcone.sprite = GameDefinitions.selectedCheater == GameDefinitions.Cheaters.TAMMY ? tammy : tom;
     }
     
     /// <summary>
@@ -305,6 +306,8 @@ public class UIMap : GameView
 
         UnlockDoorModalPopupStarted.RemoveListener(OnUnlockDoorModalPopupStarted);
         UnlockDoorModalPopupAnimOutFinished.RemoveListener(OnUnlockDoorModalPopupAnimOutFinished);
+        LeftCorridorArrowButtonChanged.RemoveListener(OnLeftCorridorArrowButtonChanged);
+        RightCorridorArrowButtonChanged.RemoveListener(OnRightCorridorArrowButtonChanged);
         CheckNextDoorTutorialInCorridorStart.RemoveListener(OnCheckNextDoorTutorialInCorridorStart);
         TutorialClickOnFirstDoorInCorridorStart.RemoveListener(OnTutorialClickOnFirstDoorInCorridorStart);
         LastAdditiveSceneLoaded.RemoveListener(OnLastAdditiveSceneLoaded);
