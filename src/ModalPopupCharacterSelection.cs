@@ -1040,8 +1040,7 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
     {
         soundManager.PlaySound(CustomSoundMapping.Map.MenuTap, SoundLayer.Main, false);
         contactingStoreOverlay.SetActive(true);
-        // The overlay is hidden only on success or insufficient currency. The notification popup
-        // is shown for every result code.
+        // The overlay is hidden and the notification popup is shown for every result code.
         storeManager.BuyItem(currentItemID, CurrencyType.AutoDetect).Done((BuyItemResult result) =>
         {
             if (result.resultCode == BuyItemResultCode.Success)
@@ -1074,7 +1073,7 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
                     _closeAfterTutorial = true;
                 }
             }
-            else if (result.resultCode == BuyItemResultCode.InsufficientCurrency)
+            else
             {
                 contactingStoreOverlay.SetActive(false);
             }
@@ -1264,10 +1263,11 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
 
     void OnPromptAnimationOutFinished()
     {
+        // The buy part is the shown costume's, so it is refreshed only when that one is restricted.
         List<ItemConfigData> items = itemServices.GetAllItemsWithFbConnectedRestriction();
         foreach (ItemConfigData item in items)
         {
-            if (item.category == "TomCostumes")
+            if (item.category == "TomCostumes" && item.id == currentItemID)
             {
                 SetBuyPart(item);
             }

@@ -134,6 +134,29 @@ namespace GameTests
         }
 
         [Fact]
+        public void AFailedStorePurchaseFreesThePopupAndAClosedLoginPromptKeepsTheShownCostumesBuyPart()
+        {
+            // Rocker is sold through the app store, which answers unpaid.
+            PlayerPrefs.SetInt("isSocialNetworkAllowed", 1);
+            OpenCharacterSelection(600);
+            ItemConfigData rocker = Get<ItemConfigModel>().GetItem("CostumeTomRocker");
+            rocker.iapConfigId = "CostumeTomRocker";
+            Centre(popup.charactersContent, "CostumeTomRocker");
+            popup.buyPartStandardBuy.GetComponent<Button>().onClick.Invoke();
+            Assert.False(Get<InventoryStateModel>().HasItem("CostumeTomRocker"));
+            Assert.False(popup.contactingStoreOverlay.activeSelf);
+            Notice.OnClickHandlerClose();
+
+            // Or a social login unlocks it: its prompt closes while the classic is shown.
+            rocker.restrictions.Add(new GameElementData(GameElementType.State, "FbConnect", 1));
+            Centre(popup.charactersContent, "CostumeTomRocker");
+            popup.buyPartFacebook.GetComponent<Button>().onClick.Invoke();
+            Centre(popup.charactersContent, "CostumeClassicTom");
+            Get<PromptAnimationOutFinished>().Dispatch();
+            Assert.False(popup.buyPartFacebook.activeSelf);
+        }
+
+        [Fact]
         public void ARestrictionIsMetAtItsTargetAndOnlyUnownedCostumesWithinTheBalanceAreOffered()
         {
             Launch();
