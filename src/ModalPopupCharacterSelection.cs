@@ -597,10 +597,9 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
         foreach (GameObject buyLayout in buyPartLayouts)
             buyLayout.SetActive(false);
 
-        // An owned costume that is in use leaves every buy layout off. buyPartInUse is switched
-        // off here, not on.
+        // An owned costume that is in use shows only the in-use layout.
         if (inventoryStateModel.HasItem(itemData.id) && inventoryStateModel.ItemInUse(itemData.id))
-            buyPartInUse.SetActive(false);
+            buyPartInUse.SetActive(true);
         else if (inventoryStateModel.HasItem(itemData.id) && !inventoryStateModel.ItemInUse(itemData.id))
             buyPartSwitch.SetActive(true);
         else
@@ -885,7 +884,7 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
         inventoryStateModel.SetItemInUse(currentItemID);
 
         buyPartSwitch.SetActive(false);
-        buyPartInUse.SetActive(false);
+        buyPartInUse.SetActive(true);
     }
 
     private void IncreaseAchievementItems()
