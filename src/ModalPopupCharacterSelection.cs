@@ -579,9 +579,9 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
                 priceIcon.sprite = itemServices.mapImagesHolder.hardCurrencyImage;
                 priceText.text = string.Format("{0:N0}", cost.value);
             }
-            // The mark is compared against soft currency even for HARD costs, and with several
-            // costs the last one decides.
-            callToActionMark.SetActive(cost.value <= currencyStateModel.GetCurrency(Currency.SOFT).value);
+            // The mark is compared against the cost's own currency, and with several costs the
+            // last one decides.
+            callToActionMark.SetActive(cost.value <= currencyStateModel.GetCurrency(cost.key == "HARD" ? Currency.HARD : Currency.SOFT).value);
         }
         // When there is no old price the old-price label is left as it was, which is fine only
         // because the discount layout that shows it is hidden then.
