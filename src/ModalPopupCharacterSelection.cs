@@ -841,25 +841,24 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
         {
             rT = dancesContent;
         }
-        // The RectTransform rT is chosen for the tab but never used here.
-        if (charactersContent != null)
+        if (rT != null)
         {
-            int childCnt = charactersContent.childCount;
+            int childCnt = rT.childCount;
             
             for (int i = 0; i < childCnt; i++)
             {
-                if (inventoryStateModel.ItemInUse(charactersContent.GetChild(i).gameObject.name))
+                if (inventoryStateModel.ItemInUse(rT.GetChild(i).gameObject.name))
                 {
-                    float width = charactersContent.GetWidth();
+                    float width = rT.GetWidth();
                     // Position of the in-use child i is (i + 1) / count of the content, e.g. child
                     // 2 of 5 gives 3/5 = 0.6. Anything under 0.15 snaps to the very start. Only
-                    // charactersContent is scanned, whichever tab is open.
+                    // the open tab's content is scanned.
                     float toTargetOffset = width / childCnt * (i + 1);
                     float dec = toTargetOffset / width;
                     if (dec < 0.15f)
                         dec = 0f;
 
-                    charactersContent.GetChild(i).gameObject.GetComponent<ItemCharacter>().spotLight.gameObject.SetActive(true);
+                    rT.GetChild(i).gameObject.GetComponent<ItemCharacter>().spotLight.gameObject.SetActive(true);
 
                     return new Vector2(dec, 0f);
                 }
