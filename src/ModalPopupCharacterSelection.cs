@@ -1141,6 +1141,10 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
                 ? CharacterSelectionTabs.TOM
                 : CharacterSelectionTabs.TAFFY;
         }
+        // The flags are cleared before EnableTab runs CheckCallToActionMarks on this open, as
+        // each check only sets them and never clears them.
+        _foundCallToActionForFamale = false;
+        _foundCallToActionForMale = false;
             EnableTab(currentTab);
 
         if (currentTab == CharacterSelectionTabs.TOM)
@@ -1209,12 +1213,6 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
         // even if the start signal fires again before it has run.
         updater -= OpenCharacterSelectionInNextFrame;
         updater += OpenCharacterSelectionInNextFrame;
-
-        // The flags are cleared after EnableTab has already run CheckCallToActionMarks on this
-        // open, so they take effect on the next check. Each check only sets the flags and never
-        // clears them.
-        _foundCallToActionForFamale = false;
-        _foundCallToActionForMale = false;
     }
 
     void OnCurrencyStateChanged()
