@@ -371,14 +371,15 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
                 data = itemConfigModel.GetItem(itemID);
                 // While social networking is not allowed, a group whose item has an FbConnect
                 // restriction is dropped completely. The early return skips adding it to the
-                // content and to the costume dictionaries, and the instantiated prefab is left
-                // unparented.
+                // content and to the costume dictionaries, and the instantiated prefab is
+                // destroyed.
                 if (PlayerPrefs.GetInt("isSocialNetworkAllowed") != 1)
                 {
                     for (int i = 0; i < data.restrictions.Count; i++)
                     {
                         if (data.restrictions[i].key == "FbConnect")
                         {
+                            Destroy(instantiatedPrefab);
                             return;
                         }
                     }
