@@ -724,7 +724,7 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
                 }
 
                 tutorialHand.transform.position = tutSecondStepPosHolder.transform.position;
-                tutorialHand.transform.localRotation = Quaternion.Euler(tutorialHand.transform.localRotation.x, tutorialHand.transform.localRotation.y, tutorialHand.transform.localRotation.z + 15f);
+                tutorialHand.transform.localRotation = Quaternion.Euler(tutorialHand.transform.localEulerAngles.x, tutorialHand.transform.localEulerAngles.y, tutorialHand.transform.localEulerAngles.z + 15f);
             }
 
         }
