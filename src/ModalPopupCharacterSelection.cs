@@ -626,12 +626,14 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
                 }
             }
 
-            // This runs after the price layout has been set. A restriction that passes swaps to
-            // the switch button, but the price layout set above stays active alongside it.
+            // This runs after the price layout has been set. A restriction that passes swaps the
+            // price layout for the switch button.
             if (itemData.restrictions.Count > 0)
             {
                 if (restrictionVerifier.VerifyRestrictions(itemConfigModel.GetRestrictions(itemData.id)))
                 {
+                    buyPartStandardBuy.SetActive(false);
+                    buyPartStandardBuyWithDiscount.SetActive(false);
                     buyPartSwitch.SetActive(true);
                 }
                 else if (!itemServices.HasFbConnectedRestriction(itemData))
