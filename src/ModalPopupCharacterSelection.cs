@@ -1014,7 +1014,6 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
 
     public void OnClickHandlerClose()
     {
-        soundManager.PlaySound(CustomSoundMapping.Map.MenuClose, SoundLayer.Main, false);
         Close();
     }
 
