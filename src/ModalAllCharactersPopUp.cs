@@ -632,14 +632,14 @@ public class ModalAllCharactersPopUp : BaseModalView {
     }
 
     /// <summary>
-    /// Uses parentTemp, which is set only by AddItemsInPanel, so closing before the grid was filled
-    /// finds it null.
+    /// Empties the list itself rather than parentTemp, which is set only by AddItemsInPanel, so
+    /// closing before the grid was filled works too.
     /// </summary>
     public void OnClickClose() {
         soundManager.PlaySound(CustomSoundMapping.Map.MenuClose, SoundLayer.Main);
 
-        RemoveImagesInChildrenFromPanel(parentTemp);
-        RemoveChildrenFromPanel(parentTemp);
+        RemoveImagesInChildrenFromPanel(listOfItemsObj);
+        RemoveChildrenFromPanel(listOfItemsObj);
         StartCoroutine(DileyAnimatioOutForFrame());
     }
 
