@@ -137,7 +137,6 @@ namespace GameTests
         public void AFailedStorePurchaseFreesThePopupAndAClosedLoginPromptKeepsTheShownCostumesBuyPart()
         {
             // Rocker is sold through the app store, which answers unpaid.
-            PlayerPrefs.SetInt("isSocialNetworkAllowed", 1);
             OpenCharacterSelection(600);
             ItemConfigData rocker = Get<ItemConfigModel>().GetItem("CostumeTomRocker");
             rocker.iapConfigId = "CostumeTomRocker";
@@ -148,6 +147,7 @@ namespace GameTests
             Notice.OnClickHandlerClose();
 
             // Or a social login unlocks it: its prompt closes while the classic is shown.
+            PlayerPrefs.SetInt("isSocialNetworkAllowed", 1);
             rocker.restrictions.Add(new GameElementData(GameElementType.State, "FbConnect", 1));
             Centre(popup.charactersContent, "CostumeTomRocker");
             popup.buyPartFacebook.GetComponent<Button>().onClick.Invoke();
