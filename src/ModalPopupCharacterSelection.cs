@@ -371,14 +371,15 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
                 data = itemConfigModel.GetItem(itemID);
                 // While social networking is not allowed, a group whose item has an FbConnect
                 // restriction is dropped completely. The early return skips adding it to the
-                // content and to the costume dictionaries, and the instantiated prefab is left
-                // unparented.
+                // content and to the costume dictionaries, and the instantiated prefab is
+                // destroyed.
                 if (PlayerPrefs.GetInt("isSocialNetworkAllowed") != 1)
                 {
                     for (int i = 0; i < data.restrictions.Count; i++)
                     {
                         if (data.restrictions[i].key == "FbConnect")
                         {
+                            Destroy(instantiatedPrefab);
                             return;
                         }
                     }
@@ -579,9 +580,9 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
                 priceIcon.sprite = itemServices.mapImagesHolder.hardCurrencyImage;
                 priceText.text = string.Format("{0:N0}", cost.value);
             }
-            // The mark is compared against soft currency even for HARD costs, and with several
-            // costs the last one decides.
-            callToActionMark.SetActive(cost.value <= currencyStateModel.GetCurrency(Currency.SOFT).value);
+            // The mark is compared against the cost's own currency, and with several costs the
+            // last one decides.
+            callToActionMark.SetActive(cost.value <= currencyStateModel.GetCurrency(cost.key == "HARD" ? Currency.HARD : Currency.SOFT).value);
         }
         // When there is no old price the old-price label is left as it was, which is fine only
         // because the discount layout that shows it is hidden then.
@@ -597,10 +598,9 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
         foreach (GameObject buyLayout in buyPartLayouts)
             buyLayout.SetActive(false);
 
-        // An owned costume that is in use leaves every buy layout off. buyPartInUse is switched
-        // off here, not on.
+        // An owned costume that is in use shows only the in-use layout.
         if (inventoryStateModel.HasItem(itemData.id) && inventoryStateModel.ItemInUse(itemData.id))
-            buyPartInUse.SetActive(false);
+            buyPartInUse.SetActive(true);
         else if (inventoryStateModel.HasItem(itemData.id) && !inventoryStateModel.ItemInUse(itemData.id))
             buyPartSwitch.SetActive(true);
         else
@@ -626,12 +626,14 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
                 }
             }
 
-            // This runs after the price layout has been set. A restriction that passes swaps to
-            // the switch button, but the price layout set above stays active alongside it.
+            // This runs after the price layout has been set. A restriction that passes swaps the
+            // price layout for the switch button.
             if (itemData.restrictions.Count > 0)
             {
                 if (restrictionVerifier.VerifyRestrictions(itemConfigModel.GetRestrictions(itemData.id)))
                 {
+                    buyPartStandardBuy.SetActive(false);
+                    buyPartStandardBuyWithDiscount.SetActive(false);
                     buyPartSwitch.SetActive(true);
                 }
                 else if (!itemServices.HasFbConnectedRestriction(itemData))
@@ -724,7 +726,7 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
                 }
 
                 tutorialHand.transform.position = tutSecondStepPosHolder.transform.position;
-                tutorialHand.transform.localRotation = Quaternion.Euler(tutorialHand.transform.localRotation.x, tutorialHand.transform.localRotation.y, tutorialHand.transform.localRotation.z + 15f);
+                tutorialHand.transform.localRotation = Quaternion.Euler(tutorialHand.transform.localEulerAngles.x, tutorialHand.transform.localEulerAngles.y, tutorialHand.transform.localEulerAngles.z + 15f);
             }
 
         }
@@ -842,25 +844,24 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
         {
             rT = dancesContent;
         }
-        // The RectTransform rT is chosen for the tab but never used here.
-        if (charactersContent != null)
+        if (rT != null)
         {
-            int childCnt = charactersContent.childCount;
+            int childCnt = rT.childCount;
             
             for (int i = 0; i < childCnt; i++)
             {
-                if (inventoryStateModel.ItemInUse(charactersContent.GetChild(i).gameObject.name))
+                if (inventoryStateModel.ItemInUse(rT.GetChild(i).gameObject.name))
                 {
-                    float width = charactersContent.GetWidth();
+                    float width = rT.GetWidth();
                     // Position of the in-use child i is (i + 1) / count of the content, e.g. child
                     // 2 of 5 gives 3/5 = 0.6. Anything under 0.15 snaps to the very start. Only
-                    // charactersContent is scanned, whichever tab is open.
+                    // the open tab's content is scanned.
                     float toTargetOffset = width / childCnt * (i + 1);
                     float dec = toTargetOffset / width;
                     if (dec < 0.15f)
                         dec = 0f;
 
-                    charactersContent.GetChild(i).gameObject.GetComponent<ItemCharacter>().spotLight.gameObject.SetActive(true);
+                    rT.GetChild(i).gameObject.GetComponent<ItemCharacter>().spotLight.gameObject.SetActive(true);
 
                     return new Vector2(dec, 0f);
                 }
@@ -885,7 +886,7 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
         inventoryStateModel.SetItemInUse(currentItemID);
 
         buyPartSwitch.SetActive(false);
-        buyPartInUse.SetActive(false);
+        buyPartInUse.SetActive(true);
     }
 
     private void IncreaseAchievementItems()
@@ -1013,7 +1014,6 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
 
     public void OnClickHandlerClose()
     {
-        soundManager.PlaySound(CustomSoundMapping.Map.MenuClose, SoundLayer.Main, false);
         Close();
     }
 
@@ -1040,8 +1040,7 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
     {
         soundManager.PlaySound(CustomSoundMapping.Map.MenuTap, SoundLayer.Main, false);
         contactingStoreOverlay.SetActive(true);
-        // The overlay is hidden only on success or insufficient currency. The notification popup
-        // is shown for every result code.
+        // The overlay is hidden and the notification popup is shown for every result code.
         storeManager.BuyItem(currentItemID, CurrencyType.AutoDetect).Done((BuyItemResult result) =>
         {
             if (result.resultCode == BuyItemResultCode.Success)
@@ -1074,7 +1073,7 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
                     _closeAfterTutorial = true;
                 }
             }
-            else if (result.resultCode == BuyItemResultCode.InsufficientCurrency)
+            else
             {
                 contactingStoreOverlay.SetActive(false);
             }
@@ -1144,6 +1143,10 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
                 ? CharacterSelectionTabs.TOM
                 : CharacterSelectionTabs.TAFFY;
         }
+        // The flags are cleared before EnableTab runs CheckCallToActionMarks on this open, as
+        // each check only sets them and never clears them.
+        _foundCallToActionForFamale = false;
+        _foundCallToActionForMale = false;
             EnableTab(currentTab);
 
         if (currentTab == CharacterSelectionTabs.TOM)
@@ -1212,12 +1215,6 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
         // even if the start signal fires again before it has run.
         updater -= OpenCharacterSelectionInNextFrame;
         updater += OpenCharacterSelectionInNextFrame;
-
-        // The flags are cleared after EnableTab has already run CheckCallToActionMarks on this
-        // open, so they take effect on the next check. Each check only sets the flags and never
-        // clears them.
-        _foundCallToActionForFamale = false;
-        _foundCallToActionForMale = false;
     }
 
     void OnCurrencyStateChanged()
@@ -1264,10 +1261,11 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
 
     void OnPromptAnimationOutFinished()
     {
+        // The buy part is the shown costume's, so it is refreshed only when that one is restricted.
         List<ItemConfigData> items = itemServices.GetAllItemsWithFbConnectedRestriction();
         foreach (ItemConfigData item in items)
         {
-            if (item.category == "TomCostumes")
+            if (item.category == "TomCostumes" && item.id == currentItemID)
             {
                 SetBuyPart(item);
             }
