@@ -13,7 +13,7 @@ using UnityEngine;
 /// </summary>
 public class DeltaDNAEventsService
 {
-    #region GameStartedEvent
+    #region Shared event payload
     /// <summary>
     /// Shared top-level payload that every event method reuses. Each method clears it first, so a
     /// key that only some events set, such as objectiveScoreSecondary or transactionServer, never
@@ -21,7 +21,7 @@ public class DeltaDNAEventsService
     /// </summary>
     IDictionary<string, object> eventParams = new Dictionary<string, object>();
     #endregion
-    #region MissionComletedEvent
+    #region Reward and products received
     /// <summary>
     /// Reward container reused by RewardCollectedEvent. It is cleared and refilled on each call, so
     /// the object placed under "reward" is the same instance every time.
