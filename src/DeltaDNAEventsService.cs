@@ -74,16 +74,16 @@ public class DeltaDNAEventsService
     /// </summary>
     Dictionary<string, object>[] itemsParams2 = new Dictionary<string, object>[1];
     Dictionary<string, object> itemParams2 = new Dictionary<string, object>();
-    Dictionary<string, object> realCurrencyParams2 = new Dictionary<string, object>();
+    Dictionary<string, object> spentRealCurrencyParams = new Dictionary<string, object>();
     /// <summary>
     /// One-slot array for virtual currency spent in TransactionEvent. Slot 0 is recreated before
     /// each Add of "virtualCurrency".
     /// </summary>
-    Dictionary<string, object>[] virtualCurrenciesParams2 = new Dictionary<string, object>[1];
+    Dictionary<string, object>[] spentVirtualCurrenciesParams = new Dictionary<string, object>[1];
     /// <summary>
     /// Inner fields of the spent virtual currency. They are cleared before each fill.
     /// </summary>
-    Dictionary<string, object> virtualCurrencieParams2 = new Dictionary<string, object>();
+    Dictionary<string, object> spentVirtualCurrencyParams = new Dictionary<string, object>();
     #endregion
 
     /// <summary>
@@ -459,16 +459,16 @@ public class DeltaDNAEventsService
         // Cleared so that a "realCurrency" entry from an earlier real-money purchase does not
         // remain beside "virtualCurrencies".
         productsSpentParams.Clear();
-        virtualCurrenciesParams2[0] = new Dictionary<string, object>();
-        virtualCurrencieParams2.Clear();
-        virtualCurrencieParams2["virtualCurrencyAmount"] = spentCurrencyAmount; //send number
+        spentVirtualCurrenciesParams[0] = new Dictionary<string, object>();
+        spentVirtualCurrencyParams.Clear();
+        spentVirtualCurrencyParams["virtualCurrencyAmount"] = spentCurrencyAmount; //send number
         // Only the exact string "SOFT" becomes "COIN". Any other value, including null or a
         // different case such as "soft", is reported as "CASH".
-        virtualCurrencieParams2["virtualCurrencyName"] = spentCurrencyName == "SOFT" ? "COIN" : "CASH"; //send string
-        virtualCurrencieParams2["virtualCurrencyType"] = spentCurrencyType; //send string
-        virtualCurrenciesParams2[0].Add("virtualCurrency", virtualCurrencieParams2);
+        spentVirtualCurrencyParams["virtualCurrencyName"] = spentCurrencyName == "SOFT" ? "COIN" : "CASH"; //send string
+        spentVirtualCurrencyParams["virtualCurrencyType"] = spentCurrencyType; //send string
+        spentVirtualCurrenciesParams[0].Add("virtualCurrency", spentVirtualCurrencyParams);
 
-        productsSpentParams["virtualCurrencies"] = virtualCurrenciesParams2;// send Object
+        productsSpentParams["virtualCurrencies"] = spentVirtualCurrenciesParams;// send Object
         eventParams["productsSpent"] = productsSpentParams; // send object
         #endregion
 
@@ -521,13 +521,13 @@ public class DeltaDNAEventsService
         // Clearing drops any "virtualCurrencies" left by TransactionEvent, so the spent side holds
         // only realCurrency.
         productsSpentParams.Clear();
-        realCurrencyParams2.Clear();
+        spentRealCurrencyParams.Clear();
         // The amount is sent exactly as given by the caller. This method applies no conversion or
         // unit scaling.
-        realCurrencyParams2["realCurrencyAmount"] = realMoneyAmount; //send number
-        realCurrencyParams2["realCurrencyType"] = realMoneyIsoSymbol; //send string
+        spentRealCurrencyParams["realCurrencyAmount"] = realMoneyAmount; //send number
+        spentRealCurrencyParams["realCurrencyType"] = realMoneyIsoSymbol; //send string
 
-        productsSpentParams["realCurrency"] = realCurrencyParams2;// send Object
+        productsSpentParams["realCurrency"] = spentRealCurrencyParams;// send Object
         eventParams["productsSpent"] = productsSpentParams; // send object
         #endregion
 
@@ -595,11 +595,11 @@ public class DeltaDNAEventsService
 
         #region ProductsSpent
         productsSpentParams.Clear();
-        realCurrencyParams2.Clear();
-        realCurrencyParams2["realCurrencyAmount"] = realMoneyAmount; //send number
-        realCurrencyParams2["realCurrencyType"] = realMoneyIsoSymbol; //send string
+        spentRealCurrencyParams.Clear();
+        spentRealCurrencyParams["realCurrencyAmount"] = realMoneyAmount; //send number
+        spentRealCurrencyParams["realCurrencyType"] = realMoneyIsoSymbol; //send string
 
-        productsSpentParams["realCurrency"] = realCurrencyParams2;// send Object
+        productsSpentParams["realCurrency"] = spentRealCurrencyParams;// send Object
         eventParams["productsSpent"] = productsSpentParams; // send object
         #endregion
 
@@ -673,11 +673,11 @@ public class DeltaDNAEventsService
 
         #region ProductsSpent
         productsSpentParams.Clear();
-        realCurrencyParams2.Clear();
-        realCurrencyParams2["realCurrencyAmount"] = realMoneyAmount; //send number
-        realCurrencyParams2["realCurrencyType"] = realMoneyIsoSymbol; //send string
+        spentRealCurrencyParams.Clear();
+        spentRealCurrencyParams["realCurrencyAmount"] = realMoneyAmount; //send number
+        spentRealCurrencyParams["realCurrencyType"] = realMoneyIsoSymbol; //send string
 
-        productsSpentParams["realCurrency"] = realCurrencyParams2;// send Object
+        productsSpentParams["realCurrency"] = spentRealCurrencyParams;// send Object
         eventParams["productsSpent"] = productsSpentParams; // send object
         #endregion
 
