@@ -54,7 +54,7 @@ public class DeltaDNAEventsService
     /// <summary>
     /// Inner virtual-currency fields for currency received. They are cleared before each fill.
     /// </summary>
-    Dictionary<string, object> virtualCurrencieParams = new Dictionary<string, object>();
+    Dictionary<string, object> virtualCurrencyParams = new Dictionary<string, object>();
     #endregion
     #region TransactionEvent
     /// <summary>
@@ -581,13 +581,13 @@ public class DeltaDNAEventsService
         // Replaced rather than reused, because Add of "virtualCurrency" into an existing slot
         // would throw.
         virtualCurrenciesParams[0] = new Dictionary<string, object>();
-        virtualCurrencieParams.Clear();
-        virtualCurrencieParams["virtualCurrencyAmount"] = reciveCurrencyAmount; //send number
+        virtualCurrencyParams.Clear();
+        virtualCurrencyParams["virtualCurrencyAmount"] = reciveCurrencyAmount; //send number
         // Same mapping as elsewhere: only exact "SOFT" is reported as "COIN", and everything else
         // as "CASH".
-        virtualCurrencieParams["virtualCurrencyName"] = reciveCurrencyName == "SOFT" ? "COIN" : "CASH"; //send string
-        virtualCurrencieParams["virtualCurrencyType"] = reciveCurrencyType; //send string
-        virtualCurrenciesParams[0].Add("virtualCurrency", virtualCurrencieParams);
+        virtualCurrencyParams["virtualCurrencyName"] = reciveCurrencyName == "SOFT" ? "COIN" : "CASH"; //send string
+        virtualCurrencyParams["virtualCurrencyType"] = reciveCurrencyType; //send string
+        virtualCurrenciesParams[0].Add("virtualCurrency", virtualCurrencyParams);
 
         productsReceivedParams["virtualCurrencies"] = virtualCurrenciesParams;//send object
         eventParams["productsReceived"] = productsReceivedParams;//send Object
@@ -656,11 +656,11 @@ public class DeltaDNAEventsService
         // This shares the one-slot array with RealMoneyTransactionEvent. Replacing slot 0 keeps
         // the Add from throwing and also changes what that array holds for any earlier holder.
         virtualCurrenciesParams[0] = new Dictionary<string, object>();
-        virtualCurrencieParams.Clear();
-        virtualCurrencieParams["virtualCurrencyAmount"] = reciveCurrency1Amount; //send number
-        virtualCurrencieParams["virtualCurrencyName"] = reciveCurrency1Name == "SOFT" ? "COIN" : "CASH"; //send string
-        virtualCurrencieParams["virtualCurrencyType"] = reciveCurrency1Type; //send string
-        virtualCurrenciesParams[0].Add("virtualCurrency", virtualCurrencieParams);
+        virtualCurrencyParams.Clear();
+        virtualCurrencyParams["virtualCurrencyAmount"] = reciveCurrency1Amount; //send number
+        virtualCurrencyParams["virtualCurrencyName"] = reciveCurrency1Name == "SOFT" ? "COIN" : "CASH"; //send string
+        virtualCurrencyParams["virtualCurrencyType"] = reciveCurrency1Type; //send string
+        virtualCurrenciesParams[0].Add("virtualCurrency", virtualCurrencyParams);
 
         
         
