@@ -327,7 +327,7 @@ public class DeltaDNAEventsService
         eventParams["levelStars"] = initialLevelNumberOfStars; //send number
         eventParams["terminationReason"]  = terminationReason;//send string
         eventParams["userLevel"] = mapStateModel.IndexOfLastLevelFinish();//send number
-        eventParams["userScore"] = eventParams["userScore"] = (null == progressState.GetProgress("LEVEL_SCORE")) ? 0 : progressState.GetProgress("LEVEL_SCORE").value;//send number
+        eventParams["userScore"] = (null == progressState.GetProgress("LEVEL_SCORE")) ? 0 : progressState.GetProgress("LEVEL_SCORE").value;//send number
         eventParams["userXP"] = 0; //send number
         // Taken from Game.game at call time, so the value is whatever the running level last
         // stored.
