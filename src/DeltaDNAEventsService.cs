@@ -811,7 +811,7 @@ public class DeltaDNAEventsService
         // not be sent.
         foreach (KeyValuePair<string, object> innerObject in eventParams)
         {
-            debugString += string.Format("\n{0} : {1}",innerObject.Key.ToString(),innerObject.Value.ToString());
+            debugString += string.Format("\n{0} : {1}",innerObject.Key,innerObject.Value.ToString());
         }
         Debug.Log(debugString);
         analyticsService.LogEvent("rewardCollected", eventParams);
