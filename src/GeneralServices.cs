@@ -7,7 +7,6 @@ using System;
 
 public class GeneralServices
 {
-    #region CAKE1 dapend to CAKE3
     [Inject]
     public ISocialNetworkService facebookService { get; set; }
 
@@ -202,8 +201,6 @@ public class GeneralServices
 
         }
     }
-
-    #endregion
 
     List<string> levelNames;
     int startingLevelIndex = -1;
