@@ -39,7 +39,7 @@ public class SignalBoard {
     public SoundManager soundManager { get; set; }
     
     [PostConstruct]
-    public void Iniitialize()
+    public void Initialize()
     {
         adState = AdState.NONE;
         // Add listeners
