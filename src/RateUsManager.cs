@@ -68,7 +68,7 @@ public class RateUsManager : GameView
         base.OnEnable();
         // The levels are reread on every enable, so config changes apply the next time the view is
         // shown.
-        GetSponPointsOfRateUs();
+        GetSpawnPointsOfRateUs();
         showRateUsPanel.AddListener(OpenRateUsPanel);
     }
 
@@ -81,7 +81,7 @@ public class RateUsManager : GameView
     /// <summary>
     /// A missing key yields 0, which then matches a reported level 0.
     /// </summary>
-    private void GetSponPointsOfRateUs()
+    private void GetSpawnPointsOfRateUs()
     {
         spawnPoint_1 = generalParametersConfigModel.GetInt("RateUsSpawnPoint_1", 0);
         spawnPoint_2 = generalParametersConfigModel.GetInt("RateUsSpawnPoint_2", 0);
