@@ -557,7 +557,7 @@ public class MapUI : GameView
 	/// Checks whether the next level's button text is a door unlock point. Those levels get the
 	/// higher pin offset so the pin clears the cap box.
 	/// </summary>
-	private bool NextLevelHasCraduationCap()
+	private bool NextLevelHasGraduationCap()
 	{
 		return mapConfigData.unlockDoorPoints.ContainsKey(allLevels[GetNextLevelIndex()].GetComponent<LevelStation>().buttonText.text);
 	}
@@ -578,7 +578,7 @@ public class MapUI : GameView
 		
 		_lvlButtonTo = allLevels[_currentMapLevelIndex].transform;
 		_tmpVector3 = _lvlButtonTo.position;
-		_tmpVector3.y += NextLevelHasCraduationCap() ? _pinOffsetWithAnim.y : _pinOffsetWithoutAnim.y;
+		_tmpVector3.y += NextLevelHasGraduationCap() ? _pinOffsetWithAnim.y : _pinOffsetWithoutAnim.y;
 		_tweenConfig.position(_tmpVector3)
 			.setEaseType(GoEaseType.QuartInOut).onComplete(OnPinAnimationFinished);
 		
@@ -1153,7 +1153,7 @@ public class MapUI : GameView
 			}	
 			
 			pinOffset = mapStateModel.IsFinishedPinAnimation(_currentGlobalLevelIndex) ? _pinOffsetWithoutAnim : _pinOffsetWithAnim;
-			pinOffset = NextLevelHasCraduationCap() ? _pinOffsetWithAnim : pinOffset;
+			pinOffset = NextLevelHasGraduationCap() ? _pinOffsetWithAnim : pinOffset;
 			mapPinPointer.transform.position = lvlButton.position + pinOffset;
 		}
 	}
