@@ -65,7 +65,7 @@ public class MapUI : GameView
 	[SerializeField] public Sprite tom;
 	[SerializeField] public Sprite tammy;
 	
-	private string _unlockNextDoorkId = string.Empty;
+	private string _unlockNextDoorId = string.Empty;
 	
 	private int totalInGameEarnedStars;
 	
@@ -961,11 +961,11 @@ public class MapUI : GameView
 
 						// On a door point whose caps are not picked yet, the unlock popup opens
 						// here, and that sets _waitWithPinAnim.
-						if(mapConfigData.unlockDoorPoints.TryGetValue(levelName, out _unlockNextDoorkId))
+						if(mapConfigData.unlockDoorPoints.TryGetValue(levelName, out _unlockNextDoorId))
 						{
-							if(mapStateModel.CountPickedHardCurrenciesForDoor(_unlockNextDoorkId) == 0)
+							if(mapStateModel.CountPickedHardCurrenciesForDoor(_unlockNextDoorId) == 0)
 							{
-								OpenUnlockPopup(false, levelStation, _unlockNextDoorkId);
+								OpenUnlockPopup(false, levelStation, _unlockNextDoorId);
 							}
 						}
 					}
@@ -1034,12 +1034,12 @@ public class MapUI : GameView
 				}
 			}
 			
-			if(mapConfigData.unlockDoorPoints.TryGetValue(levelName, out _unlockNextDoorkId))
+			if(mapConfigData.unlockDoorPoints.TryGetValue(levelName, out _unlockNextDoorId))
 			{
 				// Graduation caps appear on door points other than the current level while their
 				// caps are not picked yet. The level before each cap gets the graduation sprite.
 				if(_currentGlobalLevelIndex > 0 &&  _currentGlobalLevelIndex != levelStation.levelindex && 
-					mapStateModel.CountPickedHardCurrenciesForDoor(_unlockNextDoorkId) == 0)
+					mapStateModel.CountPickedHardCurrenciesForDoor(_unlockNextDoorId) == 0)
 				{
 					var gftBoxRes = Resources.Load("Prefabs/GraduatingCapBox");
 					
