@@ -1078,10 +1078,10 @@ public class MapUI : GameView
 		// "MoreLevelsText" on the top hill only shows once the last level has stars.
 		if(lvl_max_stars > 0)
 		{
-			Transform mlt = instancedHills[instancedHills.Count-1].transform.Find("MoreLevelsText");
-			if(null != mlt)
+			Transform moreLevelsText = instancedHills[instancedHills.Count-1].transform.Find("MoreLevelsText");
+			if(null != moreLevelsText)
 			{
-				mlt.gameObject.SetActive(true);
+				moreLevelsText.gameObject.SetActive(true);
 			}
 		}
 	}
