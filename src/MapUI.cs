@@ -1041,9 +1041,9 @@ public class MapUI : GameView
 				if(_currentGlobalLevelIndex > 0 &&  _currentGlobalLevelIndex != levelStation.levelindex && 
 					mapStateModel.CountPickedHardCurrenciesForDoor(_unlockNextDoorId) == 0)
 				{
-					var gftBoxRes = Resources.Load("Prefabs/GraduatingCapBox");
+					var capBoxRes = Resources.Load("Prefabs/GraduatingCapBox");
 					
-					var graduatingCapBox = (Instantiate(gftBoxRes) as GameObject);
+					var graduatingCapBox = (Instantiate(capBoxRes) as GameObject);
 					if(graduatingCapBox != null)
 					{
 						graduatingCapBox.transform.parent = levelStation.unlockGiftBoxSpawnPoint.transform;
