@@ -729,7 +729,7 @@ public class MapUI : GameView
 		{
 			if(i >= start_i && i <= end_i)
 			{
-				GameObject hillInstance = GameObject.Instantiate(mapPrefabs[i],Vector3.zero,Quaternion.identity) as GameObject;
+				GameObject hillInstance = GameObject.Instantiate(mapPrefabs[i],Vector3.zero,Quaternion.identity);
 				instancedHills.Add(hillInstance);
 				MapPrefabElement hillManager = hillInstance.transform.GetComponent<MapPrefabElement>();
 				
