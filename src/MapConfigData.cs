@@ -59,8 +59,7 @@ public class MapConfigData : IConfigData
 
     public string ToLogString()
     {
-        string retVal = "MapConfigData: id:" + id;
-        return retVal;
+        return "MapConfigData: id:" + id;
     }
 
 }
