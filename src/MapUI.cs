@@ -65,7 +65,7 @@ public class MapUI : GameView
 	[SerializeField] public Sprite tom;
 	[SerializeField] public Sprite tammy;
 	
-	private string _unlockNextDoorkId = string.Empty;
+	private string _unlockNextDoorId = string.Empty;
 	
 	private int totalInGameEarnedStars;
 	
@@ -557,7 +557,7 @@ public class MapUI : GameView
 	/// Checks whether the next level's button text is a door unlock point. Those levels get the
 	/// higher pin offset so the pin clears the cap box.
 	/// </summary>
-	private bool NextLevelHasCraduationCap()
+	private bool NextLevelHasGraduationCap()
 	{
 		return mapConfigData.unlockDoorPoints.ContainsKey(allLevels[GetNextLevelIndex()].GetComponent<LevelStation>().buttonText.text);
 	}
@@ -578,7 +578,7 @@ public class MapUI : GameView
 		
 		_lvlButtonTo = allLevels[_currentMapLevelIndex].transform;
 		_tmpVector3 = _lvlButtonTo.position;
-		_tmpVector3.y += NextLevelHasCraduationCap() ? _pinOffsetWithAnim.y : _pinOffsetWithoutAnim.y;
+		_tmpVector3.y += NextLevelHasGraduationCap() ? _pinOffsetWithAnim.y : _pinOffsetWithoutAnim.y;
 		_tweenConfig.position(_tmpVector3)
 			.setEaseType(GoEaseType.QuartInOut).onComplete(OnPinAnimationFinished);
 		
@@ -729,7 +729,7 @@ public class MapUI : GameView
 		{
 			if(i >= start_i && i <= end_i)
 			{
-				GameObject hillInstance = GameObject.Instantiate(mapPrefabs[i],Vector3.zero,Quaternion.identity) as GameObject;
+				GameObject hillInstance = GameObject.Instantiate(mapPrefabs[i],Vector3.zero,Quaternion.identity);
 				instancedHills.Add(hillInstance);
 				MapPrefabElement hillManager = hillInstance.transform.GetComponent<MapPrefabElement>();
 				
@@ -961,11 +961,11 @@ public class MapUI : GameView
 
 						// On a door point whose caps are not picked yet, the unlock popup opens
 						// here, and that sets _waitWithPinAnim.
-						if(mapConfigData.unlockDoorPoints.TryGetValue(levelName, out _unlockNextDoorkId))
+						if(mapConfigData.unlockDoorPoints.TryGetValue(levelName, out _unlockNextDoorId))
 						{
-							if(mapStateModel.CountPickedHardCurrenciesForDoor(_unlockNextDoorkId) == 0)
+							if(mapStateModel.CountPickedHardCurrenciesForDoor(_unlockNextDoorId) == 0)
 							{
-								OpenUnlockPopup(false, levelStation, _unlockNextDoorkId);
+								OpenUnlockPopup(false, levelStation, _unlockNextDoorId);
 							}
 						}
 					}
@@ -1034,16 +1034,16 @@ public class MapUI : GameView
 				}
 			}
 			
-			if(mapConfigData.unlockDoorPoints.TryGetValue(levelName, out _unlockNextDoorkId))
+			if(mapConfigData.unlockDoorPoints.TryGetValue(levelName, out _unlockNextDoorId))
 			{
 				// Graduation caps appear on door points other than the current level while their
 				// caps are not picked yet. The level before each cap gets the graduation sprite.
 				if(_currentGlobalLevelIndex > 0 &&  _currentGlobalLevelIndex != levelStation.levelindex && 
-					mapStateModel.CountPickedHardCurrenciesForDoor(_unlockNextDoorkId) == 0)
+					mapStateModel.CountPickedHardCurrenciesForDoor(_unlockNextDoorId) == 0)
 				{
-					var gftBoxRes = Resources.Load("Prefabs/GraduatingCapBox");
+					var capBoxRes = Resources.Load("Prefabs/GraduatingCapBox");
 					
-					var graduatingCapBox = (Instantiate(gftBoxRes) as GameObject);
+					var graduatingCapBox = (Instantiate(capBoxRes) as GameObject);
 					if(graduatingCapBox != null)
 					{
 						graduatingCapBox.transform.parent = levelStation.unlockGiftBoxSpawnPoint.transform;
@@ -1078,10 +1078,10 @@ public class MapUI : GameView
 		// "MoreLevelsText" on the top hill only shows once the last level has stars.
 		if(lvl_max_stars > 0)
 		{
-			Transform mlt = instancedHills[instancedHills.Count-1].transform.Find("MoreLevelsText");
-			if(null != mlt)
+			Transform moreLevelsText = instancedHills[instancedHills.Count-1].transform.Find("MoreLevelsText");
+			if(null != moreLevelsText)
 			{
-				mlt.gameObject.SetActive(true);
+				moreLevelsText.gameObject.SetActive(true);
 			}
 		}
 	}
@@ -1153,7 +1153,7 @@ public class MapUI : GameView
 			}	
 			
 			pinOffset = mapStateModel.IsFinishedPinAnimation(_currentGlobalLevelIndex) ? _pinOffsetWithoutAnim : _pinOffsetWithAnim;
-			pinOffset = NextLevelHasCraduationCap() ? _pinOffsetWithAnim : pinOffset;
+			pinOffset = NextLevelHasGraduationCap() ? _pinOffsetWithAnim : pinOffset;
 			mapPinPointer.transform.position = lvlButton.position + pinOffset;
 		}
 	}
