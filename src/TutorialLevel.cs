@@ -238,7 +238,7 @@ public class TutorialLevel : GameView
         }
     }
 
-    IEnumerator DelayToEnableClockOnBlackOverlay(float delay)
+    IEnumerator DelayToEnableClickOnBlackOverlay(float delay)
     {
         this.start = Time.unscaledTime;
         while (Time.unscaledTime < this.start + delay)
@@ -268,7 +268,7 @@ public class TutorialLevel : GameView
             {
                 if (delayForEnablingClickOnOverlay > 0)
                 {
-                    StartCoroutine(DelayToEnableClockOnBlackOverlay(delayForEnablingClickOnOverlay));
+                    StartCoroutine(DelayToEnableClickOnBlackOverlay(delayForEnablingClickOnOverlay));
                 }
                 else
                 {
