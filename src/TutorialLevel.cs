@@ -893,7 +893,7 @@ public class TutorialLevel : GameView
     /// </summary>
     bool allPreviousStepsFinished(TutorialStep step)
     {
-        int finishedSteps = 0;
+        int finishedCount = 0;
         foreach (TutorialStep step_iteration in steps)
         {
             if (step_iteration == step)
@@ -904,13 +904,13 @@ public class TutorialLevel : GameView
             {
                 if (this.isFinishedStep(step_iteration))
                 {
-                    finishedSteps++;
+                    finishedCount++;
                 }
             }
         }
         // For example, with steps [A, B, STOP_LEAVING_STEP_2] and A and B finished, the count is
         // 2, matching its index of 2.
-        return finishedSteps == steps.IndexOf(step);
+        return finishedCount == steps.IndexOf(step);
     }
     #endregion
 
