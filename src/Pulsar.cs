@@ -68,25 +68,25 @@ public class Pulsar : MonoBehaviour
     /// </summary>
     float GetScaleAmount()
     {
-        float f = 0.0f;
+        float amount = 0.0f;
 
         if ( unscaledTime )
         {
-            f = Time.unscaledDeltaTime;
+            amount = Time.unscaledDeltaTime;
         }
         else
         {
             if ( Time.timeScale != 0 )
             {
-                f = Time.deltaTime;
+                amount = Time.deltaTime;
             }
             else
             {
-                f = 0;
+                amount = 0;
             }
         }
 		
-        return f;
+        return amount;
     }
 
     void Pulse()
