@@ -35,7 +35,7 @@ public class ModalBoosterNotification : BaseModalView {
     #region MonoBehaviour implementation
     protected override void Start() {
         base.Start();
-        updater += Idel;
+        updater += Idle;
         if (anim == null) {
             anim = gameObject.GetComponent<Animator>();
         }
@@ -47,11 +47,11 @@ public class ModalBoosterNotification : BaseModalView {
     /// </summary>
     protected override void AddListeners() {
         base.AddListeners();
-        boosterNotificationAnimStarted.AddListener(OnStartNotificatio);
+        boosterNotificationAnimStarted.AddListener(OnStartNotification);
     }
     protected override void RemoveListeners() {
         base.RemoveListeners();
-        boosterNotificationAnimStarted.RemoveListener(OnStartNotificatio);
+        boosterNotificationAnimStarted.RemoveListener(OnStartNotification);
     }
     #endregion
  
@@ -71,7 +71,7 @@ public class ModalBoosterNotification : BaseModalView {
     /// A hide request deactivates the object and reports completion straight away, with no
     /// animation.
     /// </summary>
-    private void OnStartNotificatio(bool show) {
+    private void OnStartNotification(bool show) {
         gameObject.SetActive(show);
 
         if (show) {
@@ -93,7 +93,7 @@ public class ModalBoosterNotification : BaseModalView {
     }
     #endregion
 
-    private void Idel() { }
+    private void Idle() { }
     #region Animation
    
     private void StartAnim() {
