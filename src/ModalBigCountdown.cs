@@ -13,8 +13,8 @@ public class ModalBigCountdown : BaseModalView, IBackButtonListener {
     private delegate void Updater();
     private Updater updater;
 
-    private float timerf = 3f;
-    private float timerfLeft = 3f;
+    private float countdownDuration = 3f;
+    private float timeLeft = 3f;
     private int timer = 3;
 
     public enum OpenedFrom { PAUSE, REVIVE};
@@ -47,7 +47,7 @@ public class ModalBigCountdown : BaseModalView, IBackButtonListener {
     /// Back press ends the countdown on the next Count call rather than closing it at once.
     /// </summary>
     public bool HandleBackButtonPress() {
-        timerfLeft = 0;
+        timeLeft = 0;
         return true;
     }
 
@@ -63,14 +63,14 @@ public class ModalBigCountdown : BaseModalView, IBackButtonListener {
     /// for one second: "3" from 3.0 down to 2.0, and "1" down to 0.
     /// </summary>
     private void Count() {
-        timerfLeft -= Time.unscaledDeltaTime;
-        timer = Mathf.CeilToInt(timerfLeft);
+        timeLeft -= Time.unscaledDeltaTime;
+        timer = Mathf.CeilToInt(timeLeft);
 
-        if (timerfLeft <= 0) {
+        if (timeLeft <= 0) {
             updater -= Count;
             // Values are reset so the next start counts from 3 again.
-            timerfLeft = timerf;
-            timer = (int)timerf;
+            timeLeft = countdownDuration;
+            timer = (int)countdownDuration;
 
             countdownOne.SetActive(false);
             levelTogglePause.Dispatch(false);
