@@ -137,7 +137,7 @@ public class ModalPopupEndScreen : BaseModalView, IBackButtonListener
 	private bool isWin;
 	private float currentScoreCounter = 1f;
 	private float scoreCounterDuration = 1f;
-	private float dealyBetweenEnablinStar = 1f;
+	private float delayBetweenEnablingStars = 1f;
 	private float popupHeight;
 	bool isTomSelected = false;
 	private Animator animator;
@@ -407,9 +407,9 @@ public class ModalPopupEndScreen : BaseModalView, IBackButtonListener
 	}
 
 	private void WaitToEnableStar() {
-		dealyBetweenEnablinStar -= Time.deltaTime;
+		delayBetweenEnablingStars -= Time.deltaTime;
 		//enable next star
-		if(dealyBetweenEnablinStar <= 0) {
+		if(delayBetweenEnablingStars <= 0) {
 			counterEnabledStars ++;
 			switch(counterEnabledStars) {
 				case 1:
@@ -444,7 +444,7 @@ public class ModalPopupEndScreen : BaseModalView, IBackButtonListener
 
 			// make an animation delay between the stars
 			if(counterEnabledStars < totalEarnedStars) {
-				dealyBetweenEnablinStar = 0.2f;
+				delayBetweenEnablingStars = 0.2f;
 			} 
 			//enable the animation for the counter
 			else {
@@ -469,7 +469,7 @@ public class ModalPopupEndScreen : BaseModalView, IBackButtonListener
 		}
 		else {
 			updater -= QuicklyCountUpScore;
-			dealyBetweenEnablinStar = 0.1f;
+			delayBetweenEnablingStars = 0.1f;
 
 			if (totalEarnedStars == 1) {
 				soundManager.PlaySound(CustomSoundMapping.Map.Star1, SoundLayer.Main, false);
