@@ -119,8 +119,8 @@ public class ModalPopupPreLevel : GameView
             title.text = "Level " + levelData.id;
             // The LEVEL_STARS value is used as the grade: it picks the grade label and how many of
             // the three stars are lit.
-            GameElementData gevelData = levelStateModel.GetLevelProgress(levelData.id, Game.LevelProgress.LEVEL_STARS);
-            int grade = gevelData.value;
+            GameElementData starData = levelStateModel.GetLevelProgress(levelData.id, Game.LevelProgress.LEVEL_STARS);
+            int grade = starData.value;
 
             // The grade indexes GameDefinitions.votes directly, so it must be a valid index into
             // that table.
