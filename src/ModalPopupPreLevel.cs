@@ -54,7 +54,7 @@ public class ModalPopupPreLevel : GameView
 	private float popupHeight;
 	private float _startingHeight;
 	private float _goalAreaHeight;
-	private Vector3 _startButtonOffst = Vector3.zero;
+	private Vector3 _startButtonPosition = Vector3.zero;
 
 	#region Injected Properties
 
@@ -305,11 +305,11 @@ public class ModalPopupPreLevel : GameView
 		if(PlayerPrefs.GetInt("isSocialNetworkAllowed") == 0)
 		{
 			bottomPart.gameObject.SetActive(false);
-			_startButtonOffst = startButton.gameObject.GetComponent<RectTransform>().localPosition;
+			_startButtonPosition = startButton.gameObject.GetComponent<RectTransform>().localPosition;
 			// With the social part hidden, the start button moves up: to -600 when the objective
 			// layout is active, goal area 378, otherwise to -500.
-			_startButtonOffst.y = _goalAreaHeight > 300 ? -600 : -500;
-			startButton.gameObject.GetComponent<RectTransform>().localPosition = _startButtonOffst;
+			_startButtonPosition.y = _goalAreaHeight > 300 ? -600 : -500;
+			startButton.gameObject.GetComponent<RectTransform>().localPosition = _startButtonPosition;
 		}
         animator.SetTrigger("AnimationIn");
     }
