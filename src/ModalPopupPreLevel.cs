@@ -81,7 +81,7 @@ public class ModalPopupPreLevel : GameView
 	[Inject]
 	public ItemServices itemServices {get; set;}
 	[Inject]
-	public DeltaDNAEventsService analitics { get; set; }
+	public DeltaDNAEventsService analytics { get; set; }
 
 	#endregion
 	#region Unity Methods
@@ -280,7 +280,7 @@ public class ModalPopupPreLevel : GameView
 		gameObject.GetComponent<AppModalView>().Close();
 		if (needStartMatch)
 		{
-            analitics.UIInteractionEvent("PLAY_LEVEL", levelName);
+            analytics.UIInteractionEvent("PLAY_LEVEL", levelName);
             matchStateModel.StartMatchInLevel(levelName);
 			LevelLoader.LoadLevel();
 		}
