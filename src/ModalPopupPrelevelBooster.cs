@@ -293,11 +293,11 @@ public class ModalPopupPrelevelBooster : BaseModalView,IBackButtonListener {
 
             // The label only steps down, so rounding cannot make it jump back up. For example, 5.4
             // seconds left rounds to 5 and the label changes from 6 to 5.
-            int c = Mathf.RoundToInt(currentEndTime);
+            int secondsLeft = Mathf.RoundToInt(currentEndTime);
 
-            if(c<currentIntTime)
+            if(secondsLeft<currentIntTime)
             {
-                currentIntTime=c;
+                currentIntTime=secondsLeft;
 
                 Counter.text = currentIntTime.ToString();
             }
