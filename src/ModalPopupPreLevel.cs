@@ -54,7 +54,7 @@ public class ModalPopupPreLevel : GameView
 	private float popupHeight;
 	private float _startingHeight;
 	private float _goalAreaHeight;
-	private Vector3 _startButtonOffst = Vector3.zero;
+	private Vector3 _startButtonPosition = Vector3.zero;
 
 	#region Injected Properties
 
@@ -81,7 +81,7 @@ public class ModalPopupPreLevel : GameView
 	[Inject]
 	public ItemServices itemServices {get; set;}
 	[Inject]
-	public DeltaDNAEventsService analitics { get; set; }
+	public DeltaDNAEventsService analytics { get; set; }
 
 	#endregion
 	#region Unity Methods
@@ -119,8 +119,8 @@ public class ModalPopupPreLevel : GameView
             title.text = "Level " + levelData.id;
             // The LEVEL_STARS value is used as the grade: it picks the grade label and how many of
             // the three stars are lit.
-            GameElementData gevelData = levelStateModel.GetLevelProgress(levelData.id, Game.LevelProgress.LEVEL_STARS);
-            int grade = gevelData.value;
+            GameElementData starData = levelStateModel.GetLevelProgress(levelData.id, Game.LevelProgress.LEVEL_STARS);
+            int grade = starData.value;
 
             // The grade indexes GameDefinitions.votes directly, so it must be a valid index into
             // that table.
@@ -280,7 +280,7 @@ public class ModalPopupPreLevel : GameView
 		gameObject.GetComponent<AppModalView>().Close();
 		if (needStartMatch)
 		{
-            analitics.UIInteractionEvent("PLAY_LEVEL", levelName);
+            analytics.UIInteractionEvent("PLAY_LEVEL", levelName);
             matchStateModel.StartMatchInLevel(levelName);
 			LevelLoader.LoadLevel();
 		}
@@ -305,11 +305,11 @@ public class ModalPopupPreLevel : GameView
 		if(PlayerPrefs.GetInt("isSocialNetworkAllowed") == 0)
 		{
 			bottomPart.gameObject.SetActive(false);
-			_startButtonOffst = startButton.gameObject.GetComponent<RectTransform>().localPosition;
+			_startButtonPosition = startButton.gameObject.GetComponent<RectTransform>().localPosition;
 			// With the social part hidden, the start button moves up: to -600 when the objective
 			// layout is active, goal area 378, otherwise to -500.
-			_startButtonOffst.y = _goalAreaHeight > 300 ? -600 : -500;
-			startButton.gameObject.GetComponent<RectTransform>().localPosition = _startButtonOffst;
+			_startButtonPosition.y = _goalAreaHeight > 300 ? -600 : -500;
+			startButton.gameObject.GetComponent<RectTransform>().localPosition = _startButtonPosition;
 		}
         animator.SetTrigger("AnimationIn");
     }
