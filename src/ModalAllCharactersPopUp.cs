@@ -83,14 +83,14 @@ public class ModalAllCharactersPopUp : BaseModalView {
 
     protected override void Start() {
         base.Start();
-        modalYearBookOutFinished.AddListener(CloseMoadal);
+        modalYearBookOutFinished.AddListener(CloseModal);
     }
 
     protected override void OnDestroy() {
         base.OnDestroy();
 
         modalYearBookStarted.RemoveListener(OnPopUpStarted);
-        modalYearBookOutFinished.RemoveListener(CloseMoadal);
+        modalYearBookOutFinished.RemoveListener(CloseModal);
     }
 
     /// <summary>
@@ -202,7 +202,7 @@ public class ModalAllCharactersPopUp : BaseModalView {
 
         // Selection waits two frames so the FillItem coroutines, which each wait for end of frame,
         // have created their children first.
-        StartCoroutine(DileySelectCharacter(listOfItems));
+        StartCoroutine(DelaySelectCharacter(listOfItems));
     }
 
     /// <summary>
@@ -543,7 +543,7 @@ public class ModalAllCharactersPopUp : BaseModalView {
     #endregion
 
     #region Animations And Delays
-    private void CloseMoadal() {
+    private void CloseModal() {
 
         // Stops the clamp so the list can move freely during the out animation.
         updater -= FakeElastic;
@@ -558,35 +558,35 @@ public class ModalAllCharactersPopUp : BaseModalView {
 
         anim.SetTrigger("AnimationIn");
         // Waits 0.3 seconds after the in animation starts before filling the students tab.
-        StartCoroutine(DileyAnimatioIn(0.3f));
+        StartCoroutine(DelayAnimationIn(0.3f));
     }
 
-    private IEnumerator DileyAnimatioIn(float delay) {
+    private IEnumerator DelayAnimationIn(float delay) {
         yield return new WaitForSeconds(delay);
 
         this.AddItemsInPanel<PatronConfigData>(scrollGridPanel, allStudents);
 
-        StopCoroutine(DileyAnimatioIn(delay));
+        StopCoroutine(DelayAnimationIn(delay));
     }
 
     /// <summary>
     /// Two frames pass before the out animation, letting the Destroy calls from OnClickClose take
     /// effect.
     /// </summary>
-    private IEnumerator DileyAnimatioOutForFrame() {
+    private IEnumerator DelayAnimationOutForFrame() {
         yield return new WaitForEndOfFrame();
         yield return new WaitForEndOfFrame();
 
         anim.SetTrigger("AnimationOut");
-        StopCoroutine(DileyAnimatioOutForFrame());
+        StopCoroutine(DelayAnimationOutForFrame());
     }
 
-    private IEnumerator DileySelectCharacter<T>(List<T> listOfItems) {
+    private IEnumerator DelaySelectCharacter<T>(List<T> listOfItems) {
         yield return new WaitForEndOfFrame();
         yield return new WaitForEndOfFrame();
 
         SetSelectedCharacterContainer<T>(itemTemp, itemContainer, listOfItems[0], true);
-        StopCoroutine(DileySelectCharacter(listOfItems));
+        StopCoroutine(DelaySelectCharacter(listOfItems));
 
         // Resets the list to x -500 and y 0, then turns the clamp on; the clamp then pushes y up
         // to the bottom limit.
@@ -640,7 +640,7 @@ public class ModalAllCharactersPopUp : BaseModalView {
 
         RemoveImagesInChildrenFromPanel(listOfItemsObj);
         RemoveChildrenFromPanel(listOfItemsObj);
-        StartCoroutine(DileyAnimatioOutForFrame());
+        StartCoroutine(DelayAnimationOutForFrame());
     }
 
     #endregion
