@@ -233,15 +233,15 @@ public class ModalAllCharactersPopUp : BaseModalView {
         allTeachers.Clear();
         allStudents.Clear();
 
-        List<WatcherConfigData> alltTeachersFromModel = watcherConfigModel.GetAllWatcherConfigs();
-        for (int i = 0; i < alltTeachersFromModel.Count; i++) {
+        List<WatcherConfigData> allTeachersFromModel = watcherConfigModel.GetAllWatcherConfigs();
+        for (int i = 0; i < allTeachersFromModel.Count; i++) {
             // Clones so that filtering and reordering never alter the model's own lists.
-            allTeachers.Add(alltTeachersFromModel[i].Clone() as WatcherConfigData);
+            allTeachers.Add(allTeachersFromModel[i].Clone() as WatcherConfigData);
         }
 
-        List<PatronConfigData> alltStudentsFromModel = patronConfigModel.GetAllPatronConfigs();
-        for (int i = 0; i < alltStudentsFromModel.Count; i++) {
-            allStudents.Add(alltStudentsFromModel[i].Clone() as PatronConfigData);
+        List<PatronConfigData> allStudentsFromModel = patronConfigModel.GetAllPatronConfigs();
+        for (int i = 0; i < allStudentsFromModel.Count; i++) {
+            allStudents.Add(allStudentsFromModel[i].Clone() as PatronConfigData);
         }
 
         FilterListRemoveInvisible();
@@ -389,10 +389,10 @@ public class ModalAllCharactersPopUp : BaseModalView {
     }
 
     /// <summary>
-    /// Shows the chosen character in the detail container; rootOj is the list item whose image is
+    /// Shows the chosen character in the detail container; rootObj is the list item whose image is
     /// duplicated.
     /// </summary>
-    private void SetSelectedCharacterContainer<T>(GameObject rootOj, GameObject clicked, T itemID, bool itemIaClicked = true) {
+    private void SetSelectedCharacterContainer<T>(GameObject rootObj, GameObject clicked, T itemID, bool itemIsClicked = true) {
         RemoveChildrenFromContainer(clicked);
 
         List<AssetData> ad = null;
@@ -402,13 +402,13 @@ public class ModalAllCharactersPopUp : BaseModalView {
             WatcherConfigData wCD = itemID as WatcherConfigData;
             ad = wCD.assets;
             gpd = wCD.properties;
-            FillContainer(rootOj, clicked, ad, gpd, itemIaClicked);
+            FillContainer(rootObj, clicked, ad, gpd, itemIsClicked);
         }
         else {
             PatronConfigData pCD = itemID as PatronConfigData;
             ad = pCD.assets;
             gpd = pCD.properties;
-            FillContainer(rootOj, clicked, ad, gpd, itemIaClicked);
+            FillContainer(rootObj, clicked, ad, gpd, itemIsClicked);
         }
     }
 
@@ -417,7 +417,7 @@ public class ModalAllCharactersPopUp : BaseModalView {
     /// entry and returns it; when clicked it fills the detail pane and returns null. A hidden
     /// character returns null either way.
     /// </summary>
-    private AllCharactersProperty FillContainer(GameObject rootOj, GameObject clicked, List<AssetData> ad, List<GenericPropertyData> gpd, bool itemIaClicked = false) {
+    private AllCharactersProperty FillContainer(GameObject rootObj, GameObject clicked, List<AssetData> ad, List<GenericPropertyData> gpd, bool itemIsClicked = false) {
         AllCharactersProperty ac = null;
 
         string lockImage = string.Empty; ;
@@ -491,7 +491,7 @@ public class ModalAllCharactersPopUp : BaseModalView {
 
             // A list entry shows the unlocked image only once the pin animation for its unlock
             // level has finished.
-            if ((!itemIaClicked) && (rootOj == null)) {
+            if ((!itemIsClicked) && (rootObj == null)) {
 
                 ac = Instantiate(Resources.Load<AllCharactersProperty>(prefabPath)) as AllCharactersProperty;
 
@@ -520,12 +520,12 @@ public class ModalAllCharactersPopUp : BaseModalView {
                     ac.UnlockImgHolder.SetActive(true);
                 }
             }
-            else if (itemIaClicked) {
+            else if (itemIsClicked) {
                 RemoveChildrenFromContainer(clicked);
 
-                // The first child of rootOj is the list entry built earlier, so its image is
+                // The first child of rootObj is the list entry built earlier, so its image is
                 // copied instead of being loaded again.
-                itemServices.SetImageDuplicateOnItemHolder(clicked, rootOj.transform.GetChild(0).gameObject);
+                itemServices.SetImageDuplicateOnItemHolder(clicked, rootObj.transform.GetChild(0).gameObject);
 
                 if (mapStateModel.IsFinishedPinAnimation(int.Parse(unlockAfterLevel))) {
                     titleContainer.text = unlockdescriptionName;
@@ -601,8 +601,8 @@ public class ModalAllCharactersPopUp : BaseModalView {
 
 
     #region Listeners
-    private void OnCharacterButtonClick<T>(GameObject rootOj, T itemID) {
-        SetSelectedCharacterContainer<T>(rootOj, itemContainer, itemID);
+    private void OnCharacterButtonClick<T>(GameObject rootObj, T itemID) {
+        SetSelectedCharacterContainer<T>(rootObj, itemContainer, itemID);
     }
     #endregion
 
