@@ -314,7 +314,7 @@ public class ModalAllCharactersPopUp : BaseModalView {
     /// Waits one end of frame so the Destroy calls from the previous rebuild have completed before
     /// the item is refilled.
     /// </summary>
-    private IEnumerator FillItem<T>(GameObject thisItem, T itemID) where T : IConfigData {
+    private IEnumerator FillItem<T>(GameObject thisItem, T itemConfig) where T : IConfigData {
         yield return new WaitForEndOfFrame();
 
         RemoveChildrenFromContainer(thisItem);
@@ -324,14 +324,14 @@ public class ModalAllCharactersPopUp : BaseModalView {
         List<AssetData> ad = null;
         List<GenericPropertyData> gpd = null;
 
-        if (itemID.GetType() == typeof(WatcherConfigData)) {
-            WatcherConfigData wCD = itemID as WatcherConfigData;
+        if (itemConfig.GetType() == typeof(WatcherConfigData)) {
+            WatcherConfigData wCD = itemConfig as WatcherConfigData;
             ad = wCD.assets;
             gpd = wCD.properties;
             charProp = FillContainer(null, thisItem, ad, gpd);
         }
         else {
-            PatronConfigData pCD = itemID as PatronConfigData;
+            PatronConfigData pCD = itemConfig as PatronConfigData;
             ad = pCD.assets;
             gpd = pCD.properties;
             charProp = FillContainer(null, thisItem, ad, gpd);
@@ -339,7 +339,7 @@ public class ModalAllCharactersPopUp : BaseModalView {
 
         // Each item's button captures its own item object and config, so a click selects that
         // exact entry.
-        charProp.gameObject.GetComponent<Button>().onClick.AddListener(() => OnCharacterButtonClick(thisItem, itemID));
+        charProp.gameObject.GetComponent<Button>().onClick.AddListener(() => OnCharacterButtonClick(thisItem, itemConfig));
     }
 
     private void RemoveChildrenFromContainer(GameObject root) {
@@ -392,20 +392,20 @@ public class ModalAllCharactersPopUp : BaseModalView {
     /// Shows the chosen character in the detail container; rootObj is the list item whose image is
     /// duplicated.
     /// </summary>
-    private void SetSelectedCharacterContainer<T>(GameObject rootObj, GameObject clicked, T itemID, bool itemIsClicked = true) {
+    private void SetSelectedCharacterContainer<T>(GameObject rootObj, GameObject clicked, T itemConfig, bool itemIsClicked = true) {
         RemoveChildrenFromContainer(clicked);
 
         List<AssetData> ad = null;
         List<GenericPropertyData> gpd = null;
 
-        if (itemID.GetType() == typeof(WatcherConfigData)) {
-            WatcherConfigData wCD = itemID as WatcherConfigData;
+        if (itemConfig.GetType() == typeof(WatcherConfigData)) {
+            WatcherConfigData wCD = itemConfig as WatcherConfigData;
             ad = wCD.assets;
             gpd = wCD.properties;
             FillContainer(rootObj, clicked, ad, gpd, itemIsClicked);
         }
         else {
-            PatronConfigData pCD = itemID as PatronConfigData;
+            PatronConfigData pCD = itemConfig as PatronConfigData;
             ad = pCD.assets;
             gpd = pCD.properties;
             FillContainer(rootObj, clicked, ad, gpd, itemIsClicked);
@@ -601,8 +601,8 @@ public class ModalAllCharactersPopUp : BaseModalView {
 
 
     #region Listeners
-    private void OnCharacterButtonClick<T>(GameObject rootObj, T itemID) {
-        SetSelectedCharacterContainer<T>(rootObj, itemContainer, itemID);
+    private void OnCharacterButtonClick<T>(GameObject rootObj, T itemConfig) {
+        SetSelectedCharacterContainer<T>(rootObj, itemContainer, itemConfig);
     }
     #endregion
 
