@@ -66,8 +66,8 @@ public class ModalAllCharactersPopUp : BaseModalView {
     /// Vertical clamp limits for the item list's local position, used by FakeElastic;
     /// AddItemsInPanel overwrites them per tab (teachers 630 to 1500, students 630 to 1250).
     /// </summary>
-    private float magicHairStyleSlideTopLimit = 1350f;
-    private float magicHairStyleSlideBottomLimit = 600f;
+    private float listSlideTopLimit = 1350f;
+    private float listSlideBottomLimit = 600f;
     private Animator anim;
 
     #region MonoBehaviour Implementation
@@ -177,13 +177,13 @@ public class ModalAllCharactersPopUp : BaseModalView {
         // as students.
         if (typeof(List<WatcherConfigData>) == listOfItems.GetType()) {
             analytics.YearbookEnteredEvent("Teachers");
-            magicHairStyleSlideTopLimit = 1500f;
-            magicHairStyleSlideBottomLimit = 630f;
+            listSlideTopLimit = 1500f;
+            listSlideBottomLimit = 630f;
         }
         else {
             analytics.YearbookEnteredEvent("Students");
-            magicHairStyleSlideTopLimit = 1250f;
-            magicHairStyleSlideBottomLimit = 630f;
+            listSlideTopLimit = 1250f;
+            listSlideBottomLimit = 630f;
         }
 
         for (int i = 0; i < listOfItems.Count; i++) {
@@ -210,15 +210,15 @@ public class ModalAllCharactersPopUp : BaseModalView {
     /// the slide limits.
     /// </summary>
     private void FakeElastic() {
-        if (((RectTransform)listOfItemsObj.GetComponent<RectTransform>()).localPosition.y > magicHairStyleSlideTopLimit) {
+        if (((RectTransform)listOfItemsObj.GetComponent<RectTransform>()).localPosition.y > listSlideTopLimit) {
             _locPosTmp = ((RectTransform)listOfItemsObj.GetComponent<RectTransform>()).localPosition;
-            _locPosTmp.y = magicHairStyleSlideTopLimit;
+            _locPosTmp.y = listSlideTopLimit;
             ((RectTransform)listOfItemsObj.GetComponent<RectTransform>()).localPosition = _locPosTmp;
         }
 
-        if (((RectTransform)listOfItemsObj.GetComponent<RectTransform>()).localPosition.y < magicHairStyleSlideBottomLimit) {
+        if (((RectTransform)listOfItemsObj.GetComponent<RectTransform>()).localPosition.y < listSlideBottomLimit) {
             _locPosTmp = ((RectTransform)listOfItemsObj.GetComponent<RectTransform>()).localPosition;
-            _locPosTmp.y = magicHairStyleSlideBottomLimit;
+            _locPosTmp.y = listSlideBottomLimit;
             ((RectTransform)listOfItemsObj.GetComponent<RectTransform>()).localPosition = _locPosTmp;
         }
     }
