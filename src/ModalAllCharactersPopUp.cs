@@ -188,7 +188,7 @@ public class ModalAllCharactersPopUp : BaseModalView {
 
         for (int i = 0; i < listOfItems.Count; i++) {
             if (i > 0) {
-                GameObject thisItem = (GameObject)Instantiate(itemTemp);
+                GameObject thisItem = Instantiate(itemTemp);
                 thisItem.name = "item" + i;
                 thisItem.transform.SetParent(parentTemp.transform);
                 thisItem.transform.localScale = itemTemp.transform.localScale;
@@ -210,16 +210,16 @@ public class ModalAllCharactersPopUp : BaseModalView {
     /// the slide limits.
     /// </summary>
     private void FakeElastic() {
-        if (((RectTransform)listOfItemsObj.GetComponent<RectTransform>()).localPosition.y > listSlideTopLimit) {
-            _locPosTmp = ((RectTransform)listOfItemsObj.GetComponent<RectTransform>()).localPosition;
+        if (listOfItemsObj.GetComponent<RectTransform>().localPosition.y > listSlideTopLimit) {
+            _locPosTmp = listOfItemsObj.GetComponent<RectTransform>().localPosition;
             _locPosTmp.y = listSlideTopLimit;
-            ((RectTransform)listOfItemsObj.GetComponent<RectTransform>()).localPosition = _locPosTmp;
+            listOfItemsObj.GetComponent<RectTransform>().localPosition = _locPosTmp;
         }
 
-        if (((RectTransform)listOfItemsObj.GetComponent<RectTransform>()).localPosition.y < listSlideBottomLimit) {
-            _locPosTmp = ((RectTransform)listOfItemsObj.GetComponent<RectTransform>()).localPosition;
+        if (listOfItemsObj.GetComponent<RectTransform>().localPosition.y < listSlideBottomLimit) {
+            _locPosTmp = listOfItemsObj.GetComponent<RectTransform>().localPosition;
             _locPosTmp.y = listSlideBottomLimit;
-            ((RectTransform)listOfItemsObj.GetComponent<RectTransform>()).localPosition = _locPosTmp;
+            listOfItemsObj.GetComponent<RectTransform>().localPosition = _locPosTmp;
         }
     }
 
@@ -493,7 +493,7 @@ public class ModalAllCharactersPopUp : BaseModalView {
             // level has finished.
             if ((!itemIsClicked) && (rootObj == null)) {
 
-                ac = Instantiate(Resources.Load<AllCharactersProperty>(prefabPath)) as AllCharactersProperty;
+                ac = Instantiate(Resources.Load<AllCharactersProperty>(prefabPath));
 
                 ac.transform.SetParent(clicked.transform);
                 ac.transform.localPosition = Vector3.zero;
@@ -591,7 +591,7 @@ public class ModalAllCharactersPopUp : BaseModalView {
         // Resets the list to x -500 and y 0, then turns the clamp on; the clamp then pushes y up
         // to the bottom limit.
         Vector3 locPosTmp = new Vector3(-500f, 0f, 0f);
-        ((RectTransform)listOfItemsObj.GetComponent<RectTransform>()).localPosition = new Vector3(locPosTmp.x, 0f, locPosTmp.z);
+        listOfItemsObj.GetComponent<RectTransform>().localPosition = new Vector3(locPosTmp.x, 0f, locPosTmp.z);
 
         updater -= FakeElastic;
         updater += FakeElastic;
