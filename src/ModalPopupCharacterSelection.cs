@@ -64,11 +64,11 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
     private float leftSnapAreaLimit;
     private float rightSnapAreaLimit;
     private float elementForSnapPosX;
-    private float acumalateToUnsubscribeUpdater = 0f;
+    private float accumulatedToUnsubscribeUpdater = 0f;
 
     private RectTransform scrollContentSnap;
 
-    private float previusFramePosx;
+    private float previousFramePosx;
     private float currentFramePosx;
     private float diffBetweenFrames;
     private float posDiffSnap;
@@ -97,7 +97,7 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
 
     private bool _closeAfterTutorial;
     private Transform _callToActionMarkTransform;
-    private bool _foundCallToActionForFamale;
+    private bool _foundCallToActionForFemale;
     private bool _foundCallToActionForMale;
     private ItemCharacter _centredCharacter;
     private Transform imageOfCentredElement;
@@ -306,7 +306,7 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
 
     #endregion
 
-    #region CustomPopulateMehods
+    #region CustomPopulateMethods
 
     GameObject InstantiateItemPrefab(ItemGroupConfigData groupData)
     {
@@ -421,7 +421,7 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
     {
 
         float startXForScroll = 550;
-        float offsetBetweentItemsOnScroll = 150;
+        float offsetBetweenItemsOnScroll = 150;
         float lastXPos = 0;
 
         // The child count is taken before the item is reparented, so this still refers to the
@@ -442,7 +442,7 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
         // The first child is placed at x = 550. Each later child goes at |last x| + its own width
         // + 150, e.g. with width 200 the second is at 550 + 200 + 150 = 900. The width used is the
         // new item's, not the previous child's.
-        float itemWidthWithOffset = childCnt > 0 ? (Mathf.Abs(lastXPos) + width) + offsetBetweentItemsOnScroll : startXForScroll;
+        float itemWidthWithOffset = childCnt > 0 ? (Mathf.Abs(lastXPos) + width) + offsetBetweenItemsOnScroll : startXForScroll;
 
         Vector3 oldLocalPos = item.transform.localPosition;
 
@@ -525,9 +525,9 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
             _callToActionMarkTransform = item.Value.transform.Find("CallToActionMark");
             if (_callToActionMarkTransform != null)
             {
-                if (!_foundCallToActionForFamale && _availableItems.Contains(item.Value.name))
+                if (!_foundCallToActionForFemale && _availableItems.Contains(item.Value.name))
                 {
-                    _foundCallToActionForFamale = true;
+                    _foundCallToActionForFemale = true;
                 }
                 _callToActionMarkTransform.gameObject.SetActive(_availableItems.Contains(item.Value.name));
             }
@@ -539,7 +539,7 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
         _callToActionMarkTransform.gameObject.SetActive(_callToActionMarkTransform != null && currentTab != CharacterSelectionTabs.TOM && _foundCallToActionForMale);
 
         _callToActionMarkTransform = tuffyButton.transform.Find("CallToActionMark");
-        _callToActionMarkTransform.gameObject.SetActive(_callToActionMarkTransform != null && currentTab == CharacterSelectionTabs.TOM && _foundCallToActionForFamale);
+        _callToActionMarkTransform.gameObject.SetActive(_callToActionMarkTransform != null && currentTab == CharacterSelectionTabs.TOM && _foundCallToActionForFemale);
     }
 
     //Switch between the Cheaters
@@ -943,9 +943,9 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
         // A frame-to-frame move of under 0.005 world units counts as the drag and inertia having
         // settled, and only then does snapping start. Zero on either side is treated as "no
         // previous frame yet", so content that sits exactly at x = 0 never snaps.
-        if (previusFramePosx != 0 && currentFramePosx != 0)
+        if (previousFramePosx != 0 && currentFramePosx != 0)
         {
-            diffBetweenFrames = Mathf.Abs(currentFramePosx - previusFramePosx);
+            diffBetweenFrames = Mathf.Abs(currentFramePosx - previousFramePosx);
             if (diffBetweenFrames < 0.005f)
             {
                 //calculate the pos difference
@@ -965,14 +965,14 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
                     // The absolute world x of the element is added on every frame it sits inside
                     // the window, and the updater detaches once the total reaches 2. How many
                     // frames that takes depends on where the window lies in world space.
-                    acumalateToUnsubscribeUpdater += Mathf.Abs(elementForSnapPosX);
-                    if (acumalateToUnsubscribeUpdater >= 2)
+                    accumulatedToUnsubscribeUpdater += Mathf.Abs(elementForSnapPosX);
+                    if (accumulatedToUnsubscribeUpdater >= 2)
                         updater -= CenterElement;
                 }
             }
         }
 
-        previusFramePosx = currentFramePosx;
+        previousFramePosx = currentFramePosx;
 
     }
     /// <summary>
@@ -982,7 +982,7 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
     /// </summary>
     public void DragFinished()
     {
-        acumalateToUnsubscribeUpdater = 0f;
+        accumulatedToUnsubscribeUpdater = 0f;
         updater -= CenterElement;
         updater += CenterElement;
     }
@@ -1145,7 +1145,7 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
         }
         // The flags are cleared before EnableTab runs CheckCallToActionMarks on this open, as
         // each check only sets them and never clears them.
-        _foundCallToActionForFamale = false;
+        _foundCallToActionForFemale = false;
         _foundCallToActionForMale = false;
             EnableTab(currentTab);
 
@@ -1220,7 +1220,7 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
     void OnCurrencyStateChanged()
     {
         ChangeCurrencyText();
-        _foundCallToActionForFamale = false;
+        _foundCallToActionForFemale = false;
         _foundCallToActionForMale = false;
         CheckCallToActionMarks();
     }
