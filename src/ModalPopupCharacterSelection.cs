@@ -652,15 +652,15 @@ public class ModalPopupCharacterSelection : BaseModalView, IBackButtonListener
                     if (currentHitCnt < maxSize)
                     {
                         buyPartCollectProgress.SetActive(true);
-                        string glowFix = itemServices.GetCollectibleRewardImage(itemData.restrictions[0].key);
+                        string collectibleImage = itemServices.GetCollectibleRewardImage(itemData.restrictions[0].key);
                         // The previous token image is handed back before the new one is set, so
                         // the holder keeps one child.
                         if (collectiblesTokenImageHolder.transform.childCount > 0)
                             itemServices.mapImagesHolder.ReturnImageFromHolderToReturnPoint(collectiblesTokenImageHolder);
 
-                        if (glowFix != string.Empty)
+                        if (collectibleImage != string.Empty)
                         {
-                            string path = glowFix + itemServices.GetPropertyFromItemDataById(itemData, "tokenCollectibleSuffix");
+                            string path = collectibleImage + itemServices.GetPropertyFromItemDataById(itemData, "tokenCollectibleSuffix");
                             itemServices.SetImageOnItemHolder(collectiblesTokenImageHolder, path);
                         }
 
