@@ -814,13 +814,13 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
 		{
 			shopListItem.showPrizesButton.gameObject.SetActive(true);
 			shopListItem.showPrizesButton.onClick.RemoveAllListeners();
-			shopListItem.showPrizesButton.onClick.AddListener(ShowprizeList);
+			shopListItem.showPrizesButton.onClick.AddListener(ShowPrizeList);
 		}
 
 		item.name = data.id;
 	}
 	
-	private void ShowprizeList()
+	private void ShowPrizeList()
 	{
 		modalityManager.Add (new AppModalHandle ("Prefabs/MysteryBox/MysteryBoxPrizeListView", IModalMaskType.Masked), true, true);
 		modalMysteryBoxPrizeListStarted.Dispatch ("MysteryBoxNormal");
@@ -852,7 +852,7 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
 		foreach (string itemID in groupData.items)
 		{
 			ItemConfigData item = itemConfigModel.GetItem(itemID);
-			bool dublicate = false;
+			bool duplicate = false;
 			foreach (ItemConfigData newItem in items)
 			{
 				if (newItem.id == item.id)
@@ -860,12 +860,12 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
 					// The merge adds into the row's own copy, so the model's item keeps its
 					// quantity however often the pack is populated.
 					newItem.quantity += item.quantity;
-					dublicate = true;
+					duplicate = true;
 					break;
 				}
 			}
 
-			if (!dublicate)
+			if (!duplicate)
 				items.Add((ItemConfigData)item.Clone());
 		}
 
