@@ -1933,9 +1933,9 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
 	{
 		numberOfPowerups = 0;
 		powerupsWithFiveStars = 0;
-		List<ItemGroupConfigData> allPowerupItemGroupConfigDatas = itemGroupConfigModel.GetAllGroups();
+		List<ItemGroupConfigData> allItemGroupConfigDatas = itemGroupConfigModel.GetAllGroups();
 		
-		foreach (ItemGroupConfigData itemGroupConfigData in allPowerupItemGroupConfigDatas)
+		foreach (ItemGroupConfigData itemGroupConfigData in allItemGroupConfigDatas)
 		{
 			if (itemGroupConfigData.category == "Powerup")
 			{
