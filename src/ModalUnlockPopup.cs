@@ -56,7 +56,7 @@ public class ModalUnlockPopup : BaseModalView, IBackButtonListener
     public ItemServices itemServices { get; set; }
 
     [Inject]
-    public UnlocGiftBoxAnimOpenFinished unlocGiftBoxAnimOpenFinished{ get; set; }
+    public UnlocGiftBoxAnimOpenFinished unlockGiftBoxAnimOpenFinished{ get; set; }
 
     [Inject]
     public SoundManager soundManager{ get; set; }
@@ -133,7 +133,7 @@ public class ModalUnlockPopup : BaseModalView, IBackButtonListener
 
         unlockPopupAnimationOutFinished.AddListener(OnUnlockPopupAnimationOutFinished);
         tutorialPowerupActivated.AddListener(OnTutorialPowerupChange);
-        unlocGiftBoxAnimOpenFinished.AddListener(OnUnlocGiftBoxAnimOpenFinished);
+        unlockGiftBoxAnimOpenFinished.AddListener(OnUnlockGiftBoxAnimOpenFinished);
         playSoundInAnimation.AddListener(PlayFX);
     }
     
@@ -144,7 +144,7 @@ public class ModalUnlockPopup : BaseModalView, IBackButtonListener
         unlockPopupModalStarted.RemoveListener(OnUnlockPopupModalStarted);
         unlockPopupAnimationOutFinished.RemoveListener(OnUnlockPopupAnimationOutFinished);
         tutorialPowerupActivated.RemoveListener(OnTutorialPowerupChange);
-        unlocGiftBoxAnimOpenFinished.RemoveListener(OnUnlocGiftBoxAnimOpenFinished);
+        unlockGiftBoxAnimOpenFinished.RemoveListener(OnUnlockGiftBoxAnimOpenFinished);
         playSoundInAnimation.RemoveListener(PlayFX);
 
         soundManager.StopSound(CustomSoundMapping.Map.GiftShakeLoop, SoundLayer.Main);        
@@ -262,7 +262,7 @@ public class ModalUnlockPopup : BaseModalView, IBackButtonListener
         updater += ShowTextTapToCon;
     }
 
-    private void EnableGraduatingCapelements(bool enable)
+    private void EnableGraduatingCapElements(bool enable)
     {
         int i = 0;
         for (i = 0; i < graduatingCapElements.Count; i++)
@@ -307,7 +307,7 @@ public class ModalUnlockPopup : BaseModalView, IBackButtonListener
 
         if (_unlockType == UnlockType.NEW_GRADUATION_CAP)
         {
-            EnableGraduatingCapelements(true);
+            EnableGraduatingCapElements(true);
             BoxHolder.SetActive(false);
 
             // Copies known properties from the door item config; properties with other ids are
@@ -346,7 +346,7 @@ public class ModalUnlockPopup : BaseModalView, IBackButtonListener
         }
         else if (_unlockType == UnlockType.POWERUP_UNLOCK)
         {
-            EnableGraduatingCapelements(false);
+            EnableGraduatingCapElements(false);
             description.gameObject.SetActive(false);
             BoxHolder.SetActive(true);
             animatorBox.SetTrigger("AnimationIn");
@@ -544,7 +544,7 @@ public class ModalUnlockPopup : BaseModalView, IBackButtonListener
         tutorialPowerupIsActive = activated;
     }
 
-    private void OnUnlocGiftBoxAnimOpenFinished()
+    private void OnUnlockGiftBoxAnimOpenFinished()
     {
         RevealUnlockedStuff();
     }
