@@ -175,22 +175,22 @@ public class OutfitService
     //---------------------------------------------------------------------
     public int GetModedHugerTime()
     {
-        int hugerAdded= 0;
+        int hungerAdded= 0;
 
         if (activeOutfit == null)
         {
-            return hugerAdded;
+            return hungerAdded;
         }
 
         foreach (var effect in activeOutfit.effects)
         {
             if (effect.type == OutfitEffect.Effect.HUNGER_TIME)
             {
-                hugerAdded += (int)effect.value;
+                hungerAdded += (int)effect.value;
             }
         }
 
-        return hugerAdded;
+        return hungerAdded;
     }
     //---------------------------------------------------------------------
     public bool GetModedRevive()
