@@ -424,7 +424,7 @@ public class Game : GameView
 			gameTimeBonusFromOutfit = outfitService.GetModedGameTime();
 			if(levelData.config.gameMode == GameDefinitions.GameModes.BELLY_RUMBLE)
 			{
-				gameTimeBonusFromOutfit = outfitService.GetModedHugerTime();
+				gameTimeBonusFromOutfit = outfitService.GetModedHungerTime();
 			}
 			outfitService.WearOutfit(hero);
 		}

@@ -173,7 +173,7 @@ public class OutfitService
         return extraGameTime;
     }
     //---------------------------------------------------------------------
-    public int GetModedHugerTime()
+    public int GetModedHungerTime()
     {
         int hungerAdded= 0;
 
