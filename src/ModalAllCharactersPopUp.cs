@@ -66,8 +66,8 @@ public class ModalAllCharactersPopUp : BaseModalView {
     /// Vertical clamp limits for the item list's local position, used by FakeElastic;
     /// AddItemsInPanel overwrites them per tab (teachers 630 to 1500, students 630 to 1250).
     /// </summary>
-    private float magicHairStyleSlideTopLimit = 1350f;
-    private float magicHairStyleSlideBottomLimit = 600f;
+    private float listSlideTopLimit = 1350f;
+    private float listSlideBottomLimit = 600f;
     private Animator anim;
 
     #region MonoBehaviour Implementation
@@ -83,14 +83,14 @@ public class ModalAllCharactersPopUp : BaseModalView {
 
     protected override void Start() {
         base.Start();
-        modalYearBookOutFinished.AddListener(CloseMoadal);
+        modalYearBookOutFinished.AddListener(CloseModal);
     }
 
     protected override void OnDestroy() {
         base.OnDestroy();
 
         modalYearBookStarted.RemoveListener(OnPopUpStarted);
-        modalYearBookOutFinished.RemoveListener(CloseMoadal);
+        modalYearBookOutFinished.RemoveListener(CloseModal);
     }
 
     /// <summary>
@@ -177,18 +177,18 @@ public class ModalAllCharactersPopUp : BaseModalView {
         // as students.
         if (typeof(List<WatcherConfigData>) == listOfItems.GetType()) {
             analytics.YearbookEnteredEvent("Teachers");
-            magicHairStyleSlideTopLimit = 1500f;
-            magicHairStyleSlideBottomLimit = 630f;
+            listSlideTopLimit = 1500f;
+            listSlideBottomLimit = 630f;
         }
         else {
             analytics.YearbookEnteredEvent("Students");
-            magicHairStyleSlideTopLimit = 1250f;
-            magicHairStyleSlideBottomLimit = 630f;
+            listSlideTopLimit = 1250f;
+            listSlideBottomLimit = 630f;
         }
 
         for (int i = 0; i < listOfItems.Count; i++) {
             if (i > 0) {
-                GameObject thisItem = (GameObject)Instantiate(itemTemp);
+                GameObject thisItem = Instantiate(itemTemp);
                 thisItem.name = "item" + i;
                 thisItem.transform.SetParent(parentTemp.transform);
                 thisItem.transform.localScale = itemTemp.transform.localScale;
@@ -202,7 +202,7 @@ public class ModalAllCharactersPopUp : BaseModalView {
 
         // Selection waits two frames so the FillItem coroutines, which each wait for end of frame,
         // have created their children first.
-        StartCoroutine(DileySelectCharacter(listOfItems));
+        StartCoroutine(DelaySelectCharacter(listOfItems));
     }
 
     /// <summary>
@@ -210,16 +210,16 @@ public class ModalAllCharactersPopUp : BaseModalView {
     /// the slide limits.
     /// </summary>
     private void FakeElastic() {
-        if (((RectTransform)listOfItemsObj.GetComponent<RectTransform>()).localPosition.y > magicHairStyleSlideTopLimit) {
-            _locPosTmp = ((RectTransform)listOfItemsObj.GetComponent<RectTransform>()).localPosition;
-            _locPosTmp.y = magicHairStyleSlideTopLimit;
-            ((RectTransform)listOfItemsObj.GetComponent<RectTransform>()).localPosition = _locPosTmp;
+        if (listOfItemsObj.GetComponent<RectTransform>().localPosition.y > listSlideTopLimit) {
+            _locPosTmp = listOfItemsObj.GetComponent<RectTransform>().localPosition;
+            _locPosTmp.y = listSlideTopLimit;
+            listOfItemsObj.GetComponent<RectTransform>().localPosition = _locPosTmp;
         }
 
-        if (((RectTransform)listOfItemsObj.GetComponent<RectTransform>()).localPosition.y < magicHairStyleSlideBottomLimit) {
-            _locPosTmp = ((RectTransform)listOfItemsObj.GetComponent<RectTransform>()).localPosition;
-            _locPosTmp.y = magicHairStyleSlideBottomLimit;
-            ((RectTransform)listOfItemsObj.GetComponent<RectTransform>()).localPosition = _locPosTmp;
+        if (listOfItemsObj.GetComponent<RectTransform>().localPosition.y < listSlideBottomLimit) {
+            _locPosTmp = listOfItemsObj.GetComponent<RectTransform>().localPosition;
+            _locPosTmp.y = listSlideBottomLimit;
+            listOfItemsObj.GetComponent<RectTransform>().localPosition = _locPosTmp;
         }
     }
 
@@ -233,15 +233,15 @@ public class ModalAllCharactersPopUp : BaseModalView {
         allTeachers.Clear();
         allStudents.Clear();
 
-        List<WatcherConfigData> alltTeachersFromModel = watcherConfigModel.GetAllWatcherConfigs();
-        for (int i = 0; i < alltTeachersFromModel.Count; i++) {
+        List<WatcherConfigData> allTeachersFromModel = watcherConfigModel.GetAllWatcherConfigs();
+        for (int i = 0; i < allTeachersFromModel.Count; i++) {
             // Clones so that filtering and reordering never alter the model's own lists.
-            allTeachers.Add(alltTeachersFromModel[i].Clone() as WatcherConfigData);
+            allTeachers.Add(allTeachersFromModel[i].Clone() as WatcherConfigData);
         }
 
-        List<PatronConfigData> alltStudentsFromModel = patronConfigModel.GetAllPatronConfigs();
-        for (int i = 0; i < alltStudentsFromModel.Count; i++) {
-            allStudents.Add(alltStudentsFromModel[i].Clone() as PatronConfigData);
+        List<PatronConfigData> allStudentsFromModel = patronConfigModel.GetAllPatronConfigs();
+        for (int i = 0; i < allStudentsFromModel.Count; i++) {
+            allStudents.Add(allStudentsFromModel[i].Clone() as PatronConfigData);
         }
 
         FilterListRemoveInvisible();
@@ -314,7 +314,7 @@ public class ModalAllCharactersPopUp : BaseModalView {
     /// Waits one end of frame so the Destroy calls from the previous rebuild have completed before
     /// the item is refilled.
     /// </summary>
-    private IEnumerator FillItem<T>(GameObject thisItem, T itemID) where T : IConfigData {
+    private IEnumerator FillItem<T>(GameObject thisItem, T itemConfig) where T : IConfigData {
         yield return new WaitForEndOfFrame();
 
         RemoveChildrenFromContainer(thisItem);
@@ -324,14 +324,14 @@ public class ModalAllCharactersPopUp : BaseModalView {
         List<AssetData> ad = null;
         List<GenericPropertyData> gpd = null;
 
-        if (itemID.GetType() == typeof(WatcherConfigData)) {
-            WatcherConfigData wCD = itemID as WatcherConfigData;
+        if (itemConfig.GetType() == typeof(WatcherConfigData)) {
+            WatcherConfigData wCD = itemConfig as WatcherConfigData;
             ad = wCD.assets;
             gpd = wCD.properties;
             charProp = FillContainer(null, thisItem, ad, gpd);
         }
         else {
-            PatronConfigData pCD = itemID as PatronConfigData;
+            PatronConfigData pCD = itemConfig as PatronConfigData;
             ad = pCD.assets;
             gpd = pCD.properties;
             charProp = FillContainer(null, thisItem, ad, gpd);
@@ -339,7 +339,7 @@ public class ModalAllCharactersPopUp : BaseModalView {
 
         // Each item's button captures its own item object and config, so a click selects that
         // exact entry.
-        charProp.gameObject.GetComponent<Button>().onClick.AddListener(() => OnCharacterButtonClick(thisItem, itemID));
+        charProp.gameObject.GetComponent<Button>().onClick.AddListener(() => OnCharacterButtonClick(thisItem, itemConfig));
     }
 
     private void RemoveChildrenFromContainer(GameObject root) {
@@ -389,26 +389,26 @@ public class ModalAllCharactersPopUp : BaseModalView {
     }
 
     /// <summary>
-    /// Shows the chosen character in the detail container; rootOj is the list item whose image is
+    /// Shows the chosen character in the detail container; rootObj is the list item whose image is
     /// duplicated.
     /// </summary>
-    private void SetSelectedCharacterContainer<T>(GameObject rootOj, GameObject clicked, T itemID, bool itemIaClicked = true) {
+    private void SetSelectedCharacterContainer<T>(GameObject rootObj, GameObject clicked, T itemConfig, bool itemIsClicked = true) {
         RemoveChildrenFromContainer(clicked);
 
         List<AssetData> ad = null;
         List<GenericPropertyData> gpd = null;
 
-        if (itemID.GetType() == typeof(WatcherConfigData)) {
-            WatcherConfigData wCD = itemID as WatcherConfigData;
+        if (itemConfig.GetType() == typeof(WatcherConfigData)) {
+            WatcherConfigData wCD = itemConfig as WatcherConfigData;
             ad = wCD.assets;
             gpd = wCD.properties;
-            FillContainer(rootOj, clicked, ad, gpd, itemIaClicked);
+            FillContainer(rootObj, clicked, ad, gpd, itemIsClicked);
         }
         else {
-            PatronConfigData pCD = itemID as PatronConfigData;
+            PatronConfigData pCD = itemConfig as PatronConfigData;
             ad = pCD.assets;
             gpd = pCD.properties;
-            FillContainer(rootOj, clicked, ad, gpd, itemIaClicked);
+            FillContainer(rootObj, clicked, ad, gpd, itemIsClicked);
         }
     }
 
@@ -417,7 +417,7 @@ public class ModalAllCharactersPopUp : BaseModalView {
     /// entry and returns it; when clicked it fills the detail pane and returns null. A hidden
     /// character returns null either way.
     /// </summary>
-    private AllCharactersProperty FillContainer(GameObject rootOj, GameObject clicked, List<AssetData> ad, List<GenericPropertyData> gpd, bool itemIaClicked = false) {
+    private AllCharactersProperty FillContainer(GameObject rootObj, GameObject clicked, List<AssetData> ad, List<GenericPropertyData> gpd, bool itemIsClicked = false) {
         AllCharactersProperty ac = null;
 
         string lockImage = string.Empty; ;
@@ -491,9 +491,9 @@ public class ModalAllCharactersPopUp : BaseModalView {
 
             // A list entry shows the unlocked image only once the pin animation for its unlock
             // level has finished.
-            if ((!itemIaClicked) && (rootOj == null)) {
+            if ((!itemIsClicked) && (rootObj == null)) {
 
-                ac = Instantiate(Resources.Load<AllCharactersProperty>(prefabPath)) as AllCharactersProperty;
+                ac = Instantiate(Resources.Load<AllCharactersProperty>(prefabPath));
 
                 ac.transform.SetParent(clicked.transform);
                 ac.transform.localPosition = Vector3.zero;
@@ -520,12 +520,12 @@ public class ModalAllCharactersPopUp : BaseModalView {
                     ac.UnlockImgHolder.SetActive(true);
                 }
             }
-            else if (itemIaClicked) {
+            else if (itemIsClicked) {
                 RemoveChildrenFromContainer(clicked);
 
-                // The first child of rootOj is the list entry built earlier, so its image is
+                // The first child of rootObj is the list entry built earlier, so its image is
                 // copied instead of being loaded again.
-                itemServices.SetImageDuplicateOnItemHolder(clicked, rootOj.transform.GetChild(0).gameObject);
+                itemServices.SetImageDuplicateOnItemHolder(clicked, rootObj.transform.GetChild(0).gameObject);
 
                 if (mapStateModel.IsFinishedPinAnimation(int.Parse(unlockAfterLevel))) {
                     titleContainer.text = unlockdescriptionName;
@@ -543,7 +543,7 @@ public class ModalAllCharactersPopUp : BaseModalView {
     #endregion
 
     #region Animations And Delays
-    private void CloseMoadal() {
+    private void CloseModal() {
 
         // Stops the clamp so the list can move freely during the out animation.
         updater -= FakeElastic;
@@ -558,40 +558,40 @@ public class ModalAllCharactersPopUp : BaseModalView {
 
         anim.SetTrigger("AnimationIn");
         // Waits 0.3 seconds after the in animation starts before filling the students tab.
-        StartCoroutine(DileyAnimatioIn(0.3f));
+        StartCoroutine(DelayAnimationIn(0.3f));
     }
 
-    private IEnumerator DileyAnimatioIn(float delay) {
+    private IEnumerator DelayAnimationIn(float delay) {
         yield return new WaitForSeconds(delay);
 
         this.AddItemsInPanel<PatronConfigData>(scrollGridPanel, allStudents);
 
-        StopCoroutine(DileyAnimatioIn(delay));
+        StopCoroutine(DelayAnimationIn(delay));
     }
 
     /// <summary>
     /// Two frames pass before the out animation, letting the Destroy calls from OnClickClose take
     /// effect.
     /// </summary>
-    private IEnumerator DileyAnimatioOutForFrame() {
+    private IEnumerator DelayAnimationOutForFrame() {
         yield return new WaitForEndOfFrame();
         yield return new WaitForEndOfFrame();
 
         anim.SetTrigger("AnimationOut");
-        StopCoroutine(DileyAnimatioOutForFrame());
+        StopCoroutine(DelayAnimationOutForFrame());
     }
 
-    private IEnumerator DileySelectCharacter<T>(List<T> listOfItems) {
+    private IEnumerator DelaySelectCharacter<T>(List<T> listOfItems) {
         yield return new WaitForEndOfFrame();
         yield return new WaitForEndOfFrame();
 
         SetSelectedCharacterContainer<T>(itemTemp, itemContainer, listOfItems[0], true);
-        StopCoroutine(DileySelectCharacter(listOfItems));
+        StopCoroutine(DelaySelectCharacter(listOfItems));
 
         // Resets the list to x -500 and y 0, then turns the clamp on; the clamp then pushes y up
         // to the bottom limit.
         Vector3 locPosTmp = new Vector3(-500f, 0f, 0f);
-        ((RectTransform)listOfItemsObj.GetComponent<RectTransform>()).localPosition = new Vector3(locPosTmp.x, 0f, locPosTmp.z);
+        listOfItemsObj.GetComponent<RectTransform>().localPosition = new Vector3(locPosTmp.x, 0f, locPosTmp.z);
 
         updater -= FakeElastic;
         updater += FakeElastic;
@@ -601,8 +601,8 @@ public class ModalAllCharactersPopUp : BaseModalView {
 
 
     #region Listeners
-    private void OnCharacterButtonClick<T>(GameObject rootOj, T itemID) {
-        SetSelectedCharacterContainer<T>(rootOj, itemContainer, itemID);
+    private void OnCharacterButtonClick<T>(GameObject rootObj, T itemConfig) {
+        SetSelectedCharacterContainer<T>(rootObj, itemContainer, itemConfig);
     }
     #endregion
 
@@ -640,7 +640,7 @@ public class ModalAllCharactersPopUp : BaseModalView {
 
         RemoveImagesInChildrenFromPanel(listOfItemsObj);
         RemoveChildrenFromPanel(listOfItemsObj);
-        StartCoroutine(DileyAnimatioOutForFrame());
+        StartCoroutine(DelayAnimationOutForFrame());
     }
 
     #endregion
