@@ -481,7 +481,7 @@ public class Game : GameView
 		FXendlevelWinHeroMale.gameObject.SetActive(false);
 		FXendlevelWinHeroFemale.gameObject.SetActive(false);
 
-		ResetPoerupCounters();
+		ResetPowerupCounters();
 
 		if(level.gameMode == GameDefinitions.GameModes.EVENT_MODE)
 		{
@@ -543,7 +543,7 @@ public class Game : GameView
 	int odieSpawn;
 	int odieUsed;
 
-	void ResetPoerupCounters()
+	void ResetPowerupCounters()
 	{
 		invisibilityLevel = 0;
 		invisibilitySpawn = 0;
