@@ -2070,8 +2070,8 @@ public class Game : GameView
                 analytics.LevelLoadedEvent("create background");
         }
 
-		// Obstacels(Tables)
-		if(allObstacels.Count == 0)
+		// Obstacles(Tables)
+		if(allObstacles.Count == 0)
 		{
 			foreach(LocatorDescription ld in layout.obstacleDescriptions)
 			{
@@ -2101,7 +2101,7 @@ public class Game : GameView
                 }
 
                 t.localRotation = ld.localRotation;
-				allObstacels.Add(t);
+				allObstacles.Add(t);
 			}
 		}
 		if(game.level.id == "1")
@@ -2693,7 +2693,7 @@ public class Game : GameView
 	#region Spaghetti
     private Dictionary<LocatorDescription, Seat> touchAreaDescriptionToSeat = new Dictionary<LocatorDescription, Seat>(10);
     private Dictionary<int, LocatorDescription> touchAreaIdToDescription = new Dictionary<int, LocatorDescription>(10);
-    private List<Transform> allObstacels = new List<Transform>(30);
+    private List<Transform> allObstacles = new List<Transform>(30);
     private List<Transform> allTouchAreas = new List<Transform>(30);
     [HideInInspector]
     public List<Transform> allPatrons = new List<Transform>(30);
