@@ -1918,7 +1918,7 @@ public class Game : GameView
 	}
 
 	#region Dynamic FUUU window
-	string intervationLabel = "";
+	string interventionLabel = "";
 	GUIStyle _guiStyleLabel = new GUIStyle();
 	GUIStyle _guiStyleImage = new GUIStyle();
 	GUIContent _guiContent = new GUIContent();
@@ -1961,11 +1961,11 @@ public class Game : GameView
 					// apply to both labels.
 					_guiStyleImage = _guiStyleLabel;
 					_guiStyleLabel.padding = _onGuiLabelPadding;
-					intervationLabel = InterventionManager.GetLogString();
+					interventionLabel = InterventionManager.GetLogString();
 					_guiContent.image = _targetTexture;
 
 					GUI.Label (new Rect(10, 100, 850, 130), _guiContent, _guiStyleImage);
-					GUI.Label (new Rect(10, 100, 850, 130), intervationLabel, _guiStyleLabel);
+					GUI.Label (new Rect(10, 100, 850, 130), interventionLabel, _guiStyleLabel);
 				}
 			}
 		}
