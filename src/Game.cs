@@ -1554,7 +1554,7 @@ public class Game : GameView
 		bool isTheLastLvl = false;
 		if (reason == GoToMap.ReasonForLeavingLevel.WON)
 		{
-			UpdateMatchScoreAndProgerss();
+			UpdateMatchScoreAndProgress();
 			ReportWinToAnalytics ();
             // level.id is a string, so the constant is compared through its decimal text.
             if (level.id == LASTLEVEL_WIN_OUTRO.ToString())
@@ -1592,7 +1592,7 @@ public class Game : GameView
 		}
 	}
 
-	public void UpdateMatchScoreAndProgerss()
+	public void UpdateMatchScoreAndProgress()
 	{
 		matchStateModel.SetScore (score);
 		matchStateModel.SetProgress (LevelProgress.LEVEL_SCORE, score, true);
@@ -1685,7 +1685,7 @@ public class Game : GameView
 		// still unpauses the level. RequestAd detaches it again when no interstitial will be
 		// shown.
 		interstitialDoneSignal.AddListener (LoadLevelAfterAd);
-		UpdateMatchScoreAndProgerss();
+		UpdateMatchScoreAndProgress();
         matchStateModel.EndMatch(MatchStatus.Won);
         matchStateModel.StartMatchInLevel(level.id);
 		ReportWinToAnalytics ();
