@@ -2097,7 +2097,7 @@ public class Game : GameView
                 }
                 else
                 {
-				((Transform)(t.GetChild(0))).transform.localPosition = posZVisual;
+				t.GetChild(0).transform.localPosition = posZVisual;
                 }
 
                 t.localRotation = ld.localRotation;
@@ -2180,7 +2180,7 @@ public class Game : GameView
 
 				var posZVisual = ld.localPosition.GameZOffset();
 
-				((Transform)(t.GetChild(0))).transform.localPosition = posZVisual;
+				t.GetChild(0).transform.localPosition = posZVisual;
 				t.localRotation = ld.localRotation;
 				
 				allDecorations.Add(t);
