@@ -2050,14 +2050,14 @@ public class Game : GameView
 
 		GameObject goPrefab;
 		GameObject go;
-		Transform t;
+		Transform goTransform;
 
 		// Background
 		if(this.room == null)
 		{
 			goPrefab = Resources.Load("Prefabs/"+style.background) as GameObject;
 			go = GameObject.Instantiate(goPrefab, new Vector3(0f, 0f, 100f), Quaternion.identity);
-			t = go.transform;
+			goTransform = go.transform;
 
 			room = go.GetComponent<Room>();
 			_backgroundTransform = room.principalPosition;
@@ -2080,7 +2080,7 @@ public class Game : GameView
 					
 				goPrefab = Resources.Load("Prefabs/" + selectedVisualName) as GameObject;
 				go = GameObject.Instantiate(goPrefab, ld.localPosition, Quaternion.identity);
-				t = go.transform;
+				goTransform = go.transform;
 
                 Vector3 posZVisual = ld.localPosition.GameZOffset();
 
@@ -2097,11 +2097,11 @@ public class Game : GameView
                 }
                 else
                 {
-				t.GetChild(0).transform.localPosition = posZVisual;
+				goTransform.GetChild(0).transform.localPosition = posZVisual;
                 }
 
-                t.localRotation = ld.localRotation;
-				allObstacles.Add(t);
+                goTransform.localRotation = ld.localRotation;
+				allObstacles.Add(goTransform);
 			}
 		}
 		if(game.level.id == "1")
@@ -2134,8 +2134,8 @@ public class Game : GameView
 
 				goPrefab = Resources.Load("Prefabs/" + selectedSeatVisuals) as GameObject;
 				go = GameObject.Instantiate(goPrefab, ld.localPosition, Quaternion.identity);
-				t = go.transform;
-				t.localRotation = ld.localRotation;
+				goTransform = go.transform;
+				goTransform.localRotation = ld.localRotation;
 
 				Seat seat = go.GetComponent<Seat>();
 
@@ -2156,7 +2156,7 @@ public class Game : GameView
 
 				touchAreaDescriptionToSeat[ld] = seat;
 
-				allTouchAreas.Add(t);
+				allTouchAreas.Add(goTransform);
 				allSeats.Add(seat);
 			}
 		}
@@ -2176,14 +2176,14 @@ public class Game : GameView
 
 				goPrefab = Resources.Load("Prefabs/" + selectedDecorationVisuals) as GameObject;
 				go = GameObject.Instantiate(goPrefab, ld.localPosition, Quaternion.identity);
-				t = go.transform;
+				goTransform = go.transform;
 
 				var posZVisual = ld.localPosition.GameZOffset();
 
-				t.GetChild(0).transform.localPosition = posZVisual;
-				t.localRotation = ld.localRotation;
+				goTransform.GetChild(0).transform.localPosition = posZVisual;
+				goTransform.localRotation = ld.localRotation;
 				
-				allDecorations.Add(t);
+				allDecorations.Add(goTransform);
 			}
 		}
 		if(game.level.id == "1")
@@ -2193,9 +2193,9 @@ public class Game : GameView
         }
 
 		// patrons
-		foreach(Transform t2 in allPatrons)
+		foreach(Transform patronTransform in allPatrons)
 		{
-			Destroy(t2.gameObject);
+			Destroy(patronTransform.gameObject);
 		}
 		allPatrons.Clear();
 
@@ -2224,7 +2224,7 @@ public class Game : GameView
 
 			goPrefab = Resources.Load("Prefabs/" + selectedPatronVisuals) as GameObject;
 			go = GameObject.Instantiate(goPrefab, ld.localPosition, Quaternion.identity);
-			t = go.transform;
+			goTransform = go.transform;
 
 			Patron patron = go.GetComponent<Patron>();
 
@@ -2243,7 +2243,7 @@ public class Game : GameView
 			patron.seat = seat;
 			patron.config = patronData;
 
-			allPatrons.Add(t);
+			allPatrons.Add(goTransform);
 
             // Checkmark - Cross sign when patron is fed
 			goPrefab = Resources.Load("Prefabs/Checkmark") as GameObject;
