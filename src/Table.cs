@@ -25,14 +25,14 @@ public class Table : MonoBehaviour
     public Transform GetHighestMarker()
     {
         Transform highest = null;
-        float hY = float.NegativeInfinity;
+        float highestY = float.NegativeInfinity;
 
         foreach (Transform item in zOffsetMarkers)
         {
-            if (item.position.y > hY)
+            if (item.position.y > highestY)
             {
                 highest = item;
-                hY = item.position.y;
+                highestY = item.position.y;
             }
         }
 
