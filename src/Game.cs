@@ -1093,10 +1093,10 @@ public class Game : GameView
 			// The hunger amount is truncated, and the bonus is dispatched only for a whole
 			// fraction of at least 1.
 			int fraction = (int)currentHungerAmmount;
-			int score    = fraction * generalParameterConfig.GetInt("scoreByRemainingHungerFraction", 0);
+			int bonusScore = fraction * generalParameterConfig.GetInt("scoreByRemainingHungerFraction", 0);
 
 			if(fraction > 0)
-				increaseBonusScore.Dispatch(score);
+				increaseBonusScore.Dispatch(bonusScore);
 		}
 		else 
 		{
