@@ -481,7 +481,7 @@ public class Game : GameView
 		FXendlevelWinHeroMale.gameObject.SetActive(false);
 		FXendlevelWinHeroFemale.gameObject.SetActive(false);
 
-		ResetPoerupCounters();
+		ResetPowerupCounters();
 
 		if(level.gameMode == GameDefinitions.GameModes.EVENT_MODE)
 		{
@@ -543,7 +543,7 @@ public class Game : GameView
 	int odieSpawn;
 	int odieUsed;
 
-	void ResetPoerupCounters()
+	void ResetPowerupCounters()
 	{
 		invisibilityLevel = 0;
 		invisibilitySpawn = 0;
@@ -1093,10 +1093,10 @@ public class Game : GameView
 			// The hunger amount is truncated, and the bonus is dispatched only for a whole
 			// fraction of at least 1.
 			int fraction = (int)currentHungerAmmount;
-			int score    = fraction * generalParameterConfig.GetInt("scoreByRemainingHungerFraction", 0);
+			int bonusScore = fraction * generalParameterConfig.GetInt("scoreByRemainingHungerFraction", 0);
 
 			if(fraction > 0)
-				increaseBonusScore.Dispatch(score);
+				increaseBonusScore.Dispatch(bonusScore);
 		}
 		else 
 		{
@@ -1554,7 +1554,7 @@ public class Game : GameView
 		bool isTheLastLvl = false;
 		if (reason == GoToMap.ReasonForLeavingLevel.WON)
 		{
-			UpdateMatchScoreAndProgerss();
+			UpdateMatchScoreAndProgress();
 			ReportWinToAnalytics ();
             // level.id is a string, so the constant is compared through its decimal text.
             if (level.id == LASTLEVEL_WIN_OUTRO.ToString())
@@ -1592,7 +1592,7 @@ public class Game : GameView
 		}
 	}
 
-	public void UpdateMatchScoreAndProgerss()
+	public void UpdateMatchScoreAndProgress()
 	{
 		matchStateModel.SetScore (score);
 		matchStateModel.SetProgress (LevelProgress.LEVEL_SCORE, score, true);
@@ -1685,7 +1685,7 @@ public class Game : GameView
 		// still unpauses the level. RequestAd detaches it again when no interstitial will be
 		// shown.
 		interstitialDoneSignal.AddListener (LoadLevelAfterAd);
-		UpdateMatchScoreAndProgerss();
+		UpdateMatchScoreAndProgress();
         matchStateModel.EndMatch(MatchStatus.Won);
         matchStateModel.StartMatchInLevel(level.id);
 		ReportWinToAnalytics ();
@@ -1918,7 +1918,7 @@ public class Game : GameView
 	}
 
 	#region Dynamic FUUU window
-	string intervationLabel = "";
+	string interventionLabel = "";
 	GUIStyle _guiStyleLabel = new GUIStyle();
 	GUIStyle _guiStyleImage = new GUIStyle();
 	GUIContent _guiContent = new GUIContent();
@@ -1961,11 +1961,11 @@ public class Game : GameView
 					// apply to both labels.
 					_guiStyleImage = _guiStyleLabel;
 					_guiStyleLabel.padding = _onGuiLabelPadding;
-					intervationLabel = InterventionManager.GetLogString();
+					interventionLabel = InterventionManager.GetLogString();
 					_guiContent.image = _targetTexture;
 
 					GUI.Label (new Rect(10, 100, 850, 130), _guiContent, _guiStyleImage);
-					GUI.Label (new Rect(10, 100, 850, 130), intervationLabel, _guiStyleLabel);
+					GUI.Label (new Rect(10, 100, 850, 130), interventionLabel, _guiStyleLabel);
 				}
 			}
 		}
@@ -2050,14 +2050,14 @@ public class Game : GameView
 
 		GameObject goPrefab;
 		GameObject go;
-		Transform t;
+		Transform goTransform;
 
 		// Background
 		if(this.room == null)
 		{
 			goPrefab = Resources.Load("Prefabs/"+style.background) as GameObject;
 			go = GameObject.Instantiate(goPrefab, new Vector3(0f, 0f, 100f), Quaternion.identity);
-			t = go.transform;
+			goTransform = go.transform;
 
 			room = go.GetComponent<Room>();
 			_backgroundTransform = room.principalPosition;
@@ -2070,8 +2070,8 @@ public class Game : GameView
                 analytics.LevelLoadedEvent("create background");
         }
 
-		// Obstacels(Tables)
-		if(allObstacels.Count == 0)
+		// Obstacles(Tables)
+		if(allObstacles.Count == 0)
 		{
 			foreach(LocatorDescription ld in layout.obstacleDescriptions)
 			{
@@ -2080,7 +2080,7 @@ public class Game : GameView
 					
 				goPrefab = Resources.Load("Prefabs/" + selectedVisualName) as GameObject;
 				go = GameObject.Instantiate(goPrefab, ld.localPosition, Quaternion.identity);
-				t = go.transform;
+				goTransform = go.transform;
 
                 Vector3 posZVisual = ld.localPosition.GameZOffset();
 
@@ -2097,11 +2097,11 @@ public class Game : GameView
                 }
                 else
                 {
-				((Transform)(t.GetChild(0))).transform.localPosition = posZVisual;
+				goTransform.GetChild(0).transform.localPosition = posZVisual;
                 }
 
-                t.localRotation = ld.localRotation;
-				allObstacels.Add(t);
+                goTransform.localRotation = ld.localRotation;
+				allObstacles.Add(goTransform);
 			}
 		}
 		if(game.level.id == "1")
@@ -2134,8 +2134,8 @@ public class Game : GameView
 
 				goPrefab = Resources.Load("Prefabs/" + selectedSeatVisuals) as GameObject;
 				go = GameObject.Instantiate(goPrefab, ld.localPosition, Quaternion.identity);
-				t = go.transform;
-				t.localRotation = ld.localRotation;
+				goTransform = go.transform;
+				goTransform.localRotation = ld.localRotation;
 
 				Seat seat = go.GetComponent<Seat>();
 
@@ -2156,7 +2156,7 @@ public class Game : GameView
 
 				touchAreaDescriptionToSeat[ld] = seat;
 
-				allTouchAreas.Add(t);
+				allTouchAreas.Add(goTransform);
 				allSeats.Add(seat);
 			}
 		}
@@ -2176,14 +2176,14 @@ public class Game : GameView
 
 				goPrefab = Resources.Load("Prefabs/" + selectedDecorationVisuals) as GameObject;
 				go = GameObject.Instantiate(goPrefab, ld.localPosition, Quaternion.identity);
-				t = go.transform;
+				goTransform = go.transform;
 
 				var posZVisual = ld.localPosition.GameZOffset();
 
-				((Transform)(t.GetChild(0))).transform.localPosition = posZVisual;
-				t.localRotation = ld.localRotation;
+				goTransform.GetChild(0).transform.localPosition = posZVisual;
+				goTransform.localRotation = ld.localRotation;
 				
-				allDecorations.Add(t);
+				allDecorations.Add(goTransform);
 			}
 		}
 		if(game.level.id == "1")
@@ -2193,9 +2193,9 @@ public class Game : GameView
         }
 
 		// patrons
-		foreach(Transform t2 in allPatrons)
+		foreach(Transform patronTransform in allPatrons)
 		{
-			Destroy(t2.gameObject);
+			Destroy(patronTransform.gameObject);
 		}
 		allPatrons.Clear();
 
@@ -2224,7 +2224,7 @@ public class Game : GameView
 
 			goPrefab = Resources.Load("Prefabs/" + selectedPatronVisuals) as GameObject;
 			go = GameObject.Instantiate(goPrefab, ld.localPosition, Quaternion.identity);
-			t = go.transform;
+			goTransform = go.transform;
 
 			Patron patron = go.GetComponent<Patron>();
 
@@ -2243,7 +2243,7 @@ public class Game : GameView
 			patron.seat = seat;
 			patron.config = patronData;
 
-			allPatrons.Add(t);
+			allPatrons.Add(goTransform);
 
             // Checkmark - Cross sign when patron is fed
 			goPrefab = Resources.Load("Prefabs/Checkmark") as GameObject;
@@ -2693,7 +2693,7 @@ public class Game : GameView
 	#region Spaghetti
     private Dictionary<LocatorDescription, Seat> touchAreaDescriptionToSeat = new Dictionary<LocatorDescription, Seat>(10);
     private Dictionary<int, LocatorDescription> touchAreaIdToDescription = new Dictionary<int, LocatorDescription>(10);
-    private List<Transform> allObstacels = new List<Transform>(30);
+    private List<Transform> allObstacles = new List<Transform>(30);
     private List<Transform> allTouchAreas = new List<Transform>(30);
     [HideInInspector]
     public List<Transform> allPatrons = new List<Transform>(30);
