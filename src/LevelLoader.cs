@@ -64,7 +64,7 @@ public class LevelLoader : GameView
     private IModalHandle _handler;
     private RectTransform fillAmountRectTransform;
     private int _startingLevelIndex;
-    private float _progrssBarAmount;
+    private float _progressBarAmount;
     private bool _isAdditiveUiScene;
     public int neverShowRateUs;
 
@@ -166,7 +166,7 @@ public class LevelLoader : GameView
         RateUsServiceFix();
     }
 
-    private void ShwAd()
+    private void ShowAd()
     {
         if(interstitialChecker.ShouldDisplayInterstitial())
         {
@@ -305,7 +305,7 @@ public class LevelLoader : GameView
 
     public static void LoadMap()
     {        
-        Loader.ShwAd();
+        Loader.ShowAd();
         StartLoading(SceneForLoad.MAP);
     
     }
@@ -442,8 +442,8 @@ public class LevelLoader : GameView
     void CheckAsyncOperationProgress()
     {
             // Each step fills only its own share, starting at the current offset.
-            _progrssBarAmount = asyncOperation.progress*_divider + offset;
-            loadingAmountImage.gameObject.GetComponent<RectTransform>().SetWidth(CalculateFillWidth(_progrssBarAmount));
+            _progressBarAmount = asyncOperation.progress*_divider + offset;
+            loadingAmountImage.gameObject.GetComponent<RectTransform>().SetWidth(CalculateFillWidth(_progressBarAmount));
 
             if (asyncOperation.isDone)
             {
