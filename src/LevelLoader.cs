@@ -262,10 +262,10 @@ public class LevelLoader : GameView
         }
     }
 
-    public void SetRateUsInt(int test)
+    public void SetRateUsInt(int value)
     {
-        PlayerPrefs.SetInt("neverShowRateUs",test);
-        neverShowRateUs = test;
+        PlayerPrefs.SetInt("neverShowRateUs",value);
+        neverShowRateUs = value;
     }
 
     private void Update()
@@ -298,8 +298,8 @@ public class LevelLoader : GameView
     private static void CreateLoader()
     {
         if (Loader == null) {
-            var l = Resources.Load("Prefabs/LevelLoader") as GameObject;
-            Instantiate(l);
+            var loaderPrefab = Resources.Load("Prefabs/LevelLoader") as GameObject;
+            Instantiate(loaderPrefab);
         } 
     }
 
