@@ -479,9 +479,9 @@ public class LevelLoader : GameView
     #region Video 
 
     /// <summary>
-    /// Returns true while the intro video has not yet been shown, despite the name.
+    /// Returns true while the intro video has not yet been shown.
     /// </summary>
-    public bool IntroVideoIsPlayed()
+    public bool ShouldPlayIntroVideo()
     {
 
         return !mapStateModel.IntroVideoIsDisplayed();

@@ -111,7 +111,7 @@ public class StartingLoader : MonoBehaviour
 		//Analytics when players tap the play button
 		LevelLoader.Loader.analytics.TapToPlayCompleteEvent();
 		
-		if(LevelLoader.Loader.IntroVideoIsPlayed())
+		if(LevelLoader.Loader.ShouldPlayIntroVideo())
         {
             LevelLoader.Loader.PlayIntroVideo();
         }
