@@ -89,7 +89,7 @@ public class ModalStoryIntro : BaseModalView, IBackButtonListener
     /// </summary>
     public bool HandleBackButtonPress()
     {
-        updater -= WaitForNextScrean;
+        updater -= WaitForNextScreen;
         if (!skipIsClicked)
         {
             skipIsClicked = true;
@@ -127,7 +127,7 @@ public class ModalStoryIntro : BaseModalView, IBackButtonListener
         if (isNextFrame())
         {
             isStartedStory = true;
-            updater += WaitForNextScrean;
+            updater += WaitForNextScreen;
         }
     }
 
@@ -136,7 +136,7 @@ public class ModalStoryIntro : BaseModalView, IBackButtonListener
 
         if (isFinishStory)
         {
-            updater -= WaitForNextScrean;
+            updater -= WaitForNextScreen;
             FadeOutBlackScreen();
 
         }
@@ -186,11 +186,11 @@ public class ModalStoryIntro : BaseModalView, IBackButtonListener
     /// The timer accumulates unscaled-independent Time.deltaTime. The method removes itself once
     /// waitTime is reached, so only one fade starts per frame.
     /// </summary>
-    private void WaitForNextScrean()
+    private void WaitForNextScreen()
     {
         if (i >= waitTime)
         {
-            updater -= WaitForNextScrean;
+            updater -= WaitForNextScreen;
             i = 0f;
             if (isNextFrame())
             {
@@ -267,7 +267,7 @@ public class ModalStoryIntro : BaseModalView, IBackButtonListener
         // The modal closes after 1 s while the 2.5 s black fade is still running.
         yield return new WaitForSeconds(1f);
         gameObject.GetComponent<AppModalView>().Close();
-        ResetParametars();
+        ResetParameters();
 
     }
     private void SkipAndFinishStory()
@@ -284,7 +284,7 @@ public class ModalStoryIntro : BaseModalView, IBackButtonListener
     /// <summary>
     /// Puts the intro back in its first-frame state so it can be shown again.
     /// </summary>
-    private void ResetParametars()
+    private void ResetParameters()
     {
         skipIsClicked = false;
         StopCoroutine("waitToFadeOut1");
@@ -294,7 +294,7 @@ public class ModalStoryIntro : BaseModalView, IBackButtonListener
         numberOfFrames = frames.Count;
         nextFrame = 0;
         i = 0f;
-        updater -= WaitForNextScrean;
+        updater -= WaitForNextScreen;
         isStartedStory = false;
         isFinishStory = false;
         animateHolder[0].Play("AnimationIn", -1, 0f);
