@@ -23,7 +23,7 @@ public class ModalStoryIntro : BaseModalView, IBackButtonListener
     private bool isStartedStory;
     private bool skipIsClicked;
     private Updater updater;
-    private float i;
+    private float frameTimer;
     /// <summary>
     /// Time in seconds a frame stays on screen before its fade starts.
     /// </summary>
@@ -188,16 +188,16 @@ public class ModalStoryIntro : BaseModalView, IBackButtonListener
     /// </summary>
     private void WaitForNextScreen()
     {
-        if (i >= waitTime)
+        if (frameTimer >= waitTime)
         {
             updater -= WaitForNextScreen;
-            i = 0f;
+            frameTimer = 0f;
             if (isNextFrame())
             {
                 FadeOutFrameImageScreen();
             }
         }
-        i += Time.deltaTime;
+        frameTimer += Time.deltaTime;
     }
 
     private bool isNextFrame()
@@ -293,7 +293,7 @@ public class ModalStoryIntro : BaseModalView, IBackButtonListener
 
         numberOfFrames = frames.Count;
         nextFrame = 0;
-        i = 0f;
+        frameTimer = 0f;
         updater -= WaitForNextScreen;
         isStartedStory = false;
         isFinishStory = false;
