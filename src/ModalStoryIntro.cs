@@ -202,15 +202,15 @@ public class ModalStoryIntro : BaseModalView, IBackButtonListener
 
     private bool isNextFrame()
     {
-        bool tmp = true;
+        bool hasNextFrame = true;
         // Returns false once every frame has been shown. Example: with 4 frames, nextFrame 4 ends
         // the story.
         if (nextFrame > numberOfFrames - 1)
         {
-            tmp = false;
+            hasNextFrame = false;
         }
 
-        return tmp;
+        return hasNextFrame;
     }
 
     private void FadeOutFrameImageScreen(int indexLoc = 0)
