@@ -258,7 +258,7 @@ public class ModalStoryIntro : BaseModalView, IBackButtonListener
 
     private void FadeOutBlackScreen()
     {
-        Image blackScreen = gameObject.GetComponent<Image>() as Image;
+        Image blackScreen = gameObject.GetComponent<Image>();
         blackScreen.CrossFadeAlpha(0f, 2.5f, ignoreTimeScale);
         StartCoroutine("waitToFadeBlackOut");
     }
@@ -301,7 +301,7 @@ public class ModalStoryIntro : BaseModalView, IBackButtonListener
         animateHolder[1].Play("AnimationOut", -1, 0f);
         frameHolder[0].CrossFadeAlpha(1f, 0.01f, ignoreTimeScale);
         frameHolder[1].CrossFadeAlpha(1f, 0.01f, ignoreTimeScale);
-        Image blackScreen = gameObject.GetComponent<Image>() as Image;
+        Image blackScreen = gameObject.GetComponent<Image>();
         blackScreen.CrossFadeAlpha(1f, 0.01f, ignoreTimeScale);
 
     }
