@@ -102,7 +102,7 @@ public class ModalPopupMessage : BaseModalView, TabTale.IBackButtonListener
 
     public void OnClickHandlerClose()
     {
-        CloseMassagePopup();
+        CloseMessagePopup();
     }
 
     public void OnClickHandlerMessages()
@@ -117,7 +117,7 @@ public class ModalPopupMessage : BaseModalView, TabTale.IBackButtonListener
         EnableTab(MessagesTabs.PRIZES);
     }
 
-    private void CloseMassagePopup()
+    private void CloseMessagePopup()
     {
 	    soundManager.PlaySound(CustomSoundMapping.Map.MenuClose, TabTale.SoundLayer.Main);
 	    animator.SetTrigger("AnimationOut");
@@ -169,7 +169,7 @@ public class ModalPopupMessage : BaseModalView, TabTale.IBackButtonListener
     /// </summary>
     public bool HandleBackButtonPress()
     {
-        CloseMassagePopup();
+        CloseMessagePopup();
         return true;
     }
 
