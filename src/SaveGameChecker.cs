@@ -14,7 +14,7 @@ public class SaveGameChecker
 	public ModelSyncStartSignal startModelSyncSignal{ get; set;}
 	
 	[Inject]
-	public ModelSyncCompletedSignal completeModalSyncSignal{ get; set;}
+	public ModelSyncCompletedSignal completeModelSyncSignal{ get; set;}
 
 	[Inject]
 	public ModelSyncService modelSyncService{ get; set;}
@@ -25,7 +25,7 @@ public class SaveGameChecker
 	public void Init()
 	{
 		startModelSyncSignal.AddListener(OnSyncStart);
-		completeModalSyncSignal.AddListener(OnSyncComplete);
+		completeModelSyncSignal.AddListener(OnSyncComplete);
 	}
 	
 	private void OnSyncStart()
