@@ -333,7 +333,7 @@ public class DoorsController : TabTale.GameView
         _loadedAsset = Resources.Load(watcherPrefabPath) as GameObject;
         if (_loadedAsset != null)
         {
-            _createdGameObject = GameObject.Instantiate(_loadedAsset) as GameObject;
+            _createdGameObject = GameObject.Instantiate(_loadedAsset);
             _createdGameObject.transform.parent = watcherHolderTransform;
             _createdGameObject.transform.localPosition = WatcherPosition;
             _createdGameObject.transform.localScale = WatcherScale;

@@ -218,7 +218,7 @@ public class ModalUnderAgeScrollControl : MonoBehaviour, IBeginDragHandler, IDra
         ItemTamplateYear.transform.Find("YearNumberText").GetComponent<Text>().text = "--";
         for (int i = -100; i <= 100; i++)
         {
-            GameObject itemTemplateYearTemp = (GameObject)Instantiate(ItemTamplateYear);
+            GameObject itemTemplateYearTemp = Instantiate(ItemTamplateYear);
             itemTemplateYearTemp.name = "item_" + i;
             itemTemplateYearTemp.transform.parent = ParentAnch.transform;
             newAgeNumPos = itemTemplateYearTemp.transform.position;

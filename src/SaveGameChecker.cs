@@ -41,7 +41,7 @@ public class SaveGameChecker
 			if(dialogObject == null)
 			{
 				GameObject prefab = Resources.Load("UpdatingGameProgress") as GameObject;
-				dialogObject = GameObject.Instantiate(prefab) as GameObject;
+				dialogObject = GameObject.Instantiate(prefab);
 				dialogObject.SetActive(true);
 				// Kept across scene loads, so it stays visible even if the scene changes during
 				// the sync.
