@@ -64,17 +64,17 @@ public class ModalUnderAgeScrollControl : MonoBehaviour, IBeginDragHandler, IDra
     /// </summary>
     public int SelectedYear()
     {
-        int tmpyear = 0;
-        string tmpString = "0";
-        if (centarElement != null) tmpString = centarElement.gameObject.transform.Find("YearNumberText").gameObject.GetComponent<Text>().text;
+        int year = 0;
+        string yearText = "0";
+        if (centarElement != null) yearText = centarElement.gameObject.transform.Find("YearNumberText").gameObject.GetComponent<Text>().text;
 
-        bool isSuccesfull = Int32.TryParse(tmpString, out tmpyear);
+        bool isSuccesfull = Int32.TryParse(yearText, out year);
         if (!isSuccesfull)
         {
-            tmpyear = 0;
+            year = 0;
         }
 
-        return tmpyear;
+        return year;
     }
 
     private void Empty()
