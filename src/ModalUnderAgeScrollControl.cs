@@ -37,8 +37,8 @@ public class ModalUnderAgeScrollControl : MonoBehaviour, IBeginDragHandler, IDra
     private bool moveUP;
     private bool moveDOWN;
     private int numOfPoint;
-    private bool subsscribeOnSnapMethod = false;
-    private float acumalateToUnsubscribeUpdater = 0;
+    private bool subscribeOnSnapMethod = false;
+    private float accumulateToUnsubscribeUpdater = 0;
     /// <summary>
     /// Static reference used by the age gate to read the selection.
     /// </summary>
@@ -68,8 +68,8 @@ public class ModalUnderAgeScrollControl : MonoBehaviour, IBeginDragHandler, IDra
         string yearText = "0";
         if (centarElement != null) yearText = centarElement.gameObject.transform.Find("YearNumberText").gameObject.GetComponent<Text>().text;
 
-        bool isSuccesfull = Int32.TryParse(yearText, out year);
-        if (!isSuccesfull)
+        bool isSuccessful = Int32.TryParse(yearText, out year);
+        if (!isSuccessful)
         {
             year = 0;
         }
@@ -116,10 +116,10 @@ public class ModalUnderAgeScrollControl : MonoBehaviour, IBeginDragHandler, IDra
             {
                 if (centarElement.transform.position.y > bottomSnapAreaLimit)
                 {
-                    acumalateToUnsubscribeUpdater += Time.deltaTime;
-                    if (acumalateToUnsubscribeUpdater >= 0.3f)
+                    accumulateToUnsubscribeUpdater += Time.deltaTime;
+                    if (accumulateToUnsubscribeUpdater >= 0.3f)
                     {
-                        acumalateToUnsubscribeUpdater = 0;
+                        accumulateToUnsubscribeUpdater = 0;
                         updater -= SnapElementOnCenter;
                     }
                 }
@@ -132,7 +132,7 @@ public class ModalUnderAgeScrollControl : MonoBehaviour, IBeginDragHandler, IDra
     {
         updater();
 
-        if (subsscribeOnSnapMethod)
+        if (subscribeOnSnapMethod)
         {
             // Snapping begins once a drag has slowed to 20 or less vertical speed, either way.
             if (Mathf.Abs(scrollView.velocity.y) <= 20)
@@ -141,7 +141,7 @@ public class ModalUnderAgeScrollControl : MonoBehaviour, IBeginDragHandler, IDra
                 // in one frame.
                 updater -= SnapElementOnCenter;
                 updater += SnapElementOnCenter;
-                subsscribeOnSnapMethod = false;
+                subscribeOnSnapMethod = false;
             }
         }
         // 180 and 20100 are the list's end positions. The arrow pointing past an end is hidden
@@ -172,7 +172,7 @@ public class ModalUnderAgeScrollControl : MonoBehaviour, IBeginDragHandler, IDra
                     moveUP = false;
                     updater -= SnapElementOnCenter;
                     updater += SnapElementOnCenter;
-                    subsscribeOnSnapMethod = false;
+                    subscribeOnSnapMethod = false;
                 }
                 ParentAnch.transform.localPosition -= new Vector3(0f, 12, 0f);
                 numOfPoint += 1;
@@ -187,7 +187,7 @@ public class ModalUnderAgeScrollControl : MonoBehaviour, IBeginDragHandler, IDra
                     moveDOWN = false;
                     updater -= SnapElementOnCenter;
                     updater += SnapElementOnCenter;
-                    subsscribeOnSnapMethod = false;
+                    subscribeOnSnapMethod = false;
                 }
                 ParentAnch.transform.localPosition += new Vector3(0f, 13f, 0f);
                 numOfPoint += 1;
@@ -245,7 +245,7 @@ public class ModalUnderAgeScrollControl : MonoBehaviour, IBeginDragHandler, IDra
     public void OnBeginDrag(PointerEventData eventData)
     {
 
-        subsscribeOnSnapMethod = true;
+        subscribeOnSnapMethod = true;
         updater -= SnapElementOnCenter;
         // The side rows are cleared while dragging. The centre row is kept so a selection can
         // still be read.
