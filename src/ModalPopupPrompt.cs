@@ -183,27 +183,27 @@ public class ModalPopupPrompt : GameView {
         
             RewardItemConfigData rewardItem = rewardItemConfigModel.GetItemById(connectFbItem.itemTypeKey);
 
-            foreach (GameElementData g in rewardItem.rewards) 
+            foreach (GameElementData reward in rewardItem.rewards) 
             {
-                if (g.type == GameElementType.Currency)
+                if (reward.type == GameElementType.Currency)
                 {
                     // Enum.Parse throws if the reward key is not a Currency name.
-                    Currency cur = (Currency)System.Enum.Parse(typeof(Currency), g.key);
+                    Currency cur = (Currency)System.Enum.Parse(typeof(Currency), reward.key);
 
                     if (cur == Currency.SOFT) 
                     {
                         // Pads amounts to two digits, so 5 reads "x05" and 120 reads "x120".
-                        rewardSoftCurrencyNumberText.text = "x" + g.value.ToString().PadLeft(2, '0');
+                        rewardSoftCurrencyNumberText.text = "x" + reward.value.ToString().PadLeft(2, '0');
                     } 
                     else if (cur == Currency.HARD) 
                     {
-                        rewardHardCurrencyNumberText.text = "x" + g.value.ToString().PadLeft(2, '0');
+                        rewardHardCurrencyNumberText.text = "x" + reward.value.ToString().PadLeft(2, '0');
                     }
                 }
                 else
-                { if(g.type == GameElementType.Item)
+                { if(reward.type == GameElementType.Item)
                     {
-                            ItemConfigData configData = itemConfigModel.GetItem(g.key);                     
+                            ItemConfigData configData = itemConfigModel.GetItem(reward.key);                     
                             if(configData.category == "TaffyCostumes")
                             {
                                 itemServices.SetImageOnItemHolder(rewardUnlockItemImageHolder2, itemServices.GetPropertyFromItemDataById(configData, "promptImage"));
