@@ -22,7 +22,7 @@ public class StartingLoader : MonoBehaviour
 	public GameObject soundButton;
 
 	private float loadingCounter = 0;
-	private float changeTipsAcumulate = 0;
+	private float changeTipsAccumulate = 0;
 
 	private RectTransform fillAmountRectTransform;
 	
@@ -72,7 +72,7 @@ public class StartingLoader : MonoBehaviour
 		loadingCounter = loadingCounter + Time.deltaTime/progressBarSpeedFactor;
 
 		if (loadingCounter < 1) {
-			changeTipsAcumulate = changeTipsAcumulate + Time.deltaTime;
+			changeTipsAccumulate = changeTipsAccumulate + Time.deltaTime;
 			loadingFill.gameObject.GetComponent<RectTransform>().SetWidth( CalculateFillWidth(loadingCounter) );
 		} else {
 			loadingFill.gameObject.GetComponent<RectTransform>().SetWidth( maxFillAmount ); 
@@ -90,9 +90,9 @@ public class StartingLoader : MonoBehaviour
             fbButton.SetActive(false);
 		}
 		
-		if (loadingFill.gameObject.GetComponent<RectTransform>().GetWidth() < maxFillAmount && changeTipsAcumulate > 3f) {
+		if (loadingFill.gameObject.GetComponent<RectTransform>().GetWidth() < maxFillAmount && changeTipsAccumulate > 3f) {
 			this.loadingTip.text = GetRandomTip();
-			changeTipsAcumulate = 0f;
+			changeTipsAccumulate = 0f;
 		}
 	}
 	
