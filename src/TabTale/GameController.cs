@@ -3,7 +3,7 @@ namespace TabTale
     public class GameController : GameView
     {
         [Inject]
-        public CurrencyStateModel currenyStateModel { get; set; }
+        public CurrencyStateModel currencyStateModel { get; set; }
 
         [Inject]
         public MatchStateModel matchStateModel {get;set;}
