@@ -64,7 +64,7 @@ public class LevelLoader : GameView
     private IModalHandle _handler;
     private RectTransform fillAmountRectTransform;
     private int _startingLevelIndex;
-    private float _progrssBarAmount;
+    private float _progressBarAmount;
     private bool _isAdditiveUiScene;
     public int neverShowRateUs;
 
@@ -166,7 +166,7 @@ public class LevelLoader : GameView
         RateUsServiceFix();
     }
 
-    private void ShwAd()
+    private void ShowAd()
     {
         if(interstitialChecker.ShouldDisplayInterstitial())
         {
@@ -262,10 +262,10 @@ public class LevelLoader : GameView
         }
     }
 
-    public void SetRateUsInt(int test)
+    public void SetRateUsInt(int value)
     {
-        PlayerPrefs.SetInt("neverShowRateUs",test);
-        neverShowRateUs = test;
+        PlayerPrefs.SetInt("neverShowRateUs",value);
+        neverShowRateUs = value;
     }
 
     private void Update()
@@ -298,14 +298,14 @@ public class LevelLoader : GameView
     private static void CreateLoader()
     {
         if (Loader == null) {
-            var l = Resources.Load("Prefabs/LevelLoader") as GameObject;
-            Instantiate(l);
+            var loaderPrefab = Resources.Load("Prefabs/LevelLoader") as GameObject;
+            Instantiate(loaderPrefab);
         } 
     }
 
     public static void LoadMap()
     {        
-        Loader.ShwAd();
+        Loader.ShowAd();
         StartLoading(SceneForLoad.MAP);
     
     }
@@ -442,8 +442,8 @@ public class LevelLoader : GameView
     void CheckAsyncOperationProgress()
     {
             // Each step fills only its own share, starting at the current offset.
-            _progrssBarAmount = asyncOperation.progress*_divider + offset;
-            loadingAmountImage.gameObject.GetComponent<RectTransform>().SetWidth(CalculateFillWidth(_progrssBarAmount));
+            _progressBarAmount = asyncOperation.progress*_divider + offset;
+            loadingAmountImage.gameObject.GetComponent<RectTransform>().SetWidth(CalculateFillWidth(_progressBarAmount));
 
             if (asyncOperation.isDone)
             {
@@ -479,9 +479,9 @@ public class LevelLoader : GameView
     #region Video 
 
     /// <summary>
-    /// Returns true while the intro video has not yet been shown, despite the name.
+    /// Returns true while the intro video has not yet been shown.
     /// </summary>
-    public bool IntroVideoIsPlayed()
+    public bool ShouldPlayIntroVideo()
     {
 
         return !mapStateModel.IntroVideoIsDisplayed();

@@ -23,7 +23,7 @@ public class ModalStoryIntro : BaseModalView, IBackButtonListener
     private bool isStartedStory;
     private bool skipIsClicked;
     private Updater updater;
-    private float i;
+    private float frameTimer;
     /// <summary>
     /// Time in seconds a frame stays on screen before its fade starts.
     /// </summary>
@@ -89,7 +89,7 @@ public class ModalStoryIntro : BaseModalView, IBackButtonListener
     /// </summary>
     public bool HandleBackButtonPress()
     {
-        updater -= WaitForNextScrean;
+        updater -= WaitForNextScreen;
         if (!skipIsClicked)
         {
             skipIsClicked = true;
@@ -127,7 +127,7 @@ public class ModalStoryIntro : BaseModalView, IBackButtonListener
         if (isNextFrame())
         {
             isStartedStory = true;
-            updater += WaitForNextScrean;
+            updater += WaitForNextScreen;
         }
     }
 
@@ -136,7 +136,7 @@ public class ModalStoryIntro : BaseModalView, IBackButtonListener
 
         if (isFinishStory)
         {
-            updater -= WaitForNextScrean;
+            updater -= WaitForNextScreen;
             FadeOutBlackScreen();
 
         }
@@ -186,31 +186,31 @@ public class ModalStoryIntro : BaseModalView, IBackButtonListener
     /// The timer accumulates unscaled-independent Time.deltaTime. The method removes itself once
     /// waitTime is reached, so only one fade starts per frame.
     /// </summary>
-    private void WaitForNextScrean()
+    private void WaitForNextScreen()
     {
-        if (i >= waitTime)
+        if (frameTimer >= waitTime)
         {
-            updater -= WaitForNextScrean;
-            i = 0f;
+            updater -= WaitForNextScreen;
+            frameTimer = 0f;
             if (isNextFrame())
             {
                 FadeOutFrameImageScreen();
             }
         }
-        i += Time.deltaTime;
+        frameTimer += Time.deltaTime;
     }
 
     private bool isNextFrame()
     {
-        bool tmp = true;
+        bool hasNextFrame = true;
         // Returns false once every frame has been shown. Example: with 4 frames, nextFrame 4 ends
         // the story.
         if (nextFrame > numberOfFrames - 1)
         {
-            tmp = false;
+            hasNextFrame = false;
         }
 
-        return tmp;
+        return hasNextFrame;
     }
 
     private void FadeOutFrameImageScreen(int indexLoc = 0)
@@ -258,7 +258,7 @@ public class ModalStoryIntro : BaseModalView, IBackButtonListener
 
     private void FadeOutBlackScreen()
     {
-        Image blackScreen = gameObject.GetComponent<Image>() as Image;
+        Image blackScreen = gameObject.GetComponent<Image>();
         blackScreen.CrossFadeAlpha(0f, 2.5f, ignoreTimeScale);
         StartCoroutine("waitToFadeBlackOut");
     }
@@ -267,7 +267,7 @@ public class ModalStoryIntro : BaseModalView, IBackButtonListener
         // The modal closes after 1 s while the 2.5 s black fade is still running.
         yield return new WaitForSeconds(1f);
         gameObject.GetComponent<AppModalView>().Close();
-        ResetParametars();
+        ResetParameters();
 
     }
     private void SkipAndFinishStory()
@@ -284,7 +284,7 @@ public class ModalStoryIntro : BaseModalView, IBackButtonListener
     /// <summary>
     /// Puts the intro back in its first-frame state so it can be shown again.
     /// </summary>
-    private void ResetParametars()
+    private void ResetParameters()
     {
         skipIsClicked = false;
         StopCoroutine("waitToFadeOut1");
@@ -293,15 +293,15 @@ public class ModalStoryIntro : BaseModalView, IBackButtonListener
 
         numberOfFrames = frames.Count;
         nextFrame = 0;
-        i = 0f;
-        updater -= WaitForNextScrean;
+        frameTimer = 0f;
+        updater -= WaitForNextScreen;
         isStartedStory = false;
         isFinishStory = false;
         animateHolder[0].Play("AnimationIn", -1, 0f);
         animateHolder[1].Play("AnimationOut", -1, 0f);
         frameHolder[0].CrossFadeAlpha(1f, 0.01f, ignoreTimeScale);
         frameHolder[1].CrossFadeAlpha(1f, 0.01f, ignoreTimeScale);
-        Image blackScreen = gameObject.GetComponent<Image>() as Image;
+        Image blackScreen = gameObject.GetComponent<Image>();
         blackScreen.CrossFadeAlpha(1f, 0.01f, ignoreTimeScale);
 
     }

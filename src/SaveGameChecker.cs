@@ -14,7 +14,7 @@ public class SaveGameChecker
 	public ModelSyncStartSignal startModelSyncSignal{ get; set;}
 	
 	[Inject]
-	public ModelSyncCompletedSignal completeModalSyncSignal{ get; set;}
+	public ModelSyncCompletedSignal completeModelSyncSignal{ get; set;}
 
 	[Inject]
 	public ModelSyncService modelSyncService{ get; set;}
@@ -25,7 +25,7 @@ public class SaveGameChecker
 	public void Init()
 	{
 		startModelSyncSignal.AddListener(OnSyncStart);
-		completeModalSyncSignal.AddListener(OnSyncComplete);
+		completeModelSyncSignal.AddListener(OnSyncComplete);
 	}
 	
 	private void OnSyncStart()
@@ -41,7 +41,7 @@ public class SaveGameChecker
 			if(dialogObject == null)
 			{
 				GameObject prefab = Resources.Load("UpdatingGameProgress") as GameObject;
-				dialogObject = GameObject.Instantiate(prefab) as GameObject;
+				dialogObject = GameObject.Instantiate(prefab);
 				dialogObject.SetActive(true);
 				// Kept across scene loads, so it stays visible even if the scene changes during
 				// the sync.
