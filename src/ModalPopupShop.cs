@@ -571,7 +571,7 @@ public class ModalPopupShop : BaseModalView, IBackButtonListener
 							shopListItem.priceLabel.text = cost.value.ToString();
 							// A zero cost shows the free text once Invisibility is unlocked.
 							// Example: cost 0 sets freeUpgrade true and interactableBuyButton
-							// false, and line 734 still enables the button.
+							// false, and the method's last line (buyButton.interactable) still enables it.
 							if(mapStateModel.ItemIsUnlocked("Invisibility") && shopListItem.freeText != null)
 							{
 								shopListItem.priceLabel.gameObject.SetActive(cost.value > 0);
